@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Nullable
+{
+	public static implicit operator bool(Nullable o)
+	{
+	    return o != null;
+	}
+}

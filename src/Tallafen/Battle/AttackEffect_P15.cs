@@ -1,0 +1,55 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Tallafen.Battle{
+	public class AttackEffect_P15 : AttackEffectBase<AttackTrigger>, IAttackEffect  {
+		private const int AttackNum = 2;
+		/// <summary>
+		/// Same targeting as the other mouth-launched projectile: round-robin over two attacks,
+		/// explicit target first, aim point 0.5 past the target at height 0.7.
+		/// </summary>
+		public override void Attack(int type){
+			var attackIndex = m_CurrentAtkIndex;
+			var atk = m_Attacks[attackIndex];
+			m_CurrentAtkIndex++;
+			if(GetAttackNum() <= m_CurrentAtkIndex){
+				m_CurrentAtkIndex = 0;
+			}
+
+			var targetUnit = CurrentUnit.targetObject;
+			if(targetUnit != null){
+				var currentPos = transform.FindChild("Root/Spine/Head/Neck/Face/Mouth");
+				Vector2 targetDif = targetUnit.pos - CurrentUnit.GetPos();
+				Vector2 norm = targetDif.normalized;
+				Vector2 targetPos = targetUnit.pos + norm * 0.5f;
+				atk.id = targetUnit.id;
+				atk.OnStart(new System.Collections.Generic.Dictionary<string, object>(){
+						{"currentPos",currentPos.position},
+						{"targetPos",new Vector3(targetPos.x,0.7f,targetPos.y)},
+				});
+				return ;
+			}
+			
+			var targets = CurrentUnit.currentBattleTargets;
+			if(targets.Count() > 0){
+				targetUnit = targets.First();
+				var currentPos = transform.FindChild("Root/Spine/Head/Neck/Face/Mouth");
+				Vector2 targetDif = targetUnit.pos - CurrentUnit.GetPos();
+				Vector2 norm = targetDif.normalized;
+				Vector2 targetPos = targetUnit.pos + norm * 0.5f;
+				atk.id = targetUnit.id;
+				atk.OnStart(new System.Collections.Generic.Dictionary<string, object>(){
+						{"currentPos",currentPos.position},
+						{"targetPos",new Vector3(targetPos.x,0.7f,targetPos.y)},
+				});
+
+			}
+		}
+
+		protected override int GetAttackNum ()
+		{
+			return AttackNum;
+		}
+	}
+}

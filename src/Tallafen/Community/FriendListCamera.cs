@@ -1,0 +1,20 @@
+using UnityEngine;
+
+namespace Tallafen.Community
+{
+	public class FriendListCamera : CommunityCameraBase
+	{
+		/// <summary>
+		/// Nothing extra at start-up.
+		/// </summary>
+		protected override void OnInit()
+		{
+			
+
+		}
+		protected override void UpdateOverlay()
+		{
+
+		}
+	}
+}

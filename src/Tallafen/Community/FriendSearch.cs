@@ -1,0 +1,58 @@
+using UnityEngine;
+using Ionic.Zlib;
+using System.Collections.Generic;
+
+namespace Tallafen.Community
+{
+	public class FriendSearch : CommunityBase
+	{
+		#pragma warning disable 649
+
+		[SerializeField]
+		GameObject m_FriendRow;
+		[SerializeField]
+		GameObject m_ListWrap;
+
+		public override void Reset()
+		{
+
+		}
+
+		/// <summary>
+		/// Search results keyed by user id.
+		/// </summary>
+		Dictionary< int, User > m_userFriendSearch;
+		public Dictionary< int, User > userFriendSearch {
+			get{
+				return m_userFriendSearch;
+			}
+			set{ 
+				m_userFriendSearch = value;
+			}
+		}
+
+		private List<object> friendRows = new List<object>();
+		int count;
+		/// <summary>
+		/// Reads the debug text but builds no rows.
+		/// </summary>
+		public void createFriendList(){
+
+			string debugParam = controller.debugParam; 
+
+		}
+
+		/// <summary>
+		/// Destroys the rows kept in friendRows.
+		/// </summary>
+		public void destroyFriendList(){
+			foreach (GameObject row in friendRows) {
+				Destroy (row);
+			}
+		}
+
+		public void onTouchCommunityRootBtn(){
+			controller.ChangeState( CommunityController.CommunityState.COMMUNITY_ROOT);
+		}
+	}
+}

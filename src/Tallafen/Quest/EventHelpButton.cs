@@ -1,0 +1,38 @@
+using UnityEngine;
+
+namespace Tallafen.Quest
+{
+    /// <summary>
+    /// Help button on the event top; a press is ignored while its press animation runs.
+    /// </summary>
+    public class EventHelpButton : QuestObjectBase, IQuestButton
+    {
+        private EventTopManager m_EventTop;
+
+        public void Init(ViewBase<QuestController> view, EventTopManager eventTop)
+        {
+            Init(view);
+            m_EventTop = eventTop;
+            var r = GetComponent<SpriteRenderer>();
+        }
+
+        protected override void OnSelect()
+        {
+            // Ignoring presses during the animation stops repeated taps from opening help twice.
+            if (!(animation.IsPlaying(ButtonAnimationName.Default.ToString())))
+            {
+                animation.Stop();
+
+                App.PlaySound("SELECT", 1, false);
+
+                animation.Play(ButtonAnimationName.Default.ToString());
+
+                m_EventTop.OnHelp();
+            }
+        }
+
+        public void CallBackAnimation()
+        {
+        }
+    }
+}

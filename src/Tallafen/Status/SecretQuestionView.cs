@@ -1,0 +1,44 @@
+using System;
+using UnityEngine;
+using Tallafen;
+
+namespace Tallafen.Status
+{
+	public class SecretQuestionView : MonoBehaviour 
+	{
+		private Action<int> m_callback;
+
+		public bool isShow;
+		
+		/// <summary>
+		/// The callback is stored before Show, so a tap on a question always reaches the latest
+		/// caller.
+		/// </summary>
+		public void Open(Action<int> callback)
+		{
+			m_callback = callback;
+			Show();
+		}
+		
+		public void Show()
+		{
+			gameObject.SetActive(true);
+			isShow = true;
+		}
+		
+		public void Hide()
+		{
+			gameObject.SetActive(false);
+			isShow = false;
+		}
+
+		public void OnTouchQuestion(string param)
+        {
+			// The button parameter must be an integer string; int.Parse throws on anything else,
+			// and then the callback and Hide never run.
+			int questionType = int.Parse(param);
+			m_callback(questionType);
+			Hide();
+		}
+	}
+}

@@ -652,7 +652,7 @@ public static class AstHelper
 	//	AstKv関連 ここまで
 	//
 	
-	public static AstKv Create(this Ast key, int value)
+	public static AstKv Create(this Ast key, int value = 0)
 	{
     	return new AstKv() { key = key, value = value };
     }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
-using Ex;
 using Tallafen.Battle;
 using Tallafen.Common;
 #if UNITY_EDITOR

@@ -7,12 +7,8 @@ using System.Collections.Generic;
 using System.Linq;
 using ex2D;
 using Tallafen.Battle;
-using Tallafen.Battle.AutoBattle;
 using Tallafen.Common;
 using Tallafen.Coop;
-using Tallafen.Coop.LobbyModel;
-using Tallafen.Json;
-using Tallafen.Json.Controller;
 using UnityEngine;
 
 public partial class BattleController : Singleton<BattleController>, Tallafen.Common.ISceneEventReceiver

@@ -1,13 +1,7 @@
 using UnityEngine;
 using Tallafen.Battle;
 using Ionic.Zlib;
-using Tallafen.Pvp;
 using Tallafen.Common;
-using Tallafen.TheGlory.BattleResult.Story;
-using Tallafen.TheGlory.BattleResult.Pvp;
-using Tallafen.TheGlory.BattleResult.Prologue;
-using Tallafen.TheGlory.Battle;
-using Tallafen.TheGlory.BattleResult;
 
 public partial class BattleController : Singleton<BattleController>, ISceneEventReceiver
 {

@@ -1,5 +1,4 @@
 using System;
-using com.shephertz.app42.gaming.multiplayer.client.transformer;
 using UnityEngine;
 
 /// <summary>

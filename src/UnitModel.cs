@@ -32,7 +32,7 @@ public class UnitModel : MonoBehaviour
 
 	public Animator m_UnitAnimator { get; private set; }
 
-	protected Tallafen.Battle.StateManager<State, UnitModel> m_StateManager = new Tallafen.Battle.StateManager<State, UnitModel>();
+	protected Tallafen.StateManager<State, UnitModel> m_StateManager = new Tallafen.StateManager<State, UnitModel>();
 	private List<State> m_StateStockList = new List<State>();
 
 	public float Speed

@@ -52,14 +52,33 @@ public static partial class BattleSideHelper
 
 
 /// <summary>
-/// The labels are kept privately with no accessor.
+/// Labels on an enum member, read back with GetLabels.
 /// </summary>
-[AttributeUsage(AttributeTargets.Enum, AllowMultiple = false, Inherited = false)]
+[AttributeUsage(AttributeTargets.Enum | AttributeTargets.Field, AllowMultiple = false, Inherited = false)]
 public class LabeledArrayEnumAttribute : Attribute
 {
-  public LabeledArrayEnumAttribute(string[] labels)
+  public LabeledArrayEnumAttribute(params string[] labels)
   {
     this.labels = labels;
   }
   private  string[] labels;
+
+  public string[] Labels
+  {
+    get { return labels; }
+  }
+
+  /// <summary>
+  /// The labels on the member named by value, or null when the member carries none.
+  /// </summary>
+  public static string[] GetLabels(Enum value)
+  {
+    var field = value.GetType().GetField(value.ToString());
+    if (field == null)
+    {
+      return null;
+    }
+    var attrs = (LabeledArrayEnumAttribute[])field.GetCustomAttributes(typeof(LabeledArrayEnumAttribute), false);
+    return attrs.Length > 0 ? attrs[0].labels : null;
+  }
 }

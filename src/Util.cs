@@ -155,6 +155,10 @@ public class Util
     // super Debug
     public static void SuperDebug(string str) {
     }
+    // ログ出力(書式付き)
+    public static void Log(string format, params object[] args) {
+        Debug.Log(string.Format(format, args));
+    }
 
     /**
      * 画像(ファイル)(単体）の読み込み.

@@ -51,7 +51,7 @@ public class WebViewManager : Singleton<WebViewManager>
 	//     - visibility:Display demarcation at the time of the creation of the WebView
 	//     - closeCallback:Method to do in the delegation of the callback.
 	//-----------------------------------------------------------------------
-	public void Open(string url, System.Action<string> callback, bool visibility = false, System.Action closeCallback = null)
+	public void Open(string url, System.Action<string> callback = null, bool visibility = false, System.Action closeCallback = null)
 	{
 		
 		string requestUrl = "http://"+Setting.GetHostName()+url;

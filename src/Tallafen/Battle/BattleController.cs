@@ -7,10 +7,7 @@ using System.Linq;
 using Tallafen.Battle;
 using Tallafen.Common;
 using Tallafen.Coop;
-using Tallafen.Battle.UnitStatus.Effect;
 
-namespace Tallafen.Battle
-{
     /// <summary>
     /// バトルシーンを基盤にUniityを操作する戦闘機能.
     /// 
@@ -989,4 +986,3 @@ namespace Tallafen.Battle
         }
         #endregion Tap関連.
     }
-}

@@ -1,10 +1,4 @@
 using UnityEngine ;
-using ModestTree;
-using Modules.UI;
-using Modules.Platform;
-using Modules.Net.Connection;
-using Modules.Net.Packet;
-using Modules.Net.WWWData;
 
 namespace Tallafen.Battle
 {

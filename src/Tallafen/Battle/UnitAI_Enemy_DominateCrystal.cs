@@ -1,11 +1,5 @@
 using UnityEngine ;
 using System.Linq ;
-using ModestTree;
-using Modules.UI;
-using Modules.Platform;
-using Modules.Net.Connection;
-using Modules.Net.Packet;
-using Modules.Net.WWWData;
 using System;
 
 namespace Tallafen.Battle

@@ -5,6 +5,7 @@ using System.Linq;
 using Tallafen.Units;
 using Tallafen.Status;
 using Tallafen.Quest;
+using Chara = Tallafen.Gacha.Data.Chara;
 
 namespace Tallafen.Common
 {

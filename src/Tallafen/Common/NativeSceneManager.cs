@@ -9,7 +9,7 @@ namespace Tallafen.Common
 	/// Survives scene loads; routes input, server data and scene changes to the receiver the
 	/// current screen registered.
 	/// </summary>
-	public class NativeSceneManager : MonoBehaviour
+	public partial class NativeSceneManager : MonoBehaviour
 	{
 		/// <summary>
 		/// Names must match scene names: callers pass ToString() of these values. The explicit 99x

@@ -5,13 +5,10 @@ using System.Collections.Generic;
 using Tallafen;
 using Tallafen.Common;
 using Tallafen.Farm;
-using Tallafen.Factory;
 using Tallafen.Battle;
-using Tallafen.Battle.Unit;
-using Tallafen.Battle.Unit.Status;
 using Tallafen.Gacha;
-using Tallafen.Story;
 using Tallafen.Opening;
+using TutorialController = Tallafen.Battle.TutorialController;
 
 namespace Tallafen.Common
 {
@@ -19,7 +16,7 @@ namespace Tallafen.Common
     /// Tutorial progress: the server's current tutorial id decides which screen opens first, and
     /// per-tutorial completion is cached in PlayerPrefs.
     /// </summary>
-    public class TutorialManager : MonoBehaviour
+    public partial class TutorialManager : MonoBehaviour
     {
         public const int TUTORIAL_ID_OPENING = 1;
         public const int TUTORIAL_ID_BATTLE1 = 101;

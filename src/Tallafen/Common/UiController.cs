@@ -12,7 +12,7 @@ namespace Tallafen.Common
 	/// Persistent singleton that owns the shared header, footer, popups, web view and event
 	/// dispatch order for every scene.
 	/// </summary>
-	public class UiController : MonoBehaviour
+	public partial class UiController : MonoBehaviour
 	{
 		public List<InfoData> InfosData = new List<InfoData>();
 		private List<Tips> allTips = new List<Tips>();

@@ -8,7 +8,7 @@ namespace Tallafen.Common
 	/// Screen frame footer: maps each menu type to its button and routes taps either to an override
 	/// callback or to the controller.
 	/// </summary>
-	public class UiFooter : MonoBehaviour {
+	public partial class UiFooter : MonoBehaviour {
 		
 		private JSONObject m_Infos;
 

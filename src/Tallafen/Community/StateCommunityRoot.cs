@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Tallafen.Community
+namespace Tallafen
 {
 	/// <summary>
 	/// State component with its owner; StateManager sets Owner before any call.
@@ -17,6 +17,10 @@ namespace Tallafen.Community
 		public virtual void OnEnter() { }
 		public virtual void OnExit() { }
 	}
+}
+
+namespace Tallafen.Community
+{
 
 	public class State_CommunityRoot : State<CommunityController>
 	{

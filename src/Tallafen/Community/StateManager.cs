@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-namespace Tallafen.Community
+namespace Tallafen
 {
 	/// <summary>状態管理するクラス（ＦＳＭ）</summary>
 	public class StateManager<T_NUMBER, T_OWNER> where T_OWNER : MonoBehaviour
@@ -10,6 +10,9 @@ namespace Tallafen.Community
 		//状態リスト
 		private Dictionary<T_NUMBER, State<T_OWNER> > m_StateList = new Dictionary<T_NUMBER, State<T_OWNER> >();
 		
+		//追加された順の状態番号
+		private List<T_NUMBER> m_StateOrder = new List<T_NUMBER>();
+
 		//現在の状態番号
 		private T_NUMBER m_CurrentStateNo;
 		public T_NUMBER CurrentStateNo { get { return m_CurrentStateNo; } }
@@ -46,6 +49,24 @@ namespace Tallafen.Community
 			// 状態リストに State を登録
 			//============================
 			m_StateList.Add( state_no, state );
+			m_StateOrder.Add( state_no );
+		}
+
+		/// <summary>
+		/// 現在の次に追加された状態番号を返す（最初の遷移前は最初の状態、最後の状態ではそのまま）
+		/// </summary>
+		public T_NUMBER Next()
+		{
+			if( m_FirstTransition )
+			{
+				return m_StateOrder.Count > 0 ? m_StateOrder[ 0 ] : m_CurrentStateNo;
+			}
+			int index = m_StateOrder.IndexOf( m_CurrentStateNo );
+			if( index < 0 || index + 1 >= m_StateOrder.Count )
+			{
+				return m_CurrentStateNo;
+			}
+			return m_StateOrder[ index + 1 ];
 		}
 
 		

@@ -2,7 +2,6 @@ using UnityEngine;
 
 
 using Tallafen.Common;
-using Tallafen.LocalNotification;
 using Tallafen.Units;
 using Tallafen.Quest;
 

@@ -1,7 +1,6 @@
 using ex2D;
 using ex2D.Detail;
 using UnityEngine;
-using DG.Tweening;
 using System.Collections;
 
 namespace Tallafen.Opening

@@ -1,4 +1,3 @@
-using Tallafen.Database;
 
 using ex2D;
 using ex2D.Math;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Tallafen.Common;
-using Tallafen.Unity;
 
 namespace Tallafen.Opening
 {

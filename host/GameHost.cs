@@ -1,0 +1,128 @@
+// The engine's part for running the game here: the scene table, the frame loop and the typed commands.
+using UnityEngine;
+
+namespace Host
+{
+	public class GameHost : IDisposable
+	{
+		public const float Frame = 1f / 30f;
+
+		// The root objects each scene holds at its start, by the component types on them.
+		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+		{
+			["Entrance"] = new[] { "Tallafen.Entrance" },
+			["TallafenOpening"] = new[] { "Tallafen.Opening.OpeningController" },
+			["TallafenFarm"] = new[] { "Tallafen.Farm.FarmController" },
+			["TallafenQuest"] = new[] { "Tallafen.Quest.QuestController" },
+			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
+			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
+			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController" },
+			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController" },
+			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
+			["TallafenBattle"] = new[] { "BattleController" },
+			["TutorialTallafenBattle"] = new[] { "Tallafen.Battle.TutorialController" },
+			["TallafenEpisode"] = new[] { "Tallafen.Episode.EpisodeLauncher" },
+		};
+
+		public readonly GameServer.Server Server;
+		public readonly TextWriter Out;
+
+		public GameHost(TextWriter output, string dataDir = null)
+		{
+			Out = output;
+			Server = new GameServer.Server();
+			Server.Log = line => Out.WriteLine("[http] " + line);
+			Server.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER", Server.BaseUrl);
+			Environment.SetEnvironmentVariable("GAME_DATA", dataDir ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N")));
+			Engine.Reset();
+			Engine.SceneLoader = LoadRoots;
+			Engine.SceneNames = Enum.GetNames(typeof(Tallafen.Common.NativeSceneManager.Scene));
+		}
+
+		private static void LoadRoots(string scene)
+		{
+			if (!Scenes.TryGetValue(scene, out string[] roots)) return;
+			foreach (string type in roots)
+			{
+				new GameObject(type.Substring(type.LastIndexOf('.') + 1)).AddComponent(type);
+			}
+		}
+
+		public void Start()
+		{
+			Engine.LoadScene("Entrance");
+		}
+
+		public void Wait(float seconds)
+		{
+			for (float t = 0; t < seconds; t += Frame)
+			{
+				Engine.Step(Frame);
+			}
+		}
+
+		public bool Tap(string path)
+		{
+			GameObject target = GameObject.Find(path);
+			if (target == null)
+			{
+				return false;
+			}
+			Engine.Press(target);
+			Engine.Step(Frame);
+			Engine.Release();
+			Engine.Step(Frame);
+			return true;
+		}
+
+		public IEnumerable<string> Screen()
+		{
+			foreach (Transform t in Object.FindObjectsOfType<Transform>())
+			{
+				string text = t.GetComponent<TextMesh>()?.text ?? t.GetComponent<exSpriteFont>()?.text;
+				yield return PathOf(t) + (string.IsNullOrEmpty(text) ? "" : "  \"" + text + "\"");
+			}
+		}
+
+		private static string PathOf(Transform t)
+		{
+			return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+		}
+
+		// Runs one typed command; false on quit.
+		public bool Run(string line)
+		{
+			string[] parts = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0 || parts[0].StartsWith("#")) return true;
+			string arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "tap":
+					if (!Tap(arg)) Out.WriteLine("no active object " + arg);
+					break;
+				case "wait":
+					Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+					break;
+				case "screen":
+					foreach (string s in Screen()) Out.WriteLine(s);
+					break;
+				case "scene":
+					Out.WriteLine(Application.loadedLevelName);
+					break;
+				case "quit":
+					return false;
+				default:
+					Out.WriteLine("commands: tap PATH, wait SECONDS, screen, scene, quit");
+					break;
+			}
+			return true;
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			Server.Dispose();
+		}
+	}
+}

@@ -1,0 +1,16 @@
+namespace Tallafen.Common
+{
+    public partial class TutorialManager
+    {
+        /// <summary>
+        /// Farm tutorials named by what they teach.
+        /// </summary>
+        public enum TutorialId
+        {
+            HARVEST_AND_PURCHASE_1 = TUTORIAL_ID_FARM1,
+            HARVEST_AND_PURCHASE_2 = TUTORIAL_ID_FARM2,
+            GOLEM_UPGRADE = 601,
+            ARUGIRA_CHALLENGE = 602,
+        }
+    }
+}

@@ -1,0 +1,86 @@
+// Engine stand-in for what a scene's serialized data gives a new component: fields filled as Unity's serializer would.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	internal static class SerializedFields
+	{
+		[ThreadStatic] static List<Type> s_chain;
+
+		internal static IEnumerable<FieldInfo> Fields(Type type, Type stop)
+		{
+			for (Type t = type; t != null && t != stop && t != typeof(object); t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					yield return f;
+		}
+
+		internal static bool IsSerialized(FieldInfo f) =>
+			!f.IsStatic && !f.IsLiteral && !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false));
+
+		internal static void Fill(MonoBehaviour mb)
+		{
+			if (s_chain == null) s_chain = new List<Type>();
+			s_chain.Add(mb.GetType());
+			try { FillObject(mb, mb.GetType(), typeof(MonoBehaviour), mb.gameObject); }
+			finally { s_chain.RemoveAt(s_chain.Count - 1); }
+		}
+
+		static void FillObject(object target, Type type, Type stop, GameObject owner)
+		{
+			foreach (FieldInfo f in Fields(type, stop))
+			{
+				if (!IsSerialized(f) || f.FieldType.IsValueType) continue;
+				try
+				{
+					if (f.GetValue(target) != null) continue;
+					object v = Create(f.FieldType, f.Name, owner);
+					if (v != null) f.SetValue(target, v);
+				}
+				catch (Exception e) { Debug.LogException(e); }
+			}
+		}
+
+		internal static bool IsSerializableClass(Type t) =>
+			t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)
+			&& !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t)
+			&& t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Uri).Assembly
+			&& t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+
+		static object Create(Type ft, string name, GameObject owner)
+		{
+			if (ft == typeof(string)) return "";
+			if (ft.IsArray) return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
+			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
+			if (s_chain.Contains(ft)) return null;
+			if (ft == typeof(GameObject)) return Child(name, owner);
+			if (typeof(Component).IsAssignableFrom(ft))
+			{
+				Type concrete = Engine.ConcreteType(ft);
+				if (concrete == null || s_chain.Contains(concrete)) return null;
+				GameObject child = Child(name, owner);
+				if (concrete == typeof(Transform)) return child.transform;
+				s_chain.Add(ft);
+				try { return child.AddComponent(concrete); }
+				finally { s_chain.RemoveAt(s_chain.Count - 1); }
+			}
+			if (IsSerializableClass(ft))
+			{
+				object obj = Activator.CreateInstance(ft, true);
+				s_chain.Add(ft);
+				try { FillObject(obj, ft, typeof(object), owner); }
+				finally { s_chain.RemoveAt(s_chain.Count - 1); }
+				return obj;
+			}
+			return null;
+		}
+
+		static GameObject Child(string name, GameObject owner)
+		{
+			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };
+			go.transform.SetParent(owner.transform, false);
+			return go;
+		}
+	}
+}

@@ -1,0 +1,27 @@
+// Stand-in for UnityEngine.Bounds (engine stand-in): an axis-aligned box.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Bounds : IEquatable<Bounds>
+	{
+		Vector3 m_Center, m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
+
+		public Vector3 center { get => m_Center; set => m_Center = value; }
+		public Vector3 extents { get => m_Extents; set => m_Extents = value; }
+		public Vector3 size { get => m_Extents * 2f; set => m_Extents = value * 0.5f; }
+		public Vector3 min { get => m_Center - m_Extents; set => SetMinMax(value, max); }
+		public Vector3 max { get => m_Center + m_Extents; set => SetMinMax(min, value); }
+		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
+
+		public static bool operator ==(Bounds a, Bounds b) => a.m_Center == b.m_Center && a.m_Extents == b.m_Extents;
+		public static bool operator !=(Bounds a, Bounds b) => !(a == b);
+		public bool Equals(Bounds o) => m_Center.Equals(o.m_Center) && m_Extents.Equals(o.m_Extents);
+		public override bool Equals(object o) => o is Bounds b && Equals(b);
+		public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
+		public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
+	}
+}

@@ -1,0 +1,198 @@
+// Stand-in for UnityEngine's legacy Animation (Animation, AnimationState, AnimationClip) and Mecanim Animator:
+// they keep their clips, states and parameters; a clip plays for its length in frame time (0 for a blank one,
+// as all art is missing here) and then reports that it is done. Nothing is animated.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+namespace UnityEngine
+{
+	public sealed class AnimationClip : Object
+	{
+		public float length;
+		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
+	}
+
+	public sealed class AnimationState
+	{
+		float m_time, m_stamp;
+		bool m_enabled;
+		internal readonly int m_owner;
+		internal AnimationState(AnimationClip clip, string name, int owner) { this.clip = clip; this.name = name; m_owner = owner; }
+
+		internal AnimationClip clip { get; private set; }
+		internal string name { get; private set; }
+		public float speed = 1f;
+		internal float length { get { return clip != null ? clip.length : 0f; } }
+
+		// The time runs with frame time (scaled) while the state is enabled, clamped to the clip.
+		public float time
+		{
+			get { return m_enabled ? Mathf.Clamp(m_time + (Time.time - m_stamp) * speed, 0f, length) : m_time; }
+			set { m_time = value; m_stamp = Time.time; }
+		}
+
+		internal bool enabled
+		{
+			get { return m_enabled; }
+			set { if (value == m_enabled) return; m_time = time; m_stamp = Time.time; m_enabled = value; }
+		}
+
+		internal bool isPlaying { get { return m_enabled && (speed > 0f ? time < length : speed < 0f ? time > 0f : length > 0f); } }
+	}
+
+	public sealed class Animation : Behaviour
+	{
+		List<AnimationState> m_states = new List<AnimationState>();
+		Queue<string> m_queue = new Queue<string>();
+		AnimationClip m_clip;
+
+		// A copy made by Instantiate gets its own states (same clips and speeds, stopped) the first time it is used.
+		List<AnimationState> States
+		{
+			get
+			{
+				int id = GetInstanceID();
+				if (m_states.Count > 0 && m_states[0].m_owner != id)
+				{
+					m_states = m_states.ConvertAll(s => new AnimationState(s.clip, s.name, id) { speed = s.speed });
+					m_queue = new Queue<string>();
+				}
+				return m_states;
+			}
+		}
+
+		// Without a clip of its own (the art is missing) the default clip is blank: length 0.
+		public AnimationClip clip
+		{
+			get { if (m_clip == null) clip = new AnimationClip { name = "" }; return m_clip; }
+			set { m_clip = value; if (value != null && this[value.name] == null) AddClip(value, value.name); }
+		}
+
+		public AnimationState this[string name] { get { return States.Find(s => s.name == name); } }
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			States.RemoveAll(s => s.name == newName);
+			m_states.Add(new AnimationState(clip, newName, GetInstanceID()));
+		}
+
+		public bool isPlaying { get { Advance(); return m_states.Exists(s => s.isPlaying); } }
+
+		public bool IsPlaying(string name)
+		{
+			Advance();
+			AnimationState s = this[name];
+			return s != null && s.isPlaying;
+		}
+
+		public bool Play() { return Play(clip.name); }
+
+		// As in Unity: plays the named state from its current time (rewound if it had finished), stopping the others.
+		public bool Play(string animation)
+		{
+			AnimationState s = this[animation];
+			if (s == null) return false;
+			m_queue.Clear();
+			foreach (AnimationState o in m_states) if (o != s) o.enabled = false;
+			if (!s.isPlaying)
+			{
+				float t = s.time;
+				if (s.speed >= 0f && t >= s.length) s.time = 0f;
+				else if (s.speed < 0f && t <= 0f) s.time = s.length;
+			}
+			s.enabled = true;
+			return true;
+		}
+
+		public void PlayQueued(string animation)
+		{
+			if (this[animation] == null) return;
+			if (isPlaying) m_queue.Enqueue(animation); else Play(animation);
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState s in States) { s.enabled = false; s.time = 0f; }
+			m_queue.Clear();
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState s = this[name];
+			if (s != null) { s.enabled = false; s.time = 0f; }
+		}
+
+		// Starts the next queued state once nothing plays any more.
+		void Advance()
+		{
+			while (States.Count > 0 && m_queue.Count > 0 && !m_states.Exists(s => s.isPlaying))
+			{
+				AnimationState next = this[m_queue.Dequeue()];
+				if (next == null) continue;
+				foreach (AnimationState o in m_states) o.enabled = false;
+				next.time = 0f;
+				next.enabled = true;
+			}
+		}
+	}
+
+	public enum AnimatorCullingMode { AlwaysAnimate = 0, BasedOnRenderers = 1 }
+
+	public class RuntimeAnimatorController : Object { }
+
+	public struct AnimatorStateInfo
+	{
+		internal int m_nameHash;
+		internal float m_normalizedTime;
+		public int nameHash { get { return m_nameHash; } }
+		public float normalizedTime { get { return m_normalizedTime; } }
+		public bool IsName(string name)
+		{
+			int h = Animator.StringToHash(name);
+			return h == m_nameHash || Animator.StringToHash("Base Layer." + name) == m_nameHash;
+		}
+	}
+
+	public sealed class Animator : Behaviour
+	{
+		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
+		int m_state;
+		public float speed = 1f;
+		public RuntimeAnimatorController runtimeAnimatorController;
+		public AnimatorCullingMode cullingMode;
+
+		// Unity's hash of a state or parameter name: CRC-32 of its UTF-8 bytes.
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in Encoding.UTF8.GetBytes(name ?? ""))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			return (int)~crc;
+		}
+
+		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
+		public void SetBool(int id, bool value) { m_params[id] = value; }
+		public void SetInteger(string name, int value) { m_params[StringToHash(name)] = value; }
+		public void SetTrigger(string name) { m_params[StringToHash(name)] = true; }
+		public void SetTrigger(int id) { m_params[id] = true; }
+		public void ResetTrigger(string name) { m_params[StringToHash(name)] = false; }
+
+		// A state named without its layer is taken to be on the base layer, so IsName and nameHash see its full path.
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			m_state = StringToHash(stateName.Contains(".") ? stateName : "Base Layer." + stateName);
+		}
+
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_state = stateNameHash; }
+
+		// With no controller content every state is blank (length 0), so it has always played to its end.
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			return new AnimatorStateInfo { m_nameHash = m_state, m_normalizedTime = 1f };
+		}
+	}
+}

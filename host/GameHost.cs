@@ -78,7 +78,7 @@ namespace Host
 
 		public IEnumerable<string> Screen()
 		{
-			foreach (Transform t in Object.FindObjectsOfType<Transform>())
+			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			{
 				string text = t.GetComponent<TextMesh>()?.text ?? t.GetComponent<exSpriteFont>()?.text;
 				yield return PathOf(t) + (string.IsNullOrEmpty(text) ? "" : "  \"" + text + "\"");
@@ -101,6 +101,9 @@ namespace Host
 				case "tap":
 					if (!Tap(arg)) Out.WriteLine("no active object " + arg);
 					break;
+				case "type":
+					Engine.Type(arg);
+					break;
 				case "wait":
 					Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
 					break;
@@ -113,7 +116,7 @@ namespace Host
 				case "quit":
 					return false;
 				default:
-					Out.WriteLine("commands: tap PATH, wait SECONDS, screen, scene, quit");
+					Out.WriteLine("commands: tap PATH, type TEXT, wait SECONDS, screen, scene, quit");
 					break;
 			}
 			return true;

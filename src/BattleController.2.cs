@@ -454,7 +454,7 @@ public partial class BattleController : Singleton<BattleController>
 			}
 			if( selectCharaThumb != null ) selectCharaThumb.unitCopyImage.SetActive(false);
 			Singleton<BattleCameraMain>.I.subCamera.EnableCamera(false);
-			Singleton<BattleCameraMain>.I.FadeOut( 0.5f );
+			Singleton<BattleCameraMain>.I.FadeOut( 0.5f, 0f, null );
 		}
 	}
 

@@ -508,7 +508,7 @@ public partial class BattleController : Singleton<BattleController>, Tallafen.Co
 		Unit nextUnit = list[0];
 		// The unit appears near the enemy crystal closest to where the last one died; no crystal
 		// means no summon.
-		BattleObject.Nearest<BattleCrystal> nearest = BattleObject.FindNearest(deadPosition, BattleSide.Enemy, m_crystals);
+		BattleObject.Nearest<BattleCrystal> nearest = BattleObject.FindNearestBySideNum(deadPosition, BattleSide.Enemy, m_crystals);
 		if (nearest == null)
 		{
 			return;

@@ -131,6 +131,7 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
         InTutorialPause,
         Pause,
         InTips,
+        None,
     }
     #endregion
 }

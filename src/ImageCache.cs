@@ -92,7 +92,7 @@ public static class ImageCache
     }
 
     // ============================================  書き込み
-    public static void write2CacheImage(string imgName, byte[] bytes, Action action)
+    public static void write2CacheImage(string imgName, byte[] bytes, Action action = null)
     {
         // Skips writing when there are no bytes or the file is already cached, so the first copy
         // is kept.

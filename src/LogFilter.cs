@@ -11,6 +11,11 @@ public delegate bool LogFilter(LogRecord record);
 /// </summary>
 public abstract class LogHandler
 {
+	/// <summary>
+	/// When set, makes each line in place of the default format.
+	/// </summary>
+	public Func<LogRecord, string> formatter;
+
 	public void Handle(LogRecord record)
 	{
 		Emit(record);
@@ -23,6 +28,10 @@ public abstract class LogHandler
 	/// </summary>
 	protected virtual string Format(LogRecord record)
 	{
+		if (formatter != null)
+		{
+			return formatter(record);
+		}
 		string line = string.Format("{0:yyyy-MM-dd HH:mm:ss} [{1}] {2}: {3}", record.time, record.levelName, record.loggerName, record.formattedMessage);
 		if (record.exception != null)
 		{

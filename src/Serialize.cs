@@ -1,5 +1,7 @@
+using UnityEngine;
+
 /// <summary>
-/// PlayerPrefsへのオブジェクト保存。SerializeHelperの形式で保存する。
+/// PlayerPrefsへのオブジェクト保存(SerializeHelperの形式)。Save()でディスクへ書き出す。
 /// </summary>
 public static class Serialize
 {
@@ -11,5 +13,13 @@ public static class Serialize
 	public static void Save<T>(string prefKey, T serializableObject)
 	{
 		SerializeHelper.Serialize<T>(prefKey, serializableObject);
+	}
+
+	/// <summary>
+	/// Writes what was saved so far to disk.
+	/// </summary>
+	public static void Save()
+	{
+		PlayerPrefs.Save();
 	}
 }

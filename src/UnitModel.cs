@@ -76,6 +76,41 @@ public class UnitModel : MonoBehaviour
 		m_StateManager.AddState(State.Victory, typeof(Tallafen.Battle.UnitModel_State_Victory), this);
 		m_StateManager.AddState(State.Combine, typeof(Tallafen.Battle.UnitModel_State_Combine), this);
 	}
+
+	/// <summary>
+	/// ユニットのゴーレムを作って子にし, 状態と攻撃エフェクトを用意する. 合体したユニットは合体のパーツで作る.
+	/// </summary>
+	public void CreateModel(Unit u)
+	{
+		m_Unit = u;
+		var generator = Singleton<Tallafen.Battle.UnitModelGenerator>.I;
+		GameObject model = null;
+		if (generator != null)
+		{
+			model = u.combineUnitModelParameter != null
+				? generator.Generate(u.combineUnitModelParameter)
+				: generator.Generate(new Tallafen.Battle.UnitModelParameter { side = u.battleSide, level = u.level, baseType = u.type });
+		}
+		if (model == null)
+		{
+			model = new GameObject("Model");
+			model.AddComponent<Animator>();
+		}
+		model.transform.parent = transform;
+		model.transform.localPosition = Vector3.zero;
+		m_Model = model;
+		var root = model.transform.Find("Root");
+		m_Root = root != null ? root : model.transform;
+		Init();
+		AttackEffect = u.combineUnitModelParameter != null
+			? Tallafen.Battle.AttackEffectFactory.Create(this, u.combineUnitModelParameter.type)
+			: Tallafen.Battle.AttackEffectFactory.Create(this);
+		if (AttackEffect != null)
+		{
+			AttackEffect.Init(u);
+		}
+		ChangeState(State.Appear);
+	}
 	
 	/// <summary>
 	/// While attacking, Walk and Idle requests are queued rather than applied so the attack motion

@@ -65,7 +65,7 @@ public class UnitTypeHelper : Singleton<UnitTypeHelper>
     {
         // A forced win against the enemy's type skips the table with a fixed multiplier of 2, the
         // same as a table rate of 10.
-        if (my.forceWinType != Unit.Type.Null && my.forceWinType == enemy.type) return 2f;
+        if (my.forceWinType != Unit.Type.None && my.forceWinType == enemy.type) return 2f;
         return GetMyRate(my.type, enemy.type);
     }
     public float GetMyRate(Unit.Type my, Unit.Type enemy)
@@ -86,7 +86,7 @@ public class UnitTypeHelper : Singleton<UnitTypeHelper>
     {
         // Only the first matching pair's two rates decide the result; a pair missing from the
         // table counts as a draw.
-        if (my.forceWinType != Unit.Type.Null && my.forceWinType == enemy.type) return Unit.TypeMatch.Win;
+        if (my.forceWinType != Unit.Type.None && my.forceWinType == enemy.type) return Unit.TypeMatch.Win;
         foreach (var p in m_typeParamList.list)
         {
             if ((int)my.type == p.myTypeId && (int)enemy.type == p.enemyTypeId)
@@ -118,7 +118,7 @@ public class UnitTypeHelper : Singleton<UnitTypeHelper>
         var list = new List<Unit.Type>();
         foreach (var p in m_typeParamList.list.Where(p => p.myTypeId == (float)my.type).Where(p => p.myRate > p.enemyRate)) list.Add((Unit.Type)p.enemyTypeId);
         // The forced win type is added even if the table already lists it, so it can appear twice.
-        if (my.forceWinType != Unit.Type.Null) list.Add(my.forceWinType);
+        if (my.forceWinType != Unit.Type.None) list.Add(my.forceWinType);
         return list;
     }
     public List<Unit.Type> GetEqualsTypes(Unit my)

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Tallafen.AI;
+using Tallafen.Battle;
 
 namespace LevelEditor
 {

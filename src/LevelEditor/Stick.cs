@@ -50,10 +50,10 @@ namespace LevelEditor {
 			Gizmos.DrawWireCube(Vector3.zero, Vector3.one * 2f);
 			
 			switch (side) {
-			case LevelEditor.BattleSide.Own:
+			case BattleSide.Own:
 				Gizmos.color = new Color(0, 0, 1, alpha);
 				break;
-			case LevelEditor.BattleSide.Partner:
+			case BattleSide.Partner:
 				Gizmos.color = new Color(0, 1, 0, alpha);
 				break;
 			default:

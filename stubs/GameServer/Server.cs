@@ -14,6 +14,9 @@ namespace GameServer
 	{
 		public string Path;
 		public Dictionary<string, string> Params = new Dictionary<string, string>();
+		public Dictionary<string, string> Cookies = new Dictionary<string, string>();
+		/// <summary>Set by an endpoint: the reply's Set-Cookie value ("name=value; path=/").</summary>
+		public string SetCookie;
 
 		public string Get(string key, string fallback = null)
 		{
@@ -31,6 +34,8 @@ namespace GameServer
 		public static readonly byte[] BlankPng = Convert.FromBase64String(
 			"iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
 
+		private static readonly System.Text.Json.JsonSerializerOptions s_Json =
+			new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 		private readonly HttpListener m_Listener = new HttpListener();
 		private readonly Dictionary<string, Endpoint> m_Endpoints = new Dictionary<string, Endpoint>();
 		public readonly string DataDir;
@@ -94,11 +99,16 @@ namespace GameServer
 					await Relay(ctx);
 					return;
 				}
-				string path = ctx.Request.Url.AbsolutePath.Trim('/');
+				string path = Uri.UnescapeDataString(ctx.Request.Url.AbsolutePath).Trim('/');
 				var req = new Request { Path = path };
 				foreach (string k in ctx.Request.QueryString.AllKeys)
 				{
 					if (k != null) req.Params[k] = ctx.Request.QueryString[k];
+				}
+				foreach (string pair in (ctx.Request.Headers["Cookie"] ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+				{
+					int eq = pair.IndexOf('=');
+					if (eq > 0) req.Cookies[pair.Substring(0, eq).Trim()] = WebUtility.UrlDecode(pair.Substring(eq + 1).Trim());
 				}
 				if (ctx.Request.HasEntityBody)
 				{
@@ -116,17 +126,34 @@ namespace GameServer
 				byte[] bytes;
 				int ajax = path.IndexOf("ajax/");
 				string name = ajax >= 0 ? path.Substring(ajax + 5) : path;
-				if (m_Endpoints.TryGetValue(name, out var endpoint))
+				// "x/*" answers every path under x/ (bundle downloads)
+				if (m_Endpoints.TryGetValue(name, out var endpoint) || m_Endpoints.TryGetValue(name.Split('/')[0] + "/*", out endpoint))
 				{
 					JsonNode reply;
-					lock (Player) reply = endpoint(req);
+					try
+					{
+						lock (Player) reply = endpoint(req);
+					}
+					catch (Exception e)
+					{
+						Log("server error: " + name + ": " + e);
+						reply = Error("server error: " + e.Message);
+					}
 					res.ContentType = "application/json";
-					bytes = Encoding.UTF8.GetBytes(reply.ToJsonString());
+					if (req.SetCookie != null) res.AddHeader("Set-Cookie", req.SetCookie);
+					bytes = Encoding.UTF8.GetBytes(reply.ToJsonString(s_Json));
 				}
 				else if (path.EndsWith(".png") || path.EndsWith(".jpg") || path.StartsWith("img"))
 				{
 					res.ContentType = "image/png";
 					bytes = BlankPng;
+				}
+				else if (ajax >= 0)
+				{
+					// ajax errors are replies, never HTTP error statuses
+					Log("no endpoint: " + name);
+					res.ContentType = "application/json";
+					bytes = Encoding.UTF8.GetBytes(Error("unknown request: " + name).ToJsonString(s_Json));
 				}
 				else
 				{

@@ -149,11 +149,11 @@ namespace Tallafen.Battle {
       // The resource path is built from the unit's bone type and type plus a side folder, and the
       // assets must exist at that path under Resources.
       string unitParam = Singleton<UnitTypeHelper>.I.TypeToParam(CurrentUnit.boneType, CurrentUnit.type);
-      return Resources.Load<T>(string.Format("Effect/AttackEffect/{0}/{1}/Attack", unitParam, GetSideParam(CurrentUnit.side)));
+      return Resources.Load<T>(string.Format("Effect/AttackEffect/{0}/{1}/Attack", unitParam, GetSideParam((BattleSide)CurrentUnit.side)));
     }
     protected virtual DamageEffect LoadDamage() {
       string unitParam = Singleton<UnitTypeHelper>.I.TypeToParam(CurrentUnit.boneType, CurrentUnit.type);
-      return Resources.Load<DamageEffect>(string.Format("Effect/AttackEffect/{0:2D}/{1}/Damage", unitParam, GetSideParam(CurrentUnit.side)));
+      return Resources.Load<DamageEffect>(string.Format("Effect/AttackEffect/{0:2D}/{1}/Damage", unitParam, GetSideParam((BattleSide)CurrentUnit.side)));
     }
     protected string GetSideParam(BattleSide side) {
       switch(side) {

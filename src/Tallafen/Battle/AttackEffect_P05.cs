@@ -51,14 +51,14 @@ namespace Tallafen.Battle {
 
       if (getUnitModel != null
         && getUnitModel.unit.side != CurrentUnit.side
-        && CurrentUnit.IsAttackable(getUnitModel.unit, 0)
+        && CurrentUnit.IsAttackable((Unit)getUnitModel.unit, 0)
       ) {
         if (getUnitModel.unit.GuardDamage()) {
           // Guarding resets damage and returns false, the same as in the base class.
-          CurrentUnit.ResetDamage(getUnitModel.unit);
+          CurrentUnit.ResetDamage((Unit)getUnitModel.unit);
         } else {
           ShowDamage(target.transform.position);
-          CurrentUnit.HitDamage(getUnitModel.unit);
+          CurrentUnit.HitDamage((Unit)getUnitModel.unit);
           return true;
         }
       }

@@ -1,9 +1,7 @@
-using System = global::System;
 using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using Tallafen.Common;
-using Tallafen.Sound;
 
 namespace Tallafen.Battle
 {

@@ -1,6 +1,7 @@
 namespace Tallafen.Battle
 {
 	using UnityEngine;
+	using Tallafen.Common;
 	using System.Collections;
 	using System.Collections.Generic;
 	

@@ -349,7 +349,7 @@ namespace Tallafen.Battle
             isPlayingResult = true;
 
             // count up        
-            CountUp(m_sumExp, "exp", onStart: () => { }, onComplete: () =>
+            CountUp(m_sumExp, "exp", onStart: () => { }, () =>
             {
                 m_ShowResultEnumerator.MoveNext();
                 CheckMaxExp();
@@ -357,7 +357,7 @@ namespace Tallafen.Battle
 
             yield return null;
 
-            ShowGetItems(onComplete: () =>
+            ShowGetItems(() =>
             {
                 m_ShowResultEnumerator.MoveNext();
             });
@@ -483,7 +483,7 @@ namespace Tallafen.Battle
 
             onStart();
 
-            CountUpAnimation(text, num, onComplete: () =>
+            CountUpAnimation(text, num, () =>
             {
                 text.text = num.ToString();
                 onComplete();
@@ -500,7 +500,7 @@ namespace Tallafen.Battle
 
             onStart();
 
-            CountUpAnimation(text, num, onComplete: () =>
+            CountUpAnimation(text, num, () =>
             {
                 text.text = num.ToString();
                 onComplete();
@@ -654,7 +654,7 @@ namespace Tallafen.Battle
 
                     if (clearIncentiveLocal.m_itemNum > 0)
                     {
-                        CountUpAnimation(clearIncentiveLocal.m_itemNumText, clearIncentiveLocal.m_itemNum, onComplete: () =>
+                        CountUpAnimation(clearIncentiveLocal.m_itemNumText, clearIncentiveLocal.m_itemNum, () =>
                         {
                             clearIncentiveLocal.m_itemNumText.text = clearIncentiveLocal.m_itemNum.ToString();
                         });
@@ -729,7 +729,7 @@ namespace Tallafen.Battle
 
                     if (clearIncentive.m_itemNum > 0)
                     {
-                        CountUpAnimation(clearIncentive.m_itemNumText, clearIncentive.m_itemNum, onComplete: () =>
+                        CountUpAnimation(clearIncentive.m_itemNumText, clearIncentive.m_itemNum, () =>
                         {
                             clearIncentive.m_itemNumText.text = clearIncentive.m_itemNum.ToString();
                         });
@@ -803,7 +803,7 @@ namespace Tallafen.Battle
 
                     if (clearIncentive.m_itemNum > 0)
                     {
-                        CountUpAnimation(clearIncentive.m_itemNumText, clearIncentive.m_itemNum, onComplete: () =>
+                        CountUpAnimation(clearIncentive.m_itemNumText, clearIncentive.m_itemNum, () =>
                         {
                             clearIncentive.m_itemNumText.text = clearIncentive.m_itemNum.ToString();
                         });
@@ -924,7 +924,7 @@ namespace Tallafen.Battle
                         if (m_followConfirm == null)
                         {
                             m_followConfirm = Instantiate(m_followConfirmPrefab) as FollowConfirm;
-                            m_followConfirm.Init(ResultJson.GetField("helpUser"), onComplete: () =>
+                            m_followConfirm.Init(ResultJson.GetField("helpUser"), () =>
                             {
                                 battleController.Close();
                             });

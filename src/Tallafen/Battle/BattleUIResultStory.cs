@@ -193,8 +193,8 @@ namespace Tallafen.Battle
                     "easetype", iTween.EaseType.linear,
                     "onupdate", (Action<float>)((val) =>
                     {
-                        winCamera.transform.TransformWrapper().SetLocalPositionY(1.5f - 1.85f * val);
-                        winCamera.transform.TransformWrapper().SetLocalPositionZ(-5f - 2f * val);
+                        winCamera.transform.SetLocalPositionY(1.5f - 1.85f * val);
+                        winCamera.transform.SetLocalPositionZ(-5f - 2f * val);
                     }),
                     "oncomplete", (Action)(() =>
                     {
@@ -260,7 +260,7 @@ namespace Tallafen.Battle
 
             Util.SetTimeout(m_start, () =>
             {
-                transform.TransformWrapper().SetLocalPositionZ( 50000 ); // カメラ対策
+                transform.SetLocalPositionZ( 50000 ); // カメラ対策
                 gameObject.SetActive( true );
                 SetAlpha0(); // リザルト画面を一旦透明にして、対象内部オブジェクトのみα値を変えることで、ウインドウだけ表示させながら、文字の演出も制御可能に
                 m_wakuAnimator.SetTrigger( "open" );
@@ -451,11 +451,11 @@ namespace Tallafen.Battle
                     m_x = -180;
                     if (IsIncentiveCharaExp)
                     {
-                        m_clearIncentiveBox.transform.TransformWrapper().SetLocalPositionX(60);
+                        m_clearIncentiveBox.transform.SetLocalPositionX(60);
                     }
                     else
                     {
-                        m_clearIncentiveBox.transform.TransformWrapper().SetLocalPositionX(100);
+                        m_clearIncentiveBox.transform.SetLocalPositionX(100);
                     }
                     
                 }
@@ -579,7 +579,7 @@ namespace Tallafen.Battle
                     "time", 0.5f,
                     "easetype", iTween.EaseType.easeInOutBack,
                     "onupdate", (Action<float>)( ( val ) => {
-                m_innerFrame.transform.TransformWrapper().SetLocalPositionX( val );
+                m_innerFrame.transform.SetLocalPositionX( val );
             } ),
                 "oncomplete", ( Action )( () => {
                 UpdatePageIcon( page );

@@ -61,7 +61,7 @@ namespace Tallafen.Battle
         public void Show()
         {
             // Moves the popup to z -50 so it sits in front of the battle UI.
-            transform.TransformWrapper().SetLocalPositionZ( -50 );
+            transform.SetLocalPositionZ( -50 );
             // The scroll icon's camera is assigned twice; both assignments use the same
             // PopupCamera, so the second has no effect.
             SettingSound.CurrentCamera = m_ScrollIcon.CurrentCamera = GameObject.Find( "PopupCamera" ).camera;

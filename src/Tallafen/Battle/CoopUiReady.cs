@@ -70,7 +70,7 @@ namespace Tallafen.Battle
 				list.transform.parent = m_PartnerParent.transform;
 				// Only friendly units owned by this partner go into the partner's list; the local
 				// player's units are handled by the base class.
-				List<Unit> units = battleController.units.Where(x=>((x.side==UnitSide.Friend)&&(x.unitFolder.userId==userId))).ToList<Unit>();
+				List<Unit> units = battleController.units.Where(x=>((x.side==(int)BattleSide.Partner)&&(x.unitFolder.userId==userId))).ToList<Unit>();
 				list.Init(units, RegularCount, ReadyCharaCount, PlayerNum, true);
 				list.SetOverviewCamera(OverviewCamera);
 				list.SetUserInfo(slotInfo.userInfo);
@@ -265,14 +265,14 @@ namespace Tallafen.Battle
 			{
 				case BattleUIButton.Type.CoopReadyBattleStart:
 				// A tap is only recorded while waiting; the action itself fires on mouse up.
-				if ((m_State==STATE.WAIT))
+				if ((m_State==State.CharaSelect))
 				{
 					m_TapType = TapType.BattleStart;
 				}
 				break;
 				
 				case BattleUIButton.Type.UIReadyCharaThumb:
-				if ((m_State==STATE.WAIT)&&(m_TapType==TapType.ReadyCharaThumb))
+				if ((m_State==State.CharaSelect)&&(m_TapType==TapType.ReadyCharaThumb))
 				{
 					m_SlideFrame.SetEnable(false);	
 				}
@@ -285,7 +285,7 @@ namespace Tallafen.Battle
 				switch(overviewType)
 				{
 					case BattleUIButton.Type.CoopReadyBattleBack:
-					if ((m_State==STATE.WAIT))
+					if ((m_State==State.CharaSelect))
 					{
 						m_TapType = TapType.Back;
 					}
@@ -308,7 +308,7 @@ namespace Tallafen.Battle
 			switch(m_TapType)
 			{
 				case TapType.BattleStart:
-				if ((m_State==STATE.WAIT))
+				if ((m_State==State.CharaSelect))
 				{
 					// Mouse up raycasts again, so the prepare action fires only if the release is
 					// still over the start button.
@@ -326,7 +326,7 @@ namespace Tallafen.Battle
 				break;
 			
 				case TapType.ReadyCharaThumb:
-				if ((m_State==STATE.WAIT))
+				if ((m_State==State.CharaSelect))
 				{
 					m_SlideFrame.SetEnable(true);
 				}

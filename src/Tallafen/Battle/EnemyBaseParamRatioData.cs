@@ -58,7 +58,7 @@ namespace Tallafen.Battle
     /// <param name="level">レベル</param>
     /// <param name="golemCorrectedValue">ゴーレムごとの補正値</param>
     /// <returns>算出したパラメータ</returns>
-    public int GetCorrectedHp(int baseParam, int rarity, int level, float golemCorrectedValue)
+    public int GetCorrectedHp(int baseParam, int rarity, int level, float golemCorrectedValue = 1f)
     {
       // Init must run first, because an instance filled by serialization has only the list and a
       // null dictionary.
@@ -81,7 +81,7 @@ namespace Tallafen.Battle
     /// <param name="level">レベル</param>
     /// <param name="golemCorrectedValue">ゴーレムごとの補正値</param>
     /// <returns>算出したパラメータ</returns>
-    public int GetCorrectedAtk(int baseParam, int rarity, int level, float golemCorrectedValue)
+    public int GetCorrectedAtk(int baseParam, int rarity, int level, float golemCorrectedValue = 1f)
     {
       Init();
       // Same formula as HP with the attack ratio; a level of 0 leaves the level factor at 1.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using Tallafen.Coop;
 using Tallafen.Common;
-using Tallafen.Common.RoomModel;
+using SlotInfo = Tallafen.Common.RoomModel.SlotInfo;
 using ex2D;
 using System.Collections;
 using System.Linq;
@@ -127,7 +127,7 @@ namespace Tallafen.Battle
 		{
 			// Lineup changes are locked once this player's slot is ROOM_READY, so the order
 			// already sent does not drift from what is shown.
-			get { return base.IsCanDeckChange && CoopManager.I.GetMySlotInfo ().status != SlotInfo.InvitationStatus.ROOM_READY; }
+			get { return base.IsCanDeckChange && CoopManager.I.GetMySlotInfo ().status != (int)SlotInfo.Status.PREPARE_BATTLE; }
 		}
 		
 		
@@ -342,7 +342,7 @@ namespace Tallafen.Battle
 		/// <summary>全員が準備状態に遷移しているかどうか</summary>
 		bool IsAllPlayerPrepared()
 		{
-			return !CoopManager.I.GetActiveSlotInfos().Any(x => x.status != SlotInfo.InvitationStatus.ROOM_READY);
+			return !CoopManager.I.GetActiveSlotInfos().Any(x => x.status != (int)SlotInfo.Status.PREPARE_BATTLE);
 		}
 		
 		/// <summary>準備ボタンを使えるようにする</summary>
@@ -439,7 +439,7 @@ namespace Tallafen.Battle
 			case BattleUIButton.Type.CoopReadyBattleStart:
 				// Taps are only accepted in the Loop state, so presses during open or close
 				// animations are ignored.
-				if (m_State == State.Loop) m_TapType = TapType.BattleStart;
+				if (m_State == State.CharaSelect) m_TapType = TapType.BattleStart;
 				break;			
 			case BattleUIButton.Type.UIReadyCharaThumb:
 				break;
@@ -448,7 +448,7 @@ namespace Tallafen.Battle
 				switch(type)
 				{
 				case BattleUIButton.Type.CoopReadyBattleBack:
-					if (m_State == State.Loop) m_TapType = TapType.Back;
+					if (m_State == State.CharaSelect) m_TapType = TapType.Back;
 					break;
 				default:
 					m_TapType = TapType.None;
@@ -470,7 +470,7 @@ namespace Tallafen.Battle
 			switch (m_TapType)
 			{
 			case TapType.BattleStart:
-				if (m_State == State.Loop)
+				if (m_State == State.CharaSelect)
 				{
 					// The start only fires when the press and the release both hit the start
 					// button.
@@ -594,7 +594,7 @@ namespace Tallafen.Battle
 		
         /// <summary>The socket sortie readyed.</summary>
         protected void Socket_Sortie_Prepared(SlotInfo slotInfo, Coop_Model_Base coopModel = null) {	
-			slotInfo.status = SlotInfo.InvitationStatus.ROOM_READY;
+			slotInfo.status = (int)SlotInfo.Status.PREPARE_BATTLE;
 			CoopManager.I.RegistPlayer(slotInfo);
 			var userId = slotInfo.userInfo.id;
 			if (CoopManager.I.IsRoomOwner()) {
@@ -621,7 +621,7 @@ namespace Tallafen.Battle
 		
 		/// <summary>The socket cancel readyed.</summary>
 		protected void Socket_CancelPrepared(SlotInfo slotInfo, Coop_Model_Base coopModel) {	
-			slotInfo.status = SlotInfo.InvitationStatus.ROOM_INENTER;
+			slotInfo.status = (int)SlotInfo.Status.WAITING;
 			CoopManager.I.RegistPlayer(slotInfo);
 			var userId = slotInfo.userInfo.id;
 		}

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Tallafen.Common;
 
 namespace Tallafen.Battle
 {

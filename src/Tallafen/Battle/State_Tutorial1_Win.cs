@@ -1,16 +1,7 @@
 using System;
 using System.Collections;
 using UnityEngine;
-using Tallafen.Cutscene;
-using Tallafen.Cutscene.Timeline;
 using Tallafen.Common;
-using Tallafen.Special;
-using Tallafen.Army.UI;
-using Tallafen.HeadquartersResource;
-using Tallafen.GameData.HQ;
-using Tallafen.GameData.Roster;
-using Tallafen.Army.Building;
-using Tails.Data;
 using Tallafen.Episode;
 
 namespace Tallafen.Battle{
@@ -72,10 +63,10 @@ namespace Tallafen.Battle{
 					this.Owner.BattleController.DestroyBattleObjects();
 
 					// ゲームデータからバトルデータを削除
-					SingletonMonoBehaviour<UiController>.GetInstance().NativeSceneManager.GameData.BattleData.Clear();
+					UiController.GetInstance().NativeSceneManager.GameData.BattleData.Clear();
 
 					// 次のチュートリアルを開始
-					SingletonMonoBehaviour<UiController>.GetInstance().NativeSceneManager.TutorialManager.StartTutorial(null);
+					UiController.GetInstance().NativeSceneManager.TutorialManager.StartTutorial(null);
 				}
 			);
 		}
@@ -121,7 +112,7 @@ namespace Tallafen.Battle{
 			// still in Pause, so taps before the paused scene, or after it resumes, are ignored.
 			if(!CheckEpisodePlayerState()) return;
 
-			BattleController _controller = Tallafen.Battle.Singleton<BattleController>.I;
+			BattleController _controller = Singleton<BattleController>.I;
 
 				switch (m_CurrentState) {
 
@@ -133,7 +124,7 @@ namespace Tallafen.Battle{
 					case State.EndEpisodeWaiting:
 						// タップでエピソード再開
 						if(Input.GetMouseButtonUp(0)){
-							SingletonMonoBehaviour<UiController>.GetInstance().NativeSceneManager.ShowLoadingScreen(false, delegate() 
+							UiController.GetInstance().NativeSceneManager.ShowLoadingScreen(false, delegate() 
 							{
 								// The episode resumes half a second after the loading screen is
 								// shown, not at the moment of the tap.

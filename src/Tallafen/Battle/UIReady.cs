@@ -200,7 +200,7 @@ public class UIReady : BattleUI {
             var cast = BattleUIButton.hitButton.GetComponent<ReadyCharaThumb>();
             // Only thumbnails in Default state that belong to this player's side can be picked up;
             // any other tap resets the tap type.
-            if (cast.CurrentState == ReadyCharaThumb.State.Default && cast.unit.side == (int)battleController.battleData.ownSide) {
+            if (cast.CurrentState == ReadyCharaThumb.State.Idle && cast.unit.side == (int)battleController.battleData.ownSide) {
 				App.PlaySound("SELECT");
                 m_TapType = TapType.ReadyCharaThumb;
                 cast.ChangeState(ReadyCharaThumb.State.Tapped);

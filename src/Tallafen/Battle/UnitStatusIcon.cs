@@ -139,7 +139,7 @@ namespace Tallafen.Battle
 		{
 			if (unit.battleSide == BattleSide.Own)
 			{
-				unit.CharaThumb.RemoveStatusIcon();				
+				foreach (UnitStatus.StatusType t in System.Enum.GetValues(typeof(UnitStatus.StatusType))) unit.CharaThumb.RemoveStatusIconMap(t);				
 			}
 
 			HideUnitStatusIcon();

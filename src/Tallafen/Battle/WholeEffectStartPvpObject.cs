@@ -3,7 +3,6 @@ using System.Linq;
 using Tallafen.Common;
 using UnityEngine;
 using Tallafen.Coop;
-using Tallafen.Common.Const;
 
 namespace Tallafen.Battle
 {

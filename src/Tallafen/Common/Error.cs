@@ -20,7 +20,7 @@ namespace Tallafen.Common
         {
             // An empty server message falls back to a localized text keyed by the code, for
             // example "NETWORK_ERROR_503".
-            if (string.IsNullOrEmpty(message)) { return Language.GetText("NETWORK_ERROR_" + code); }
+            if (string.IsNullOrEmpty(message)) { return Util.Translate("NETWORK_ERROR_" + code); }
             return message;
         }
     }

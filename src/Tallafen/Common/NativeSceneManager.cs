@@ -259,7 +259,7 @@ namespace Tallafen.Common
 		}
 
 		private void OpenSceneForOpening(string sceneName) {
-			ModelManager<MyModelManager, MyModel>.I.GetModel((my) =>
+			ModelManager<MyModelManager, MyModel>.I.GetModel((JSONObject my) =>
 			{
 				OnLeaveScene(sceneName);
 				Application.LoadLevel(sceneName);

@@ -156,10 +156,12 @@ namespace Tallafen.Common
 		}
 
 		/** 消費するものを並べた「はい」「いいえ」 */
-		public void OpenConsumption(string desc, List<PopupItem> items, Action<ButtonType> callback)
+		public void OpenConsumption(string desc, List<PopupItem> items, Action<ButtonType> callback, string note = null)
 		{
 			HideParts();
 			ShowItems(items);
+			m_Note.text = note != null ? note : string.Empty;
+			m_Note.gameObject.SetActive(note != null);
 			OpenMessage(desc, callback, m_ButtonYes, m_ButtonNo);
 		}
 

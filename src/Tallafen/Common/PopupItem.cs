@@ -22,6 +22,8 @@ namespace Tallafen.Common
 			BirthDay,
 			Golem,
 			Text,
+			Mole,
+			MoleFree,
 		}
 
 		public enum DisplayType

@@ -71,12 +71,14 @@ namespace Tallafen.Common
                 WAITING_NEAR = 12, // 近場を募集中
                 APPLIED = 20,
                 SELECTED_PARTY = 30,
+                SELECTED = SELECTED_PARTY, // 対戦でデッキを選んだ
                 PREPARE_BATTLE = 40,
                 WAIT_START_BATTLE = 50,
                 DISCONNECT = 999 // 接続エラー
             }
 
             public int status;
+            public int slotNum;
             public UserInfo userInfo;
 
             /// <summary>
@@ -235,6 +237,7 @@ namespace Tallafen.Common
             public int lCI;
             public UserChara userChara;
             public string token;
+            public List<UnitFolder> unitFolders = new List<UnitFolder>(); // 出撃ユニット
         }
 
 

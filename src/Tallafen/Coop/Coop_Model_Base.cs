@@ -24,6 +24,14 @@ namespace Tallafen.Coop
         //
         //　型
         //____________________________________________________________________________________________
+        /// <summary>
+        /// The slot status (RoomModel.SlotInfo.status) a player gets in the co-op rooms.
+        /// </summary>
+        public static class PlayerStatus {
+            // デッキ選択済み
+            public const int DECK = (int)RoomModel.SlotInfo.Status.SELECTED_PARTY;
+        }
+
         public enum DEST_OBJECT_ID {
             /// <summary>
             /// Used as the default for id and tn, so -1 in either field means it was never set.

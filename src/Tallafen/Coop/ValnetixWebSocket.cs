@@ -6,9 +6,6 @@ using System.Linq;
 using BestHTTP.WebSocket;
 using MsgPack;
 using UnityEngine;
-using LC5;
-using NetworkCommon;
-using UnityEngine.Networking;
 
 namespace Tallafen.Coop {
     /// <summary>

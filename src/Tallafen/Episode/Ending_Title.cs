@@ -1,5 +1,4 @@
 using UnityEngine;
-using Tallafen.Definitions;
 
 namespace Tallafen.Episode
 {

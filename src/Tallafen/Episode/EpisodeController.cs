@@ -4,7 +4,6 @@ using UnityEngine;
 using ex2D.Detail;
 using Tallafen.Common;
 using Tallafen.Quest;
-using Common.Bundle;
 
 
 namespace Tallafen.Episode

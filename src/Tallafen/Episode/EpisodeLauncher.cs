@@ -87,12 +87,12 @@ namespace Tallafen.Episode {
 						m_episodeController.Play(
 						                         sectionId,
 						                         episodeNo,
-						                         startBgm: false, 
-						                         restartBackKey:false,
-						                         newStory: true,
-						                         useSimpleVersion: true, 
+						                         false, 
+						                         false,
+						                         false,
+						                         true, 
 						                         // スキップ完了時通知イベント
-						                         onSkipOrComplete:()=>{
+						                         ()=>{
 							// アセット読み込み
 							AstBundles.Get ( NativeSceneManager.Scene.TallafenFarm, (astKeyList) => {
 								// Opens the farm scene only after its asset bundles are resolved,

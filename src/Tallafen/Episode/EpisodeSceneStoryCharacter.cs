@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using UnityEngine;
-using Brain;
 
 namespace Tallafen.Episode
 {

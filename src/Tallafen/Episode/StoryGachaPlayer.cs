@@ -1,6 +1,5 @@
 namespace Tallafen.Episode
 {
-    using App.Ex2D.Common;
     using Tallafen.Common;
     using MenuType = Tallafen.Common.UiController.MenuType;
     using System;

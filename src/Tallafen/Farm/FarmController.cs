@@ -260,6 +260,58 @@ namespace Tallafen.Farm
         private GameObject m_TutorialControllerPrefab;
         private TutorialController m_TutorialController;
 
+        /// <summary>
+        /// Sets up the views and states, then starts every init request. The farm is shown by
+        /// OnCompleteInit once all of them have replied.
+        /// </summary>
+        private void Start()
+        {
+            m_UiController = UiController.GetInstance();
+            m_UiController.NativeSceneManager.SetEventReceiver(this);
+            m_UiController.SetBgVisible(false);
+
+            // Blocks input in front of the views until the first fade-in into the farm has ended.
+            GameObject preventionObj = new GameObject("PreventionCollider");
+            preventionObj.transform.parent = transform;
+            preventionObj.transform.localPosition = Vector3.back * 900f;
+            m_PreventionCollider = preventionObj.AddComponent<BoxCollider>();
+            m_PreventionCollider.size = new Vector3(10000f, 10000f, 1f);
+
+            m_FarmView.Init(this);
+            m_LabView.Init(this);
+            m_ShopView.Init(this);
+            m_StorageView.Init(this);
+            m_GalleryView.Init(this);
+            m_ProductionView.Init(this);
+
+            m_StateManager.AddState(FarmState.FARM, typeof(State_Farm), this);
+            m_StateManager.AddState(FarmState.LAB, typeof(State_Lab), this);
+            m_StateManager.AddState(FarmState.SHOP, typeof(State_Shop), this);
+            m_StateManager.AddState(FarmState.STORAGE, typeof(State_Storage), this);
+            m_StateManager.AddState(FarmState.GALLERY, typeof(State_Gallery), this);
+
+            // Every type is registered before the first request, since a cached tutorial state
+            // answers at once.
+            foreach (InitStatusType type in Enum.GetValues(typeof(InitStatusType)))
+            {
+                m_InitStatusTable.Add(type);
+            }
+
+            TutorialManager tutorialManager = m_UiController.NativeSceneManager.TutorialManager;
+            tutorialManager.IsTutorialComplete((int)TutorialManager.TutorialId.GOLEM_UPGRADE,
+                                               OnGolemUpgradeTutorialCompleted,
+                                               OnGolemUpgradeTutorialNotCompleted);
+            tutorialManager.IsTutorialComplete((int)TutorialManager.TutorialId.ARUGIRA_CHALLENGE,
+                                               OnArugiraChallengeTutorialCompleted,
+                                               OnArugiraChallengeTutorialNotCompleted);
+            AchievementRequest(OnCompleteAchievementInit, false);
+            ModelManager<MyModelManager, MyModel>.I.GetModel(
+                delegate(JSONObject my)
+                {
+                    OnGetMyModel(my);
+                }, null, false);
+        }
+
         private void SetCharaData(int mainDeckId, JSONObject userDeck, JSONObject userCharas)
         {
             // The tutorial hides the charas but still marks CharaStatus done, so init can finish.
@@ -773,6 +825,49 @@ namespace Tallafen.Farm
             m_LabView.SetHomeImages(homeImages);
         }
 
+        /// <summary>
+        /// Reads "homeItems" like SetMoleItemData reads mole items: entries are replaced or added
+        /// by type and id, and each in-use item becomes that type's in-use id and is put on the
+        /// farm (switched with its effect when isChangeItem).
+        /// </summary>
+        private void SetItemData(JSONObject data, bool isChangeItem)
+        {
+            JSONObject homeItems = data.GetField("homeItems");
+            foreach (JSONObject jo in homeItems.list)
+            {
+                FarmItem item = new FarmItem();
+                item.SetData(jo);
+                m_FarmItemListDict[item.HomeItemType][item.ItemId] = item;
+                if (item.IsInUse)
+                {
+                    m_InUseItemIdDict[item.HomeItemType] = item.ItemId;
+                    m_FarmView.SetFarmItem(item, isChangeItem);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Refreshes the shop lists with the items of the reply, one call per item type. Run after
+        /// SetItemData, which has already stored the items the shop looks up.
+        /// </summary>
+        private void UpdateShopItem(JSONObject data)
+        {
+            Dictionary<FarmItem.ItemType, JSONObject> itemListDict = new Dictionary<FarmItem.ItemType, JSONObject>();
+            foreach (JSONObject jo in data.GetField("homeItems").list)
+            {
+                FarmItem.ItemType type = (FarmItem.ItemType)(int)jo.GetField("type").n;
+                if (!itemListDict.ContainsKey(type))
+                {
+                    itemListDict.Add(type, new JSONObject(JSONObject.Type.ARRAY));
+                }
+                itemListDict[type].Add(jo);
+            }
+            foreach (KeyValuePair<FarmItem.ItemType, JSONObject> pair in itemListDict)
+            {
+                m_ShopView.ShopController.UpdateItemList(pair.Key, pair.Value);
+            }
+        }
+
         private void SetStorageItemData(JSONObject data, bool isChangeItem)
         {
             if (data.HasField("fastHarvestItemGold"))
@@ -948,7 +1043,7 @@ namespace Tallafen.Farm
 
         public void OnTouchMenu(UiController.MenuType type)
         {
-            if (type == UiController.MenuType.FARM)
+            if (type == UiController.MenuType.Farm)
             {
                 return;
             }

@@ -319,7 +319,7 @@ namespace Tallafen.Gacha
 				});
 
 			//ユーザーキャラを取得しておいて、ユニット編成でキャラ選択した際にローディングが出ないようにしておく
-			ModelManager<UserCharaModelManager, UserCharaModel>.I.GetModel (null, null, false);
+			ModelManager<UserCharaModelManager, UserCharaModel>.I.GetModel ((System.Action<JSONObject>)null, null, false);
 		}
 
 		/// <summary>

@@ -1,18 +1,15 @@
 using System;
 using System.Collections.Generic;
 
-using SmartLib;
 
 using UnityEngine;
 
 using MiniJSON;
 
 using Tallafen.Gacha.Data;
-using Tallafen.ImageDownload;
 using Tallafen.Common;
 using Tallafen.Units;
-using Tallafen.Resource;
-using Tallafen.Landmark;
+using Chara = Tallafen.Gacha.Data.Chara;
 
 namespace Tallafen.Gacha
 {

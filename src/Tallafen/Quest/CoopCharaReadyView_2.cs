@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Tallafen.Common;
 using Tallafen.Coop;
-using Tallafen.Network;
 
 namespace Tallafen.Quest
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Tallafen.Common;
-using Tallafen.Network;
 
 namespace Tallafen.Quest
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Tallafen.Common;
-using Tallafen.Network;
 
 namespace Tallafen.Quest
 {

@@ -22,6 +22,7 @@ namespace Tallafen.Quest
 
     public enum State
     {
+      NONE, // まだどの状態にも入っていない
       GUERRILLA_LIST,
       LEVEL_LIST,
       PARTY,

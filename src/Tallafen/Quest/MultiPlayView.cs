@@ -82,6 +82,9 @@ namespace Tallafen.Quest
 			PvP_RECRUITMENT,
 			PvP_MATCHING_ROOM,
 			PvP_INPUT_NUMBER,
+
+			// QuestController.MyMultiState while PvP cannot be entered (info "pvp" count other than 1)
+			PvP_BATTLE = 2,
 		}
 
 		[SerializeField] int m_CoopMinPlayer = 2;

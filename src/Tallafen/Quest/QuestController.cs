@@ -39,6 +39,30 @@ namespace Tallafen.Quest
 			public bool isClearChallenge;
 			public bool isClearAmazing;
 			public bool isGooglePlayReview; // レビュー投稿ボタンを表示する
+
+			public StoryInfo()
+			{
+			}
+
+			/// <summary>
+			/// From a story entry of the server (the keys of quest/chapter-story-list's stories);
+			/// a key that is absent leaves its default.
+			/// </summary>
+			public StoryInfo(JSONObject json)
+			{
+				if (json.HasField("chapterId")) chapterId = (int)json.GetField("chapterId").n;
+				if (json.HasField("id")) storyId = (int)json.GetField("id").n;
+				if (json.HasField("level")) level = (int)json.GetField("level").n;
+				if (json.HasField("no")) no = (int)json.GetField("no").n;
+				if (json.HasField("title")) name = json.GetField("title").str;
+				if (json.HasField("newFlg")) isNew = json.GetField("newFlg").b;
+				if (json.HasField("clearFlg")) isClear = json.GetField("clearFlg").b;
+				if (json.HasField("clearNormal")) isClearNormal = json.GetField("clearNormal").b;
+				if (json.HasField("clearDifficult")) isClearDifficult = json.GetField("clearDifficult").b;
+				if (json.HasField("clearChallenge")) isClearChallenge = json.GetField("clearChallenge").b;
+				if (json.HasField("clearAmazing")) isClearAmazing = json.GetField("clearAmazing").b;
+				if (json.HasField("googlePlayReview")) isGooglePlayReview = json.GetField("googlePlayReview").b;
+			}
 		}
 
 		[Serializable]
@@ -274,25 +298,25 @@ namespace Tallafen.Quest
 			}
 
 			// クエストシーン (=コントローラ自身の生存期間) 1 回に対して Socket の作成は 1 回
-			if (Coop.ValnetixWebSocket.I == null)
+			if (Tallafen.Coop.ValnetixWebSocket.I == null)
 			{
 				GameObject valnetixWebsocket =  (GameObject)Instantiate(prefabs.valnetixWebsocketPrefab);
 				valnetixWebsocket.name = "ValnetixWebSocket";
 			}
 
 			// クエストシーン (=コントローラ自身の生存期間) 1 回に対して Manager の作成は 1 回
-			if (Singleton<Coop.CoopManager>.I == null)
+			if (Singleton<Tallafen.Coop.CoopManager>.I == null)
 			{
 				GameObject coopManager =  (GameObject)Instantiate(prefabs.coopManagerPrefab);
 				coopManager.name = "CoopManager";
 				// Clear runs only on a newly created manager, so state held by a manager that
 				// already existed survives a re-entry into the quest scene.
-				Singleton<Coop.CoopManager>.I.Clear();
+				Singleton<Tallafen.Coop.CoopManager>.I.Clear();
 			}
 			
 			// This is reassigned on every Init, so the error handler always closes PvP through the
 			// current controller.
-			Singleton<Coop.CoopManager>.I.CallBack = () => {
+			Singleton<Tallafen.Coop.CoopManager>.I.CallBack = () => {
 				PopupDialog.I.OpenOk(Util.Translate("BATTLE_ERROR_PVP_NODE"), (bType) => {
 					ClosePvpAndGotoTop();
 				});
@@ -308,7 +332,7 @@ namespace Tallafen.Quest
 				// 戻った際に coop 関連の通信が発生するので、クエストのフッターを非表示とします。
 				// 注） 何らかの理由で coop 関連の通信が失敗することもあり得ます、その場合はクエストフッター
 				//      ではなく coop 関連のフッターが表示されています。
-				if (Coop.ValnetixWebSocket.I.IsConnected() && Singleton<Coop.CoopManager>.I.UserLobby != null || Singleton<Coop.CoopManager>.I.IsPvp) {
+				if (Tallafen.Coop.ValnetixWebSocket.I.IsConnected() && Singleton<Tallafen.Coop.CoopManager>.I.UserLobby != null || Singleton<Tallafen.Coop.CoopManager>.I.IsPvp) {
 					m_UiController.SetFooterVisible (false);
 				} else {
 					m_UiController.SetFooterVisible (true);
@@ -367,28 +391,28 @@ namespace Tallafen.Quest
 			
 			// A connected socket means the player came back from a multiplayer battle, so the
 			// multiplayer screens take priority over the quest-result routing below.
-			if (Coop.ValnetixWebSocket.I.IsConnected ()) {
+			if (Tallafen.Coop.ValnetixWebSocket.I.IsConnected ()) {
 				// NOTE：レシーブ通知中に ShowInitializeView に戻ってきているかもしれないので、
 				//       鳴らしっぱなしにならないように待ち受けメソッドを登録しておく
-				Singleton<Coop.CoopManager>.I.RegisterRoomPacketRecieveAction ();
+				Singleton<Tallafen.Coop.CoopManager>.I.RegisterRoomPacketRecieveAction ();
 				// IsPvp is reset after the switch so the next entry into this view does not reopen
 				// the PvP top.
-				if (Singleton<Coop.CoopManager>.I.IsPvp) {
-					Singleton<Coop.CoopManager>.I.LeaveRoom (true, (flg) => {
-						Singleton<Coop.CoopManager>.I.Close ();
+				if (Singleton<Tallafen.Coop.CoopManager>.I.IsPvp) {
+					Singleton<Tallafen.Coop.CoopManager>.I.LeaveRoom (true, (flg) => {
+						Singleton<Tallafen.Coop.CoopManager>.I.Close ();
 					});
 					m_StateManager.Change (State.MULTI_PLAY);
 					m_MultiPlayView.ChangeState (MultiPlayView.State.PvP_TOP);
-					Singleton<Coop.CoopManager>.I.IsPvp = false;
+					Singleton<Tallafen.Coop.CoopManager>.I.IsPvp = false;
 					(m_QuestListView.gameObject.transform.FindChild ("ChapterListField(Clone)")).gameObject.SetActive (true);
 					
-				} else if (Singleton<Coop.CoopManager>.I.UserLobby != null) {
+				} else if (Singleton<Tallafen.Coop.CoopManager>.I.UserLobby != null) {
 					m_StateManager.Change (State.MULTI_PLAY);
 					m_MultiPlayView.ChangeState (MultiPlayView.State.COOP_MATCHING_ROOM);
 					m_MultiPlayView.coopRecruitmentSelectView.HideDelay ();
 				} else {
 					// 再度 Lobby 接続の要求
-					Singleton<Coop.CoopManager>.I.ReJoinRoom ((success) => {
+					Singleton<Tallafen.Coop.CoopManager>.I.ReJoinRoom ((success) => {
 						if (success) {
 							m_StateManager.Change (State.MULTI_PLAY);
 							m_MultiPlayView.ChangeState (MultiPlayView.State.COOP_MATCHING_ROOM);
@@ -400,13 +424,13 @@ namespace Tallafen.Quest
 				}
 				
 			} else {
-				if (Singleton<Coop.CoopManager>.I.IsPvp) {
-					Singleton<Coop.CoopManager>.I.LeaveRoom (true, (flg) => {
-						Singleton<Coop.CoopManager>.I.Close ();
+				if (Singleton<Tallafen.Coop.CoopManager>.I.IsPvp) {
+					Singleton<Tallafen.Coop.CoopManager>.I.LeaveRoom (true, (flg) => {
+						Singleton<Tallafen.Coop.CoopManager>.I.Close ();
 					});
 					m_StateManager.Change (State.MULTI_PLAY);
 					m_MultiPlayView.ChangeState (MultiPlayView.State.PvP_TOP);
-					Singleton<Coop.CoopManager>.I.IsPvp = false;
+					Singleton<Tallafen.Coop.CoopManager>.I.IsPvp = false;
 					(m_QuestListView.gameObject.transform.FindChild ("ChapterListField(Clone)")).gameObject.SetActive (true);
 					
 				} else {
@@ -796,7 +820,7 @@ namespace Tallafen.Quest
 		
 		//Room作成
 		public void CreateCoopRoom() {
-			Coop.CoopManager coopManager = Singleton<Coop.CoopManager>.I;
+			Tallafen.Coop.CoopManager coopManager = Singleton<Tallafen.Coop.CoopManager>.I;
 			// The room size is passed to CreateRoom as given here.
 			coopManager.CreateRoom (3, (bool createResult) => {
 				// ルーム情報作成失敗時は CreateRoom 内でクエストフロー (places) に遷移し、return されるはず
@@ -806,7 +830,7 @@ namespace Tallafen.Quest
 				
 				coopManager.ConnectSocket ((bool connectResult) => {
 					if (connectResult) {
-						coopManager.SetCoopScene (Coop.CoopManager.COOP_SCENE.ROOM);
+						coopManager.SetCoopScene (Tallafen.Coop.CoopManager.COOP_SCENE.ROOM);
 						coopManager.RegisterRoomPacketRecieveAction ();
 						
 						m_MultiPlayView.ChangeState (MultiPlayView.State.COOP_MATCHING_ROOM);
@@ -817,7 +841,7 @@ namespace Tallafen.Quest
 		
 		//Free用のPvPRoom作成
 		public void CreatePvPFreeRoom(System.Action callback = null) {
-			Coop.CoopManager coopManager = Singleton<Coop.CoopManager>.I;
+			Tallafen.Coop.CoopManager coopManager = Singleton<Tallafen.Coop.CoopManager>.I;
 			coopManager.CreatePvPRoom (2, (bool createResult) => {
 				// ルーム情報作成失敗時は CreatePvPRoom 内でクエストフロー (places) に遷移し、return されるはず
 				if (createResult == false) {
@@ -826,7 +850,7 @@ namespace Tallafen.Quest
 				
 				// A socket still OPENING counts as failure here; the caller's callback runs before
 				// the error dialog.
-				if (Coop.ValnetixWebSocket.I.CurrentConnectionStatus == Coop.ValnetixWebSocket.CONNECTION_STATUS.OPENING) {
+				if (Tallafen.Coop.ValnetixWebSocket.I.CurrentConnectionStatus == Tallafen.Coop.ValnetixWebSocket.CONNECTION_STATUS.OPENING) {
 					if(callback != null) {
 						callback();
 					}
@@ -834,20 +858,20 @@ namespace Tallafen.Quest
 						CloseCoopAndGotoTop ();
 					});
 				} else {
-					coopManager.SetCoopScene (Coop.CoopManager.COOP_SCENE.ROOM);
+					coopManager.SetCoopScene (Tallafen.Coop.CoopManager.COOP_SCENE.ROOM);
 					coopManager.RegisterRoomPacketRecieveAction ();
 					
 					m_MultiPlayView.ChangeState (MultiPlayView.State.PvP_MATCHING_ROOM);
 				}
 			}, (str) => {
-				Singleton<Coop.CoopManager>.I.Close();
+				Singleton<Tallafen.Coop.CoopManager>.I.Close();
 				ClosePvPAndGotoQuestTop (str);
 			});
 		}
 		
 		//ランダム用のPvP作成
 		public void CreatePvPRoom(int deckNum, System.Action callback = null, System.Action<string> errorCallBack = null) {
-			Coop.CoopManager coopManager = Singleton<Coop.CoopManager>.I;
+			Tallafen.Coop.CoopManager coopManager = Singleton<Tallafen.Coop.CoopManager>.I;
 			
 			coopManager.SearchOrCreateRoom (2, deckNum, (bool createResult) => {
 				// ルーム情報作成失敗時は CreatePvPRoom 内でクエストフロー (places) に遷移し、return されるはず
@@ -855,7 +879,7 @@ namespace Tallafen.Quest
 					return;
 				}
 				
-				if (Coop.ValnetixWebSocket.I.CurrentConnectionStatus == Coop.ValnetixWebSocket.CONNECTION_STATUS.OPENING) {
+				if (Tallafen.Coop.ValnetixWebSocket.I.CurrentConnectionStatus == Tallafen.Coop.ValnetixWebSocket.CONNECTION_STATUS.OPENING) {
 					if(callback != null) {
 						callback();
 					}
@@ -863,7 +887,7 @@ namespace Tallafen.Quest
 						CloseCoopAndGotoTop ();
 					});
 				} else {
-					coopManager.SetCoopScene (Coop.CoopManager.COOP_SCENE.ROOM);
+					coopManager.SetCoopScene (Tallafen.Coop.CoopManager.COOP_SCENE.ROOM);
 					coopManager.RegisterRoomPacketRecieveAction ();
 					// The back button starts enabled for every player, and only a non-owner can
 					// have it turned off.
@@ -896,7 +920,7 @@ namespace Tallafen.Quest
 			PopupDialog.I.OpenOk (str, (PopupDialog.ButtonType type) => {
 				// The player leaves as owner or guest to match their role, and the open flags are
 				// refreshed before returning to TOP.
-				Singleton<Coop.CoopManager>.I.LeaveRoom (Singleton<Coop.CoopManager>.I.IsRoomOwner (), (result => {
+				Singleton<Tallafen.Coop.CoopManager>.I.LeaveRoom (Singleton<Tallafen.Coop.CoopManager>.I.IsRoomOwner (), (result => {
 					CheckEventMultiOpen (() => {
 						ChangeState (State.TOP);
 					});
@@ -911,7 +935,7 @@ namespace Tallafen.Quest
 			
 			// The manager is closed before the view changes so the PvP top is not shown over a
 			// live session.
-			Singleton<Coop.CoopManager>.I.Close();
+			Singleton<Tallafen.Coop.CoopManager>.I.Close();
 			
 			this.MultiPlayView.ChangeState(MultiPlayView.State.PvP_TOP);
 			UiController.NativeSceneManager.HideLoading();

@@ -237,6 +237,7 @@ namespace Tallafen.Quest
 						});
 						return;
 					}
+					context.SetStages( data.GetField( "stages" ) );
 					AstHelper.LoadFromStageMapAsSpriteAsync( Ast.StageMap , context.SelectedStoryId , delegate (Sprite sprite) {
 						// 状態が変わっていたら何もしない
 						if( m_RequestState != State.STAGE_LIST ){

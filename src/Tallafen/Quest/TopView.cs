@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Tallafen.Common;
-using DataFormat;
-using Tallafen.Data.Common;
 
 namespace Tallafen.Quest {
 	/// <summary>

@@ -1,8 +1,5 @@
 using UnityEngine;
 
-using Tallafen.Units.Data;
-using Tallafen.ImageDownload;
-using Tallafen.Resource;
 using Tallafen.Common;
 
 namespace Tallafen.Status

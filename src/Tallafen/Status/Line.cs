@@ -1,7 +1,6 @@
 using UnityEngine;
 using Tallafen;
 using Tallafen.Common;
-using Tallafen.Model;
 
 namespace Tallafen.Status
 {

@@ -26,7 +26,7 @@ namespace Tallafen.Status
 		{
 			// The controller is only initialised once the model data has arrived, so the view
 			// state stays at its default until then.
-			ModelManager<MyModelManager, MyModel>.I.GetModel((json) =>
+			ModelManager<MyModelManager, MyModel>.I.GetModel((JSONObject json) =>
 			{
 				m_myStatusController.Init(Controller);
 				
@@ -77,7 +77,7 @@ namespace Tallafen.Status
 			case ViewState.CHAT_CHANGE:
 				// Back from chat change returns to chat select rather than closing the chat views.
 				m_myStatusController.chatSelectView.Show();
-				m_myStatusController.chatChangeView.Hide();
+				m_myStatusController.chatChangeView.Hide(false);
 				break;
 
 			}

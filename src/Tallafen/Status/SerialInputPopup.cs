@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Tallafen.Management;
 using Tallafen.Common;
 
 namespace Tallafen.Status

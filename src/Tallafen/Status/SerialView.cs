@@ -1,5 +1,4 @@
 using UnityEngine;
-using Tallafen.Management;
 using Tallafen.Common;
 
 namespace Tallafen.Status

@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using Tallafen.Common;
-using Tallafen.Management;
 using Tallafen.Farm;
 
 namespace Tallafen.Status

@@ -19,7 +19,7 @@ namespace Tallafen.Status {
 			if((this.Owner.PrevState == StatusController.StatusState.Disable) ||
 				(this.Owner.RestartScene == true))
 			{
-				this.Owner.UiController.FadeIn();
+				this.Owner.UiController.FadeIn(null);
 				// Cleared here so one restart produces only one fade-in.
 				this.Owner.RestartScene = false;
 			}

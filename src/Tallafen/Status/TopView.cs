@@ -58,7 +58,7 @@ namespace Tallafen.Status
 		// ビューの表示時処理
 		public override void OnShow()
 		{
-			SM.App.PlaySound("PAGE", 1.0f, false); 
+			App.PlaySound("PAGE", 1.0f, false); 
 			
 			Controller.UiController.SetBackButtonVisible (false);
 			Controller.UiController.SetBgVisible (true);

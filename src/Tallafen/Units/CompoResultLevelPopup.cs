@@ -1,5 +1,4 @@
 using System;
-using OperationParameters;
 using Tallafen.Common;
 using UnityEngine;
 

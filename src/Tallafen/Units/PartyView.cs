@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using Tallafen.Common;
 using UnityEngine;
-using UnityEngine.Events;
 using System.Collections.Generic;
 
 namespace Tallafen.Units

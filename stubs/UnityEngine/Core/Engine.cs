@@ -32,6 +32,7 @@ namespace UnityEngine
 		public static void Post(Action action) { if (action != null) s_posted.Enqueue(action); }
 		public static void Press(GameObject target) => Input.s_pendingPress = target;
 		public static void Release() => Input.s_pendingRelease = true;
+		public static void Type(string text) => TouchScreenKeyboard.s_typed = text;
 		public static void SetApplicationPause(bool paused) => SendToAll("OnApplicationPause", paused);
 
 		public static void LoadScene(string name) => LoadScene(name, false);
@@ -102,6 +103,7 @@ namespace UnityEngine
 			s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_destroy.Clear();
 			while (s_posted.TryDequeue(out _)) { }
 			s_pendingLevel = null;
+			TouchScreenKeyboard.s_typed = null;
 			Time.Reset();
 			Input.Reset();
 			Application.s_loadedLevelName = "";

@@ -214,7 +214,7 @@ namespace Tallafen.Farm
 		public void CheckNewGolem(int golemId) {
 			if (m_NewGolemIdTable.Contains(golemId)) {
 				m_NewGolemIdTable.Remove(golemId);
-				if (m_FarmView.FarmController.GetCurrentStateNo() == FarmController.State.FARM) {
+				if (m_FarmView.FarmController.GetCurrentStateNo() == FarmController.FarmState.FARM) {
 					//メインのときのみ表示する
 					m_NewGolemGetEffectList.Add(golemId);
 					// A count of one means no animation is running, so this starts the queue;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Tallafen.Common;
 using System.Collections.Generic;
-using Tallafen.Farm.Tutorial;
 
 namespace Tallafen.Farm
 {

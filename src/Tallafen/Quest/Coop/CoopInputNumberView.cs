@@ -1,5 +1,4 @@
 using UnityEngine;
-using App.MasterData;
 using Tallafen.Coop;
 using Tallafen.Common;
 

@@ -195,7 +195,7 @@ namespace Tallafen.Quest.PvP
 
 		private bool IsAllPlayerSelected()
 		{
-			return !Singleton<Tallafen.Coop.CoopManager>.I.GetActiveSlotInfos().Any(x => x.status != RoomModel.SlotInfo.Status.SELECTED);
+			return !Singleton<Tallafen.Coop.CoopManager>.I.GetActiveSlotInfos().Any(x => x.status != (int)RoomModel.SlotInfo.Status.SELECTED);
 		}
 
 		/// <summary>

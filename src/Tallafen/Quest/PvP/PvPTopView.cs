@@ -121,7 +121,7 @@ namespace Tallafen.Quest.PvP
             {
                 // While a battle is already in progress, the go-to-battle animations are stopped,
                 // matching OnTouch_GoBattle ignoring taps in that state.
-                if (m_View.Controller.MyMultiState == MultiPlayView.State.PvP_BATTLE)
+                if (m_View.Controller.MyMultiState == (int)MultiPlayView.State.PvP_BATTLE)
                 {
                     m_GoToBattleButton.GetComponent<Animator>().enabled = false;
                     m_GoToBattleButtonLoad.GetComponent<Animator>().enabled = false;
@@ -162,7 +162,7 @@ namespace Tallafen.Quest.PvP
         {
             // Taps are ignored while a battle is running. The character-limit check shows its own
             // popup when it blocks.
-            if (m_View.Controller.MyMultiState == MultiPlayView.State.PvP_BATTLE) return;
+            if (m_View.Controller.MyMultiState == (int)MultiPlayView.State.PvP_BATTLE) return;
             if (IsMaxChara()) return;
 
             MultiPlayView v = m_View as MultiPlayView;

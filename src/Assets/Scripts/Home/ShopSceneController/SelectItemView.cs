@@ -49,6 +49,39 @@ namespace Tallafen.Farm
 		}
 
 
+		/// <summary>
+		/// Creates the slide frame and one list root per type on its scrolling origin; the rows
+		/// are added under those roots by SetItem.
+		/// </summary>
+		public void Init( ShopController controller )
+		{
+			m_Controller = controller;
+
+			GameObject slideFrame = Object.Instantiate( m_SlideFramePrefab ) as GameObject;
+			slideFrame.transform.parent = transform;
+			slideFrame.transform.localPosition = Vector3.zero;
+			m_SlideFrame = slideFrame.GetComponent<SlideFrame>();
+			// The frame starts disabled and only becomes interactive in Show.
+			m_SlideFrame.Init( SLIDE_ORIGIN );
+			m_SlideFrame.SetEnable( false );
+			m_SlideFrame.setArrowUpPosition( -200f );
+			m_SlideFrame.setArrowDownPosition( -1095f );
+
+			foreach ( FarmItem.ItemType type in m_SelectItemListDict.Keys )
+			{
+				GameObject root = Object.Instantiate( m_ListRootPrefab ) as GameObject;
+				root.transform.parent = m_SlideFrame.OriginTrans;
+				root.transform.localPosition = Vector3.zero;
+				root.name = type.ToString();
+				m_ItemListRootDict.Add( type, root );
+			}
+
+			m_Controller.ShopView.FarmController.UiController.AddSlideEventReceiver( this );
+
+			m_SlidePos = SLIDE_ORIGIN;
+			m_TouchItemId = DEFAULT_TOUCH_ID;
+		}
+
 		public SelectItem GetItem( FarmItem.ItemType type, int itemId )
 		{
 			return m_SelectItemListDict[type][itemId];

@@ -140,7 +140,7 @@ namespace Tallafen.Farm
 				},1.7f);
 			}
 
-			if ( m_FarmController.GetCurrentStateNo() == FarmController.FarmState.HOME )
+			if ( m_FarmController.GetCurrentStateNo() == FarmController.FarmState.FARM )
 			{
 				m_Arugira.SetBalloonVisible( m_FarmController.ShopView.ShopController.ArugiraChallengeView.IsExistNotReceivedReword() );
 
@@ -279,7 +279,7 @@ namespace Tallafen.Farm
 		{
 			if (isChange)
 			{
-				if (m_FarmController.GetCurrentStateNo() == FarmController.FarmState.HOME)
+				if (m_FarmController.GetCurrentStateNo() == FarmController.FarmState.FARM)
 				{
 					// ホーム表示なら切り替える
 					ChangeFarmItem(item);
@@ -379,7 +379,7 @@ namespace Tallafen.Farm
 		{
 			if (isChange)
 			{
-				if (m_FarmController.GetCurrentStateNo() == FarmController.FarmState.HOME)
+				if (m_FarmController.GetCurrentStateNo() == FarmController.FarmState.FARM)
 				{
 					// ホーム表示なら切り替える
 					m_MoleWeapon.ChangeItem(item);
@@ -431,7 +431,7 @@ namespace Tallafen.Farm
 		{
 			if (isChange)
 			{
-				if (m_FarmController.GetCurrentStateNo() == FarmController.FarmState.HOME)
+				if (m_FarmController.GetCurrentStateNo() == FarmController.FarmState.FARM)
 				{
 					// ホーム表示なら切り替える
 					m_GolemStorage.ChangeItem(type);

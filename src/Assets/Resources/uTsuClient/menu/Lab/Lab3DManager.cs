@@ -123,6 +123,11 @@ namespace Tallafen.Farm
 			Dead = 6,
 		};
 
+		/// <summary>
+		/// ChangeMotion で最後に再生したモーション
+		/// </summary>
+		private MotionState m_MotionState = MotionState.Idle;
+
 		#endregion
 
 		/// <summary>
@@ -251,7 +256,7 @@ namespace Tallafen.Farm
 
 			Animator anim = golemModel.GetComponent<Animator>();
        		// Each golem gets the farm animation set, in place of battle motions.
-       		anim.runtimeAnimatorController = AstHelper.LoadGolemAnimation(Ast.GolemAnimation, "Farm", UnitModelBoneType.None, type);
+       		anim.runtimeAnimatorController = AstHelper.LoadGolemAnimation(Ast.GolemAnimation, "Farm", UnitModelBoneType.None, type) as RuntimeAnimatorController;
 			return new ModelInfo(level, golemModel);
 		}
 
@@ -294,6 +299,20 @@ namespace Tallafen.Farm
 			if(!m_ModelInfoDict[m_CurrentModelType].Obj.activeSelf) return;
 
 			m_ModelInfoDict[m_CurrentModelType].Obj.transform.Rotate(r);
+		}
+
+		/// <summary>
+		/// タップされたときモーションを切り替える
+		/// Each tap plays the next motion of Idle, Walk, Attack, Wish and Victory, then starts
+		/// over. Sticks have no Animator, and the upgrade motion is not interrupted.
+		/// </summary>
+		public void ChangeMotion()
+		{
+			if(m_CurrentModelType == LabView.UnitType.Stick || m_IsUpgrade || !m_ModelInfoDict.ContainsKey(m_CurrentModelType)) {
+				return;
+			}
+			m_MotionState = (m_MotionState >= MotionState.Victory) ? MotionState.Idle : m_MotionState + 1;
+			m_ModelInfoDict[m_CurrentModelType].Animator.SetInteger("State", (int)m_MotionState);
 		}
 
 		/// <summary>

@@ -24,6 +24,7 @@ namespace Tallafen.Farm
 
         private ShopController m_Controller;
         private readonly float SLIDE_ORIGIN = -490f;
+        private readonly Vector3 MOLE_WEAPON_POS = new Vector3(0, -750f, 0);
 
         /// <summary>
         /// Values 1 to 3 are cast straight from and to FarmItem.ItemType, so they must stay equal
@@ -72,6 +73,54 @@ namespace Tallafen.Farm
                 { FarmItem.ItemType.FERTILIZER, new Vector3(0, -350f, 0) },
                 { FarmItem.ItemType.WATER, new Vector3(0, -550f, 0) }
             };
+        }
+
+        /// <summary>
+        /// Builds the boards on the slide frame, soil to water at their fixed positions and the
+        /// mole weapon 200 units below water, then the title and the challenge board. Everything
+        /// starts hidden until Show.
+        /// </summary>
+        public void Init(ShopController controller)
+        {
+            m_Controller = controller;
+
+            GameObject slideFrame = Instantiate(m_SlideFramePrefab) as GameObject;
+            slideFrame.transform.parent = transform;
+            slideFrame.transform.localPosition = Vector3.zero;
+            m_SlideFrame = slideFrame.GetComponent<Tallafen.Common.SlideFrame>();
+            m_SlideFrame.Init(SLIDE_ORIGIN);
+            m_SlideFrame.setArrowUpPosition(-200f);
+            m_SlideFrame.setArrowDownPosition(-1095f);
+            // The frame scrolls until the bottom edge of the mole board (100 below its centre)
+            // reaches the lower arrow, as in the other shop lists.
+            m_SlideFrame.SetSlideRange(-1095f - (SLIDE_ORIGIN + MOLE_WEAPON_POS.y - 100f));
+            m_SlideFrame.SetEnable(false);
+
+            foreach (KeyValuePair<FarmItem.ItemType, Vector3> pair in m_MainItemPosDict)
+            {
+                GameObject obj = Instantiate(m_MainItemPrefab) as GameObject;
+                obj.transform.parent = m_SlideFrame.OriginTrans;
+                obj.name = pair.Key.ToString();
+                MainItem item = obj.GetComponent<MainItem>();
+                item.Init(this, pair.Key, pair.Value);
+                m_MainItemDict.Add(pair.Key, item);
+            }
+
+            GameObject moleWeapon = Instantiate(m_MainItemMoleWeaponPrefab) as GameObject;
+            moleWeapon.transform.parent = m_SlideFrame.OriginTrans;
+            moleWeapon.name = "MOLE_WEAPON";
+            m_MoleWeapon = moleWeapon.GetComponent<MainItemMoleWeapon>();
+            m_MoleWeapon.Init(this, MOLE_WEAPON_POS);
+
+            GameObject title = Instantiate(m_TitlePrefab) as GameObject;
+            title.transform.parent = transform;
+            m_Title = title.GetComponent<ShopTitle>();
+            m_Title.Init(m_Controller.ShopView.Camera);
+
+            m_ArugiraChallenge = transform.FindChild("ArugiraChallenge").GetComponent<ArugiraChallenge>();
+            m_ArugiraChallenge.Init(this);
+
+            m_Controller.ShopView.FarmController.UiController.AddSlideEventReceiver(this);
         }
 
         private void OnDestroy()

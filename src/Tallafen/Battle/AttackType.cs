@@ -1,0 +1,13 @@
+namespace Tallafen.Battle
+{
+	/// <summary>
+	/// 攻撃対象の相性.
+	/// </summary>
+	public enum AttackType
+	{
+		None,
+		Advantage,
+		Equal,
+		Disadvantage,
+	}
+}

@@ -1,0 +1,11 @@
+namespace Tallafen.Battle
+{
+	/// <summary>
+	/// Raycast に渡すレイヤーマスク.
+	/// </summary>
+	[System.Flags]
+	public enum GameLayer
+	{
+		BattleCamera = 1 << 17,
+	}
+}

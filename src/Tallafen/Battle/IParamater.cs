@@ -1,0 +1,9 @@
+namespace Tallafen.Battle
+{
+	/// <summary>
+	/// IProduct を作るパラメータ.
+	/// </summary>
+	public interface IParamater
+	{
+	}
+}

@@ -7,21 +7,23 @@ namespace Host
 	{
 		public const float Frame = 1f / 30f;
 
-		// The root objects each scene holds at its start, by the component types on them.
-		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+		// The root objects each scene holds at its start: each root is the list of component types on it,
+		// in order. Entrance also holds the sound player (AppHelper needs its three AudioSources: music,
+		// effects, voice), which lives through every scene.
+		public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 		{
-			["Entrance"] = new[] { "Tallafen.Entrance" },
-			["TallafenOpening"] = new[] { "Tallafen.Opening.OpeningController" },
-			["TallafenFarm"] = new[] { "Tallafen.Farm.FarmController" },
-			["TallafenQuest"] = new[] { "Tallafen.Quest.QuestController" },
-			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
-			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
-			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController" },
-			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController" },
-			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
-			["TallafenBattle"] = new[] { "BattleController" },
-			["TutorialTallafenBattle"] = new[] { "Tallafen.Battle.TutorialController" },
-			["TallafenEpisode"] = new[] { "Tallafen.Episode.EpisodeLauncher" },
+			["Entrance"] = new[] { new[] { "Tallafen.Entrance" }, new[] { "AudioSource", "AudioSource", "AudioSource", "AudioListener", "AppHelper" } },
+			["TallafenOpening"] = new[] { new[] { "Tallafen.Opening.OpeningController" } },
+			["TallafenFarm"] = new[] { new[] { "Tallafen.Farm.FarmController" } },
+			["TallafenQuest"] = new[] { new[] { "Tallafen.Quest.QuestController" } },
+			["TallafenGacha"] = new[] { new[] { "Tallafen.Gacha.GachaController" } },
+			["TutorialTallafenGacha"] = new[] { new[] { "Tallafen.Gacha.TutorialGachaController" } },
+			["TallafenUnit"] = new[] { new[] { "Tallafen.Units.UnitController" } },
+			["TallafenStatus"] = new[] { new[] { "Tallafen.Status.StatusController" } },
+			["TallafenMenus"] = new[] { new[] { "Tallafen.Menus.MenusController" } },
+			["TallafenBattle"] = new[] { new[] { "BattleController" } },
+			["TutorialTallafenBattle"] = new[] { new[] { "Tallafen.Battle.TutorialController" } },
+			["TallafenEpisode"] = new[] { new[] { "Tallafen.Episode.EpisodeLauncher" } },
 		};
 
 		public readonly GameServer.Server Server;
@@ -33,6 +35,7 @@ namespace Host
 			Server = new GameServer.Server();
 			Server.Log = line => Out.WriteLine("[http] " + line);
 			Server.Start();
+			Out.WriteLine("game server stand-in on " + Server.BaseUrl);
 			Environment.SetEnvironmentVariable("GAME_SERVER", Server.BaseUrl);
 			Environment.SetEnvironmentVariable("GAME_DATA", dataDir ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N")));
 			Engine.Reset();
@@ -42,10 +45,13 @@ namespace Host
 
 		private static void LoadRoots(string scene)
 		{
-			if (!Scenes.TryGetValue(scene, out string[] roots)) return;
-			foreach (string type in roots)
+			if (!Scenes.TryGetValue(scene, out string[][] roots)) return;
+			foreach (string[] types in roots)
 			{
-				new GameObject(type.Substring(type.LastIndexOf('.') + 1)).AddComponent(type);
+				string last = types[types.Length - 1];
+				var root = new GameObject(last.Substring(last.LastIndexOf('.') + 1));
+				foreach (string type in types) root.AddComponent(type);
+				if (scene == "Entrance" && last == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(root);
 			}
 		}
 
@@ -54,11 +60,15 @@ namespace Host
 			Engine.LoadScene("Entrance");
 		}
 
+		// Frames keep to real time, so that the server's replies arrive as they would on a device.
 		public void Wait(float seconds)
 		{
-			for (float t = 0; t < seconds; t += Frame)
+			var clock = System.Diagnostics.Stopwatch.StartNew();
+			for (int frame = 1; frame * Frame <= seconds + 1e-4f; frame++)
 			{
 				Engine.Step(Frame);
+				int ahead = (int)(frame * Frame * 1000 - clock.ElapsedMilliseconds);
+				if (ahead > 0) Thread.Sleep(ahead);
 			}
 		}
 

@@ -31,6 +31,10 @@ namespace Tallafen.Opening
 		//=====================================================================
 		protected override void OnInit()
 		{
+			OpeningButton.Create( transform, "MailAddressButton", "InputMailAddress" );
+			OpeningButton.Create( transform, "PasswordButton", "InputPassword" );
+			OpeningButton.Create( transform, "LoginButton", "OnTouchLoginButton" );
+			OpeningButton.Create( transform, "AuthGameBackButton", "OnTouchBack" );
 		}
 
 

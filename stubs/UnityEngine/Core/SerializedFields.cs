@@ -55,6 +55,19 @@ namespace UnityEngine
 			if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
 			if (s_chain.Contains(ft)) return null;
 			if (ft == typeof(GameObject)) return Child(name, owner);
+			if (typeof(ScriptableObject).IsAssignableFrom(ft) && !ft.IsAbstract)
+			{
+				// An asset the scene would reference: a blank one of that type, its own fields filled.
+				var asset = (ScriptableObject)Activator.CreateInstance(ft, true);
+				asset.name = name;
+				s_chain.Add(ft);
+				try { FillObject(asset, ft, typeof(ScriptableObject), owner); }
+				finally { s_chain.RemoveAt(s_chain.Count - 1); }
+				// Its contents, where a data file for that type ships (Resources/<type name>.json).
+				var data = Resources.Load(ft.Name, typeof(TextAsset)) as TextAsset;
+				if (data != null && !string.IsNullOrEmpty(data.text)) JsonUtility.FromJsonOverwrite(data.text, asset);
+				return asset;
+			}
 			if (typeof(Component).IsAssignableFrom(ft))
 			{
 				Type concrete = Engine.ConcreteType(ft);
@@ -78,6 +91,8 @@ namespace UnityEngine
 
 		static GameObject Child(string name, GameObject owner)
 		{
+			// A field that holds a prefab refers to an asset, which is in no scene.
+			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return GameObject.CreatePrefab(name);
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };
 			go.transform.SetParent(owner.transform, false);
 			return go;

@@ -64,7 +64,18 @@ namespace GameServer
 			Handle("home/home-status", r => Known(r) ? Player.Model("home") : Unknown());
 			Handle("friendhelpincentive/receive", r => new JsonObject());
 			Handle("loginbonus/check-image", r => new JsonObject { ["isCheck"] = false });
+
+			RegisterBattle();
+			RegisterQuest();
+			RegisterScreens();
+			RegisterFarm();
 		}
+
+		// The endpoints of each part of the game, in Endpoints.<part>.cs.
+		partial void RegisterBattle();
+		partial void RegisterQuest();
+		partial void RegisterScreens();
+		partial void RegisterFarm();
 
 		private bool Known(Request r)
 		{

@@ -1,22 +1,27 @@
-// Stand-in for the game's co-op/PvP relay server: every member connected to the same path is one room;
-// each message is passed on to the other members of the room.
+// Stand-in for the game's co-op/PvP relay server. Each text packet is JSON with its sender's token "f"
+// ("room:user"), its target "t" and its type "c": REGISTER (1) and HEARTBEAT (4) to "room:" are for the
+// relay itself (REGISTER makes the socket a member of the room), "room:@" goes to the other members,
+// "room:user" to that member alone; ACKs travel the same way. When a member leaves, the others get a
+// DISCONNECT (3) packet from it. Binary (MsgPack) frames go to the other members.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.WebSockets;
+using System.Text;
+using System.Text.Json.Nodes;
 
 namespace GameServer
 {
 	public partial class Server
 	{
-		private readonly ConcurrentDictionary<string, ConcurrentDictionary<WebSocket, byte>> m_Rooms =
-			new ConcurrentDictionary<string, ConcurrentDictionary<WebSocket, byte>>();
+		private const int REGISTER = 1, DISCONNECT = 3;
+
+		// member token ("room:user") -> socket
+		private readonly ConcurrentDictionary<string, WebSocket> m_Members = new ConcurrentDictionary<string, WebSocket>();
 
 		private async Task Relay(HttpListenerContext ctx)
 		{
 			var ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket;
-			var room = m_Rooms.GetOrAdd(ctx.Request.Url.AbsolutePath, _ => new ConcurrentDictionary<WebSocket, byte>());
-			room[ws] = 0;
-			Log("websocket open " + ctx.Request.Url.AbsolutePath);
+			string token = null;
 			var buffer = new byte[64 * 1024];
 			try
 			{
@@ -30,16 +35,52 @@ namespace GameServer
 						ms.Write(buffer, 0, r.Count);
 					} while (!r.EndOfMessage);
 					if (r.MessageType == WebSocketMessageType.Close) break;
-					foreach (var other in room.Keys)
+					if (r.MessageType == WebSocketMessageType.Binary)
 					{
-						if (other == ws || other.State != WebSocketState.Open) continue;
-						lock (other) other.SendAsync(ms.ToArray(), r.MessageType, true, CancellationToken.None).Wait();
+						if (token != null) Forward(token, Room(token) + "@", ms.ToArray(), WebSocketMessageType.Binary);
+						continue;
+					}
+					foreach (string packet in Encoding.UTF8.GetString(ms.ToArray()).Split('|'))
+					{
+						JsonObject json = JsonNode.Parse(packet) as JsonObject;
+						string from = (string)json?["f"], to = (string)json?["t"] ?? "";
+						if (from == null) continue;
+						if ((int?)json["c"] == REGISTER)
+						{
+							token = from;
+							m_Members[token] = ws;
+							Log("relay: " + token + " joined");
+						}
+						Forward(from, to, Encoding.UTF8.GetBytes(packet), WebSocketMessageType.Text);
 					}
 				}
 			}
 			catch (Exception) { }
-			room.TryRemove(ws, out _);
+			if (token != null && m_Members.TryRemove(token, out _))
+			{
+				string bye = new JsonObject { ["f"] = token, ["t"] = Room(token) + "@", ["c"] = DISCONNECT }.ToJsonString();
+				Forward(token, Room(token) + "@", Encoding.UTF8.GetBytes(bye), WebSocketMessageType.Text);
+				Log("relay: " + token + " left");
+			}
 			try { await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None); } catch (Exception) { }
+		}
+
+		private static string Room(string token)
+		{
+			return token.Substring(0, token.IndexOf(':') + 1);
+		}
+
+		// "room:" is for the relay itself; "room:@" for every other member of the room; else that member.
+		private void Forward(string from, string to, byte[] data, WebSocketMessageType type)
+		{
+			string room = Room(from);
+			if (to == room) return;
+			foreach (var member in m_Members)
+			{
+				bool target = to == room + "@" ? member.Key != from && member.Key.StartsWith(room) : member.Key == to;
+				if (!target || member.Value.State != WebSocketState.Open) continue;
+				lock (member.Value) member.Value.SendAsync(data, type, true, CancellationToken.None).Wait();
+			}
 		}
 	}
 }

@@ -7,23 +7,27 @@ namespace Host
 	{
 		public const float Frame = 1f / 30f;
 
-		// The root objects each scene holds at its start: each root is the list of component types on it,
-		// in order. Entrance also holds the sound player (AppHelper needs its three AudioSources: music,
-		// effects, voice), which lives through every scene.
-		public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
+		// The root objects each scene holds at its start, as "Name: Component, Component" (the components in
+		// order; without a name, the root is named after its last component): the scene's controller and
+		// the objects its scripts look up by name or type. Entrance also holds the sound player (AppHelper
+		// needs its three AudioSources: music, effects, voice), which lives through every scene.
+		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 		{
-			["Entrance"] = new[] { new[] { "Tallafen.Entrance" }, new[] { "AudioSource", "AudioSource", "AudioSource", "AudioListener", "AppHelper" } },
-			["TallafenOpening"] = new[] { new[] { "Tallafen.Opening.OpeningController" } },
-			["TallafenFarm"] = new[] { new[] { "Tallafen.Farm.FarmController" } },
-			["TallafenQuest"] = new[] { new[] { "Tallafen.Quest.QuestController" } },
-			["TallafenGacha"] = new[] { new[] { "Tallafen.Gacha.GachaController" } },
-			["TutorialTallafenGacha"] = new[] { new[] { "Tallafen.Gacha.TutorialGachaController" } },
-			["TallafenUnit"] = new[] { new[] { "Tallafen.Units.UnitController" } },
-			["TallafenStatus"] = new[] { new[] { "Tallafen.Status.StatusController" } },
-			["TallafenMenus"] = new[] { new[] { "Tallafen.Menus.MenusController" } },
-			["TallafenBattle"] = new[] { new[] { "BattleController" } },
-			["TutorialTallafenBattle"] = new[] { new[] { "Tallafen.Battle.TutorialController" } },
-			["TallafenEpisode"] = new[] { new[] { "Tallafen.Episode.EpisodeLauncher" } },
+			["Entrance"] = new[] { "Tallafen.Entrance", "AudioSource, AudioSource, AudioSource, AudioListener, AppHelper" },
+			["TallafenOpening"] = new[] { "Tallafen.Opening.OpeningController" },
+			["TallafenFarm"] = new[] { "Tallafen.Farm.FarmController" },
+			["TallafenQuest"] = new[] { "Tallafen.Quest.QuestController", "View:" },
+			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
+			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
+			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController" },
+			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController", "DetailCamera: Camera" },
+			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
+			["TallafenBattle"] = new[] { "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
+				"CameraUIOverlay: Camera", "ReadyChara3DCamera: Camera", "ReadyUIOverlayView:", "UICutInView: Tallafen.Battle.CutInManager",
+				"CombineEffectField:", "View3D:", "UnitTypeHelper", "Tallafen.Battle.UnitModelGenerator", "BattlePackTextureManager", "BattleVoice",
+				"Tallafen.Battle.SlimeControllerCommon", "Tallafen.Battle.UnitCombiner", "Tallafen.Battle.CombineSkillSprite" },
+			["TutorialTallafenBattle"] = new[] { "Tallafen.Battle.TutorialController" },
+			["TallafenEpisode"] = new[] { "Tallafen.Episode.EpisodeLauncher" },
 		};
 
 		public readonly GameServer.Server Server;
@@ -45,13 +49,15 @@ namespace Host
 
 		private static void LoadRoots(string scene)
 		{
-			if (!Scenes.TryGetValue(scene, out string[][] roots)) return;
-			foreach (string[] types in roots)
+			if (!Scenes.TryGetValue(scene, out string[] roots)) return;
+			foreach (string root in roots)
 			{
-				string last = types[types.Length - 1];
-				var root = new GameObject(last.Substring(last.LastIndexOf('.') + 1));
-				foreach (string type in types) root.AddComponent(type);
-				if (scene == "Entrance" && last == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(root);
+				int colon = root.IndexOf(':');
+				string[] types = root.Substring(colon + 1).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
+				var go = new GameObject(name);
+				foreach (string type in types) go.AddComponent(type);
+				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}
 		}
 
@@ -90,7 +96,8 @@ namespace Host
 		{
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			{
-				string text = t.GetComponent<TextMesh>()?.text ?? t.GetComponent<exSpriteFont>()?.text;
+				// GetComponents, since GetComponent on a placeholder would add the component.
+				string text = t.GetComponents<TextMesh>().FirstOrDefault()?.text ?? t.GetComponents<exSpriteFont>().FirstOrDefault()?.text;
 				yield return PathOf(t) + (string.IsNullOrEmpty(text) ? "" : "  \"" + text + "\"");
 			}
 		}

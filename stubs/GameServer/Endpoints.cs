@@ -61,7 +61,6 @@ namespace GameServer
 
 			// the farm start
 			Handle("achievement/list", r => Known(r) ? new JsonObject { ["achievements"] = Player.Model("achievements") } : Unknown());
-			Handle("home/home-status", r => Known(r) ? Player.Model("home") : Unknown());
 			Handle("friendhelpincentive/receive", r => new JsonObject());
 			Handle("loginbonus/check-image", r => new JsonObject { ["isCheck"] = false });
 

@@ -54,11 +54,13 @@ namespace GameServer
 			}
 		}
 
-		/// <summary>A copy of one model; "my" carries the current tutorial id (0 when all are done).</summary>
+		/// <summary>A copy of one model; "my" carries the current tutorial id (0 when all are done) and the leader chara.</summary>
 		public JsonNode Model(string key)
 		{
 			var model = Record[key]?.DeepClone();
 			if (key == "my") model["tuId"] = CurrentTutorial();
+			// "lC": the leader (my.lUCI) as a full user chara, as the status screen reads it
+			if (key == "my") model["lC"] = Record["userCharas"].AsArray().FirstOrDefault(c => (int)c["id"] == (int)model["lUCI"])?.DeepClone();
 			return model;
 		}
 

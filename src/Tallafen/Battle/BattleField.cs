@@ -41,13 +41,11 @@ namespace Tallafen.Battle
 		}
 
 		/// <summary>
-		/// RaycastHit はエンジン側でしか当たりを持てないので, 当たった壁を返せない時は false.
+		/// 地点 (半径 radius) が通常の壁にかかるか. かかった時は hit にその壁の当たり (collider) が入る.
 		/// </summary>
 		public bool WallTest(Vector3 point, out RaycastHit hit, float radius)
 		{
-			// 当たり (collider) を入れた RaycastHit はエンジンしか作れないので, 当たりなしとして答える.
-			hit = new RaycastHit();
-			return false;
+			return Test(point, radius, Wall.Type.normal, out hit);
 		}
 
 		/// <summary>
@@ -91,13 +89,11 @@ namespace Tallafen.Battle
 		}
 
 		/// <summary>
-		/// WallTest(Vector3, out RaycastHit, float) と同じく, 当たりを返せない時は false.
+		/// WallTest(Vector3, out RaycastHit, float) の水場版.
 		/// </summary>
 		public bool WaterTest(Vector3 point, out RaycastHit hit, float radius)
 		{
-			// 当たり (collider) を入れた RaycastHit はエンジンしか作れないので, 当たりなしとして答える.
-			hit = new RaycastHit();
-			return false;
+			return Test(point, radius, Wall.Type.water, out hit);
 		}
 
 		/// <summary>
@@ -116,6 +112,24 @@ namespace Tallafen.Battle
 				if (d < d2 && !WallTest(point, n.transform.position, 0f)) { d2 = d; nearestOpen = n; }
 			}
 			return nearestOpen ?? nearest;
+		}
+
+		/// <summary>
+		/// かかった壁を, その真上から真下への Collider.Raycast で当てて hit を作る.
+		/// </summary>
+		private bool Test(Vector3 point, float radius, Wall.Type type, out RaycastHit hit)
+		{
+			hit = new RaycastHit();
+			var w = Test(point, radius, type);
+			if (w == null)
+			{
+				return false;
+			}
+			var c = w.GetComponent<Collider>();
+			var b = c.bounds;
+			var top = new Vector3(Mathf.Clamp(point.x, b.min.x, b.max.x), b.max.y + 1f, Mathf.Clamp(point.z, b.min.z, b.max.z));
+			c.Raycast(new Ray(top, Vector3.down), out hit, Mathf.Infinity);
+			return true;
 		}
 
 		private Wall Test(Vector3 point, float radius, Wall.Type type)

@@ -121,11 +121,13 @@ namespace UnityEngine
 			return t;
 		}
 
-		internal static Type FindType(string name)
+		internal static Type FindType(string name, bool ignoreCase = false)
 		{
 			lock (s_types)
 			{
-				if (s_types.TryGetValue(name, out Type found)) return found;
+				string key = ignoreCase ? "~" + name.ToLowerInvariant() : name;
+				if (s_types.TryGetValue(key, out Type found)) return found;
+				StringComparison comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
 				Type best = null;
 				foreach (Assembly asm in AppDomain.CurrentDomain.GetAssemblies())
 				{
@@ -133,10 +135,10 @@ namespace UnityEngine
 					try { types = asm.GetTypes(); }
 					catch (ReflectionTypeLoadException e) { types = e.Types.Where(x => x != null).ToArray(); }
 					foreach (Type t in types)
-						if ((t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t)) { best = t; break; }
+						if ((string.Equals(t.Name, name, comparison) || string.Equals(t.FullName, name, comparison)) && typeof(Component).IsAssignableFrom(t)) { best = t; break; }
 					if (best != null) break;
 				}
-				s_types[name] = best;
+				s_types[key] = best;
 				return best;
 			}
 		}

@@ -1,4 +1,5 @@
-// Engine stand-in for UnityEngine.Physics, RaycastHit and colliders: a ray hits the object the host presses.
+// Engine stand-in for UnityEngine.Physics, RaycastHit and colliders: a ray hits the object the host presses;
+// Collider.Raycast (this collider only) also hits the collider's own box (its world bounds).
 using System;
 
 namespace UnityEngine
@@ -53,7 +54,37 @@ namespace UnityEngine
 		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Physics.HitPressed(ray, maxDistance, this, out hitInfo);
+		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) =>
+			Physics.HitPressed(ray, maxDistance, this, out hitInfo) || HitBounds(ray, maxDistance, out hitInfo);
+
+		// the ray against the world bounds (slab test): where it enters, with the face's normal
+		bool HitBounds(Ray ray, float maxDistance, out RaycastHit hit)
+		{
+			hit = default;
+			if (!enabled) return false;
+			Bounds b = bounds;
+			float near = 0f, far = maxDistance;
+			int axis = -1;
+			for (int i = 0; i < 3; i++)
+			{
+				float o = i == 0 ? ray.origin.x : i == 1 ? ray.origin.y : ray.origin.z;
+				float d = i == 0 ? ray.direction.x : i == 1 ? ray.direction.y : ray.direction.z;
+				float lo = i == 0 ? b.min.x : i == 1 ? b.min.y : b.min.z, hi = i == 0 ? b.max.x : i == 1 ? b.max.y : b.max.z;
+				if (Math.Abs(d) < 1e-8f)
+				{
+					if (o < lo || o > hi) return false;
+					continue;
+				}
+				float t1 = (lo - o) / d, t2 = (hi - o) / d;
+				if (t1 > t2) { float t = t1; t1 = t2; t2 = t; }
+				if (t1 > near) { near = t1; axis = i; }
+				if (t2 < far) far = t2;
+				if (near > far) return false;
+			}
+			Vector3 normal = axis < 0 ? -ray.direction : new Vector3(axis == 0 ? -Math.Sign(ray.direction.x) : 0, axis == 1 ? -Math.Sign(ray.direction.y) : 0, axis == 2 ? -Math.Sign(ray.direction.z) : 0);
+			hit = new RaycastHit { collider = this, point = ray.GetPoint(near), normal = normal, distance = near };
+			return true;
+		}
 	}
 
 	public class BoxCollider : Collider
@@ -69,6 +100,15 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
 		public int direction { get; set; } = 1;
+		public override Bounds bounds
+		{
+			get
+			{
+				float h = Math.Max(height * 0.5f, radius);
+				var size = new Vector3(direction == 0 ? h : radius, direction == 1 ? h : radius, direction == 2 ? h : radius) * 2f;
+				return new Bounds(transform.TransformPoint(center), Vector3.Scale(size, transform.lossyScale));
+			}
+		}
 	}
 
 	public class CharacterController : Collider

@@ -91,8 +91,16 @@ namespace UnityEngine
 
 		static GameObject Child(string name, GameObject owner)
 		{
-			// A field that holds a prefab refers to an asset, which is in no scene.
-			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0) return GameObject.CreatePrefab(name);
+			// A field that holds a prefab refers to an asset, which is in no scene; a prefab named after a
+			// script ("coopManagerPrefab") carries that script.
+			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+			{
+				GameObject prefab = GameObject.CreatePrefab(name);
+				string script = name.Replace("m_", "").Replace("Prefab", "").Replace("prefab", "");
+				Type type = Engine.FindType(script, true);
+				if (type != null && !type.IsAbstract) prefab.AddComponent(type);
+				return prefab;
+			}
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };
 			go.transform.SetParent(owner.transform, false);
 			return go;

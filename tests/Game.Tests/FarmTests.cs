@@ -1,0 +1,25 @@
+using Xunit;
+using static Game.Tests.HostRun;
+
+namespace Game.Tests
+{
+	// The farm (home screen), reached by the device-change login of the stored account.
+	public class FarmTests
+	{
+		[Fact]
+		public void HomeScreenShowsThePlayersItemsAndTheShopCatalog()
+		{
+			string output = Run(LogInToFarm.Append("screen").ToArray());
+
+			Assert.Contains("POST /ajax/home/home-status 200", output);
+			// The items in use, from the player's home, on the farm's balloons and the shop's main boards.
+			Assert.Contains("m_FarmView/m_Soil/BalloonOrigin/Balloon/Title  \"ふつうの土\"", output);
+			Assert.Contains("ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/WATER/WoodBoard/ItemName  \"ふつうの水\"", output);
+			// Items not owned yet (data/farm.json) in the shop's lists, by type and id, and the pest-control items.
+			Assert.Contains("SelectItemView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/SOIL_2/ItemBoard/ItemName  \"ふかふかの土\"", output);
+			Assert.Contains("SelectItemView/m_SlideFramePrefab(Clone)/SlideOrigin/FERTILIZER/FERTILIZER_12/ItemBoard/ItemName  \"とくせい肥料\"", output);
+			Assert.Contains("SelectMoleItemView/m_SlideFramePrefab(Clone)/SlideOrigin/MOLE_WEAPON_1/ItemBoard/ItemName  \"かざぐるま\"", output);
+			Assert.Equal("TallafenFarm", SceneAtEnd(output));
+		}
+	}
+}

@@ -126,7 +126,13 @@ namespace UnityEngine
 
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount => m_children.Count;
-		public Transform GetChild(int index) => m_children[index];
+		// on a placeholder, blank children are added up to the index asked for
+		public Transform GetChild(int index)
+		{
+			while (gameObject.isPlaceholder && !gameObject.m_destroyed && index >= m_children.Count)
+				new GameObject("Child" + m_children.Count) { isPlaceholder = true }.transform.SetParent(this, false);
+			return m_children[index];
+		}
 		public bool IsChildOf(Transform p)
 		{
 			for (Transform t = this; t != null; t = t.m_parent)

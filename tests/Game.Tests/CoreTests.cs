@@ -119,6 +119,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void CookiesGoOnlyToTheHostAndPathTheyWereSetForUntilTheyExpire()
+		{
+			TallafenCookie.Cookie.Clear();
+			TallafenCookie.SetCookieString("tallafenpt=7; path=/", "http://www.game.example/ajax/user/register");
+			TallafenCookie.SetCookieString("old=1; path=/; expires=2000-01-01", "http://www.game.example/ajax/user/register");
+			TallafenCookie.SetCookieString("deep=2", "http://www.game.example/ajax/quest/stage-list");
+
+			Assert.Equal("tallafenpt=7; token=a%7cb", TallafenCookie.GetCookieString("https://www.game.example/ajax/user/my",
+				new Dictionary<string, string> { { "token", "a|b" } }));
+			Assert.Equal("", TallafenCookie.GetCookieString("http://img.game.example/img/a.png", null));
+		}
+
+		[Fact]
+		public void EpisodeTextRevealsCharactersWithTheNamesFilledInAndItsTagsClosed()
+		{
+			var message = new Tallafen.Episode.StoryMessage("<color value=\"#ffffffff\"><username/>、ようこそ<br/>ここへ</color>");
+			message.username = "Mika";
+			message.BuildMessage();
+
+			Assert.Equal(15, message.GetLength());
+			Assert.Equal("<color=#ffffffff><color=#33bbffff>【Mi</color></color>", message.GetMessage(0, 3));
+		}
+
+		[Fact]
 		public void AnUnreachableServerGoesToTheFailedCallback()
 		{
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + GameServer.Server.FreePort());

@@ -1,6 +1,7 @@
 // Engine stand-in for what a scene's serialized data gives a new component: fields filled as Unity's serializer would.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -75,7 +76,7 @@ namespace UnityEngine
 				GameObject child = Child(name, owner);
 				if (concrete == typeof(Transform)) return child.transform;
 				s_chain.Add(ft);
-				try { return child.AddComponent(concrete); }
+				try { return child.GetComponents(concrete).FirstOrDefault() ?? child.AddComponent(concrete); }
 				finally { s_chain.RemoveAt(s_chain.Count - 1); }
 			}
 			if (IsSerializableClass(ft))

@@ -15,8 +15,8 @@ namespace UnityEngine
 
 		internal static AssetBundle FromText(string name, string json)
 		{
-			try { return new AssetBundle(name, TinyJson.ReadObject(json)); }
-			catch (FormatException) { return null; }
+			try { return new AssetBundle(name, JsonUtility.ReadTextObject(json)); }
+			catch (Exception) { return null; }
 		}
 
 		public static AssetBundle LoadFromMemory(byte[] binary) => FromText("", Encoding.UTF8.GetString(binary ?? new byte[0]));
@@ -61,88 +61,5 @@ namespace UnityEngine
 	{
 		internal AssetBundleCreateRequest(AssetBundle bundle) { assetBundle = bundle; SetDone(); }
 		public AssetBundle assetBundle { get; }
-	}
-
-	// Reads one JSON object; string values are kept as text, any other value as its JSON source.
-	static class TinyJson
-	{
-		internal static Dictionary<string, string> ReadObject(string s)
-		{
-			int i = 0;
-			var result = new Dictionary<string, string>();
-			Expect(s, ref i, '{');
-			if (Peek(s, ref i) == '}') return result;
-			while (true)
-			{
-				var key = ReadString(s, ref i);
-				Expect(s, ref i, ':');
-				if (Peek(s, ref i) == '"') result[key] = ReadString(s, ref i);
-				else { int start = i; SkipValue(s, ref i); result[key] = s.Substring(start, i - start).Trim(); }
-				char c = Peek(s, ref i); i++;
-				if (c == '}') return result;
-				if (c != ',') throw new FormatException("bad bundle JSON at " + i);
-			}
-		}
-
-		static char Peek(string s, ref int i)
-		{
-			while (i < s.Length && char.IsWhiteSpace(s[i])) i++;
-			if (i >= s.Length) throw new FormatException("bundle JSON ends early");
-			return s[i];
-		}
-
-		static void Expect(string s, ref int i, char c)
-		{
-			if (Peek(s, ref i) != c) throw new FormatException("expected '" + c + "' at " + i);
-			i++;
-		}
-
-		static string ReadString(string s, ref int i)
-		{
-			Expect(s, ref i, '"');
-			var sb = new StringBuilder();
-			while (true)
-			{
-				if (i >= s.Length) throw new FormatException("unterminated string");
-				char c = s[i++];
-				if (c == '"') return sb.ToString();
-				if (c != '\\') { sb.Append(c); continue; }
-				if (i >= s.Length) throw new FormatException("unterminated string");
-				char e = s[i++];
-				switch (e)
-				{
-					case 'n': sb.Append('\n'); break;
-					case 't': sb.Append('\t'); break;
-					case 'r': sb.Append('\r'); break;
-					case 'b': sb.Append('\b'); break;
-					case 'f': sb.Append('\f'); break;
-					case 'u':
-						if (i + 4 > s.Length) throw new FormatException("bad \\u escape");
-						sb.Append((char)Convert.ToInt32(s.Substring(i, 4), 16)); i += 4; break;
-					default: sb.Append(e); break;
-				}
-			}
-		}
-
-		static void SkipValue(string s, ref int i)
-		{
-			char c = Peek(s, ref i);
-			if (c == '"') { ReadString(s, ref i); return; }
-			if (c == '{' || c == '[')
-			{
-				char close = c == '{' ? '}' : ']';
-				i++;
-				if (Peek(s, ref i) == close) { i++; return; }
-				while (true)
-				{
-					if (c == '{') { ReadString(s, ref i); Expect(s, ref i, ':'); }
-					SkipValue(s, ref i);
-					char n = Peek(s, ref i); i++;
-					if (n == close) return;
-					if (n != ',') throw new FormatException("bad bundle JSON at " + i);
-				}
-			}
-			while (i < s.Length && ",}] \t\r\n".IndexOf(s[i]) < 0) i++;
-		}
 	}
 }

@@ -17,6 +17,28 @@ namespace UnityEngine
 			Assign(objectToOverwrite, Parse(json, ref i) as Dictionary<string, object>);
 		}
 
+		// One JSON object, its string values as text and any other value as its JSON source (an asset bundle).
+		internal static Dictionary<string, string> ReadTextObject(string s)
+		{
+			var result = new Dictionary<string, string>();
+			int i = 0;
+			Skip(s, ref i);
+			if (s[i++] != '{') throw new FormatException("not a JSON object");
+			for (Skip(s, ref i); s[i] != '}'; Skip(s, ref i))
+			{
+				string key = (string)Parse(s, ref i);
+				Skip(s, ref i);
+				i++; // ':'
+				Skip(s, ref i);
+				int start = i;
+				object value = Parse(s, ref i);
+				result[key] = value as string ?? s.Substring(start, i - start);
+				Skip(s, ref i);
+				if (s[i] == ',') i++;
+			}
+			return result;
+		}
+
 		static void Assign(object target, Dictionary<string, object> values)
 		{
 			if (target == null || values == null) return;

@@ -1,37 +1,9 @@
-using UnityEngine;
-
 namespace Tallafen.Status
 {
 	/// <summary>
 	/// セキュリティの質問の変更画面
 	/// </summary>
-	public class AdvancedChangeQuestionView : MonoBehaviour
+	public class AdvancedChangeQuestionView : AdvancedSubView
 	{
-		private AdvancedView m_advancedView;
-
-		/// <summary>
-		/// 初期化
-		/// </summary>
-		public void Init(AdvancedView advancedView)
-		{
-			m_advancedView = advancedView;
-			this.gameObject.SetActive(false);
-		}
-
-		/// <summary>
-		/// 表示
-		/// </summary>
-		public void Show()
-		{
-			this.gameObject.SetActive(true);
-		}
-
-		/// <summary>
-		/// 非表示
-		/// </summary>
-		public void Hide()
-		{
-			this.gameObject.SetActive(false);
-		}
 	}
 }

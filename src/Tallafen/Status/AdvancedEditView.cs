@@ -1,37 +1,9 @@
-using UnityEngine;
-
 namespace Tallafen.Status
 {
 	/// <summary>
 	/// アカウント登録の入力画面（入力はAdvancedView.registDataへ）
 	/// </summary>
-	public class AdvancedEditView : MonoBehaviour
+	public class AdvancedEditView : AdvancedSubView
 	{
-		private AdvancedView m_advancedView;
-
-		/// <summary>
-		/// 初期化
-		/// </summary>
-		public void Init(AdvancedView advancedView)
-		{
-			m_advancedView = advancedView;
-			this.gameObject.SetActive(false);
-		}
-
-		/// <summary>
-		/// 表示
-		/// </summary>
-		public void Show()
-		{
-			this.gameObject.SetActive(true);
-		}
-
-		/// <summary>
-		/// 非表示
-		/// </summary>
-		public void Hide()
-		{
-			this.gameObject.SetActive(false);
-		}
 	}
 }

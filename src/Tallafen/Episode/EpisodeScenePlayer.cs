@@ -92,6 +92,19 @@ namespace Tallafen.Episode
         }
 
         /// <summary>
+        /// 背景を表示する（なしなら隠し、継続ならそのまま）
+        /// </summary>
+        protected void ShowBackground(SpriteRenderer bgSprite, EpisodeSceneBody body)
+        {
+            string bgId = GetSceneBgProperty(body, -1);
+            bgSprite.gameObject.SetActive(bgId != EpisodeSceneBody.BG_ID_NONE);
+            if (bgId != EpisodeSceneBody.BG_ID_NONE && bgId != EpisodeSceneBody.BG_ID_CONTINUE)
+            {
+                EpisodeUtil.SetBackgroundImage(bgSprite.gameObject, bgId, Episode.BACKGROUND_TYPE_DEFAULT);
+            }
+        }
+
+        /// <summary>
         /// 現在のシーン以降で最も近くにあるBGMを取得する
         /// </summary>
         /// <returns>BGMのID</returns>

@@ -44,12 +44,7 @@ namespace Tallafen.Episode
 			gameObject.SetActive(true);
 			m_body = GetCurrentEpisodeScene().bodyObject as EpisodeSceneStory;
 
-			string bgId = GetSceneBgProperty(m_body, -1);
-			m_bgSprite.gameObject.SetActive(bgId != EpisodeSceneBody.BG_ID_NONE);
-			if (bgId != EpisodeSceneBody.BG_ID_NONE && bgId != EpisodeSceneBody.BG_ID_CONTINUE)
-			{
-				EpisodeUtil.SetBackgroundImage(m_bgSprite.gameObject, bgId, Episode.BACKGROUND_TYPE_DEFAULT);
-			}
+			ShowBackground(m_bgSprite, m_body);
 			PlayBgm(m_body);
 			if (!string.IsNullOrEmpty(m_body.seId))
 			{

@@ -27,12 +27,7 @@ namespace Tallafen.Episode
 			gameObject.SetActive(true);
 			EpisodeSceneTitle body = GetCurrentEpisodeScene().bodyObject as EpisodeSceneTitle;
 
-			string bgId = GetSceneBgProperty(body, -1);
-			m_bgSprite.gameObject.SetActive(bgId != EpisodeSceneBody.BG_ID_NONE);
-			if (bgId != EpisodeSceneBody.BG_ID_NONE && bgId != EpisodeSceneBody.BG_ID_CONTINUE)
-			{
-				EpisodeUtil.SetBackgroundImage(m_bgSprite.gameObject, bgId, Episode.BACKGROUND_TYPE_DEFAULT);
-			}
+			ShowBackground(m_bgSprite, body);
 			PlayBgm(body);
 
 			m_sectionTitleText.text = body.sectionTitle ?? string.Empty;

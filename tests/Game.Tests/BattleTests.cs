@@ -10,7 +10,7 @@ namespace Game.Tests
 		public void FirstTutorialLoadsItsBattleAndSetsItUp()
 		{
 			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5",
-				"tap RegisterButton", "wait 14", "screen");
+				"tap RegisterButton", "wait 20", "screen");
 
 			// TutorialController asks for the battle, adds the field's position data, loads the bundles
 			// and opens the battle scene on top of the tutorial's.
@@ -24,6 +24,9 @@ namespace Game.Tests
 			Assert.Contains("BattleController/m_view3D/Unit:1-0:クレア\n", output.Replace("\r", ""));
 			Assert.Contains("BattleController/m_view3D/Unit:1-2:ロゼ\n", output.Replace("\r", ""));
 			Assert.Contains("TutorialController/m_Tutorial1", output);
+			// Past its start effects, the battle is on: its clock counts down from 300 seconds.
+			Assert.Matches("m_TimeBox/m_TimeText_Second  \"2[0-9][0-9]\"", output);
+			Assert.DoesNotContain("Exception:", output);
 		}
 	}
 }

@@ -12,6 +12,11 @@ namespace Game.Tests
 			string output = Run(LogInToFarm.Append("screen").ToArray());
 
 			Assert.Contains("POST /ajax/home/home-status 200", output);
+			// Every part of the farm's start reported in (the lab's stick models among them), so it left its
+			// loading state and went on to the friend-help and login-bonus checks.
+			Assert.Contains("POST /ajax/friendhelpincentive/receive 200", output);
+			Assert.Contains("POST /ajax/loginbonus/check-image 200", output);
+			Assert.DoesNotContain("Exception:", output);
 			// The items in use, from the player's home, on the farm's balloons and the shop's main boards.
 			Assert.Contains("m_FarmView/m_Soil/BalloonOrigin/Balloon/Title  \"ふつうの土\"", output);
 			Assert.Contains("ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/WATER/WoodBoard/ItemName  \"ふつうの水\"", output);

@@ -9,7 +9,7 @@ namespace Game.Tests
 		[Fact]
 		public void QuestButtonOpensTheQuestScreenWithItsChapterList()
 		{
-			string output = Run(LogInToFarm.Append("tap QuestButton").Append("wait 5").ToArray());
+			string output = Run(LogInToFarm.Append("tap QuestButton").Append("wait 5").Append("screen").ToArray());
 
 			Assert.Equal("TallafenQuest", SceneAtEnd(output));
 			Assert.DoesNotContain("QuestController.Init()", output);
@@ -17,6 +17,9 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/quest/chapter-story-list 200", output);
 			Assert.Contains("POST /ajax/quest/get-quest-bgm 200", output);
 			Assert.DoesNotContain("no endpoint: quest/", output);
+			// The top screen's mode banners: single play and multi-play (no event or guerrilla is open).
+			Assert.Equal(2, output.Split('\n').Count(l => l.TrimEnd('\r') == "View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)"));
+			Assert.DoesNotContain("Exception:", output);
 		}
 	}
 }

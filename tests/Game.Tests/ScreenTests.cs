@@ -43,6 +43,9 @@ namespace Game.Tests
 			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_myName  \"ひきつぎ\"", output);
 			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_nexExpValue  \"100\"", output);
 			Assert.Contains("UiHeader/Background/Title  \"ステイタス\"", output);
+			// the leader's thumb and the settings' frame-rate slider are built from their scene content
+			Assert.Contains("m_myStatus/m_LeaderChara/LeaderThumb/m_unitIcon", output);
+			Assert.DoesNotContain("Exception:", output);
 			Assert.Equal("TallafenStatus", SceneAtEnd(output));
 		}
 
@@ -54,6 +57,7 @@ namespace Game.Tests
 
 			// seven thumbs for the deck's seven slots on the party button
 			Assert.Equal(7, after.Count(l => System.Text.RegularExpressions.Regex.IsMatch(l, "^UnitController/m_TopView/m_PartyButton/CharaList/Chara[1-7]$")));
+			Assert.DoesNotContain("Exception:", output);
 			Assert.Equal("TallafenUnit", SceneAtEnd(output));
 		}
 	}

@@ -129,12 +129,16 @@ namespace Tallafen.Common
                     case TUTORIAL_ID_UNIT1:
                     case TUTORIAL_ID_UNIT2:
                     case TUTORIAL_ID_UNIT3:
+                        OpenFooterUnit();
                         UiController.GetInstance().OnChangeMenu(UiController.MenuType.Farm, true);
                         break;
                 }
             }
             else
             {
+                // Past every tutorial: the unit and gacha menus are open on this device too.
+                OpenFooterUnit();
+                OpenFooterGacha();
                 if (dontTutorialCallback != null)
                 {
                     // Runs only when the server reports no active tutorial.

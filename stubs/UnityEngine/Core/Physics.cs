@@ -24,7 +24,7 @@ namespace UnityEngine
 		{
 			hit = default;
 			GameObject target = Input.RaycastTarget;
-			if (target == null) return false;
+			if (target == null || (ray.m_Camera != null && !Sees(ray.m_Camera, target))) return false;
 			Collider c = target.GetComponent<Collider>();
 			if (c == null || !c.enabled || (only != null && only != c)) return false;
 			Vector3 pos = c.transform.position;
@@ -32,6 +32,14 @@ namespace UnityEngine
 			if (dist > maxDistance) return false;
 			hit = new RaycastHit { collider = c, point = ray.origin + ray.direction * dist, normal = -ray.direction, distance = dist };
 			return true;
+		}
+
+		// A screen has no positions here: a camera's ray reaches what lies under the camera's own root, or under a root
+		// that holds no camera of its own (a popup).
+		static bool Sees(Camera camera, GameObject target)
+		{
+			Transform root = target.transform.root;
+			return root == camera.transform.root || root.GetComponentsInChildren<Camera>(true).Length == 0;
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

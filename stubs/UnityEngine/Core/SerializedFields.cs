@@ -24,7 +24,15 @@ namespace UnityEngine
 		{
 			if (s_chain == null) s_chain = new List<Type>();
 			s_chain.Add(mb.GetType());
-			try { FillObject(mb, mb.GetType(), typeof(MonoBehaviour), mb.gameObject); }
+			try
+			{
+				FillObject(mb, mb.GetType(), typeof(MonoBehaviour), mb.gameObject);
+				// What the scene or prefab would set: Resources/<type name>.json, its fields keyed by object name where they differ.
+				Dictionary<string, object> data = Data(mb.GetType());
+				JsonUtility.Apply(mb, data, mb.gameObject.name, mb.gameObject);
+				// A script that the scene holds switched off (Unity's own name for the flag).
+				if (data != null && data.TryGetValue("m_Enabled", out object on)) mb.m_enabled = (bool)on;
+			}
 			finally { s_chain.RemoveAt(s_chain.Count - 1); }
 		}
 
@@ -43,13 +51,26 @@ namespace UnityEngine
 			}
 		}
 
+		static readonly Dictionary<Type, Dictionary<string, object>> s_data = new Dictionary<Type, Dictionary<string, object>>();
+
+		internal static Dictionary<string, object> Data(Type type)
+		{
+			lock (s_data)
+				if (!s_data.TryGetValue(type, out Dictionary<string, object> data))
+				{
+					TextAsset text = Resources.Data(type.FullName) ?? Resources.Data(type.Name);
+					s_data[type] = data = text != null && !string.IsNullOrEmpty(text.text) ? JsonUtility.ParseObject(text.text) : null;
+				}
+			return s_data[type];
+		}
+
 		internal static bool IsSerializableClass(Type t) =>
 			t.IsClass && !t.IsAbstract && !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false)
 			&& !typeof(Delegate).IsAssignableFrom(t) && !typeof(Object).IsAssignableFrom(t)
 			&& t.Assembly != typeof(object).Assembly && t.Assembly != typeof(Uri).Assembly
 			&& t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 
-		static object Create(Type ft, string name, GameObject owner)
+		internal static object Create(Type ft, string name, GameObject owner)
 		{
 			if (ft == typeof(string)) return "";
 			if (ft.IsArray) return ft.GetArrayRank() == 1 ? Array.CreateInstance(ft.GetElementType(), 0) : null;
@@ -65,8 +86,7 @@ namespace UnityEngine
 				try { FillObject(asset, ft, typeof(ScriptableObject), owner); }
 				finally { s_chain.RemoveAt(s_chain.Count - 1); }
 				// Its contents, where a data file for that type ships (Resources/<type name>.json).
-				var data = Resources.Load(ft.Name, typeof(TextAsset)) as TextAsset;
-				if (data != null && !string.IsNullOrEmpty(data.text)) JsonUtility.FromJsonOverwrite(data.text, asset);
+				JsonUtility.Apply(asset, Data(ft), null, null);
 				return asset;
 			}
 			if (typeof(Component).IsAssignableFrom(ft))

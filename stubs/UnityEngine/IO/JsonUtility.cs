@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 
@@ -14,7 +15,7 @@ namespace UnityEngine
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{
 			int i = 0;
-			Assign(objectToOverwrite, Parse(json, ref i) as Dictionary<string, object>);
+			Assign(objectToOverwrite, Parse(json, ref i) as Dictionary<string, object>, null);
 		}
 
 		// One JSON object, its string values as text and any other value as its JSON source (an asset bundle).
@@ -39,32 +40,65 @@ namespace UnityEngine
 			return result;
 		}
 
-		static void Assign(object target, Dictionary<string, object> values)
+		// Applies the fields of a parsed JSON object; the fields under the key `name`, where it holds an object, after them.
+		// Objects that a list holds by count are made under owner, as a scene's would be.
+		internal static void Apply(object target, Dictionary<string, object> values, string name, GameObject owner)
+		{
+			Assign(target, values, owner);
+			if (values != null && name != null && values.TryGetValue(name, out object own)) Assign(target, own as Dictionary<string, object>, owner);
+		}
+
+		internal static Dictionary<string, object> ParseObject(string json)
+		{
+			int i = 0;
+			return Parse(json, ref i) as Dictionary<string, object>;
+		}
+
+		static void Assign(object target, Dictionary<string, object> values, GameObject owner)
 		{
 			if (target == null || values == null) return;
 			foreach (FieldInfo f in SerializedFields.Fields(target.GetType(), typeof(Object)))
 				if (SerializedFields.IsSerialized(f) && values.TryGetValue(f.Name, out object v))
-					f.SetValue(target, Convert(v, f.FieldType));
+					f.SetValue(target, Convert(v, f.FieldType, f.Name, owner));
 		}
 
-		static object Convert(object v, Type t)
+		static object Convert(object v, Type t, string name, GameObject owner)
 		{
 			if (v == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
 			if (t == typeof(string)) return v as string ?? System.Convert.ToString(v, CultureInfo.InvariantCulture);
+			if (t.IsEnum && v is string member) return Enum.Parse(t, member);
 			if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
+			// An asset reference by its path; a scene object (under owner) by its name.
+			if (typeof(Object).IsAssignableFrom(t) && v is string path)
+				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
+					? SerializedFields.Create(t, path, owner) : Resources.Load(path, t);
+			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
+			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+			{
+				var placed = (Object)SerializedFields.Create(t, place.TryGetValue("name", out object n) ? (string)n : name, owner);
+				if (place.TryGetValue("localPosition", out object p) && p is List<object> xyz)
+				{
+					Transform tr = placed is GameObject go ? go.transform : ((Component)placed).transform;
+					tr.localPosition = new Vector3(System.Convert.ToSingle(xyz[0]), System.Convert.ToSingle(xyz[1]), System.Convert.ToSingle(xyz[2]));
+				}
+				return placed;
+			}
+			// An art list: as many blank placeholders as the number says.
+			if (v is double count && (t.IsArray || t.IsGenericType))
+				v = Enumerable.Range(0, (int)count).Select(n => (object)(name + n)).ToList();
 			if (v is List<object> items)
 			{
 				Type element = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
 				IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
-				foreach (object item in items) list.Add(Convert(item, element));
+				foreach (object item in items) list.Add(Convert(item, element, name + list.Count, owner));
 				if (!t.IsArray) return list;
 				Array array = Array.CreateInstance(element, list.Count);
 				list.CopyTo(array, 0);
 				return array;
 			}
 			object obj = Activator.CreateInstance(t, true);
-			Assign(obj, v as Dictionary<string, object>);
+			Assign(obj, v as Dictionary<string, object>, owner);
 			return obj;
 		}
 

@@ -1,6 +1,7 @@
-// Engine stand-in (UnityEngine): Resources. A data file shipped at src/Resources/<path>.txt|.json loads as a TextAsset;
+// Engine stand-in (UnityEngine): Resources. A data file shipped at src/Resources/<path>.txt|.json loads as a TextAsset (asked for as one);
 // anything else is a blank placeholder of the type asked (a prefab placeholder GameObject for GameObject/Object).
 using System;
+using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -22,14 +23,43 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
-			var name = Path.GetFileName(path);
-			if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)) && Root() != null)
+			if (systemTypeInstance == typeof(TextAsset)) return Data(path) ?? Blank(Path.GetFileName(path), systemTypeInstance);
+			if (systemTypeInstance != typeof(Object) && systemTypeInstance != typeof(GameObject) && !typeof(Component).IsAssignableFrom(systemTypeInstance))
+				return Blank(Path.GetFileName(path), systemTypeInstance);
+			GameObject prefab = GameObject.CreatePrefab(Path.GetFileName(path));
+			// The scripts a prefab carries, as "Type" or "Child/Path: Type" (Resources/Prefabs.json, keyed by path).
+			if (Prefabs().TryGetValue(path, out object parts) && parts is List<object> list)
+				foreach (string part in list)
+				{
+					int colon = part.IndexOf(':');
+					Transform at = colon < 0 ? prefab.transform : prefab.transform.Find(part.Substring(0, colon));
+					at.gameObject.AddComponent(part.Substring(colon + 1).Trim());
+				}
+			return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : prefab;
+		}
+
+		static Dictionary<string, object> s_prefabs;
+
+		static Dictionary<string, object> Prefabs()
+		{
+			if (s_prefabs == null)
+			{
+				TextAsset text = Data("Prefabs");
+				s_prefabs = (text != null ? JsonUtility.ParseObject(text.text) : null) ?? new Dictionary<string, object>();
+			}
+			return s_prefabs;
+		}
+
+		// the data file shipped at src/Resources/<path>.txt|.json, or null
+		internal static TextAsset Data(string path)
+		{
+			if (Root() != null)
 				foreach (var ext in new[] { ".txt", ".json" })
 				{
 					var file = Path.Combine(Root(), path + ext);
-					if (File.Exists(file)) return new TextAsset(name, File.ReadAllBytes(file));
+					if (File.Exists(file)) return new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
 				}
-			return Blank(name, systemTypeInstance);
+			return null;
 		}
 
 		public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest(Load(path, type));

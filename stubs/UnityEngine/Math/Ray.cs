@@ -6,6 +6,8 @@ namespace UnityEngine
 	public struct Ray
 	{
 		Vector3 m_Origin, m_Direction;
+		// the camera a ray from the screen comes from (Camera.ScreenPointToRay)
+		internal Camera m_Camera;
 
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 

@@ -28,6 +28,8 @@ namespace Host
 				"Tallafen.Battle.SlimeControllerCommon", "Tallafen.Battle.UnitCombiner", "Tallafen.Battle.CombineSkillSprite" },
 			["TutorialTallafenBattle"] = new[] { "Tallafen.Battle.TutorialController" },
 			["TallafenEpisode"] = new[] { "Tallafen.Episode.EpisodeLauncher" },
+			// The debug simulator, a scene that Unity's editor opens directly (`scene SimuController`).
+			["SimuController"] = new[] { "SimuController" },
 		};
 
 		public readonly GameServer.Server Server;
@@ -83,7 +85,10 @@ namespace Host
 			GameObject target = GameObject.Find(path);
 			if (target == null)
 			{
-				return false;
+				// a GUI button or text field, by the text it shows
+				if (!Engine.PressGUI(path)) return false;
+				Engine.Step(Frame);
+				return true;
 			}
 			Engine.Press(target);
 			Engine.Step(Frame);
@@ -100,6 +105,7 @@ namespace Host
 				string text = t.GetComponents<TextMesh>().FirstOrDefault()?.text ?? t.GetComponents<exSpriteFont>().FirstOrDefault()?.text;
 				yield return PathOf(t) + (string.IsNullOrEmpty(text) ? "" : "  \"" + text + "\"");
 			}
+			foreach (string control in Engine.GUIControls()) yield return control;
 		}
 
 		private static string PathOf(Transform t)
@@ -128,7 +134,9 @@ namespace Host
 					foreach (string s in Screen()) Out.WriteLine(s);
 					break;
 				case "scene":
-					Out.WriteLine(Application.loadedLevelName);
+					// with a name: opens that scene of the table, as Unity's editor opens a scene directly
+					if (arg.Length > 0 && Scenes.ContainsKey(arg)) Engine.LoadScene(arg);
+					else Out.WriteLine(Application.loadedLevelName);
 					break;
 				case "quit":
 					return false;

@@ -34,5 +34,25 @@ namespace Game.Tests
 			Assert.DoesNotContain("EpisodeController(Clone)", screens[3]);
 			Assert.DoesNotContain("Tallafen.Episode", output);
 		}
+
+		[Fact]
+		public void TheDebugSimulatorTakesTypedFieldsAndFetchesTheStageAndCharaParameters()
+		{
+			string output = Run("scene SimuController", "wait 0.5", "type 31013", "tap 31012", "type 110002", "tap 110001",
+				"type 5", "tap 10", "tap update stage data", "wait 1", "tap update member status", "wait 1", "screen");
+
+			Assert.Contains("POST /ajax/debug/stageparam 200", output);
+			Assert.Contains("POST /ajax/debug/charaparam 200", output);
+			string[] fields = output.Split("> screen")[1].Split('\n').Select(l => l.TrimEnd('\r'))
+				.Where(l => l.StartsWith("GUI field")).Select(l => l.Substring("GUI field  ".Length).Trim('"')).ToArray();
+			// stage id and level, then the first member: chara id, level, unit type, max hp, hp, attack (level 5: 80 + 4 × 8, 30 + 4 × 3)
+			Assert.Equal(new[] { "31013", "1", "110002", "5", "魔導士", "112", "112", "42" }, fields.Take(8));
+			// the second member, still 110001 at level 10
+			Assert.Equal(new[] { "110001", "10", "剣士", "190", "190", "38" }, fields.Skip(8).Take(6));
+			// the stage's one enemy fills the first enemy slot: unit type, max hp, hp, attack
+			Assert.Equal(new[] { "ドラゴン", "800", "800", "60" }, fields.Skip(8 + 6 * 4).Take(4));
+			Assert.Equal("SimuController", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -33,6 +33,14 @@ namespace UnityEngine
 		public static void Press(GameObject target) => Input.s_pendingPress = target;
 		public static void Release() => Input.s_pendingRelease = true;
 		public static void Type(string text) => TouchScreenKeyboard.s_typed = text;
+		// The GUI controls the last OnGUI pass showed; a tap on a button or text field by its text (false if none shows it).
+		public static IEnumerable<string> GUIControls() => GUI.s_drawn.ToArray();
+		public static bool PressGUI(string text)
+		{
+			if (!GUI.s_drawn.Contains("GUI button  \"" + text + "\"") && !GUI.s_drawn.Contains("GUI field  \"" + text + "\"")) return false;
+			GUI.s_tapped = text;
+			return true;
+		}
 		public static void SetApplicationPause(bool paused) => SendToAll("OnApplicationPause", paused);
 
 		public static void LoadScene(string name) => LoadScene(name, false);
@@ -82,6 +90,10 @@ namespace UnityEngine
 				RunCoroutines(false);
 				foreach (MonoBehaviour mb in s_behaviours.ToArray())
 					if (mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");
+				GUI.s_drawing.Clear();
+				foreach (MonoBehaviour mb in s_behaviours.ToArray())
+					if (mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) Messages.Call(mb, "OnGUI");
+				(GUI.s_drawn, GUI.s_drawing) = (GUI.s_drawing, GUI.s_drawn);
 				RunCoroutines(true);
 				ProcessDestroys();
 				if (s_pendingLevel != null)
@@ -104,6 +116,7 @@ namespace UnityEngine
 			while (s_posted.TryDequeue(out _)) { }
 			s_pendingLevel = null;
 			TouchScreenKeyboard.s_typed = null;
+			GUI.s_tapped = null; GUI.s_drawn.Clear();
 			Time.Reset();
 			Input.Reset();
 			Application.s_loadedLevelName = "";

@@ -1,5 +1,9 @@
-// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUISkin, GUIStyle, GUIStyleState): nothing is drawn, so no
-// control is ever pressed; each control returns false or the value it was given. Styles keep their settings.
+// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUISkin, GUIStyle, GUIStyleState): nothing is drawn; the engine
+// runs OnGUI once a frame and keeps what each label, button and text field showed, for the host's screen. A button or
+// text field that the host taps by its text is pressed in the next pass: the button returns true, the field the
+// text the host typed. Styles keep their settings.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -34,12 +38,29 @@ namespace UnityEngine
 	{
 		public static GUISkin skin = new GUISkin();
 
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+		internal static List<string> s_drawn = new List<string>(), s_drawing = new List<string>();
+		internal static string s_tapped;
+
+		static bool Draw(string kind, string text, bool pressable)
+		{
+			s_drawing.Add(kind + "  \"" + text + "\"");
+			if (!pressable || s_tapped != text) return false;
+			s_tapped = null;
+			return true;
+		}
+
+		public static void Label(Rect position, string text) { Draw("GUI label", text, false); }
+		public static void Label(Rect position, string text, GUIStyle style) { Draw("GUI label", text, false); }
+		public static bool Button(Rect position, string text) { return Draw("GUI button", text, true); }
+		public static bool Button(Rect position, string text, GUIStyle style) { return Draw("GUI button", text, true); }
 		public static bool RepeatButton(Rect position, string text) { return false; }
-		public static string TextField(Rect position, string text, GUIStyle style) { return text; }
+		public static string TextField(Rect position, string text, GUIStyle style)
+		{
+			if (!Draw("GUI field", text, true)) return text;
+			string typed = TouchScreenKeyboard.s_typed ?? text;
+			TouchScreenKeyboard.s_typed = null;
+			return typed;
+		}
 		public static string TextArea(Rect position, string text) { return text; }
 		public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
 	}

@@ -10,13 +10,14 @@ namespace Game.Tests
 		private const string Story = "EpisodeController(Clone)/StoryView/EpisodeSceneStoryPlayer";
 
 		[Fact]
-		public void ChapterZeroPlaysItsEpisodesPageByPageOnTapsThenTheTrailerAndReturnsToTheChapterList()
+		public void ChapterZeroPlaysItsEpisodesPageByPageOnTapsThenTheEndingTrailerAndStoryGachaPromoAndReturns()
 		{
 			string output = Run(LogInToFarm.Concat(new[] {
 				"tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)", "wait 3",
 				"tap " + ChapterZero, "wait 1", "tap ButtonYes", "wait 8", "screen",
 				"tap " + Story, "wait 1", "screen",
-				"tap " + Story, "wait 6", "tap " + Story, "wait 5", "screen" }).ToArray());
+				"tap " + Story, "wait 6", "tap " + Story, "wait 3", "screen",
+				"tap SkipButton(Clone)", "wait 4", "screen", "tap BackButton", "wait 4", "screen" }).ToArray());
 
 			string[] screens = output.Split("> screen");
 			// Episode 3 waits on its first page, with the speaker's name and the player's name in the text.
@@ -25,13 +26,17 @@ namespace Game.Tests
 			// A tap turns the page.
 			Assert.Contains("ゴーレムは畑で育ちます。", screens[2]);
 			Assert.DoesNotContain("ここがあなたの畑です。", screens[2]);
-			// Episodes 2 to 7 of section 99997, one after another, then chapter 0's trailer.
+			// Episodes 2 to 7 of section 99997, one after another; after the last, its ending (skipped by a tap),
+			// the trailer, and the story-gacha promo, left by its back button.
 			Assert.Equal(6, output.Split("POST /ajax/episode/show 200").Length - 1);
+			Assert.Contains("EndingMovie(Clone)/SkipButton(Clone)", screens[3]);
 			Assert.Contains("Handheld.PlayFullScreenMovie", output);
+			Assert.Contains("StoryGachaMovie(Clone)/BackButton", screens[4]);
 			// Back on the chapter list, with header and footer.
-			Assert.Contains("UiHeader/Background/Title  \"章選択\"", screens[3]);
-			Assert.Contains("UiFooter/QuestButton", screens[3]);
-			Assert.DoesNotContain("EpisodeController(Clone)", screens[3]);
+			Assert.Contains("UiHeader/Background/Title  \"章選択\"", screens[5]);
+			Assert.Contains("UiFooter/QuestButton", screens[5]);
+			Assert.DoesNotContain("EpisodeController(Clone)", screens[5]);
+			Assert.DoesNotContain("StoryGachaMovie(Clone)", screens[5]);
 			Assert.DoesNotContain("Tallafen.Episode", output);
 		}
 

@@ -31,7 +31,7 @@ namespace UnityEngine
 			if (Prefabs().TryGetValue(path, out object parts) && parts is List<object> list)
 				foreach (string part in list)
 				{
-					int colon = part.IndexOf(':');
+					int colon = part.LastIndexOf(':'); // a child name may hold a colon, a type name never
 					Transform at = colon < 0 ? prefab.transform : prefab.transform.Find(part.Substring(0, colon));
 					at.gameObject.AddComponent(part.Substring(colon + 1).Trim());
 				}

@@ -36,11 +36,15 @@ namespace Host
 		public GameHost(TextWriter output, string dataDir = null)
 		{
 			Out = output;
-			Server = new GameServer.Server();
-			Server.Log = line => Out.WriteLine("[http] " + line);
-			Server.Start();
-			Out.WriteLine("game server stand-in on " + Server.BaseUrl);
-			Environment.SetEnvironmentVariable("GAME_SERVER", Server.BaseUrl);
+			// A GAME_SERVER already set is a server of its own run (two hosts, two players); else one starts here.
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER")))
+			{
+				Server = new GameServer.Server();
+				Server.Log = line => Out.WriteLine("[http] " + line);
+				Server.Start();
+				Out.WriteLine("game server stand-in on " + Server.BaseUrl);
+				Environment.SetEnvironmentVariable("GAME_SERVER", Server.BaseUrl);
+			}
 			Environment.SetEnvironmentVariable("GAME_DATA", dataDir ?? Path.Combine(Path.GetTempPath(), "game-host-" + Guid.NewGuid().ToString("N")));
 			Engine.Reset();
 			Engine.SceneLoader = LoadRoots;
@@ -142,7 +146,7 @@ namespace Host
 		public void Dispose()
 		{
 			Engine.Reset();
-			Server.Dispose();
+			Server?.Dispose();
 		}
 	}
 }

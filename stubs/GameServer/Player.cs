@@ -8,7 +8,7 @@ namespace GameServer
 	public class Player
 	{
 		private readonly Server m_Server;
-		private int m_NextId = 100001;
+		private static int s_NextId = 100001;
 
 		public Player(Server server)
 		{
@@ -26,7 +26,7 @@ namespace GameServer
 		{
 			var record = m_Server.Data("player").AsObject();
 			var my = record["my"];
-			my["id"] = m_NextId++;
+			my["id"] = s_NextId++;
 			my["nm"] = name;
 			my["nmForUnity"] = name;
 			record["myExt"]["inviteCode"] = "T" + my["id"];

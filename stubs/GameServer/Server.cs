@@ -42,7 +42,9 @@ namespace GameServer
 		public int Port { get; private set; }
 		public string BaseUrl => "http://127.0.0.1:" + Port;
 		public Action<string> Log = _ => { };
+		/// <summary>The player of the request being answered (each known by its cookie; a new one is unknown).</summary>
 		public Player Player { get; private set; }
+		private readonly Dictionary<string, Player> m_Players = new Dictionary<string, Player>();
 
 		public Server(string dataDir = null)
 		{
@@ -132,7 +134,12 @@ namespace GameServer
 					JsonNode reply;
 					try
 					{
-						lock (Player) reply = endpoint(req);
+						lock (m_Players)
+						{
+							Player = req.Cookies.TryGetValue(COOKIE, out var id) && m_Players.TryGetValue(id, out var known) ? known : new Player(this);
+							reply = endpoint(req);
+							if (Player.Registered) m_Players[Player.Id.ToString()] = Player;
+						}
 					}
 					catch (Exception e)
 					{

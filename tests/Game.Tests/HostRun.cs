@@ -15,6 +15,8 @@ namespace Game.Tests
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
 			};
+			// each run starts its own server stand-in (a GAME_SERVER set in this process is another test's)
+			start.Environment.Remove("GAME_SERVER");
 			using Process host = Process.Start(start);
 			Task<string> errors = host.StandardError.ReadToEndAsync();
 			string output = host.StandardOutput.ReadToEnd();

@@ -69,6 +69,9 @@ namespace UnityEngine
 			if (t.IsEnum && v is string member) return Enum.Parse(t, member);
 			if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
+			// "..": the object above owner, as a prefab's part refers to the prefab's root.
+			if (owner != null && owner.transform.parent != null && "..".Equals(v) && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
+				return t == typeof(GameObject) ? owner.transform.parent.gameObject : (object)owner.transform.parent.GetComponent(t);
 			// An asset reference by its path; a scene object (under owner) by its name.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
 				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0

@@ -101,9 +101,10 @@ namespace Tallafen.Quest.Coop
         /// <summary>
         /// キー入力
         /// </summary>
-        /// <param name="param"></param>
-        void OnTouch_Key(string param)
+        /// <param name="handler">the key's EventHandler, which sends itself; its param is the key</param>
+        void OnTouch_Key(EventHandler handler)
         {
+            string param = handler.param;
             // A null or empty key value acts as backspace; any other value is appended as typed.
             if (!string.IsNullOrEmpty(param))
                 AddCode(param);

@@ -1,0 +1,69 @@
+// Stand-in for the game's server: the co-op/PvP lobby endpoints (pvp/status, pvp/create, pvp/apply,
+// pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads. A lobby's id is its room
+// code (five digits, in order from 10001); its members meet on the WebSocket relay (Relay.cs) at wsHost.
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		private readonly Dictionary<string, JsonObject> m_Lobbies = new Dictionary<string, JsonObject>();
+		private int m_NextLobby = 10001;
+
+		partial void RegisterCoop()
+		{
+			Handle("pvp/status", r => Known(r) ? new JsonObject { ["pvpUserStatus"] = new JsonObject {
+				["totalBattleCount"] = 0, ["maxConsecutiveVictories"] = 0, ["consecutiveVictories"] = 0,
+				["totalWinCount"] = 0, ["dayConsecutiveVictories"] = 0, ["connectionLevel"] = 0 } } : Unknown());
+			Handle("pvp/create", r => {
+				if (!Known(r)) return Unknown();
+				var lobby = new JsonObject {
+					["hostUserId"] = Player.Id, ["lobbyId"] = (m_NextLobby++).ToString(), ["token"] = r.Get("token"),
+					["status"] = 10, ["stageId"] = r.GetInt("stageId"), ["level"] = r.GetInt("level"),
+					["wsHost"] = "ws://127.0.0.1:" + Port + "/relay", ["wsPorts"] = new JsonArray(Port), ["ninaSpeak"] = "",
+					["slotInfos"] = new JsonArray(Enumerable.Range(0, r.GetInt("playerNum", 2)).Select(i => (JsonNode)new JsonObject { ["status"] = 0, ["slotNum"] = i }).ToArray()),
+				};
+				Seat(lobby, r.Get("token"));
+				m_Lobbies[(string)lobby["lobbyId"]] = lobby;
+				return Lobby(lobby);
+			});
+			Handle("pvp/apply", r => {
+				if (!Known(r)) return Unknown();
+				if (!m_Lobbies.TryGetValue(r.Get("lobbyId", ""), out var lobby)) return Error("その番号の部屋はありません。");
+				if (!Seat(lobby, Player.Id + "-" + r.Get("lobbyId"))) return Error("部屋が満員です。");
+				return Lobby(lobby);
+			});
+			Handle("pvp/server", r => Known(r) ? Lobby(m_Lobbies.Values.FirstOrDefault(l => (int)l["hostUserId"] == r.GetInt("hostUserId"))) : Unknown());
+			Handle("pvp/cancel", r => {
+				if (!Known(r)) return Unknown();
+				if (m_Lobbies.TryGetValue(r.Get("lobbyId", ""), out var lobby))
+				{
+					foreach (var slot in lobby["slotInfos"].AsArray().Where(s => (int?)s["userInfo"]?["id"] == Player.Id).ToList())
+					{
+						slot["status"] = 0;
+						slot.AsObject().Remove("userInfo");
+					}
+					if ((int)lobby["hostUserId"] == Player.Id) m_Lobbies.Remove(r.Get("lobbyId"));
+				}
+				return new JsonObject { ["result"] = new JsonObject() };
+			});
+		}
+
+		/// <summary>The player in the lobby's first free slot, under that relay token; false when it is full.</summary>
+		private bool Seat(JsonObject lobby, string token)
+		{
+			var slot = lobby["slotInfos"].AsArray().FirstOrDefault(s => s["userInfo"] == null);
+			if (slot == null) return false;
+			var my = Player.Record["my"];
+			slot["status"] = 20;
+			slot["userInfo"] = new JsonObject { ["id"] = Player.Id, ["nm"] = Player.Name, ["lv"] = my["lv"]?.DeepClone(), ["token"] = token,
+				["userChara"] = Player.Model("my")["lC"]?.DeepClone() };
+			return true;
+		}
+
+		private static JsonObject Lobby(JsonObject lobby)
+		{
+			return new JsonObject { ["result"] = new JsonObject { ["userLobby"] = lobby?.DeepClone() } };
+		}
+	}
+}

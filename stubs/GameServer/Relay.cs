@@ -2,7 +2,7 @@
 // ("room:user"), its target "t" and its type "c": REGISTER (1) and HEARTBEAT (4) to "room:" are for the
 // relay itself (REGISTER makes the socket a member of the room), "room:@" goes to the other members,
 // "room:user" to that member alone; ACKs travel the same way. When a member leaves, the others get a
-// DISCONNECT (3) packet from it. Binary (MsgPack) frames go to the other members.
+// DISCONNECT (3) packet from it, its "token" the member's own (user) part. Binary (MsgPack) frames go to the other members.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.WebSockets;
@@ -58,7 +58,7 @@ namespace GameServer
 			catch (Exception) { }
 			if (token != null && m_Members.TryRemove(token, out _))
 			{
-				string bye = new JsonObject { ["f"] = token, ["t"] = Room(token) + "@", ["c"] = DISCONNECT }.ToJsonString();
+				string bye = new JsonObject { ["f"] = token, ["t"] = Room(token) + "@", ["c"] = DISCONNECT, ["token"] = token.Substring(Room(token).Length) }.ToJsonString();
 				Forward(token, Room(token) + "@", Encoding.UTF8.GetBytes(bye), WebSocketMessageType.Text);
 				Log("relay: " + token + " left");
 			}

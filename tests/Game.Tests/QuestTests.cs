@@ -17,8 +17,9 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/quest/chapter-story-list 200", output);
 			Assert.Contains("POST /ajax/quest/get-quest-bgm 200", output);
 			Assert.DoesNotContain("no endpoint: quest/", output);
-			// The top screen's mode banners: single play and multi-play (no event or guerrilla is open).
-			Assert.Equal(2, output.Split('\n').Count(l => l.TrimEnd('\r') == "View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)"));
+			// The top screen's mode banners: single play and multi-play (PvP is open, with the server's banner; no event or guerrilla).
+			Assert.Equal(1, output.Split('\n').Count(l => l.TrimEnd('\r') == "View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)"));
+			Assert.Equal(1, output.Split('\n').Count(l => l.TrimEnd('\r') == "View/topViewPrefab(Clone)/m_BtnField/m_ModeMultiButton(Clone)"));
 			Assert.DoesNotContain("Exception:", output);
 		}
 	}

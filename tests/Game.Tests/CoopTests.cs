@@ -1,0 +1,107 @@
+using System.Diagnostics;
+using Xunit;
+using static Game.Tests.HostRun;
+
+namespace Game.Tests
+{
+	// Co-op/PvP: two players are two host processes against one server stand-in started here.
+	public class CoopTests : IDisposable
+	{
+		private readonly GameServer.Server m_Server = new GameServer.Server();
+		private readonly List<string> m_ServerLog = new List<string>();
+
+		// The rival account of data/accounts.json, as LogInToFarm logs in the stored one.
+		private static readonly string[] RivalLogInToFarm = LogInToFarm.Select(c => c == "type player@game.example" ? "type rival@game.example" : c).ToArray();
+
+		private static readonly string[] ToPvPTop = { "tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeMultiButton(Clone)/Child0", "wait 3" };
+
+		private const string View = "View/multiPlayViewPrefab(Clone)/";
+
+		public CoopTests()
+		{
+			m_Server.Log = line => { lock (m_ServerLog) m_ServerLog.Add(line); };
+			m_Server.Start();
+		}
+
+		public void Dispose()
+		{
+			m_Server.Dispose();
+		}
+
+		// The number pad of the join screen: each digit, then OK.
+		private static IEnumerable<string> EnterCode(string code)
+		{
+			foreach (char digit in code)
+			{
+				yield return "tap " + View + "PvPInputNumberView(Clone)/Key" + digit;
+				yield return "wait 0.4";
+			}
+			yield return "tap " + View + "PvPInputNumberView(Clone)/m_OkButton";
+		}
+
+		// Runs one host per command list at the same time, all against this test's server.
+		private string[] RunHosts(params IEnumerable<string>[] players)
+		{
+			var runs = players.Select(commands => Task.Run(() => {
+				string file = Path.GetTempFileName();
+				File.WriteAllLines(file, commands.Prepend("wait 3").Append("quit"));
+				var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" \"" + file + "\"")
+				{
+					RedirectStandardOutput = true,
+					RedirectStandardError = true,
+				};
+				start.Environment["GAME_SERVER"] = m_Server.BaseUrl;
+				using Process host = Process.Start(start);
+				Task<string> errors = host.StandardError.ReadToEndAsync();
+				string output = host.StandardOutput.ReadToEnd();
+				host.WaitForExit();
+				File.Delete(file);
+				return output + errors.Result;
+			})).ToArray();
+			return runs.Select(r => r.Result).ToArray();
+		}
+
+		private string ServerLog()
+		{
+			lock (m_ServerLog) return string.Join("\n", m_ServerLog);
+		}
+
+		[Fact]
+		public void TwoPlayersMeetInARoomByItsCodeAndTheOtherIsToldWhenTheHostDrops()
+		{
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(new[] { "tap " + View + "PvPTopView(Clone)/FreeBoshuButton", "wait 10", "screen" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3", "tap " + View + "PvPTopView(Clone)/FreeSankaButton", "wait 1" })
+					.Concat(EnterCode("10001")).Concat(new[] { "wait 3", "screen", "wait 4", "screen" }));
+			string log = ServerLog();
+
+			// The leader's room gets code 10001 (the first of this server); the rival joins by it, and both sockets meet on the relay.
+			Assert.Contains("POST /ajax/pvp/create 200", log);
+			Assert.Contains("POST /ajax/pvp/apply 200", log);
+			Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("relay: 10001:") && l.EndsWith(" joined")));
+			foreach (string output in outputs)
+			{
+				// Both see the room's code and both players (the leader through the rival's ROOM_JOIN packet).
+				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_CodeText  \"10001\"", output);
+				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_1/m_name  \"ひきつぎ\"", output);
+				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_2/m_name  \"ライバル\"", output);
+				Assert.DoesNotContain("Exception:", output);
+			}
+			// The leader's host ends: the relay sends its DISCONNECT, and the rival gets the game's message.
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"ホストの通信が切断されました。", outputs[1]);
+		}
+
+		[Fact]
+		public void AWrongRoomCodeShowsTheMessageAndJoinsNothing()
+		{
+			string output = RunHosts(LogInToFarm.Concat(ToPvPTop).Concat(new[] { "tap " + View + "PvPTopView(Clone)/FreeSankaButton", "wait 1" })
+				.Concat(EnterCode("99999")).Concat(new[] { "wait 2", "screen" }))[0];
+
+			Assert.Contains("POST /ajax/pvp/apply 200", ServerLog());
+			Assert.DoesNotContain("relay:", ServerLog());
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"その番号の部屋はありません。\"", output);
+			Assert.DoesNotContain(View + "PvPMatchingRoom(Clone)/m_CodeText", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+	}
+}

@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the co-op/PvP lobby endpoints (pvp/status, pvp/create, pvp/apply,
-// pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads. A lobby's id is its room
+// pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads, and the room's battle
+// (pvp/prepare, pvp/start: data/pvp-battle.json in BattleData's shape). A lobby's id is its room
 // code (five digits, in order from 10001); its members meet on the WebSocket relay (Relay.cs) at wsHost.
 using System.Text.Json.Nodes;
 
@@ -47,6 +48,24 @@ namespace GameServer
 				}
 				return new JsonObject { ["result"] = new JsonObject() };
 			});
+			// the battle of the room: the host (pvp/prepare) plays side 1, the guest (pvp/start) side 2
+			Handle("pvp/prepare", r => PvPBattle(r, 1));
+			Handle("pvp/start", r => PvPBattle(r, 2));
+		}
+
+		/// <summary>data/pvp-battle.json as one player sees it: its own side, each side's units its player's.</summary>
+		private JsonNode PvPBattle(Request r, int side)
+		{
+			if (!Known(r)) return Unknown();
+			var lobby = m_Lobbies.Values.FirstOrDefault(l => (int)l["hostUserId"] == r.GetInt("hostUserId"));
+			if (lobby == null) return Error("部屋がありません。");
+			var players = lobby["slotInfos"].AsArray().Select(s => (int?)s["userInfo"]?["id"] ?? 0).ToArray();
+			var battle = Data("pvp-battle").AsObject();
+			battle["ownSide"] = side;
+			foreach (var unit in battle["units"].AsArray()) unit["uId"] = players[(int)unit["side"] - 1];
+			battle["hostPvpUserStatus"]["userId"] = players[0];
+			battle["clientPvpUserStatus"]["userId"] = players[1];
+			return new JsonObject { ["userBattleCurrent"] = battle };
 		}
 
 		/// <summary>The player in the lobby's first free slot, under that relay token; false when it is full.</summary>

@@ -138,6 +138,10 @@ namespace Tallafen.Quest
 			sceneManager.GameData.BattleData.Clear();
 			sceneManager.GameData.BattleData.AddField("UserBattleCurrent", battleJson);
 			AstBundles.Get(NativeSceneManager.Scene.TallafenBattle, (astKeyList) => {
+				// マップ (the field's lightmap text is read from its bundle, as TutorialController adds it)
+				int mapId = new JSONObject(battleJson).GetField("userBattleCurrent").GetField("mmId").i;
+				astKeyList.Add(AstHelper.Create(Ast.BattleField, mapId));
+				astKeyList.Add(AstHelper.Create(Ast.BattleLightmap, mapId));
 				sceneManager.OpenScene(NativeSceneManager.Scene.TallafenBattle.ToString(), astKeyList);
 			});
 		}

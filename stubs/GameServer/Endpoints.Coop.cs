@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the co-op/PvP lobby endpoints (pvp/status, pvp/create, pvp/apply,
-// pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads, and the room's battle
+// pvp/search-or-create, pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads, and the room's battle
 // (pvp/prepare, pvp/start: data/pvp-battle.json in BattleData's shape). A lobby's id is its room
 // code (five digits, in order from 10001); its members meet on the WebSocket relay (Relay.cs) at wsHost.
 using System.Text.Json.Nodes;
@@ -16,16 +16,14 @@ namespace GameServer
 			Handle("pvp/status", r => Known(r) ? new JsonObject { ["pvpUserStatus"] = new JsonObject {
 				["totalBattleCount"] = 0, ["maxConsecutiveVictories"] = 0, ["consecutiveVictories"] = 0,
 				["totalWinCount"] = 0, ["dayConsecutiveVictories"] = 0, ["connectionLevel"] = 0 } } : Unknown());
-			Handle("pvp/create", r => {
+			Handle("pvp/create", r => Known(r) ? Lobby(NewLobby(r, r.GetInt("playerNum", 2))) : Unknown());
+			// a random match: the first waiting random lobby with a free slot, else a new one with this player as host
+			Handle("pvp/search-or-create", r => {
 				if (!Known(r)) return Unknown();
-				var lobby = new JsonObject {
-					["hostUserId"] = Player.Id, ["lobbyId"] = (m_NextLobby++).ToString(), ["token"] = r.Get("token"),
-					["status"] = 10, ["stageId"] = r.GetInt("stageId"), ["level"] = r.GetInt("level"),
-					["wsHost"] = "ws://127.0.0.1:" + Port + "/relay", ["wsPorts"] = new JsonArray(Port), ["ninaSpeak"] = "",
-					["slotInfos"] = new JsonArray(Enumerable.Range(0, r.GetInt("playerNum", 2)).Select(i => (JsonNode)new JsonObject { ["status"] = 0, ["slotNum"] = i }).ToArray()),
-				};
-				Seat(lobby, r.Get("token"));
-				m_Lobbies[(string)lobby["lobbyId"]] = lobby;
+				var lobby = m_Lobbies.Values.FirstOrDefault(l => (bool?)l["random"] == true && l["slotInfos"].AsArray().Any(s => s["userInfo"] == null));
+				if (lobby != null && Seat(lobby, Player.Id + "-" + lobby["lobbyId"])) return Lobby(lobby);
+				lobby = NewLobby(r, 2);
+				lobby["random"] = true;
 				return Lobby(lobby);
 			});
 			Handle("pvp/apply", r => {
@@ -51,6 +49,20 @@ namespace GameServer
 			// the battle of the room: the host (pvp/prepare) plays side 1, the guest (pvp/start) side 2
 			Handle("pvp/prepare", r => PvPBattle(r, 1));
 			Handle("pvp/start", r => PvPBattle(r, 2));
+		}
+
+		/// <summary>A new lobby (its id the next room code) with this player as its host in the first slot.</summary>
+		private JsonObject NewLobby(Request r, int playerNum)
+		{
+			var lobby = new JsonObject {
+				["hostUserId"] = Player.Id, ["lobbyId"] = (m_NextLobby++).ToString(), ["token"] = r.Get("token"),
+				["status"] = 10, ["stageId"] = r.GetInt("stageId"), ["level"] = r.GetInt("level"),
+				["wsHost"] = "ws://127.0.0.1:" + Port + "/relay", ["wsPorts"] = new JsonArray(Port), ["ninaSpeak"] = "",
+				["slotInfos"] = new JsonArray(Enumerable.Range(0, playerNum).Select(i => (JsonNode)new JsonObject { ["status"] = 0, ["slotNum"] = i }).ToArray()),
+			};
+			Seat(lobby, r.Get("token"));
+			m_Lobbies[(string)lobby["lobbyId"]] = lobby;
+			return lobby;
 		}
 
 		/// <summary>data/pvp-battle.json as one player sees it: its own side, each side's units its player's.</summary>

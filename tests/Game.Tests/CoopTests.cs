@@ -92,6 +92,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ARandomMatchTakesBothPlayersIntoThePvPBattle()
+		{
+			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 12", "scene" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 10", "scene" }));
+			string log = ServerLog();
+
+			// The first player makes the random lobby, the second is seated in it; both meet on the relay.
+			Assert.Equal(2, log.Split('\n').Count(l => l == "POST /ajax/pvp/search-or-create 200"));
+			Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("relay: 10001:") && l.EndsWith(" joined")));
+			// The host prepares the battle when the guest's deck arrives (ROOM_JOIN), the guest starts it on MOVE_PREPARE_BATTLE.
+			Assert.Contains("POST /ajax/pvp/prepare 200", log);
+			Assert.Contains("POST /ajax/pvp/start 200", log);
+			Assert.All(outputs, output => Assert.Equal("TallafenBattle", SceneAtEnd(output)));
+		}
+
+		[Fact]
 		public void AWrongRoomCodeShowsTheMessageAndJoinsNothing()
 		{
 			string output = RunHosts(LogInToFarm.Concat(ToPvPTop).Concat(new[] { "tap " + View + "PvPTopView(Clone)/FreeSankaButton", "wait 1" })

@@ -66,16 +66,21 @@ namespace Game.Tests
 			lock (m_ServerLog) return string.Join("\n", m_ServerLog);
 		}
 
+		// The leader makes a room (code 10001, the first of this server) and the rival joins by that code.
+		private static readonly string[] MakeRoom = { "tap " + View + "PvPTopView(Clone)/FreeBoshuButton", "wait 10", "screen" };
+		private static readonly string[] JoinRoom = new[] { "wait 3", "tap " + View + "PvPTopView(Clone)/FreeSankaButton", "wait 1" }
+			.Concat(EnterCode("10001")).Concat(new[] { "wait 3", "screen" }).ToArray();
+
 		[Fact]
-		public void TwoPlayersMeetInARoomByItsCodeAndTheOtherIsToldWhenTheHostDrops()
+		public void TwoPlayersMeetInARoomByItsCodeAndPlayItsBattle()
 		{
+			string next = "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton";
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(new[] { "tap " + View + "PvPTopView(Clone)/FreeBoshuButton", "wait 10", "screen" }),
-				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3", "tap " + View + "PvPTopView(Clone)/FreeSankaButton", "wait 1" })
-					.Concat(EnterCode("10001")).Concat(new[] { "wait 3", "screen", "wait 4", "screen" }));
+				LogInToFarm.Concat(ToPvPTop).Concat(MakeRoom).Concat(new[] { "tap " + View + "PvPMatchingRoom(Clone)/m_OkButton", "wait 1", next, "wait 10", "scene" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 2", next, "wait 10", "scene" }));
 			string log = ServerLog();
 
-			// The leader's room gets code 10001 (the first of this server); the rival joins by it, and both sockets meet on the relay.
+			// Both sockets meet on the relay in room 10001.
 			Assert.Contains("POST /ajax/pvp/create 200", log);
 			Assert.Contains("POST /ajax/pvp/apply 200", log);
 			Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("relay: 10001:") && l.EndsWith(" joined")));
@@ -85,10 +90,24 @@ namespace Game.Tests
 				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_CodeText  \"10001\"", output);
 				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_1/m_name  \"ひきつぎ\"", output);
 				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_2/m_name  \"ライバル\"", output);
-				Assert.DoesNotContain("Exception:", output);
+				Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			}
+			// The leader's OK takes both to the deck select (START_STAGE_SELECT); the host prepares the battle, the guest starts it.
+			Assert.Contains("POST /ajax/pvp/prepare 200", log);
+			Assert.Contains("POST /ajax/pvp/start 200", log);
+		}
+
+		[Fact]
+		public void WhenTheLeaderDropsTheOtherIsTold()
+		{
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(MakeRoom),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 4", "screen" }));
+
 			// The leader's host ends: the relay sends its DISCONNECT, and the rival gets the game's message.
+			Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_1/m_name  \"ひきつぎ\"", outputs[1]);
 			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"ホストの通信が切断されました。", outputs[1]);
+			Assert.All(outputs, output => Assert.DoesNotContain("Exception:", output));
 		}
 
 		[Fact]

@@ -1,8 +1,9 @@
 // Stand-in for the game's co-op/PvP relay server. Each text packet is JSON with its sender's token "f"
 // ("room:user"), its target "t" and its type "c": REGISTER (1) and HEARTBEAT (4) to "room:" are for the
 // relay itself (REGISTER makes the socket a member of the room), "room:@" goes to the other members,
-// "room:user" to that member alone; ACKs travel the same way. When a member leaves, the others get a
-// DISCONNECT (3) packet from it, its "token" the member's own (user) part. Binary (MsgPack) frames go to the other members.
+// "room:user" to that member alone; ACKs travel the same way, an ACK to "room:" to the other members. When
+// a member leaves, the others get a DISCONNECT (3) packet from it, its "token" the member's own (user) part.
+// Binary (MsgPack) frames go to the other members.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.WebSockets;
@@ -13,7 +14,7 @@ namespace GameServer
 {
 	public partial class Server
 	{
-		private const int REGISTER = 1, DISCONNECT = 3;
+		private const int REGISTER = 1, ACK = 2, DISCONNECT = 3;
 
 		// member token ("room:user") -> socket
 		private readonly ConcurrentDictionary<string, WebSocket> m_Members = new ConcurrentDictionary<string, WebSocket>();
@@ -51,6 +52,8 @@ namespace GameServer
 							m_Members[token] = ws;
 							Log("relay: " + token + " joined");
 						}
+						// an ACK to "room:" answers another member's packet: it goes to the others, the acked packet's sender among them
+						if ((int?)json["c"] == ACK && to == Room(from)) to = Room(from) + "@";
 						Forward(from, to, Encoding.UTF8.GetBytes(packet), WebSocketMessageType.Text);
 					}
 				}

@@ -92,9 +92,10 @@ namespace Game.Tests
 				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_2/m_name  \"ライバル\"", output);
 				Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			}
-			// The leader's OK takes both to the deck select (START_STAGE_SELECT); the host prepares the battle, the guest starts it.
-			Assert.Contains("POST /ajax/pvp/prepare 200", log);
-			Assert.Contains("POST /ajax/pvp/start 200", log);
+			// The leader's OK takes both to the deck select (START_STAGE_SELECT); the host prepares the battle, the guest starts it,
+			// once each (each packet's ACK reaches its sender, so none is sent again).
+			Assert.Equal(1, log.Split('\n').Count(l => l == "POST /ajax/pvp/prepare 200"));
+			Assert.Equal(1, log.Split('\n').Count(l => l == "POST /ajax/pvp/start 200"));
 		}
 
 		[Fact]

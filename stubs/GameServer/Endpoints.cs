@@ -69,6 +69,7 @@ namespace GameServer
 			RegisterScreens();
 			RegisterFarm();
 			RegisterEpisode();
+			RegisterCoop();
 		}
 
 		// The endpoints of each part of the game, in Endpoints.<part>.cs.
@@ -77,6 +78,7 @@ namespace GameServer
 		partial void RegisterScreens();
 		partial void RegisterFarm();
 		partial void RegisterEpisode();
+		partial void RegisterCoop();
 
 		private bool Known(Request r)
 		{

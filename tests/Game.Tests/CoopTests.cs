@@ -1,0 +1,145 @@
+using System.Diagnostics;
+using Xunit;
+using static Game.Tests.HostRun;
+
+namespace Game.Tests
+{
+	// Co-op/PvP: two players are two host processes against one server stand-in started here.
+	public class CoopTests : IDisposable
+	{
+		private readonly GameServer.Server m_Server = new GameServer.Server();
+		private readonly List<string> m_ServerLog = new List<string>();
+
+		// The rival account of data/accounts.json, as LogInToFarm logs in the stored one.
+		private static readonly string[] RivalLogInToFarm = LogInToFarm.Select(c => c == "type player@game.example" ? "type rival@game.example" : c).ToArray();
+
+		private static readonly string[] ToPvPTop = { "tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeMultiButton(Clone)/Child0", "wait 3" };
+
+		private const string View = "View/multiPlayViewPrefab(Clone)/";
+
+		public CoopTests()
+		{
+			m_Server.Log = line => { lock (m_ServerLog) m_ServerLog.Add(line); };
+			m_Server.Start();
+		}
+
+		public void Dispose()
+		{
+			m_Server.Dispose();
+		}
+
+		// The number pad of the join screen: each digit, then OK.
+		private static IEnumerable<string> EnterCode(string code)
+		{
+			foreach (char digit in code)
+			{
+				yield return "tap " + View + "PvPInputNumberView(Clone)/Key" + digit;
+				yield return "wait 0.4";
+			}
+			yield return "tap " + View + "PvPInputNumberView(Clone)/m_OkButton";
+		}
+
+		// Runs one host per command list at the same time, all against this test's server.
+		private string[] RunHosts(params IEnumerable<string>[] players)
+		{
+			var runs = players.Select(commands => Task.Run(() => {
+				string file = Path.GetTempFileName();
+				File.WriteAllLines(file, commands.Prepend("wait 3").Append("quit"));
+				var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" \"" + file + "\"")
+				{
+					RedirectStandardOutput = true,
+					RedirectStandardError = true,
+				};
+				start.Environment["GAME_SERVER"] = m_Server.BaseUrl;
+				using Process host = Process.Start(start);
+				Task<string> errors = host.StandardError.ReadToEndAsync();
+				string output = host.StandardOutput.ReadToEnd();
+				host.WaitForExit();
+				File.Delete(file);
+				return output + errors.Result;
+			})).ToArray();
+			return runs.Select(r => r.Result).ToArray();
+		}
+
+		private string ServerLog()
+		{
+			lock (m_ServerLog) return string.Join("\n", m_ServerLog);
+		}
+
+		// The leader makes a room (code 10001, the first of this server) and the rival joins by that code.
+		private static readonly string[] MakeRoom = { "tap " + View + "PvPTopView(Clone)/FreeBoshuButton", "wait 10", "screen" };
+		private static readonly string[] JoinRoom = new[] { "wait 3", "tap " + View + "PvPTopView(Clone)/FreeSankaButton", "wait 1" }
+			.Concat(EnterCode("10001")).Concat(new[] { "wait 3", "screen" }).ToArray();
+
+		[Fact]
+		public void TwoPlayersMeetInARoomByItsCodeAndPlayItsBattle()
+		{
+			string next = "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton";
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(MakeRoom).Concat(new[] { "tap " + View + "PvPMatchingRoom(Clone)/m_OkButton", "wait 1", next, "wait 10", "scene" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 2", next, "wait 10", "scene" }));
+			string log = ServerLog();
+
+			// Both sockets meet on the relay in room 10001.
+			Assert.Contains("POST /ajax/pvp/create 200", log);
+			Assert.Contains("POST /ajax/pvp/apply 200", log);
+			Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("relay: 10001:") && l.EndsWith(" joined")));
+			foreach (string output in outputs)
+			{
+				// Both see the room's code and both players (the leader through the rival's ROOM_JOIN packet).
+				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_CodeText  \"10001\"", output);
+				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_1/m_name  \"ひきつぎ\"", output);
+				Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_2/m_name  \"ライバル\"", output);
+				Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			}
+			// The leader's OK takes both to the deck select (START_STAGE_SELECT); the host prepares the battle, the guest starts it,
+			// once each (each packet's ACK reaches its sender, so none is sent again).
+			Assert.Equal(1, log.Split('\n').Count(l => l == "POST /ajax/pvp/prepare 200"));
+			Assert.Equal(1, log.Split('\n').Count(l => l == "POST /ajax/pvp/start 200"));
+		}
+
+		[Fact]
+		public void WhenTheLeaderDropsTheOtherIsTold()
+		{
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(MakeRoom),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 4", "screen" }));
+
+			// The leader's host ends: the relay sends its DISCONNECT, and the rival gets the game's message.
+			Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_1/m_name  \"ひきつぎ\"", outputs[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"ホストの通信が切断されました。", outputs[1]);
+			Assert.All(outputs, output => Assert.DoesNotContain("Exception:", output));
+		}
+
+		[Fact]
+		public void ARandomMatchTakesBothPlayersIntoThePvPBattle()
+		{
+			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 12", "scene" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 10", "scene" }));
+			string log = ServerLog();
+
+			// The first player makes the random lobby, the second is seated in it; both meet on the relay.
+			Assert.Equal(2, log.Split('\n').Count(l => l == "POST /ajax/pvp/search-or-create 200"));
+			Assert.Equal(2, log.Split('\n').Count(l => l.StartsWith("relay: 10001:") && l.EndsWith(" joined")));
+			// The host prepares the battle when the guest's deck arrives (ROOM_JOIN), the guest starts it on MOVE_PREPARE_BATTLE.
+			Assert.Contains("POST /ajax/pvp/prepare 200", log);
+			Assert.Contains("POST /ajax/pvp/start 200", log);
+			Assert.All(outputs, output => Assert.Equal("TallafenBattle", SceneAtEnd(output)));
+		}
+
+		[Fact]
+		public void AWrongRoomCodeShowsTheMessageAndJoinsNothing()
+		{
+			string output = RunHosts(LogInToFarm.Concat(ToPvPTop).Concat(new[] { "tap " + View + "PvPTopView(Clone)/FreeSankaButton", "wait 1" })
+				.Concat(EnterCode("99999")).Concat(new[] { "wait 2", "screen" }))[0];
+
+			Assert.Contains("POST /ajax/pvp/apply 200", ServerLog());
+			Assert.DoesNotContain("relay:", ServerLog());
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"その番号の部屋はありません。\"", output);
+			Assert.DoesNotContain(View + "PvPMatchingRoom(Clone)/m_CodeText", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+	}
+}

@@ -10,7 +10,9 @@ namespace Host
 		// The root objects each scene holds at its start, as "Name: Component, Component" (the components in
 		// order; without a name, the root is named after its last component): the scene's controller and
 		// the objects its scripts look up by name or type. Entrance also holds the sound player (AppHelper
-		// needs its three AudioSources: music, effects, voice), which lives through every scene.
+		// needs its three AudioSources: music, effects, voice), which lives through every scene. A name that
+		// is a path ("Root/Child: Component") is an object the roots before it already hold, given the
+		// scripts that the scene puts on it (a button's EventHandler).
 		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 		{
 			["Entrance"] = new[] { "Tallafen.Entrance", "AudioSource, AudioSource, AudioSource, AudioListener, AppHelper" },
@@ -20,7 +22,13 @@ namespace Host
 			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
 			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
 			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController" },
-			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController", "DetailCamera: Camera" },
+			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController", "DetailCamera: Camera",
+				"StatusController/m_TopView/m_myStatus: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_present: Tallafen.Common.EventHandler",
+				"StatusController/m_TopView/m_friend: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_setting: Tallafen.Common.EventHandler",
+				"StatusController/m_TopView/m_cookie: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_serial: Tallafen.Common.EventHandler",
+				"StatusController/m_MyStatusView/m_myStatusController/m_appealStatus: Tallafen.Common.EventHandler",
+				"StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_LeaderChara: Tallafen.Common.EventHandler",
+				"StatusController/m_LeaderSetView/m_setButton: Tallafen.Common.EventHandler" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
 			["TallafenBattle"] = new[] { "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
 				"CameraUIOverlay: Camera", "ReadyChara3DCamera: Camera", "ReadyUIOverlayView:", "UICutInView: Tallafen.Battle.CutInManager",
@@ -55,7 +63,7 @@ namespace Host
 				int colon = root.IndexOf(':');
 				string[] types = root.Substring(colon + 1).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
-				var go = new GameObject(name);
+				var go = name.Contains('/') ? GameObject.Find(name) : new GameObject(name);
 				foreach (string type in types) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}

@@ -68,6 +68,7 @@ namespace GameServer
 			RegisterQuest();
 			RegisterScreens();
 			RegisterFarm();
+			RegisterStatus();
 		}
 
 		// The endpoints of each part of the game, in Endpoints.<part>.cs.
@@ -75,6 +76,7 @@ namespace GameServer
 		partial void RegisterQuest();
 		partial void RegisterScreens();
 		partial void RegisterFarm();
+		partial void RegisterStatus();
 
 		private bool Known(Request r)
 		{

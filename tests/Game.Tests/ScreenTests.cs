@@ -35,21 +35,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void StatusShowsThePlayersNameAndExperience()
-		{
-			string output = Open("StatusButton");
-
-			Assert.Contains("POST /ajax/chat/list 200", output);
-			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_myName  \"ひきつぎ\"", output);
-			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_nexExpValue  \"100\"", output);
-			Assert.Contains("UiHeader/Background/Title  \"ステイタス\"", output);
-			// the leader's thumb and the settings' frame-rate slider are built from their scene content
-			Assert.Contains("m_myStatus/m_LeaderChara/LeaderThumb/m_unitIcon", output);
-			Assert.DoesNotContain("Exception:", output);
-			Assert.Equal("TallafenStatus", SceneAtEnd(output));
-		}
-
-		[Fact]
 		public void UnitOpensTheTopViewWithTheDeckSlots()
 		{
 			string output = Open("UnitButton");

@@ -1,0 +1,50 @@
+using Xunit;
+using static Game.Tests.HostRun;
+
+namespace Game.Tests
+{
+	// The status screen and what opens from its top menu, from the farm of the stored account, each run a fresh host process.
+	public class StatusTests
+	{
+		private const string Top = "StatusController/m_TopView/";
+		private const string MyStatus = "StatusController/m_MyStatusView/m_myStatusController/";
+
+		private static string Status(params string[] commands)
+		{
+			return Run(LogInToFarm.Concat(new[] { "tap StatusButton", "wait 4" }).Concat(commands).Append("screen").ToArray());
+		}
+
+		[Fact]
+		public void StatusShowsThePlayersNameAndExperience()
+		{
+			string output = Status();
+
+			Assert.Contains("POST /ajax/chat/list 200", output);
+			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_myName  \"ひきつぎ\"", output);
+			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_nexExpValue  \"100\"", output);
+			Assert.Contains("UiHeader/Background/Title  \"ステイタス\"", output);
+			// the leader's thumb and the settings' frame-rate slider are built from their scene content
+			Assert.Contains("m_myStatus/m_LeaderChara/LeaderThumb/m_unitIcon", output);
+			Assert.DoesNotContain("Exception:", output);
+			Assert.Equal("TallafenStatus", SceneAtEnd(output));
+		}
+
+		[Fact]
+		public void MyStatusSavesTheAppealAndChoosesTheLeader()
+		{
+			string output = Status("tap " + Top + "m_myStatus", "wait 1",
+				"type Hello friends", "tap " + MyStatus + "m_appealStatus", "wait 1",
+				"tap " + MyStatus + "m_myStatus/m_LeaderChara", "wait 1",
+				"tap StatusController/m_LeaderListView/m_SlideFramePrefab(Clone)/SlideOrigin/th000", "wait 1",
+				"tap StatusController/m_LeaderSetView/m_setButton", "wait 1");
+
+			Assert.Contains("POST /ajax/user/updateappeal 200", output);
+			Assert.Contains(MyStatus + "m_appealStatus/m_apl  \"Hello friends\"", output);
+			Assert.Contains(MyStatus + "m_achievementStatus/m_achieveMaxCount  \"40\"", output);
+			// the leader list's thumb opens the leader's page, whose button sends the choice
+			Assert.Contains("StatusController/m_LeaderSetView/m_lv  \"1/<color=#fe8422>30</color>\"", output);
+			Assert.Contains("POST /ajax/user/leader-select 200", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+	}
+}

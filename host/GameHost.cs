@@ -11,8 +11,8 @@ namespace Host
 		// order; without a name, the root is named after its last component): the scene's controller and
 		// the objects its scripts look up by name or type. Entrance also holds the sound player (AppHelper
 		// needs its three AudioSources: music, effects, voice), which lives through every scene. A name that
-		// is a path ("Root/Child: Component") is an object the roots before it already hold, given the
-		// scripts that the scene puts on it (a button's EventHandler).
+		// is a path ("Root/Child: Component") is an object the roots before it already hold, or a new child
+		// there, given the scripts that the scene puts on it (a button's collider and EventHandler).
 		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 		{
 			["Entrance"] = new[] { "Tallafen.Entrance", "AudioSource, AudioSource, AudioSource, AudioListener, AppHelper" },
@@ -28,7 +28,15 @@ namespace Host
 				"StatusController/m_TopView/m_cookie: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_serial: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_appealStatus: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_LeaderChara: Tallafen.Common.EventHandler",
-				"StatusController/m_LeaderSetView/m_setButton: Tallafen.Common.EventHandler" },
+				"StatusController/m_LeaderSetView/m_setButton: Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/SearchButton: BoxCollider, Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/FollowListButton: BoxCollider, Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/FollowerListButton: BoxCollider, Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/MessageListButton: BoxCollider, Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/m_friendSearchView/m_friendBox: Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/m_friendSearchView/OKButton: BoxCollider, Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/m_friendSearchView/m_followButton: Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/m_friendSearchView/m_cancelButton: Tallafen.Common.EventHandler" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
 			["TallafenBattle"] = new[] { "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
 				"CameraUIOverlay: Camera", "ReadyChara3DCamera: Camera", "ReadyUIOverlayView:", "UICutInView: Tallafen.Battle.CutInManager",
@@ -63,7 +71,13 @@ namespace Host
 				int colon = root.IndexOf(':');
 				string[] types = root.Substring(colon + 1).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
-				var go = name.Contains('/') ? GameObject.Find(name) : new GameObject(name);
+				GameObject go = name.Contains('/') ? GameObject.Find(name) : null;
+				if (go == null)
+				{
+					int slash = name.LastIndexOf('/');
+					go = new GameObject(name.Substring(slash + 1));
+					if (slash >= 0) go.transform.SetParent(GameObject.Find(name.Substring(0, slash)).transform, false);
+				}
 				foreach (string type in types) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}

@@ -24,6 +24,61 @@ namespace GameServer
 				Player.Record["my"]["lCIID"] = chara["chara"]["cIId"].DeepClone();
 				return new JsonObject();
 			});
+
+			// friends: data's users; the player's follows kept in the record, its followers from the data
+			Handle("friend/followlist", r => {
+				if (!Known(r)) return Unknown();
+				var follows = Users(Follows());
+				return new JsonObject { ["friends"] = follows, ["followCount"] = follows.Count };
+			});
+			Handle("friend/followerlist", r => {
+				if (!Known(r)) return Unknown();
+				var followers = Users(Data("screens_status")["followers"].AsArray().Select(n => (int)n));
+				return new JsonObject { ["friends"] = followers, ["followerCount"] = followers.Count };
+			});
+			// the message partners: who the player follows and who follows back
+			Handle("friend/mutuallist", r => {
+				if (!Known(r)) return Unknown();
+				var mutual = Users(Follows().Intersect(Data("screens_status")["followers"].AsArray().Select(n => (int)n)));
+				return new JsonObject { ["friends"] = mutual, ["mutualCount"] = mutual.Count };
+			});
+			Handle("friend/search", r => {
+				if (!Known(r)) return Unknown();
+				var user = Data("screens_status")["users"].AsArray().FirstOrDefault(u => string.Equals((string)u["inviteCode"], r.Get("invite"), StringComparison.OrdinalIgnoreCase));
+				if (user == null) return Error("該当するユーザーが見つかりませんでした。");
+				return new JsonObject { ["friend"] = Users(new[] { (int)user["id"] })[0].DeepClone(), ["alreadyFriendFlg"] = Follows().Contains((int)user["id"]) };
+			});
+			Handle("friend/follow", r => {
+				if (!Known(r)) return Unknown();
+				int id = r.GetInt("id");
+				if (Users(new[] { id }).Count == 0) return Error("該当するユーザーが見つかりませんでした。");
+				if (!Follows().Contains(id)) Player.Record["follows"].AsArray().Add(id);
+				return new JsonObject { ["success"] = "フォローしました。", ["followCount"] = Follows().Count };
+			});
+			Handle("friend/messagelist", r => {
+				if (!Known(r)) return Unknown();
+				return new JsonObject { ["messages"] = Data("screens_status")["messages"][r.GetInt("userId").ToString()]?.DeepClone() ?? new JsonArray() };
+			});
+		}
+
+		private List<int> Follows()
+		{
+			Player.Record["follows"] ??= new JsonArray();
+			return Player.Record["follows"].AsArray().Select(n => (int)n).ToList();
+		}
+
+		// The data's users of those ids, each with its followStatus (1 followed or following, 2 both ways).
+		private JsonArray Users(IEnumerable<int> ids)
+		{
+			var followers = Data("screens_status")["followers"].AsArray().Select(n => (int)n).ToList();
+			var follows = Follows().ToList();
+			var users = Data("screens_status")["users"].AsArray();
+			return new JsonArray(ids.Select(id => users.FirstOrDefault(u => (int)u["id"] == id)).Where(u => u != null).Select(u => {
+				var user = u.DeepClone().AsObject();
+				int id = (int)user["id"];
+				user["followStatus"] = follows.Contains(id) && followers.Contains(id) ? 2 : 1;
+				return (JsonNode)user;
+			}).ToArray());
 		}
 	}
 }

@@ -77,6 +77,30 @@ namespace Tallafen.Status
 		}
 
 		/// <summary>
+		/// フォロー一覧へ
+		/// </summary>
+		public void OnTouchFollowListButton()
+		{
+			Controller.ChangeState(StatusController.StatusState.FOLLOW_LIST);
+		}
+
+		/// <summary>
+		/// フォロワー一覧へ
+		/// </summary>
+		public void OnTouchFollowerListButton()
+		{
+			Controller.ChangeState(StatusController.StatusState.FOLLOWER_LIST);
+		}
+
+		/// <summary>
+		/// メッセージ一覧へ
+		/// </summary>
+		public void OnTouchMessageListButton()
+		{
+			Controller.ChangeState(StatusController.StatusState.MESSAGE_LIST);
+		}
+
+		/// <summary>
 		/// 検索中は検索のキャンセル、それ以外はステイタストップへ
 		/// </summary>
 		public override void OnTouchBackButton()

@@ -93,7 +93,8 @@ namespace UnityEngine
 			{
 				Type concrete = Engine.ConcreteType(ft);
 				if (concrete == null || s_chain.Contains(concrete)) return null;
-				GameObject child = Child(name, owner);
+				// (a prefab field of a script type carries that script, not one guessed from the field's name)
+				GameObject child = Child(name, owner, false);
 				if (concrete == typeof(Transform)) return child.transform;
 				s_chain.Add(ft);
 				try { return child.GetComponents(concrete).FirstOrDefault() ?? child.AddComponent(concrete); }
@@ -110,7 +111,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static GameObject Child(string name, GameObject owner)
+		static GameObject Child(string name, GameObject owner, bool named = true)
 		{
 			// A field that holds a prefab refers to an asset, which is in no scene; a prefab named after a
 			// script ("coopManagerPrefab") carries that script.
@@ -119,7 +120,7 @@ namespace UnityEngine
 				GameObject prefab = GameObject.CreatePrefab(name);
 				string script = name.Replace("m_", "").Replace("Prefab", "").Replace("prefab", "");
 				Type type = Engine.FindType(script, true);
-				if (type != null && !type.IsAbstract) prefab.AddComponent(type);
+				if (named && type != null && !type.IsAbstract) prefab.AddComponent(type);
 				return prefab;
 			}
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };

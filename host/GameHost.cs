@@ -11,8 +11,8 @@ namespace Host
 		// order; without a name, the root is named after its last component): the scene's controller and
 		// the objects its scripts look up by name or type. Entrance also holds the sound player (AppHelper
 		// needs its three AudioSources: music, effects, voice), which lives through every scene. A name that
-		// is a path ("Root/Child: Component") is an object the roots before it already hold, or a new child
-		// there, given the scripts that the scene puts on it (a button's collider and EventHandler).
+		// is a path ("Root/Child: Component") is an object that a root before it already holds (or, under a
+		// placeholder, a new child there), given the scripts that the scene puts on it (a button's EventHandler).
 		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 		{
 			["Entrance"] = new[] { "Tallafen.Entrance", "AudioSource, AudioSource, AudioSource, AudioListener, AppHelper" },
@@ -23,18 +23,19 @@ namespace Host
 			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
 			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController" },
 			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController", "DetailCamera: Camera",
+				"UiController/UiMainView/TopOrigin/UiHeader/BackButton: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_myStatus: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_present: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_friend: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_setting: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_cookie: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_serial: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_appealStatus: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_LeaderChara: Tallafen.Common.EventHandler",
 				"StatusController/m_LeaderSetView/m_setButton: Tallafen.Common.EventHandler",
-				"StatusController/m_FriendTopView/SearchButton: BoxCollider, Tallafen.Common.EventHandler",
-				"StatusController/m_FriendTopView/FollowListButton: BoxCollider, Tallafen.Common.EventHandler",
-				"StatusController/m_FriendTopView/FollowerListButton: BoxCollider, Tallafen.Common.EventHandler",
-				"StatusController/m_FriendTopView/MessageListButton: BoxCollider, Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/SearchButton: Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/FollowListButton: Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/FollowerListButton: Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/MessageListButton: Tallafen.Common.EventHandler",
 				"StatusController/m_FriendTopView/m_friendSearchView/m_friendBox: Tallafen.Common.EventHandler",
-				"StatusController/m_FriendTopView/m_friendSearchView/OKButton: BoxCollider, Tallafen.Common.EventHandler",
+				"StatusController/m_FriendTopView/m_friendSearchView/OKButton: Tallafen.Common.EventHandler",
 				"StatusController/m_FriendTopView/m_friendSearchView/m_followButton: Tallafen.Common.EventHandler",
 				"StatusController/m_FriendTopView/m_friendSearchView/m_cancelButton: Tallafen.Common.EventHandler" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
@@ -71,14 +72,11 @@ namespace Host
 				int colon = root.IndexOf(':');
 				string[] types = root.Substring(colon + 1).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
-				GameObject go = name.Contains('/') ? GameObject.Find(name) : null;
-				if (go == null)
-				{
-					int slash = name.LastIndexOf('/');
-					go = new GameObject(name.Substring(slash + 1));
-					if (slash >= 0) go.transform.SetParent(GameObject.Find(name.Substring(0, slash)).transform, false);
-				}
-				foreach (string type in types) go.AddComponent(type);
+				// (Transform.Find reaches inactive children too, and on a placeholder adds the child it names)
+				string[] path = name.Split('/');
+				GameObject go = path.Length == 1 ? new GameObject(name) : path.Skip(1).Aggregate(GameObject.Find(path[0]).transform, (at, child) => at.Find(child)).gameObject;
+				// (an object kept from an earlier scene keeps what it was given there)
+				foreach (string type in types.Where(t => !go.GetComponents<Component>().Any(c => c.GetType().FullName == t))) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}
 		}

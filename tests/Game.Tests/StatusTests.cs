@@ -46,5 +46,31 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/user/leader-select 200", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void FriendsSearchFollowAndList()
+		{
+			const string Friend = "StatusController/m_FriendTopView/";
+			const string Search = Friend + "m_friendSearchView/";
+			const string Row = "StatusController/m_friendListView/TopOrigin/m_SlideFramePrefab(Clone)/SlideOrigin/m_userStatusBoxPrefab(Clone)/m_name  \"ルナ\"";
+			string output = Status("tap " + Top + "m_friend", "wait 1",
+				"tap " + Friend + "FollowerListButton", "wait 1", "screen", "tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1",
+				"tap " + Friend + "SearchButton", "wait 0.5", "type T9", "tap " + Search + "m_friendBox", "tap " + Search + "OKButton", "wait 1", "screen", "tap ButtonOk", "wait 0.5",
+				"type T2", "tap " + Search + "m_friendBox", "tap " + Search + "OKButton", "wait 1",
+				"tap " + Search + "m_followButton", "wait 1", "tap ButtonOk", "wait 0.5",
+				"tap " + Friend + "FollowListButton", "wait 1");
+			string[] screens = output.Split("> screen");
+
+			// the follower list; a code that no one has gives the server's message in the game's popup
+			Assert.Contains("POST /ajax/friend/followerlist 200", screens[0]);
+			Assert.Contains(Row, screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"該当するユーザーが見つかりませんでした。\"", screens[2]);
+			Assert.DoesNotContain(Row, screens[2]);
+			// found, followed, and in the follow list
+			Assert.Contains("POST /ajax/friend/follow 200", screens[2]);
+			Assert.Contains(Friend + "m_followPeople/m_countText  \"1\"", screens[3]);
+			Assert.Contains(Row, screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

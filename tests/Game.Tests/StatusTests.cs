@@ -72,5 +72,23 @@ namespace Game.Tests
 			Assert.Contains(Row, screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void MessagesListTheMutualFriendsAndOpenOne()
+		{
+			const string Friend = "StatusController/m_FriendTopView/";
+			string output = Status("tap " + Top + "m_friend", "wait 1",
+				"type T2", "tap " + Friend + "SearchButton", "tap " + Friend + "m_friendSearchView/m_friendBox", "tap " + Friend + "m_friendSearchView/OKButton", "wait 1",
+				"tap " + Friend + "m_friendSearchView/m_followButton", "wait 1", "tap ButtonOk", "wait 0.5",
+				"tap " + Friend + "MessageListButton", "wait 1",
+				"tap StatusController/m_friendListView/TopOrigin/m_SlideFramePrefab(Clone)/SlideOrigin/m_userStatusBoxPrefab(Clone)", "wait 1");
+
+			// who follows back is in the message list; its row opens the messages with them
+			Assert.Contains("POST /ajax/friend/mutuallist 200", output);
+			Assert.Contains("POST /ajax/friend/messagelist 200", output);
+			Assert.Contains("UiHeader/Background/Title  \"メッセージ\"", output);
+			Assert.Contains("StatusController/m_MessageView/m_rowRoot/m_messageRowPrefab(Clone)/m_body  \"フォローありがとう！\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -121,6 +121,7 @@ namespace UnityEngine
 				string script = name.Replace("m_", "").Replace("Prefab", "").Replace("prefab", "");
 				Type type = Engine.FindType(script, true);
 				if (named && type != null && !type.IsAbstract) prefab.AddComponent(type);
+				Resources.AddScripts(name, prefab);
 				return prefab;
 			}
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };

@@ -76,9 +76,11 @@ namespace UnityEngine
 			if (t.IsEnum && v is string member) return Enum.Parse(t, member);
 			if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
-			// An asset reference by its path; a scene object (under owner) by its name, or by its path from its root.
+			// An asset reference by its path; a scene object (under owner) by its name, or by its path from its root;
+			// the owner itself by its own name.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
-				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
+				return owner != null && path == owner.name && t == typeof(GameObject) ? owner
+					: owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
 					? SerializedFields.Create(t, path, owner) : SceneObject(path, t, owner) ?? Resources.Load(path, t);
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))

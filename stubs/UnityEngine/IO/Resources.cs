@@ -27,15 +27,21 @@ namespace UnityEngine
 			if (systemTypeInstance != typeof(Object) && systemTypeInstance != typeof(GameObject) && !typeof(Component).IsAssignableFrom(systemTypeInstance))
 				return Blank(Path.GetFileName(path), systemTypeInstance);
 			GameObject prefab = GameObject.CreatePrefab(Path.GetFileName(path));
-			// The scripts a prefab carries, as "Type" or "Child/Path: Type" (Resources/Prefabs.json, keyed by path).
-			if (Prefabs().TryGetValue(path, out object parts) && parts is List<object> list)
+			AddScripts(path, prefab);
+			return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : prefab;
+		}
+
+		// The scripts a prefab carries, as "Type" or "Child/Path: Type" (Resources/Prefabs.json, keyed by path, or
+		// by the name of the field that holds the prefab).
+		internal static void AddScripts(string key, GameObject prefab)
+		{
+			if (Prefabs().TryGetValue(key, out object parts) && parts is List<object> list)
 				foreach (string part in list)
 				{
 					int colon = part.IndexOf(':');
 					Transform at = colon < 0 ? prefab.transform : prefab.transform.Find(part.Substring(0, colon));
 					at.gameObject.AddComponent(part.Substring(colon + 1).Trim());
 				}
-			return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : prefab;
 		}
 
 		static Dictionary<string, object> s_prefabs;

@@ -59,6 +59,42 @@ namespace GameServer
 				if (!Known(r)) return Unknown();
 				return new JsonObject { ["messages"] = Data("screens_status")["messages"][r.GetInt("userId").ToString()]?.DeepClone() ?? new JsonArray() };
 			});
+
+			// presents: the data's, kept in the record until accepted; a page holds 10, an empty one is [null]
+			Handle("present/list", r => {
+				if (!Known(r)) return Unknown();
+				var page = Presents().Skip((Math.Max(r.GetInt("page", 1), 1) - 1) * 10).Take(10).Select(p => p.DeepClone()).ToArray();
+				return new JsonObject { ["list"] = page.Length > 0 ? new JsonArray(page) : new JsonArray((JsonNode)null), ["pages"] = Math.Max(1, (Presents().Count + 9) / 10) };
+			});
+			Handle("present/accept", r => Known(r) ? Accept(JsonNode.Parse(r.Get("ids", "[]")).AsArray().Select(n => (int)n)) : Unknown());
+			Handle("present/all-accept", r => Known(r) ? Accept(Presents().Select(p => (int)p["id"]).ToList()) : Unknown());
+		}
+
+		private JsonArray Presents()
+		{
+			Player.Record["presents"] ??= Data("screens_status")["presents"].DeepClone();
+			return Player.Record["presents"].AsArray();
+		}
+
+		// Each present goes into the record: cookies to myExt.gold, a chara to userCharas (sent back for the unit box).
+		private JsonObject Accept(IEnumerable<int> ids)
+		{
+			var accepted = new JsonArray();
+			var charas = new JsonArray();
+			foreach (var present in Presents().Where(p => ids.Contains((int)p["id"])).ToList())
+			{
+				if ((string)present["type"] == "gold") Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + int.Parse((string)present["gold"]);
+				if ((string)present["type"] == "chara")
+				{
+					var chara = present["userChara"].DeepClone().AsObject();
+					chara["id"] = Player.Record["userCharas"].AsArray().Max(c => (int)c["id"]) + 1;
+					Player.Record["userCharas"].AsArray().Add(chara);
+					charas.Add(chara.DeepClone());
+				}
+				Presents().Remove(present);
+				accepted.Add((int)present["id"]);
+			}
+			return new JsonObject { ["result"] = new JsonObject { ["delIds"] = accepted, ["receiveUserCharas"] = charas, ["acceptPopupMessage"] = "プレゼントを受け取りました。" } };
 		}
 
 		private List<int> Follows()

@@ -90,5 +90,32 @@ namespace Game.Tests
 			Assert.Contains("StatusController/m_MessageView/m_rowRoot/m_messageRowPrefab(Clone)/m_body  \"フォローありがとう！\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void PresentsAcceptOneThenAll()
+		{
+			const string Presents = "StatusController/m_PresentView/m_presentController/";
+			const string Rows = Presents + "SlideFrame/SlideOrigin/PresentRows/m_resentListRowPrefab(Clone)";
+			string output = Status("tap " + Top + "m_present", "wait 1", "screen",
+				"tap " + Rows + "/btn", "wait 1", "screen", "tap ButtonOk", "wait 0.5",
+				"tap " + Presents + "AllAcceptButton", "wait 1", "tap ButtonOk", "wait 0.5",
+				"tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1",
+				"tap " + Top + "m_myStatus", "wait 1", "tap " + MyStatus + "m_myStatus/m_LeaderChara", "wait 1");
+			string[] screens = output.Split("> screen");
+
+			Assert.Contains(Rows + "/m_title  \"クッキー ×5\"", screens[1]);
+			Assert.Contains(Rows + "/m_title  \"ルナ\"", screens[1]);
+			// the first accepted: the game's popup, and the list without it
+			Assert.Contains("POST /ajax/present/accept 200", screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"プレゼントを受け取りました。\"", screens[2]);
+			Assert.DoesNotContain(Rows + "/m_title  \"クッキー ×5\"", screens[2]);
+			Assert.Contains(Rows + "/m_title  \"クッキー ×10\"", screens[2]);
+			// then all: none left, and the chara received is in the player's charas (the leader list)
+			Assert.Contains("POST /ajax/present/all-accept 200", screens[2]);
+			Assert.Contains(Presents + "m_noPresentText", screens[3]);
+			Assert.DoesNotContain(Rows, screens[3]);
+			Assert.Contains("StatusController/m_LeaderListView/charaCount  \"2/50\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

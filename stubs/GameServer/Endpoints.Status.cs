@@ -68,6 +68,11 @@ namespace GameServer
 			});
 			Handle("present/accept", r => Known(r) ? Accept(JsonNode.Parse(r.Get("ids", "[]")).AsArray().Select(n => (int)n)) : Unknown());
 			Handle("present/all-accept", r => Known(r) ? Accept(Presents().Select(p => (int)p["id"]).ToList()) : Unknown());
+
+			// the cookie shop: the products, and the player's age and month's spending that the client checks
+			// before it asks the device to buy (which never completes here)
+			Handle("billingproduct/list", r => Known(r) ? new JsonObject { ["priceList"] = Data("screens_status")["products"].DeepClone() } : Unknown());
+			Handle("userage/my", r => Known(r) ? Data("screens_status")["userAge"].DeepClone() : Unknown());
 		}
 
 		private JsonArray Presents()

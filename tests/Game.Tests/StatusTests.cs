@@ -117,5 +117,22 @@ namespace Game.Tests
 			Assert.Contains("StatusController/m_LeaderListView/charaCount  \"2/50\"", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void CookieShopListsTheProductsAndAPurchaseStaysUnpaid()
+		{
+			const string Row = "StatusController/m_CookieView/m_cookieController/m_cookiePriceView/m_cookiePriceList(Clone)";
+			string output = Status("tap " + Top + "m_cookie", "wait 1.5", "tap " + Row + "/kounyu", "wait 1");
+
+			Assert.Contains("POST /ajax/billingproduct/list 200", output);
+			Assert.Contains(Row + "/CookieAmountText  \"クッキー10個\"", output);
+			Assert.Contains(Row + "/CookiepPiceText  \"600円（税込660円）\"", output);
+			// the age check passes, the device is asked and answers unpaid: no cookies, no "bought" message
+			Assert.Contains("POST /ajax/userage/my 200", output);
+			Assert.Contains("Native.RequestPurchase cookie.10 (not paid)", output);
+			Assert.DoesNotContain("購入しました", output);
+			Assert.Contains("UiHeader/m_Cookie/m_Count  \"50\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

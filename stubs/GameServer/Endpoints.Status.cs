@@ -73,6 +73,13 @@ namespace GameServer
 			// before it asks the device to buy (which never completes here)
 			Handle("billingproduct/list", r => Known(r) ? new JsonObject { ["priceList"] = Data("screens_status")["products"].DeepClone() } : Unknown());
 			Handle("userage/my", r => Known(r) ? Data("screens_status")["userAge"].DeepClone() : Unknown());
+
+			// settings: each field sent is kept in the record's setting, which usersetting/my gives back
+			Handle("usersetting/replace", r => {
+				if (!Known(r)) return Unknown();
+				foreach (var (key, value) in r.Params) Player.Record["setting"][key] = value;
+				return new JsonObject { ["setting"] = Player.Model("setting") };
+			});
 		}
 
 		private JsonArray Presents()

@@ -80,6 +80,19 @@ namespace GameServer
 				foreach (var (key, value) in r.Params) Player.Record["setting"][key] = value;
 				return new JsonObject { ["setting"] = Player.Model("setting") };
 			});
+
+			// serial codes: a campaign's code gives its cookies once
+			Handle("campaign/list", r => Known(r) ? new JsonObject { ["campaigns"] = Data("screens_status")["campaigns"].DeepClone() } : Unknown());
+			Handle("campaign/input", r => {
+				if (!Known(r)) return Unknown();
+				var campaign = Data("screens_status")["campaigns"].AsArray().FirstOrDefault(c => (int)c["id"] == r.GetInt("campaignId"));
+				if (campaign == null || (string)campaign["code"] != r.Get("serialCode")) return Error("シリアルコードが正しくありません。");
+				Player.Record["campaigns"] ??= new JsonArray();
+				if (Player.Record["campaigns"].AsArray().Any(n => (int)n == (int)campaign["id"])) return Error("このシリアルコードは入力済みです。");
+				Player.Record["campaigns"].AsArray().Add((int)campaign["id"]);
+				Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + (int)campaign["gold"];
+				return new JsonObject { ["success"] = true };
+			});
 		}
 
 		private JsonArray Presents()

@@ -150,5 +150,25 @@ namespace Game.Tests
 			Assert.Equal("TallafenOpening", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void SerialCodeWrongThenAccepted()
+		{
+			const string Popup = "UiController/PopupView/SerialInputPopup/";
+			string output = Status("tap " + Top + "m_serial", "wait 1",
+				"tap StatusController/m_SerialView/m_SlideFrame/SlideOrigin/m_serialBoxPrefab(Clone)", "wait 1",
+				"type 99999999", "tap " + Popup + "m_CodeBox", "tap " + Popup + "m_SubmitButton", "wait 1", "screen", "tap ButtonOk", "wait 0.5",
+				"type 12345678", "tap " + Popup + "m_CodeBox", "tap " + Popup + "m_SubmitButton", "wait 1");
+			string[] screens = output.Split("> screen");
+
+			Assert.Contains("POST /ajax/campaign/list 200", screens[0]);
+			// a wrong code: the server's error in the game's popup, over the code typed
+			Assert.Contains("POST /ajax/campaign/input 200", screens[0]);
+			Assert.Contains(Popup + "m_codeText  \"99999999\"", screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"シリアルコードが正しくありません。\"", screens[1]);
+			// the campaign's code is taken
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"シリアルコードを受け付けました。\"", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -97,7 +97,13 @@ namespace UnityEngine
 				GameObject child = Child(name, owner, false);
 				if (concrete == typeof(Transform)) return child.transform;
 				s_chain.Add(ft);
-				try { return child.GetComponents(concrete).FirstOrDefault() ?? child.AddComponent(concrete); }
+				try
+				{
+					Component component = child.GetComponents(concrete).FirstOrDefault() ?? child.AddComponent(concrete);
+					// (its other scripts after it, so that they find the children its fields made)
+					Resources.AddScripts(name, child);
+					return component;
+				}
 				finally { s_chain.RemoveAt(s_chain.Count - 1); }
 			}
 			if (IsSerializableClass(ft))
@@ -121,7 +127,7 @@ namespace UnityEngine
 				string script = name.Replace("m_", "").Replace("Prefab", "").Replace("prefab", "");
 				Type type = Engine.FindType(script, true);
 				if (named && type != null && !type.IsAbstract) prefab.AddComponent(type);
-				Resources.AddScripts(name, prefab);
+				if (named) Resources.AddScripts(name, prefab);
 				return prefab;
 			}
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };

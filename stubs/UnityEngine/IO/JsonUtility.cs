@@ -62,6 +62,13 @@ namespace UnityEngine
 					f.SetValue(target, Convert(v, f.FieldType, f.Name, owner));
 		}
 
+		static GameObject Holder(GameObject owner, string name)
+		{
+			for (Transform at = owner.transform; at != null; at = at.parent)
+				if (at.name == name) return at.gameObject;
+			return null;
+		}
+
 		static Object SceneObject(string path, Type t, GameObject owner)
 		{
 			GameObject go = owner != null ? GameObject.Find(path) : null;
@@ -77,9 +84,9 @@ namespace UnityEngine
 			if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
 			// An asset reference by its path; a scene object (under owner) by its name, or by its path from its root;
-			// the owner itself by its own name.
+			// the owner itself, or one that holds it, by its own name.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
-				return owner != null && path == owner.name && t == typeof(GameObject) ? owner
+				return owner != null && t == typeof(GameObject) && Holder(owner, path) != null ? Holder(owner, path)
 					: owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
 					? SerializedFields.Create(t, path, owner) : SceneObject(path, t, owner) ?? Resources.Load(path, t);
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.

@@ -93,6 +93,13 @@ namespace GameServer
 				Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + (int)campaign["gold"];
 				return new JsonObject { ["success"] = true };
 			});
+
+			// account transfer: the game account (email) that the player logged in with, if any
+			Handle("advanced/already", r => {
+				if (!Known(r)) return Unknown();
+				var account = m_Accounts?.FirstOrDefault(a => a["record"] == Player.Record);
+				return account == null ? new JsonObject() : new JsonObject { ["accountType"] = "Advanced", ["account"] = new JsonObject { ["email"] = (string)account["email"] } };
+			});
 		}
 
 		private JsonArray Presents()

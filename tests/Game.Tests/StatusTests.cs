@@ -170,5 +170,15 @@ namespace Game.Tests
 			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"シリアルコードを受け付けました。\"", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void AccountTransferShowsTheGameAccountInUse()
+		{
+			string output = Status("tap " + Top + "m_setting", "wait 1.5", "tap StatusController/m_SettingView/AdvancedButton", "wait 1.5");
+
+			Assert.Contains("POST /ajax/advanced/already 200", output);
+			Assert.Contains("StatusController/m_AdvancedView/m_advancedAlreadyView/m_mailAddress  \"player@game.example\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

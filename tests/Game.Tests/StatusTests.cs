@@ -41,6 +41,8 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/user/updateappeal 200", output);
 			Assert.Contains(MyStatus + "m_appealStatus/m_apl  \"Hello friends\"", output);
 			Assert.Contains(MyStatus + "m_achievementStatus/m_achieveMaxCount  \"40\"", output);
+			// the player's chat stamps, from chat/status
+			Assert.Contains(MyStatus + "m_chatSelectView/m_chats1/Text  \"ありがとう！\"", output);
 			// the leader list's thumb opens the leader's page, whose button sends the choice
 			Assert.Contains("StatusController/m_LeaderSetView/m_lv  \"1/<color=#fe8422>30</color>\"", output);
 			Assert.Contains("POST /ajax/user/leader-select 200", output);

@@ -138,14 +138,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SettingsKeepTheFrameRateAndClearTheCache()
+		public void SettingsKeepTheMusicVolumeAndFrameRateAndClearTheCache()
 		{
 			string output = Status("tap " + Top + "m_setting", "wait 1.5",
+				"tap StatusController/m_SettingView/m_SlideFrame/SlideOrigin/m_settingSoundPrefab(Clone)/Bgm/m_Icon", "wait 1",
 				"tap StatusController/m_SettingView/m_SlideFrame/SlideOrigin/Frame/m_settingFrameRatePrefab(Clone)/m_Icon", "wait 1",
 				"tap StatusController/m_SettingView/CacheClearButton", "wait 1", "screen", "tap ButtonYes", "wait 6");
 
-			// a tap (at the screen's centre) sets the middle point of the slider, which the server keeps
-			Assert.Contains("POST /ajax/usersetting/replace 200", output);
+			// a tap (at the screen's centre) sets the middle point of each slider (music, frame rate), which the server keeps
+			Assert.Equal(2, output.Split("POST /ajax/usersetting/replace 200").Length - 1);
 			// the cache cleared after the game's question, the game starts again from the opening
 			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"キャッシュを削除しますか？", output);
 			Assert.Contains("POST /ajax/bundle/list 200", output.Substring(output.IndexOf("> tap ButtonYes")));

@@ -70,6 +70,7 @@ namespace GameServer
 			RegisterFarm();
 			RegisterEpisode();
 			RegisterCoop();
+			RegisterStatus();
 		}
 
 		// The endpoints of each part of the game, in Endpoints.<part>.cs.
@@ -79,6 +80,7 @@ namespace GameServer
 		partial void RegisterFarm();
 		partial void RegisterEpisode();
 		partial void RegisterCoop();
+		partial void RegisterStatus();
 
 		private bool Known(Request r)
 		{

@@ -93,10 +93,17 @@ namespace UnityEngine
 			{
 				Type concrete = Engine.ConcreteType(ft);
 				if (concrete == null || s_chain.Contains(concrete)) return null;
-				GameObject child = Child(name, owner);
+				// (a prefab field of a script type carries that script, not one guessed from the field's name)
+				GameObject child = Child(name, owner, false);
 				if (concrete == typeof(Transform)) return child.transform;
 				s_chain.Add(ft);
-				try { return child.GetComponents(concrete).FirstOrDefault() ?? child.AddComponent(concrete); }
+				try
+				{
+					Component component = child.GetComponents(concrete).FirstOrDefault() ?? child.AddComponent(concrete);
+					// (its other scripts after it, so that they find the children its fields made)
+					Resources.AddScripts(name, child);
+					return component;
+				}
 				finally { s_chain.RemoveAt(s_chain.Count - 1); }
 			}
 			if (IsSerializableClass(ft))
@@ -110,7 +117,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		static GameObject Child(string name, GameObject owner)
+		static GameObject Child(string name, GameObject owner, bool named = true)
 		{
 			// A field that holds a prefab refers to an asset, which is in no scene; a prefab named after a
 			// script ("coopManagerPrefab") carries that script.
@@ -119,7 +126,8 @@ namespace UnityEngine
 				GameObject prefab = GameObject.CreatePrefab(name);
 				string script = name.Replace("m_", "").Replace("Prefab", "").Replace("prefab", "");
 				Type type = Engine.FindType(script, true);
-				if (type != null && !type.IsAbstract) prefab.AddComponent(type);
+				if (named && type != null && !type.IsAbstract) prefab.AddComponent(type);
+				if (named) Resources.AddScripts(name, prefab);
 				return prefab;
 			}
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };

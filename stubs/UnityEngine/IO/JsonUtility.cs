@@ -62,6 +62,20 @@ namespace UnityEngine
 					f.SetValue(target, Convert(v, f.FieldType, f.Name, owner));
 		}
 
+		static GameObject Holder(GameObject owner, string name)
+		{
+			for (Transform at = owner.transform; at != null; at = at.parent)
+				if (at.name == name) return at.gameObject;
+			return null;
+		}
+
+		static Object SceneObject(string path, Type t, GameObject owner)
+		{
+			GameObject go = owner != null ? GameObject.Find(path) : null;
+			if (go == null || t == typeof(GameObject)) return go;
+			return typeof(Component).IsAssignableFrom(t) ? go.GetComponent(t) : null;
+		}
+
 		static object Convert(object v, Type t, string name, GameObject owner)
 		{
 			if (v == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
@@ -72,10 +86,12 @@ namespace UnityEngine
 			// "..": the object above owner, as a prefab's part refers to the prefab's root.
 			if (owner != null && owner.transform.parent != null && "..".Equals(v) && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 				return t == typeof(GameObject) ? owner.transform.parent.gameObject : (object)owner.transform.parent.GetComponent(t);
-			// An asset reference by its path; a scene object (under owner) by its name.
+			// An asset reference by its path; a scene object (under owner) by its name, or by its path from its root;
+			// the owner itself, or one that holds it, by its own name.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
-				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
-					? SerializedFields.Create(t, path, owner) : Resources.Load(path, t);
+				return owner != null && t == typeof(GameObject) && Holder(owner, path) != null ? Holder(owner, path)
+					: owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
+					? SerializedFields.Create(t, path, owner) : SceneObject(path, t, owner) ?? Resources.Load(path, t);
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 			{

@@ -1,0 +1,152 @@
+// Stand-in for the game's server: the endpoints of what the status screen opens (my status, friends,
+// messages, presents, the cookie shop, settings, serial codes, account transfer), each answering in
+// the shape the client's parsing code reads, from data/screens_status.json and the Player record.
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		partial void RegisterStatus()
+		{
+			// my status: the appeal text, kept in my.apl
+			Handle("user/updateappeal", r => {
+				if (!Known(r)) return Unknown();
+				Player.Record["my"]["apl"] = r.Get("ac", "");
+				return new JsonObject { ["my"] = Player.Model("my") };
+			});
+			// the leader: one of the player's charas becomes my.lUCI
+			Handle("user/leader-select", r => {
+				if (!Known(r)) return Unknown();
+				var chara = Player.Record["userCharas"].AsArray().FirstOrDefault(c => (int)c["id"] == r.GetInt("ucId"));
+				if (chara == null) return Error("キャラクターがいません。");
+				Player.Record["my"]["lUCI"] = r.GetInt("ucId");
+				Player.Record["my"]["lCIID"] = chara["chara"]["cIId"].DeepClone();
+				return new JsonObject();
+			});
+
+			// friends: data's users; the player's follows kept in the record, its followers from the data
+			Handle("friend/followlist", r => {
+				if (!Known(r)) return Unknown();
+				var follows = Users(Follows());
+				return new JsonObject { ["friends"] = follows, ["followCount"] = follows.Count };
+			});
+			Handle("friend/followerlist", r => {
+				if (!Known(r)) return Unknown();
+				var followers = Users(Data("screens_status")["followers"].AsArray().Select(n => (int)n));
+				return new JsonObject { ["friends"] = followers, ["followerCount"] = followers.Count };
+			});
+			// the message partners: who the player follows and who follows back
+			Handle("friend/mutuallist", r => {
+				if (!Known(r)) return Unknown();
+				var mutual = Users(Follows().Intersect(Data("screens_status")["followers"].AsArray().Select(n => (int)n)));
+				return new JsonObject { ["friends"] = mutual, ["mutualCount"] = mutual.Count };
+			});
+			Handle("friend/search", r => {
+				if (!Known(r)) return Unknown();
+				var user = Data("screens_status")["users"].AsArray().FirstOrDefault(u => string.Equals((string)u["inviteCode"], r.Get("invite"), StringComparison.OrdinalIgnoreCase));
+				if (user == null) return Error("該当するユーザーが見つかりませんでした。");
+				return new JsonObject { ["friend"] = Users(new[] { (int)user["id"] })[0].DeepClone(), ["alreadyFriendFlg"] = Follows().Contains((int)user["id"]) };
+			});
+			Handle("friend/follow", r => {
+				if (!Known(r)) return Unknown();
+				int id = r.GetInt("id");
+				if (Users(new[] { id }).Count == 0) return Error("該当するユーザーが見つかりませんでした。");
+				if (!Follows().Contains(id)) Player.Record["follows"].AsArray().Add(id);
+				return new JsonObject { ["success"] = "フォローしました。", ["followCount"] = Follows().Count };
+			});
+			Handle("friend/messagelist", r => {
+				if (!Known(r)) return Unknown();
+				return new JsonObject { ["messages"] = Data("screens_status")["messages"][r.GetInt("userId").ToString()]?.DeepClone() ?? new JsonArray() };
+			});
+
+			// presents: the data's, kept in the record until accepted; a page holds 10, an empty one is [null]
+			Handle("present/list", r => {
+				if (!Known(r)) return Unknown();
+				var page = Presents().Skip((Math.Max(r.GetInt("page", 1), 1) - 1) * 10).Take(10).Select(p => p.DeepClone()).ToArray();
+				return new JsonObject { ["list"] = page.Length > 0 ? new JsonArray(page) : new JsonArray((JsonNode)null), ["pages"] = Math.Max(1, (Presents().Count + 9) / 10) };
+			});
+			Handle("present/accept", r => Known(r) ? Accept(JsonNode.Parse(r.Get("ids", "[]")).AsArray().Select(n => (int)n)) : Unknown());
+			Handle("present/all-accept", r => Known(r) ? Accept(Presents().Select(p => (int)p["id"]).ToList()) : Unknown());
+
+			// the cookie shop: the products, and the player's age and month's spending that the client checks
+			// before it asks the device to buy (which never completes here)
+			Handle("billingproduct/list", r => Known(r) ? new JsonObject { ["priceList"] = Data("screens_status")["products"].DeepClone() } : Unknown());
+			Handle("userage/my", r => Known(r) ? Data("screens_status")["userAge"].DeepClone() : Unknown());
+
+			// settings: each field sent is kept in the record's setting, which usersetting/my gives back
+			Handle("usersetting/replace", r => {
+				if (!Known(r)) return Unknown();
+				foreach (var (key, value) in r.Params) Player.Record["setting"][key] = value;
+				return new JsonObject { ["setting"] = Player.Model("setting") };
+			});
+
+			// serial codes: a campaign's code gives its cookies once
+			Handle("campaign/list", r => Known(r) ? new JsonObject { ["campaigns"] = Data("screens_status")["campaigns"].DeepClone() } : Unknown());
+			Handle("campaign/input", r => {
+				if (!Known(r)) return Unknown();
+				var campaign = Data("screens_status")["campaigns"].AsArray().FirstOrDefault(c => (int)c["id"] == r.GetInt("campaignId"));
+				if (campaign == null || (string)campaign["code"] != r.Get("serialCode")) return Error("シリアルコードが正しくありません。");
+				Player.Record["campaigns"] ??= new JsonArray();
+				if (Player.Record["campaigns"].AsArray().Any(n => (int)n == (int)campaign["id"])) return Error("このシリアルコードは入力済みです。");
+				Player.Record["campaigns"].AsArray().Add((int)campaign["id"]);
+				Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + (int)campaign["gold"];
+				return new JsonObject { ["success"] = true };
+			});
+
+			// account transfer: the game account (email) that the player logged in with, if any
+			Handle("advanced/already", r => {
+				if (!Known(r)) return Unknown();
+				var account = m_Accounts?.FirstOrDefault(a => a["record"] == Player.Record);
+				return account == null ? new JsonObject() : new JsonObject { ["accountType"] = "Advanced", ["account"] = new JsonObject { ["email"] = (string)account["email"] } };
+			});
+		}
+
+		private JsonArray Presents()
+		{
+			Player.Record["presents"] ??= Data("screens_status")["presents"].DeepClone();
+			return Player.Record["presents"].AsArray();
+		}
+
+		// Each present goes into the record: cookies to myExt.gold, a chara to userCharas (sent back for the unit box).
+		private JsonObject Accept(IEnumerable<int> ids)
+		{
+			var accepted = new JsonArray();
+			var charas = new JsonArray();
+			foreach (var present in Presents().Where(p => ids.Contains((int)p["id"])).ToList())
+			{
+				if ((string)present["type"] == "gold") Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + int.Parse((string)present["gold"]);
+				if ((string)present["type"] == "chara")
+				{
+					var chara = present["userChara"].DeepClone().AsObject();
+					chara["id"] = Player.Record["userCharas"].AsArray().Max(c => (int)c["id"]) + 1;
+					Player.Record["userCharas"].AsArray().Add(chara);
+					charas.Add(chara.DeepClone());
+				}
+				Presents().Remove(present);
+				accepted.Add((int)present["id"]);
+			}
+			return new JsonObject { ["result"] = new JsonObject { ["delIds"] = accepted, ["receiveUserCharas"] = charas, ["acceptPopupMessage"] = "プレゼントを受け取りました。" } };
+		}
+
+		private List<int> Follows()
+		{
+			Player.Record["follows"] ??= new JsonArray();
+			return Player.Record["follows"].AsArray().Select(n => (int)n).ToList();
+		}
+
+		// The data's users of those ids, each with its followStatus (1 followed or following, 2 both ways).
+		private JsonArray Users(IEnumerable<int> ids)
+		{
+			var followers = Data("screens_status")["followers"].AsArray().Select(n => (int)n).ToList();
+			var follows = Follows().ToList();
+			var users = Data("screens_status")["users"].AsArray();
+			return new JsonArray(ids.Select(id => users.FirstOrDefault(u => (int)u["id"] == id)).Where(u => u != null).Select(u => {
+				var user = u.DeepClone().AsObject();
+				int id = (int)user["id"];
+				user["followStatus"] = follows.Contains(id) && followers.Contains(id) ? 2 : 1;
+				return (JsonNode)user;
+			}).ToArray());
+		}
+	}
+}

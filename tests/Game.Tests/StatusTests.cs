@@ -1,0 +1,187 @@
+using Xunit;
+using static Game.Tests.HostRun;
+
+namespace Game.Tests
+{
+	// The status screen and what opens from its top menu, from the farm of the stored account, each run a fresh host process.
+	public class StatusTests
+	{
+		private const string Top = "StatusController/m_TopView/";
+		private const string MyStatus = "StatusController/m_MyStatusView/m_myStatusController/";
+
+		private static string Status(params string[] commands)
+		{
+			return Run(LogInToFarm.Concat(new[] { "tap StatusButton", "wait 4" }).Concat(commands).Append("screen").ToArray());
+		}
+
+		[Fact]
+		public void StatusShowsThePlayersNameAndExperience()
+		{
+			string output = Status();
+
+			Assert.Contains("POST /ajax/chat/list 200", output);
+			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_myName  \"ひきつぎ\"", output);
+			Assert.Contains("StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_nexExpValue  \"100\"", output);
+			Assert.Contains("UiHeader/Background/Title  \"ステイタス\"", output);
+			// the leader's thumb and the settings' frame-rate slider are built from their scene content
+			Assert.Contains("m_myStatus/m_LeaderChara/LeaderThumb/m_unitIcon", output);
+			Assert.DoesNotContain("Exception:", output);
+			Assert.Equal("TallafenStatus", SceneAtEnd(output));
+		}
+
+		[Fact]
+		public void MyStatusSavesTheAppealAndChoosesTheLeader()
+		{
+			string output = Status("tap " + Top + "m_myStatus", "wait 1",
+				"type Hello friends", "tap " + MyStatus + "m_appealStatus", "wait 1",
+				"tap " + MyStatus + "m_myStatus/m_LeaderChara", "wait 1",
+				"tap StatusController/m_LeaderListView/m_SlideFramePrefab(Clone)/SlideOrigin/th000", "wait 1",
+				"tap StatusController/m_LeaderSetView/m_setButton", "wait 1");
+
+			Assert.Contains("POST /ajax/user/updateappeal 200", output);
+			Assert.Contains(MyStatus + "m_appealStatus/m_apl  \"Hello friends\"", output);
+			Assert.Contains(MyStatus + "m_achievementStatus/m_achieveMaxCount  \"40\"", output);
+			// the player's chat stamps, from chat/status
+			Assert.Contains(MyStatus + "m_chatSelectView/m_chats1/Text  \"ありがとう！\"", output);
+			// the leader list's thumb opens the leader's page, whose button sends the choice
+			Assert.Contains("StatusController/m_LeaderSetView/m_lv  \"1/<color=#fe8422>30</color>\"", output);
+			Assert.Contains("POST /ajax/user/leader-select 200", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void FriendsSearchFollowAndList()
+		{
+			const string Friend = "StatusController/m_FriendTopView/";
+			const string Search = Friend + "m_friendSearchView/";
+			const string Row = "StatusController/m_friendListView/TopOrigin/m_SlideFramePrefab(Clone)/SlideOrigin/m_userStatusBoxPrefab(Clone)/m_name  \"ルナ\"";
+			string output = Status("tap " + Top + "m_friend", "wait 1",
+				"tap " + Friend + "FollowerListButton", "wait 1", "screen", "tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1",
+				"tap " + Friend + "SearchButton", "wait 0.5", "type T9", "tap " + Search + "m_friendBox", "tap " + Search + "OKButton", "wait 1", "screen", "tap ButtonOk", "wait 0.5",
+				"type T2", "tap " + Search + "m_friendBox", "tap " + Search + "OKButton", "wait 1",
+				"tap " + Search + "m_followButton", "wait 1", "tap ButtonOk", "wait 0.5",
+				"tap " + Friend + "FollowListButton", "wait 1");
+			string[] screens = output.Split("> screen");
+
+			// the follower list; a code that no one has gives the server's message in the game's popup
+			Assert.Contains("POST /ajax/friend/followerlist 200", screens[0]);
+			Assert.Contains(Row, screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"該当するユーザーが見つかりませんでした。\"", screens[2]);
+			Assert.DoesNotContain(Row, screens[2]);
+			// found, followed, and in the follow list
+			Assert.Contains("POST /ajax/friend/follow 200", screens[2]);
+			Assert.Contains(Friend + "m_followPeople/m_countText  \"1\"", screens[3]);
+			Assert.Contains(Row, screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void MessagesListTheMutualFriendsAndOpenOne()
+		{
+			const string Friend = "StatusController/m_FriendTopView/";
+			string output = Status("tap " + Top + "m_friend", "wait 1",
+				"type T2", "tap " + Friend + "SearchButton", "tap " + Friend + "m_friendSearchView/m_friendBox", "tap " + Friend + "m_friendSearchView/OKButton", "wait 1",
+				"tap " + Friend + "m_friendSearchView/m_followButton", "wait 1", "tap ButtonOk", "wait 0.5",
+				"tap " + Friend + "MessageListButton", "wait 1",
+				"tap StatusController/m_friendListView/TopOrigin/m_SlideFramePrefab(Clone)/SlideOrigin/m_userStatusBoxPrefab(Clone)", "wait 1");
+
+			// who follows back is in the message list; its row opens the messages with them
+			Assert.Contains("POST /ajax/friend/mutuallist 200", output);
+			Assert.Contains("POST /ajax/friend/messagelist 200", output);
+			Assert.Contains("UiHeader/Background/Title  \"メッセージ\"", output);
+			Assert.Contains("StatusController/m_MessageView/m_rowRoot/m_messageRowPrefab(Clone)/m_body  \"フォローありがとう！\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void PresentsAcceptOneThenAll()
+		{
+			const string Presents = "StatusController/m_PresentView/m_presentController/";
+			const string Rows = Presents + "SlideFrame/SlideOrigin/PresentRows/m_resentListRowPrefab(Clone)";
+			string output = Status("tap " + Top + "m_present", "wait 1", "screen",
+				"tap " + Rows + "/btn", "wait 1", "screen", "tap ButtonOk", "wait 0.5",
+				"tap " + Presents + "AllAcceptButton", "wait 1", "tap ButtonOk", "wait 0.5",
+				"tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1",
+				"tap " + Top + "m_myStatus", "wait 1", "tap " + MyStatus + "m_myStatus/m_LeaderChara", "wait 1");
+			string[] screens = output.Split("> screen");
+
+			Assert.Contains(Rows + "/m_title  \"クッキー ×5\"", screens[1]);
+			Assert.Contains(Rows + "/m_title  \"ルナ\"", screens[1]);
+			// the first accepted: the game's popup, and the list without it
+			Assert.Contains("POST /ajax/present/accept 200", screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"プレゼントを受け取りました。\"", screens[2]);
+			Assert.DoesNotContain(Rows + "/m_title  \"クッキー ×5\"", screens[2]);
+			Assert.Contains(Rows + "/m_title  \"クッキー ×10\"", screens[2]);
+			// then all: none left, and the chara received is in the player's charas (the leader list)
+			Assert.Contains("POST /ajax/present/all-accept 200", screens[2]);
+			Assert.Contains(Presents + "m_noPresentText", screens[3]);
+			Assert.DoesNotContain(Rows, screens[3]);
+			Assert.Contains("StatusController/m_LeaderListView/charaCount  \"2/50\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void CookieShopListsTheProductsAndAPurchaseStaysUnpaid()
+		{
+			const string Row = "StatusController/m_CookieView/m_cookieController/m_cookiePriceView/m_cookiePriceList(Clone)";
+			string output = Status("tap " + Top + "m_cookie", "wait 1.5", "tap " + Row + "/kounyu", "wait 1");
+
+			Assert.Contains("POST /ajax/billingproduct/list 200", output);
+			Assert.Contains(Row + "/CookieAmountText  \"クッキー10個\"", output);
+			Assert.Contains(Row + "/CookiepPiceText  \"600円（税込660円）\"", output);
+			// the age check passes, the device is asked and answers unpaid: no cookies, no "bought" message
+			Assert.Contains("POST /ajax/userage/my 200", output);
+			Assert.Contains("Native.RequestPurchase cookie.10 (not paid)", output);
+			Assert.DoesNotContain("購入しました", output);
+			Assert.Contains("UiHeader/m_Cookie/m_Count  \"50\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void SettingsKeepTheMusicVolumeAndFrameRateAndClearTheCache()
+		{
+			string output = Status("tap " + Top + "m_setting", "wait 1.5",
+				"tap StatusController/m_SettingView/m_SlideFrame/SlideOrigin/m_settingSoundPrefab(Clone)/Bgm/m_Icon", "wait 1",
+				"tap StatusController/m_SettingView/m_SlideFrame/SlideOrigin/Frame/m_settingFrameRatePrefab(Clone)/m_Icon", "wait 1",
+				"tap StatusController/m_SettingView/CacheClearButton", "wait 1", "screen", "tap ButtonYes", "wait 6");
+
+			// a tap (at the screen's centre) sets the middle point of each slider (music, frame rate), which the server keeps
+			Assert.Equal(2, output.Split("POST /ajax/usersetting/replace 200").Length - 1);
+			// the cache cleared after the game's question, the game starts again from the opening
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"キャッシュを削除しますか？", output);
+			Assert.Contains("POST /ajax/bundle/list 200", output.Substring(output.IndexOf("> tap ButtonYes")));
+			Assert.Equal("TallafenOpening", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void SerialCodeWrongThenAccepted()
+		{
+			const string Popup = "UiController/PopupView/SerialInputPopup/";
+			string output = Status("tap " + Top + "m_serial", "wait 1",
+				"tap StatusController/m_SerialView/m_SlideFrame/SlideOrigin/m_serialBoxPrefab(Clone)", "wait 1",
+				"type 99999999", "tap " + Popup + "m_CodeBox", "tap " + Popup + "m_SubmitButton", "wait 1", "screen", "tap ButtonOk", "wait 0.5",
+				"type 12345678", "tap " + Popup + "m_CodeBox", "tap " + Popup + "m_SubmitButton", "wait 1");
+			string[] screens = output.Split("> screen");
+
+			Assert.Contains("POST /ajax/campaign/list 200", screens[0]);
+			// a wrong code: the server's error in the game's popup, over the code typed
+			Assert.Contains("POST /ajax/campaign/input 200", screens[0]);
+			Assert.Contains(Popup + "m_codeText  \"99999999\"", screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"シリアルコードが正しくありません。\"", screens[1]);
+			// the campaign's code is taken
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"シリアルコードを受け付けました。\"", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void AccountTransferShowsTheGameAccountInUse()
+		{
+			string output = Status("tap " + Top + "m_setting", "wait 1.5", "tap StatusController/m_SettingView/AdvancedButton", "wait 1.5");
+
+			Assert.Contains("POST /ajax/advanced/already 200", output);
+			Assert.Contains("StatusController/m_AdvancedView/m_advancedAlreadyView/m_mailAddress  \"player@game.example\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+	}
+}

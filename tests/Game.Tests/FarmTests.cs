@@ -26,5 +26,17 @@ namespace Game.Tests
 			Assert.Contains("SelectMoleItemView/m_SlideFramePrefab(Clone)/SlideOrigin/MOLE_WEAPON_1/ItemBoard/ItemName  \"かざぐるま\"", output);
 			Assert.Equal("TallafenFarm", SceneAtEnd(output));
 		}
+
+		[Fact]
+		public void TappingARipeGolemHarvestsItsMana()
+		{
+			string output = Run(LogInToFarm.Append("tap FarmController/m_FarmView/m_GolemController/GolemPos1/m_GolemPrefab(Clone)")
+				.Append("wait 3").Append("screen").ToArray());
+
+			// The harvest goes out after its queueing time, and the header's count-up shows the golem's yield.
+			Assert.Contains("POST /ajax/home/harvest 200", output);
+			Assert.Contains("UiHeader/m_ManaCountUpEffect/m_Count  \"+10\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -15,7 +15,8 @@ namespace Host
 		{
 			["Entrance"] = new[] { "Tallafen.Entrance", "AudioSource, AudioSource, AudioSource, AudioListener, AppHelper" },
 			["TallafenOpening"] = new[] { "Tallafen.Opening.OpeningController" },
-			["TallafenFarm"] = new[] { "Tallafen.Farm.FarmController" },
+			["TallafenFarm"] = new[] { "Tallafen.Farm.FarmController",
+				"FarmController/m_ShopView/ShopController/ChangeItemView/ItemInfo/BuyFrame/BuyButton: Tallafen.Common.EventHandler" },
 			["TallafenQuest"] = new[] { "Tallafen.Quest.QuestController", "View:" },
 			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
 			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
@@ -55,10 +56,19 @@ namespace Host
 				int colon = root.IndexOf(':');
 				string[] types = root.Substring(colon + 1).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
-				var go = new GameObject(name);
+				var go = name.Contains('/') ? Under(name) : new GameObject(name);
 				foreach (string type in types) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}
+		}
+
+		// A listener the scene puts on an object below a root ("Root/Child/…: Component"), at that path.
+		private static GameObject Under(string path)
+		{
+			string[] parts = path.Split('/');
+			Transform t = GameObject.Find(parts[0]).transform;
+			foreach (string part in parts.Skip(1)) t = t.Find(part);
+			return t.gameObject;
 		}
 
 		public void Start()

@@ -38,5 +38,40 @@ namespace Game.Tests
 			Assert.Contains("UiHeader/m_ManaCountUpEffect/m_Count  \"+10\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		private const string Shop = "FarmController/m_ShopView/ShopController/";
+		private const string Popup = "UiController/PopupView/PopupDialog(Clone)/m_popup/";
+		private static readonly string[] ToShop = { "tap FarmController/m_FarmView/m_Arugira", "wait 1" };
+
+		[Fact]
+		public void TheShopSellsAnItemAndRefreshesTheOneInUse()
+		{
+			string output = Run(LogInToFarm.Concat(ToShop).Concat(new[] {
+				"tap " + Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/RefreshButton", "wait 1",
+				"tap " + Popup + "ButtonYes", "wait 1",
+				"tap " + Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/WoodBoard", "wait 1",
+				"tap " + Shop + "SelectItemView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/SOIL_2/ItemBoard", "wait 1",
+				"tap " + Shop + "ChangeItemView/ItemInfo/BuyFrame/BuyButton", "wait 1",
+				"tap " + Popup + "ButtonYes", "wait 1", "screen" }).ToArray());
+
+			// The worn soil is refreshed, then the soft soil bought: the game offers to put it in use, its button now "change".
+			Assert.Contains("POST /ajax/home/cure-home-item 200", output);
+			Assert.Contains("POST /ajax/home/purchase-home-item 200", output);
+			Assert.Contains(Popup + "Desc  \"このアイテムに変更しますか？\"", output);
+			Assert.Contains(Shop + "ChangeItemView/ItemInfo/BuyFrame/BuyButton/Label  \"変更\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void AnItemThePlayerCannotAffordShowsTheGamesMessageAndIsNotBought()
+		{
+			string output = Run(LogInToFarm.Concat(ToShop).Concat(new[] {
+				"tap " + Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/WoodBoard", "wait 1",
+				"tap " + Shop + "SelectItemView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/SOIL_3/ItemBoard", "wait 1",
+				"tap " + Shop + "ChangeItemView/ItemInfo/BuyFrame/BuyButton", "wait 1", "screen" }).ToArray());
+
+			Assert.Contains(Popup + "Desc  \"マナが足りません。\"", output);
+			Assert.DoesNotContain("purchase-home-item", output);
+		}
 	}
 }

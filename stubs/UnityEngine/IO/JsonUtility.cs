@@ -45,7 +45,10 @@ namespace UnityEngine
 		internal static void Apply(object target, Dictionary<string, object> values, string name, GameObject owner)
 		{
 			Assign(target, values, owner);
-			if (values != null && name != null && values.TryGetValue(name, out object own)) Assign(target, own as Dictionary<string, object>, owner);
+			if (values == null || name == null || !values.TryGetValue(name, out object own)) return;
+			// Two scripts of one type on one object: a list, one entry per script in the order they were added.
+			if (own is List<object> each && target is Component c) own = each.ElementAtOrDefault(Array.IndexOf(owner.GetComponents(c.GetType()), c));
+			Assign(target, own as Dictionary<string, object>, owner);
 		}
 
 		internal static Dictionary<string, object> ParseObject(string json)
@@ -69,10 +72,16 @@ namespace UnityEngine
 			if (t.IsEnum && v is string member) return Enum.Parse(t, member);
 			if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
-			// An asset reference by its path; a scene object (under owner) by its name.
+			// An asset reference by its path; a scene object by its name: the owner's own ancestor of that name (a
+			// prefab's root), or one under owner.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
+			{
+				Transform above = owner == null ? null : owner.transform;
+				while (above != null && above.name != path) above = above.parent;
+				if (above != null && path.IndexOf('/') < 0) return t == typeof(GameObject) ? above.gameObject : (object)above.GetComponent(t);
 				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
 					? SerializedFields.Create(t, path, owner) : Resources.Load(path, t);
+			}
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 			{

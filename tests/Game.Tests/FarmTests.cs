@@ -73,5 +73,20 @@ namespace Game.Tests
 			Assert.Contains(Popup + "Desc  \"マナが足りません。\"", output);
 			Assert.DoesNotContain("purchase-home-item", output);
 		}
+			[Fact]
+		public void TheShopSellsAMoleWeaponForCookies()
+		{
+			string output = Run(LogInToFarm.Concat(ToShop).Concat(new[] {
+				"tap " + Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/MOLE_WEAPON/WoodBoard", "wait 1",
+				"tap " + Shop + "SelectMoleItemView/m_SlideFramePrefab(Clone)/SlideOrigin/MOLE_WEAPON_2/ItemBoard", "wait 1",
+				"tap " + Shop + "ChangeMoleItemView/ItemInfo/BuyFrame/BuyButton", "wait 1",
+				"tap " + Popup + "ButtonYes", "wait 1", "screen" }).ToArray());
+
+			Assert.Contains("POST /ajax/home/set-mole-item 200", output);
+			Assert.Contains(Popup + "Desc  \"モグラ撃退アイテムを購入しました。\"", output);
+			// The main board shows the weapon in use and its remaining time.
+			Assert.Contains(Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/MOLE_WEAPON/WoodBoard/Title  \"おおきなかざぐるま\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

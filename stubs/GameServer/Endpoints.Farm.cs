@@ -12,6 +12,8 @@ namespace GameServer
 
 		partial void RegisterFarm()
 		{
+			RegisterLab();
+
 			// FarmController.HomeStatusRequest: the player's home, with every catalog item (unowned ones with "uhi": null)
 			Handle("home/home-status", r => Known(r) ? Home().DeepClone() : Unknown());
 
@@ -121,6 +123,32 @@ namespace GameServer
 					foreach (string stage in new[] { "2", "3", "4" }) current["times"][stage] = now;
 				}
 				return new JsonObject { ["userGolemCurrents"] = Home()["userGolemCurrents"].DeepClone() };
+			});
+		}
+
+		private void RegisterLab()
+		{
+			// FarmController.SendUpgradeUnit: uuId; spends the next level's mana ("nut.mC") and strength golems of the unit's
+			// type ("nut.goC", counted in my.strGo), and raises the level: the next level's stats become the current ones and
+			// grow again by the same step. The reply carries "my" and "userUnit", as LabView.SetUnitData reads them.
+			Handle("unit/upgrade-unit", r => {
+				if (!Known(r)) return Unknown();
+				var unit = Player.Record["userUnit"].AsArray().FirstOrDefault(u => (int)u["uuId"] == r.GetInt("uuId"));
+				if (unit == null) return Error("ゴーレムがいません。");
+				var my = Player.Record["my"];
+				var next = unit["nut"];
+				string type = ((int)unit["type"]).ToString();
+				if ((int)my["m"] < (int)next["mC"] || (int)my["strGo"][type] < (int)next["goC"]) return Error("強化に必要なものが足りません。");
+				my["m"] = (int)my["m"] - (int)next["mC"];
+				my["strGo"][type] = (int)my["strGo"][type] - (int)next["goC"];
+				unit["level"] = (int)unit["level"] + 1;
+				foreach (string stat in new[] { "cHp", "atk", "hp" })
+				{
+					int step = (int)next[stat] - (int)unit["ut"][stat];
+					unit["ut"][stat] = (int)next[stat];
+					next[stat] = (int)next[stat] + step;
+				}
+				return new JsonObject { ["my"] = Player.Model("my"), ["userUnit"] = Player.Model("userUnit"), ["achieveClearFlg"] = false };
 			});
 		}
 

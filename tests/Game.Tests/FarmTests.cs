@@ -88,5 +88,21 @@ namespace Game.Tests
 			Assert.Contains(Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/MOLE_WEAPON/WoodBoard/Title  \"おおきなかざぐるま\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+			[Fact]
+		public void TheLabUpgradesAGolemForItsCosts()
+		{
+			const string Lab = "FarmController/m_LabView/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap FarmController/m_FarmView/m_WitchHouse", "wait 2",
+				"tap " + Lab + "SelectUnitView/m_SlideFramePrefab(Clone)/SlideOrigin/Fencer", "wait 1",
+				"tap " + Lab + "UpgradeUnitView/GolemInfo/UpgradeFrame/UpgradeButton", "wait 1", "screen",
+				"tap " + Popup + "ButtonYes", "wait 1" }).ToArray());
+
+			// The confirmation names the golem and its costs (mana and strength golems), then the upgrade is sent.
+			Assert.Contains(Popup + "Desc  \"剣士を強化しますか？\"", output);
+			Assert.Contains(Popup + "Items  \"Money 100\nStrengthGolemFencer 1\"", output);
+			Assert.Contains("POST /ajax/unit/upgrade-unit 200", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

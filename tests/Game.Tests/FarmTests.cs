@@ -104,5 +104,23 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/unit/upgrade-unit 200", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+			[Fact]
+		public void TheStorageGrowsEveryGolemForCookiesAndOpensTheGallery()
+		{
+			const string Storage = "FarmController/m_StorageView/SlideFrame/SlideOrigin/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap FarmController/m_FarmView/m_GolemController/GolemPos1/m_GolemPrefab(Clone)", "wait 3",
+				"tap FarmController/m_FarmView/m_GolemStorage", "wait 1", "tap " + Storage + "ItemGrow", "wait 1", "screen",
+				"tap " + Popup + "ButtonYes", "wait 2",
+				"tap FarmController/m_FarmView/m_GolemStorage", "wait 1", "tap " + Storage + "ItemGallery", "wait 1", "screen" }).ToArray());
+
+			// With the harvested golem growing again, the fast harvest offers itself for its price in cookies (of the 50 held).
+			Assert.Contains(Popup + "Desc  \"クッキーを消費してゴーレムをすぐに育てますか？\"", output);
+			Assert.Contains(Popup + "Items  \"10 / 50\"", output);
+			Assert.Contains("POST /ajax/home/fast-harvest-item 200", output);
+			// The gallery lists the golems seen.
+			Assert.Contains("FarmController/m_GalleryView/ListView/SlideFrame/SlideOrigin/1/Tag/Name  \"ノーマルゴーレム\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -11,6 +11,18 @@ namespace UnityEngine
 	{
 		public float length;
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
+
+		// The animation events of a clip (Resources/AnimationClip.json: clip name → the methods its events call, in order).
+		static Dictionary<string, object> s_events;
+		internal static List<object> Events(string clipName)
+		{
+			if (s_events == null)
+			{
+				TextAsset text = Resources.Data("AnimationClip");
+				s_events = text != null ? JsonUtility.ParseObject(text.text) : new Dictionary<string, object>();
+			}
+			return clipName != null && s_events.TryGetValue(clipName, out object events) ? events as List<object> : null;
+		}
 	}
 
 	public sealed class AnimationState
@@ -92,6 +104,8 @@ namespace UnityEngine
 		public bool Play(string animation)
 		{
 			AnimationState s = this[animation];
+			// A clip that is known here only by its events (its art is missing): a blank one of that name.
+			if (s == null && AnimationClip.Events(animation) != null) { AddClip(new AnimationClip { name = animation }, animation); s = this[animation]; }
 			if (s == null) return false;
 			m_queue.Clear();
 			foreach (AnimationState o in m_states) if (o != s) o.enabled = false;
@@ -102,7 +116,20 @@ namespace UnityEngine
 				else if (s.speed < 0f && t <= 0f) s.time = s.length;
 			}
 			s.enabled = true;
+			FireEvents(s);
 			return true;
+		}
+
+		// The clip's events call their methods on this object's scripts once it has played through (a blank clip: next frame).
+		void FireEvents(AnimationState s)
+		{
+			List<object> events = AnimationClip.Events(s.clip != null && !string.IsNullOrEmpty(s.clip.name) ? s.clip.name : s.name);
+			if (events == null) return;
+			Engine.Post(() =>
+			{
+				if (!IsAlive(this) || !s.enabled || s.isPlaying) return;
+				foreach (object method in events) gameObject.SendMessage((string)method, SendMessageOptions.DontRequireReceiver);
+			});
 		}
 
 		public void PlayQueued(string animation)

@@ -128,6 +128,26 @@ namespace GameServer
 
 		private void RegisterLab()
 		{
+			// FarmController.SendAchievementGetIncentive: uAchId; an achieved challenge's reward (its "exp" and "gold") is
+			// received once, and the challenge is cleared (status 3). ShopController reads "clearIncentive", "levelUp" (null:
+			// no rank-up) and the challenge's new state in "achievements".
+			Handle("achievement/get-incentive", r => {
+				if (!Known(r)) return Unknown();
+				var lists = Player.Record["achievements"];
+				var none = lists["none"].AsArray();
+				var item = none.FirstOrDefault(a => (int)a["uAchId"] == r.GetInt("uAchId"));
+				if (item == null || (int)item["status"] != 1) return Error("受け取れる報酬がありません。");
+				item["status"] = 3;
+				none.Remove(item);
+				lists["clear"].AsArray().Add(item);
+				Player.Record["my"]["exp"] = (int)Player.Record["my"]["exp"] + (int)item["exp"];
+				Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + (int)item["gold"];
+				return new JsonObject {
+					["clearIncentive"] = new JsonObject { ["exp"] = (int)item["exp"], ["gold"] = (int)item["gold"] },
+					["levelUp"] = null, ["achievements"] = item.DeepClone(),
+				};
+			});
+
 			// FarmController.SendUpgradeUnit: uuId; spends the next level's mana ("nut.mC") and strength golems of the unit's
 			// type ("nut.goC", counted in my.strGo), and raises the level: the next level's stats become the current ones and
 			// grow again by the same step. The reply carries "my" and "userUnit", as LabView.SetUnitData reads them.

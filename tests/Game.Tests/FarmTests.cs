@@ -122,5 +122,21 @@ namespace Game.Tests
 			Assert.Contains("FarmController/m_GalleryView/ListView/SlideFrame/SlideOrigin/1/Tag/Name  \"ノーマルゴーレム\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+			[Fact]
+		public void TheArugiraChallengeListsProgressAndGivesAnAchievementsReward()
+		{
+			const string Items = Shop + "ArugiraChallengeView/m_SlideFramePrefab(Clone)/SlideOrigin/ArugiraChallengeItem(Clone)";
+			string output = Run(LogInToFarm.Concat(ToShop).Concat(new[] {
+				"tap " + Shop + "ShopMainView/ArugiraChallenge", "wait 1.5", "screen",
+				"tap " + Items, "wait 1", "tap " + Popup + "AchievementDialog/ReceiveButton", "wait 1", "screen" }).ToArray());
+
+			// Each challenge with its progress; the first one achieved, its reward received.
+			Assert.Contains(Items + "/Title  \"ゴーレムを10体収穫しよう\"", output);
+			Assert.Contains(Items + "/Meter/Meter/Text  \"12/50\"", output);
+			Assert.Contains("POST /ajax/achievement/get-incentive 200", output);
+			Assert.Contains(Popup + "Desc  \"報酬を獲得しました！\"", output);
+			Assert.Contains(Popup + "Items  \"Experience 50\nGold 5\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

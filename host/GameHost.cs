@@ -16,6 +16,7 @@ namespace Host
 			["Entrance"] = new[] { "Tallafen.Entrance", "AudioSource, AudioSource, AudioSource, AudioListener, AppHelper" },
 			["TallafenOpening"] = new[] { "Tallafen.Opening.OpeningController" },
 			["TallafenFarm"] = new[] { "Tallafen.Farm.FarmController",
+				"FarmController/m_FarmView/m_FarmBanner/m_Banner: Tallafen.Common.EventHandler",
 				"FarmController/m_ShopView/ShopController/ChangeItemView/ItemInfo/BuyFrame/BuyButton: Tallafen.Common.EventHandler",
 				"FarmController/m_ShopView/ShopController/ChangeMoleItemView/ItemInfo/BuyFrame/BuyButton: Tallafen.Common.EventHandler",
 				"FarmController/m_ShopView/ShopController/ShopMainView/ArugiraChallenge: Tallafen.Common.EventHandler",

@@ -61,8 +61,11 @@ namespace GameServer
 
 			// the farm start
 			Handle("achievement/list", r => Known(r) ? new JsonObject { ["achievements"] = Player.Model("achievements") } : Unknown());
-			Handle("friendhelpincentive/receive", r => new JsonObject());
-			Handle("loginbonus/check-image", r => new JsonObject { ["isCheck"] = false });
+			// what the player has waiting (the record's "friendHelpIncentive", "loginBonus"), received once
+			Handle("friendhelpincentive/receive", r => Known(r) && Player.Record["friendHelpIncentive"] is JsonObject help
+				? new JsonObject { ["receiveFriendHelpIncentives"] = Take("friendHelpIncentive", help) } : new JsonObject());
+			Handle("loginbonus/check-image", r => Known(r) && Player.Record["loginBonus"] is JsonObject bonus
+				? new JsonObject { ["isCheck"] = true, ["imagePath"] = (string)Take("loginBonus", bonus)["imagePath"] } : new JsonObject { ["isCheck"] = false });
 
 			RegisterBattle();
 			RegisterQuest();
@@ -75,6 +78,12 @@ namespace GameServer
 		partial void RegisterQuest();
 		partial void RegisterScreens();
 		partial void RegisterFarm();
+
+		private JsonObject Take(string key, JsonObject waiting)
+		{
+			Player.Record.Remove(key);
+			return waiting;
+		}
 
 		private bool Known(Request r)
 		{

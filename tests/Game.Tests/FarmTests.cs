@@ -138,5 +138,25 @@ namespace Game.Tests
 			Assert.Contains(Popup + "Items  \"Experience 50\nGold 5\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+			[Fact]
+		public void TheFriendHelpIncentiveTheLoginBonusAndTheBannerShowAsTheServerReportsThem()
+		{
+			string[] logIn = LogInToFarm.Select(c => c.Replace("player@game.example", "returning@game.example")).ToArray();
+			string output = Run(logIn.Concat(new[] {
+				"screen", "tap UiController/PopupView/ReceiveFriendHelpIncentivePopup(Clone)/Frame/OkButton", "wait 2", "screen",
+				"tap UiController/PopupView/LoginBonusPopup(Clone)", "wait 1",
+				"tap FarmController/m_FarmView/m_FarmBanner/m_Banner", "wait 1" }).ToArray());
+
+			// The help friends gave while away, then (once that popup is closed) the day's login bonus image.
+			Assert.Contains("UiController/PopupView/ReceiveFriendHelpIncentivePopup(Clone)/m_helpUserCount  \"3\"", output);
+			Assert.Contains("UiController/PopupView/ReceiveFriendHelpIncentivePopup(Clone)/m_helpReceiveCharaExp  \"120\"", output);
+			Assert.Contains("POST /ajax/loginbonus/check-image 200", output);
+			Assert.Contains("GET /img/loginbonus/day1.png 200", output);
+			Assert.Contains("\nUiController/PopupView/LoginBonusPopup(Clone)\n", output.Replace("\r", ""));
+			// The news banner of info/list hangs on the farm; a tap opens its notice.
+			Assert.Contains("GET /img/news/show/1/banner.png 200", output);
+			Assert.Contains("WebView LoadURL http://www.game.example/news-unity/show/id/1", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -158,9 +158,7 @@ namespace Tallafen.Farm
 				DateTime now = m_FarmView.FarmController.UiController.ServerNow;
 				
 				TimeSpan diff = lastDateTime.Subtract(now);
-				// Days are not counted, so a gap of 1 day 2 hours yields only 7200 seconds;
-				// TotalSeconds would include them.
-				int diffSec = diff.Hours * 60 * 60 + diff.Minutes * 60 + diff.Seconds;
+				int diffSec = (int)diff.TotalSeconds;
 				
 				// No reminder is scheduled when every crop is already ready or the time has
 				// passed.

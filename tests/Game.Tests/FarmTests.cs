@@ -158,5 +158,35 @@ namespace Game.Tests
 			Assert.Contains("WebView LoadURL http://www.game.example/news-unity/show/id/1", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+			[Fact]
+		public void TheFarmTutorialGuidesTheHarvestAndThePurchaseAndIsRecordedComplete()
+		{
+			const string Golems = "FarmController/m_FarmView/m_GolemController/GolemPos";
+			const string Message = "FarmController/TutorialController(Clone)/m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer/m_messageText";
+			var commands = LogInToFarm.Select(c => c.Replace("player@game.example", "newcomer@game.example")).ToList();
+			commands.AddRange(new[] { "wait 2", "screen", "tap " + Golems + "19/m_GolemPrefab(Clone)", "wait 4", "screen" });
+			foreach (int pos in new[] { 16, 17, 18, 19, 20, 21, 22, 23 }) commands.AddRange(new[] { "tap " + Golems + pos + "/m_GolemPrefab(Clone)", "wait 0.3" });
+			commands.AddRange(new[] {
+				"wait 4", "screen", "tap FarmController/m_FarmView/m_Arugira", "wait 2",
+				"tap " + Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/WoodBoard", "wait 1",
+				"tap " + Shop + "SelectItemView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/SOIL_1002/ItemBoard", "wait 1",
+				"tap " + Shop + "ChangeItemView/ItemInfo/BuyFrame/BuyButton", "wait 4",
+				"tap FarmController/PreventionCollider", "wait 2", "screen",
+				"tap UiController/UiMainView/BottomOrigin/UiFooter/GachaButton", "wait 3" });
+			string output = Run(commands.ToArray());
+
+			// Each step's guide: a ripe golem to tap, the rest to swipe, the shop to buy soil in, then the gacha button.
+			Assert.Contains(Message + "  \"<color=#ffffffff>実ったゴーレムをタップして収穫しましょう。</color>\"", output);
+			Assert.Contains(Message + "  \"<color=#ffffffff>指でなぞって、まとめて収穫しましょう。</color>\"", output);
+			Assert.Contains(Message + "  \"<color=#ffffffff>アルギラのお店で、畑の道具を買いましょう。</color>\"", output);
+			Assert.Contains("POST /ajax/home/set-home-item 200", output);
+			Assert.Contains("UiController/UiMainView/BottomOrigin/UiFooter/GachaButton/m_TapEffectPrefab(Clone)", output);
+			// The server records 201 complete, and the gacha's tutorial opens.
+			Assert.Contains("POST /ajax/tutorial/complete 200", output);
+			Assert.Equal("TutorialTallafenGacha", SceneAtEnd(output));
+			// The tutorial leaves the untapped golems ripening a day later: the notification counts that day.
+			int seconds = int.Parse(System.Text.RegularExpressions.Regex.Match(output, @"MakeLocalNotification #10001 in (\d+)s").Groups[1].Value);
+			Assert.True(seconds > 24 * 60 * 60, seconds + " s");
+		}
 	}
 }

@@ -76,11 +76,11 @@ namespace UnityEngine
 			// prefab's root), or one under owner.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
 			{
-				Transform above = owner == null ? null : owner.transform;
+				bool inScene = owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0;
+				Transform above = inScene ? owner.transform : null;
 				while (above != null && above.name != path) above = above.parent;
-				if (above != null && path.IndexOf('/') < 0) return t == typeof(GameObject) ? above.gameObject : (object)above.GetComponent(t);
-				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
-					? SerializedFields.Create(t, path, owner) : Resources.Load(path, t);
+				if (above != null) return t == typeof(GameObject) ? above.gameObject : (object)above.GetComponent(t);
+				return inScene ? SerializedFields.Create(t, path, owner) : Resources.Load(path, t);
 			}
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))

@@ -120,7 +120,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		// The clip's events call their methods on this object's scripts once it has played through (a blank clip: next frame).
+		// The clip's events call their methods on this object's scripts when it ends: a blank clip (all here) ends at once, so the next frame.
 		void FireEvents(AnimationState s)
 		{
 			List<object> events = AnimationClip.Events(s.clip != null && !string.IsNullOrEmpty(s.clip.name) ? s.clip.name : s.name);

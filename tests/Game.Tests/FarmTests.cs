@@ -28,14 +28,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TappingARipeGolemHarvestsItsMana()
+		public void TappingRipeGolemsHarvestsTheirManaIntoTheHeader()
 		{
-			string output = Run(LogInToFarm.Append("tap FarmController/m_FarmView/m_GolemController/GolemPos1/m_GolemPrefab(Clone)")
-				.Append("wait 3").Append("screen").ToArray());
+			const string Golems = "FarmController/m_FarmView/m_GolemController/GolemPos";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap " + Golems + "1/m_GolemPrefab(Clone)", "tap " + Golems + "2/m_GolemPrefab(Clone)", "wait 3", "screen",
+				"tap QuestButton", "wait 4", "tap FarmButton", "wait 8", "screen" }).ToArray());
 
-			// The harvest goes out after its queueing time, and the header's count-up shows the golem's yield.
+			// The harvest goes out after its queueing time, with the count-up of both golems' yields (10 + 20); the
+			// header shows the mana the server now holds (800 + 30) once the player is read again.
 			Assert.Contains("POST /ajax/home/harvest 200", output);
-			Assert.Contains("UiHeader/m_ManaCountUpEffect/m_Count  \"+10\"", output);
+			Assert.Contains("UiHeader/m_ManaCountUpEffect/m_Count  \"+30\"", output);
+			Assert.Contains("UiHeader/m_Mana/m_Count  \"830\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

@@ -45,7 +45,10 @@ namespace UnityEngine
 		internal static void Apply(object target, Dictionary<string, object> values, string name, GameObject owner)
 		{
 			Assign(target, values, owner);
-			if (values != null && name != null && values.TryGetValue(name, out object own)) Assign(target, own as Dictionary<string, object>, owner);
+			if (values == null || name == null || !values.TryGetValue(name, out object own)) return;
+			// Two scripts of one type on one object: a list, one entry per script in the order they were added.
+			if (own is List<object> each && target is Component c) own = each.ElementAtOrDefault(Array.IndexOf(owner.GetComponents(c.GetType()), c));
+			Assign(target, own as Dictionary<string, object>, owner);
 		}
 
 		internal static Dictionary<string, object> ParseObject(string json)
@@ -87,11 +90,14 @@ namespace UnityEngine
 			if (owner != null && owner.transform.parent != null && "..".Equals(v) && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 				return t == typeof(GameObject) ? owner.transform.parent.gameObject : (object)owner.transform.parent.GetComponent(t);
 			// An asset reference by its path; a scene object (under owner) by its name, or by its path from its root;
-			// the owner itself, or one that holds it, by its own name.
+			// the owner itself, or one that holds it (a prefab's root), by its own name.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
-				return owner != null && t == typeof(GameObject) && Holder(owner, path) != null ? Holder(owner, path)
-					: owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
-					? SerializedFields.Create(t, path, owner) : SceneObject(path, t, owner) ?? Resources.Load(path, t);
+			{
+				bool inScene = owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t));
+				GameObject holder = inScene ? Holder(owner, path) : null;
+				if (holder != null) return t == typeof(GameObject) ? holder : (object)holder.GetComponent(t);
+				return inScene && path.IndexOf('/') < 0 ? SerializedFields.Create(t, path, owner) : SceneObject(path, t, owner) ?? Resources.Load(path, t);
+			}
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 			{

@@ -92,7 +92,8 @@ namespace Host
 				string[] path = name.Split('/');
 				GameObject go = path.Length == 1 ? new GameObject(name) : path.Skip(1).Aggregate(GameObject.Find(path[0]).transform, (at, child) => at.Find(child)).gameObject;
 				// (an object kept from an earlier scene keeps what it was given there)
-				foreach (string type in types.Where(t => !go.GetComponents<Component>().Any(c => c.GetType().FullName == t))) go.AddComponent(type);
+				var had = go.GetComponents<Component>().Select(c => c.GetType().FullName).ToList();
+				foreach (string type in types.Where(t => !had.Contains(t))) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}
 		}

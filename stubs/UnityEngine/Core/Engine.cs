@@ -78,6 +78,7 @@ namespace UnityEngine
 					if (!mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) { mb.m_started = true; Messages.Call(mb, "Start"); }
 				foreach (MonoBehaviour mb in s_behaviours.ToArray())
 					if (mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
+				Animation.FireEvents();
 				RunInvokes();
 				RunCoroutines(false);
 				foreach (MonoBehaviour mb in s_behaviours.ToArray())

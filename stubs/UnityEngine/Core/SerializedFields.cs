@@ -32,6 +32,8 @@ namespace UnityEngine
 				JsonUtility.Apply(mb, data, mb.gameObject.name, mb.gameObject);
 				// A script that the scene holds switched off (Unity's own name for the flag).
 				if (data != null && data.TryGetValue("m_Enabled", out object on)) mb.m_enabled = (bool)on;
+				// The clips of the object's Animation whose events the script gets (clip name → function).
+				if (data != null && data.TryGetValue("animationEvents", out object clips)) Animation.AddEventClips(mb.gameObject, (Dictionary<string, object>)clips);
 			}
 			finally { s_chain.RemoveAt(s_chain.Count - 1); }
 		}
@@ -93,7 +95,7 @@ namespace UnityEngine
 			{
 				Type concrete = Engine.ConcreteType(ft);
 				if (concrete == null || s_chain.Contains(concrete)) return null;
-				GameObject child = Child(name, owner);
+				GameObject child = Child(name, owner, concrete);
 				if (concrete == typeof(Transform)) return child.transform;
 				s_chain.Add(ft);
 				try { return child.GetComponents(concrete).FirstOrDefault() ?? child.AddComponent(concrete); }
@@ -110,16 +112,16 @@ namespace UnityEngine
 			return null;
 		}
 
-		static GameObject Child(string name, GameObject owner)
+		static GameObject Child(string name, GameObject owner, Type component = null)
 		{
 			// A field that holds a prefab refers to an asset, which is in no scene; a prefab named after a
-			// script ("coopManagerPrefab") carries that script.
+			// script ("coopManagerPrefab") carries that script (one of the field's own type, where it names a component).
 			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 			{
 				GameObject prefab = GameObject.CreatePrefab(name);
 				string script = name.Replace("m_", "").Replace("Prefab", "").Replace("prefab", "");
 				Type type = Engine.FindType(script, true);
-				if (type != null && !type.IsAbstract) prefab.AddComponent(type);
+				if (type != null && !type.IsAbstract && (component == null || component.IsAssignableFrom(type))) prefab.AddComponent(type);
 				return prefab;
 			}
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };

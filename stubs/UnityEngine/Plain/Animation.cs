@@ -3,6 +3,7 @@
 // as all art is missing here) and then reports that it is done. Nothing is animated.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -11,6 +12,16 @@ namespace UnityEngine
 	{
 		public float length;
 		public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve) { }
+		internal readonly List<AnimationEvent> m_events = new List<AnimationEvent>();
+		public void AddEvent(AnimationEvent evt) { m_events.Add(evt); }
+		public AnimationEvent[] events { get { return m_events.ToArray(); } }
+	}
+
+	// An event of a clip: the function that the scripts of the animated object get when the clip's time passes `time`.
+	public sealed class AnimationEvent
+	{
+		public string functionName;
+		public float time;
 	}
 
 	public sealed class AnimationState
@@ -102,7 +113,39 @@ namespace UnityEngine
 				else if (s.speed < 0f && t <= 0f) s.time = s.length;
 			}
 			s.enabled = true;
+			if (s.clip != null && s.clip.m_events.Count > 0) { s_watched.RemoveAll(w => w.state == s); s_watched.Add((this, s, 0)); }
 			return true;
+		}
+
+		// The states playing a clip with events, and how many of its events have fired.
+		static readonly List<(Animation anim, AnimationState state, int fired)> s_watched = new List<(Animation, AnimationState, int)>();
+
+		// Once a frame: each playing clip's events whose time has passed call their function on the object's scripts.
+		internal static void FireEvents()
+		{
+			foreach (var w in s_watched.ToArray())
+			{
+				int i = s_watched.IndexOf(w);
+				if (!IsAlive(w.anim) || !w.state.enabled) { s_watched.RemoveAt(i); continue; }
+				List<AnimationEvent> due = w.state.clip.m_events.Where(e => e.time <= w.state.time).Skip(w.fired).ToList();
+				if (w.fired + due.Count >= w.state.clip.m_events.Count) s_watched.RemoveAt(i);
+				else s_watched[i] = (w.anim, w.state, w.fired + due.Count);
+				foreach (AnimationEvent e in due) w.anim.gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+
+		// A data file's clips for the object (clip name → the function its event calls at the clip's end), as the scene's
+		// Animation would hold them; the clips are blank (length 0), as the art is missing.
+		internal static void AddEventClips(GameObject go, Dictionary<string, object> clips)
+		{
+			Animation anim = go.GetComponents<Animation>().FirstOrDefault() ?? go.AddComponent<Animation>();
+			foreach (var c in clips)
+			{
+				if (anim[c.Key] != null) continue;
+				var clip = new AnimationClip { name = c.Key };
+				clip.AddEvent(new AnimationEvent { functionName = (string)c.Value });
+				anim.AddClip(clip, c.Key);
+			}
 		}
 
 		public void PlayQueued(string animation)

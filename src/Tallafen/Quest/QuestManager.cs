@@ -138,6 +138,11 @@ namespace Tallafen.Quest
 			sceneManager.GameData.BattleData.Clear();
 			sceneManager.GameData.BattleData.AddField("UserBattleCurrent", battleJson);
 			AstBundles.Get(NativeSceneManager.Scene.TallafenBattle, (astKeyList) => {
+				// マップ: the battle's field and its lightmaps, as the tutorial's battle loads them
+				JSONObject battle = new JSONObject(battleJson).GetField("userBattleCurrent");
+				int mmId = battle != null && battle.HasField("mmId") ? (int)battle.GetField("mmId").i : 0;
+				astKeyList.Add(AstHelper.Create(Ast.BattleField, mmId));
+				astKeyList.Add(AstHelper.Create(Ast.BattleLightmap, mmId));
 				sceneManager.OpenScene(NativeSceneManager.Scene.TallafenBattle.ToString(), astKeyList);
 			});
 		}

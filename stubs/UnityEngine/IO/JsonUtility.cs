@@ -62,6 +62,13 @@ namespace UnityEngine
 					f.SetValue(target, Convert(v, f.FieldType, f.Name, owner));
 		}
 
+		static object Ancestor(GameObject owner, string name, Type t)
+		{
+			for (Transform a = owner.transform.parent; a != null; a = a.parent)
+				if (a.name == name) return t == typeof(GameObject) ? a.gameObject : (object)a.GetComponent(t);
+			return null;
+		}
+
 		static object Convert(object v, Type t, string name, GameObject owner)
 		{
 			if (v == null) return t.IsValueType ? Activator.CreateInstance(t) : null;
@@ -69,10 +76,10 @@ namespace UnityEngine
 			if (t.IsEnum && v is string member) return Enum.Parse(t, member);
 			if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
-			// An asset reference by its path; a scene object (under owner) by its name.
+			// An asset reference by its path; a scene object by its name: the owner's own ancestor of that name, or one under owner.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
 				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0
-					? SerializedFields.Create(t, path, owner) : Resources.Load(path, t);
+					? Ancestor(owner, path, t) ?? SerializedFields.Create(t, path, owner) : Resources.Load(path, t);
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 			{

@@ -47,6 +47,8 @@ namespace GameServer
 				if (!Known(r)) return Unknown();
 				var stage = Stages(r.GetInt("storyId")).FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
 				if (stage == null || (bool)stage["lockFlg"]) return Error("このステージはまだ遊べません。");
+				// a stage's stamina: the player's mana (my.m) must cover it
+				if ((int?)stage["mana"] > (int)Player.Record["my"]["m"]) return Error("マナが足りません。");
 				var deck = Player.Record["userDecks"].AsArray().FirstOrDefault(d => (int)d["id"] == r.GetInt("deckNum"));
 				if (deck == null) return Error("デッキがありません。");
 				var battle = Data("quest-battle").AsObject();

@@ -6,6 +6,21 @@ namespace Game.Tests
 	// The quest screen, through the game's own classes as the host joins them.
 	public class QuestTests
 	{
+		const string SinglePlay = "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0";
+		const string List = "View/questListViewPrefab(Clone)/";
+		const string Back = "tap UiController/UiMainView/TopOrigin/UiHeader/BackButton";
+		const string Title = "UiController/UiMainView/TopOrigin/UiHeader/Background/Title  ";
+
+		// From the farm: single play, the first chapter, its first story, its first stage, the first helper (ルカ).
+		static readonly string[] ToParty =
+		{
+			"tap QuestButton", "wait 4", SinglePlay, "wait 2",
+			"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
+			"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
+			"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
+			"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
+		};
+
 		[Fact]
 		public void QuestButtonOpensTheQuestScreenWithItsChapterList()
 		{
@@ -19,6 +34,53 @@ namespace Game.Tests
 			Assert.DoesNotContain("no endpoint: quest/", output);
 			// The top screen's mode banners: single play and multi-play (no event or guerrilla is open).
 			Assert.Equal(2, output.Split('\n').Count(l => l.TrimEnd('\r') == "View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)"));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void SinglePlayGoesFromTheChapterListToTheBattleWithTheChosenStageDeckAndHelper()
+		{
+			string output = Run(LogInToFarm.Concat(ToParty).Append("screen")
+				.Append("tap " + List + "m_PartyManager(Clone)/m_Party/m_RightArrow").Append("wait 1")
+				.Append("tap " + List + "m_PartyManager(Clone)/m_SortieButton").Append("wait 6").Append("screen").ToArray());
+			string beforeBattle = output.Substring(0, output.IndexOf("POST /ajax/quest/start-battle"));
+
+			// the stage list from quest/stage-list, the helpers from the server, then the party with the helper chosen
+			Assert.Contains("POST /ajax/quest/stage-list 200", beforeBattle);
+			Assert.Contains(List + "m_StageListManager(Clone)/m_PointField/Point101/m_StageNumber  \"1-2\"", beforeBattle);
+			Assert.Contains("helpUserSelectButton(Clone)/m_CharaName  \"ソラ\"", beforeBattle);
+			Assert.Contains(Title + "\"パーティ選択\"", beforeBattle);
+			Assert.Contains(List + "m_PartyManager(Clone)/m_HelpUser/m_PlayerName  \"ルカ\"", beforeBattle);
+			Assert.DoesNotContain("Exception:", beforeBattle);
+			// the battle of that stage, with the second deck's ロゼ and the helper's ミル as own units
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.Contains("GET /bundle/BattleLightmap/f0000000001_lightmap 200", output);
+			Assert.Contains("BattleController/m_view3D/Unit:1-0:ロゼ\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
+		}
+
+		[Fact]
+		public void TheBackButtonReturnsThroughEachLevelToTheTopScreen()
+		{
+			string output = Run(LogInToFarm.Concat(ToParty)
+				.Concat(Enumerable.Repeat(new[] { Back, "wait 2", "screen" }, 5).SelectMany(c => c)).ToArray());
+
+			string[] titles = output.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.StartsWith(Title)).ToArray();
+			Assert.Equal(new[] { "助っ人選択", "森の入口", "はじまりの森", "章選択", "クエスト" }.Select(t => Title + "\"" + t + "\""), titles);
+			Assert.Equal("TallafenQuest", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void AStageWithoutEnoughManaShowsTheServersMessageAndStartsNoBattle()
+		{
+			string[] login = LogInToFarm.Select(c => c.Replace("player@game.example", "tired@game.example")).ToArray();
+			string output = Run(login.Concat(ToParty).Append("tap " + List + "m_PartyManager(Clone)/m_SortieButton").Append("wait 2").Append("screen").ToArray());
+
+			Assert.Contains("POST /ajax/quest/start-battle 200", output);
+			Assert.Contains("UiController/PopupView/PopupDialog(Clone)/m_popup/Desc  \"マナが足りません。\"", output);
+			Assert.DoesNotContain("BattleController", output);
+			Assert.Equal("TallafenQuest", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}
 	}

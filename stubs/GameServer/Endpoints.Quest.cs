@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the endpoints of the quest screens (chapter/story list, stage list,
-// helpers, quest music) and charm/get-user-charm and quest/start-battle, each answering in the shape the client's parsing code
+// helpers, quest music, the event top and the guerrilla list) and charm/get-user-charm and quest/start-battle, each answering in the shape the client's parsing code
 // reads, from data/quest.json, data/quest-battle.json and the Player record.
 using System.Text.Json.Nodes;
 
@@ -39,13 +39,27 @@ namespace GameServer
 			// HelpUserListPopup: the helpers offered for a stage
 			Handle("quest/stage-helpuser-list", r => Known(r) ? new JsonObject { ["helpUsers"] = Data("quest")["helpUsers"].DeepClone() } : Unknown());
 
+			// EventListView.RequestEventData: the open event's top (its text and the player's result) and its stages
+			Handle("event/top", r => {
+				if (!Known(r)) return Unknown();
+				var ev = Data("quest")["event"];
+				return new JsonObject {
+					["eventDescription"] = ev["eventDescription"].DeepClone(),
+					["userResult"] = ev["userResult"].DeepClone(),
+					["stages"] = new JsonArray(Stages((int)ev["storyId"]).Select(s => s.DeepClone()).ToArray()),
+				};
+			});
+
+			// GuerrillaListView.RequestGuerrillaList: the open guerrillas, each as its guerrillaInfo
+			Handle("guerrilla/guerrillas-list", r => Known(r) ? new JsonObject { ["guerrillaList"] = Data("quest")["guerrillas"].DeepClone() } : Unknown());
+
 			// CharmShowButton (party screen): the charm the player wears; charms are never given here, so none
 			Handle("charm/get-user-charm", r => Known(r) ? new JsonObject { ["isActive"] = false } : Unknown());
 
 			// QuestManager.StartBattle: the stage's battle with the chosen deck (and helper) as own units
 			Handle("quest/start-battle", r => {
 				if (!Known(r)) return Unknown();
-				var stage = Stages(r.GetInt("storyId")).FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
+				var stage = Data("quest")["stages"].AsArray().FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
 				if (stage == null || (bool)stage["lockFlg"]) return Error("このステージはまだ遊べません。");
 				// a stage's stamina: the player's mana (my.m) must cover it
 				if ((int?)stage["mana"] > (int)Player.Record["my"]["m"]) return Error("マナが足りません。");
@@ -67,7 +81,7 @@ namespace GameServer
 				battle["units"] = units;
 				battle["stageId"] = (int)stage["id"];
 				battle["level"] = (int)stage["level"];
-				battle["title"] = (string)Story((int)stage["storyId"])["title"];
+				battle["title"] = (string)(Story((int)stage["storyId"])?["title"] ?? stage["title"]);
 				battle["subTitle"] = (string)stage["title"];
 				return new JsonObject { ["userBattleCurrent"] = battle };
 			});

@@ -11,15 +11,18 @@ namespace Game.Tests
 		const string Back = "tap UiController/UiMainView/TopOrigin/UiHeader/BackButton";
 		const string Title = "UiController/UiMainView/TopOrigin/UiHeader/Background/Title  ";
 
-		// From the farm: single play, the first chapter, its first story, its first stage, the first helper (ルカ).
-		static readonly string[] ToParty =
+		// From the farm: single play, the first chapter, its first story, its first stage (the helper list).
+		static readonly string[] ToHelpers =
 		{
 			"tap QuestButton", "wait 4", SinglePlay, "wait 2",
 			"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
 			"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
 			"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
-			"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
 		};
+
+		// ... and the first helper (ルカ): the party.
+		static readonly string[] ToParty = ToHelpers.Concat(new[] {
+			"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2" }).ToArray();
 
 		[Fact]
 		public void QuestButtonOpensTheQuestScreenWithItsChapterList()
@@ -40,7 +43,7 @@ namespace Game.Tests
 		[Fact]
 		public void SinglePlayGoesFromTheChapterListToTheBattleWithTheChosenStageDeckAndHelper()
 		{
-			string output = Run(LogInToFarm.Concat(ToParty).Append("screen")
+			string output = Run(LogInToFarm.Concat(ToHelpers).Append("screen").Concat(ToParty.Skip(ToHelpers.Length)).Append("screen")
 				.Append("tap " + List + "m_PartyManager(Clone)/m_Party/m_RightArrow").Append("wait 1")
 				.Append("tap " + List + "m_PartyManager(Clone)/m_SortieButton").Append("wait 6").Append("screen").ToArray());
 			string beforeBattle = output.Substring(0, output.IndexOf("POST /ajax/quest/start-battle"));

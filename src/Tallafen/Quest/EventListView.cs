@@ -144,6 +144,9 @@ namespace Tallafen.Quest
                 response =>
                 {
                     m_TopData = new Tallafen.Quest.EventData.TopData(response);
+                    // イベントのステージ: the event top shows the first open one
+                    context.SetStages(response.GetField("stages"));
+                    m_EventController.Init(m_TopData, context.Stages[1], this);
                     Util.SetTimeout(0.3f, () =>
                     {
                         onComplete();

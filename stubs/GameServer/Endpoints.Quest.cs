@@ -76,6 +76,14 @@ namespace GameServer
 				var helper = Data("quest")["helpUsers"].AsArray().FirstOrDefault(h => (int)h["id"] == r.GetInt("friendUserId"));
 				if (helper != null) units.Add(OwnUnit(helper["userChara"], positions[units.Count], (int)helper["id"]));
 				foreach (var enemy in battle["enemies"].AsArray()) units.Add(enemy.DeepClone());
+				// the chosen item goes into the battle (BattleData's "item") and one of it is used
+				var item = Player.Record["userItems"].AsArray().FirstOrDefault(i => (int)i["id"] == r.GetInt("userItemId") && (int)i["num"] > 0);
+				if (item != null)
+				{
+					item["num"] = (int)item["num"] - 1;
+					battle["item"] = new JsonObject { ["side"] = 1, ["id"] = item["iId"].DeepClone(), ["type"] = item["item"]["type"].DeepClone(),
+						["value"] = item["item"]["value"].DeepClone(), ["time"] = item["item"]["time"].DeepClone(), ["nm"] = item["item"]["nm"].DeepClone(), ["desc"] = item["item"]["desc"].DeepClone() };
+				}
 				battle.Remove("ownPositions");
 				battle.Remove("enemies");
 				battle["units"] = units;

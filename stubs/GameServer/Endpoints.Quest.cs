@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the endpoints of the quest screens (chapter/story list, stage list,
-// helpers, quest music, the event top and the guerrilla list) and charm/get-user-charm and quest/start-battle, each answering in the shape the client's parsing code
+// helpers, quest music, clear times, the event top and the guerrilla list) and charm/get-user-charm and quest/start-battle, each answering in the shape the client's parsing code
 // reads, from data/quest.json, data/quest-battle.json and the Player record.
 using System.Text.Json.Nodes;
 
@@ -38,6 +38,13 @@ namespace GameServer
 
 			// HelpUserListPopup: the helpers offered for a stage
 			Handle("quest/stage-helpuser-list", r => Known(r) ? new JsonObject { ["helpUsers"] = Data("quest")["helpUsers"].DeepClone() } : Unknown());
+
+			// ClearTimePopup: the clear-time records of a stage
+			Handle("quest/clear-time", r => {
+				if (!Known(r)) return Unknown();
+				var stage = Data("quest")["stages"].AsArray().FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
+				return stage?["clearTime"] == null ? Error("記録がありません。") : new JsonObject { ["recordJson"] = stage["clearTime"].DeepClone() };
+			});
 
 			// EventListView.RequestEventData: the open event's top (its text and the player's result) and its stages
 			Handle("event/top", r => {

@@ -63,6 +63,53 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheOpenEventListsItsStageAndStartsItsBattleAndTheGuerrillaBannerAppears()
+		{
+			const string Event = "View/eventListViewPrefab(Clone)/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 4", "screen",
+				"tap View/topViewPrefab(Clone)/m_BtnField/m_ModeEventButton(Clone)/Child0", "wait 3", "screen",
+				"tap " + Event + "m_EventTopManager(Clone)/m_EventReadyButton", "wait 3",
+				"tap " + Event + "m_EventTopManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2", "screen",
+				"tap " + Event + "m_PartyManager(Clone)/m_SortieButton", "wait 6", "screen" }).ToArray());
+			string beforeBattle = output.Substring(0, output.IndexOf("POST /ajax/quest/start-battle"));
+
+			// info/list reports the event and the guerrilla open: their banners join single play and multi-play
+			Assert.Contains("View/topViewPrefab(Clone)/m_BtnField/m_ModeEventButton(Clone)/Child0/Term  \"12/31 23:59まで\"", beforeBattle);
+			Assert.Contains("View/topViewPrefab(Clone)/m_BtnField/m_ModeGuerrillaButton(Clone)/Child0", beforeBattle);
+			// the event top from event/top, its stage's helpers, the party
+			Assert.Contains("POST /ajax/event/top 200", beforeBattle);
+			Assert.Contains(Event + "m_EventTopManager(Clone)/m_EventDescription  \"森にあらわれたキングスライムをたおそう", beforeBattle);
+			Assert.Contains("POST /ajax/quest/stage-helpuser-list 200", beforeBattle);
+			Assert.Contains(Title + "\"パーティ選択\"", beforeBattle);
+			Assert.DoesNotContain("Exception:", beforeBattle);
+			// the event stage's battle with the first deck's クレア and the helper's ミル
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.Contains("BattleController/m_view3D/Unit:1-0:クレア\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
+		}
+
+		[Fact]
+		public void AnItemChosenOnThePartyScreenGoesIntoTheBattleStart()
+		{
+			const string Party = List + "m_PartyManager(Clone)/";
+			string output = Run(LogInToFarm.Concat(ToParty).Concat(new[] {
+				"tap " + Party + "m_ItemShowButton", "wait 2", "screen",
+				"tap " + Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)", "wait 2", "screen",
+				"tap " + Party + "m_SortieButton", "wait 6" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// the item list from the player's items; the first chosen, the list closes and the party shows it (no "+")
+			Assert.Contains(Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)/m_ItemName  \"スピードアップ\"", screens[1]);
+			Assert.Contains(Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)/m_ItemNum  \"3\"", screens[1]);
+			Assert.Contains(Party + "m_ItemShowButton/m_Plus\n", screens[1].Replace("\r", ""));
+			Assert.DoesNotContain(Party + "itemListPopup(Clone)", screens[2]);
+			Assert.DoesNotContain(Party + "m_ItemShowButton/m_Plus\n", screens[2].Replace("\r", ""));
+			Assert.DoesNotContain("Exception:", screens[2].Substring(0, screens[2].IndexOf("start-battle")));
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+		}
+
+		[Fact]
 		public void TheBackButtonReturnsThroughEachLevelToTheTopScreen()
 		{
 			string output = Run(LogInToFarm.Concat(ToParty)

@@ -124,6 +124,9 @@ namespace UnityEngine
 				if (type != null && !type.IsAbstract && (component == null || component.IsAssignableFrom(type))) prefab.AddComponent(type);
 				return prefab;
 			}
+			// the scene object the data already placed under owner by that name (a prefab's wired button), else a blank one
+			Transform placed = owner.transform.FindExisting(name);
+			if (placed != null) return placed.gameObject;
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };
 			go.transform.SetParent(owner.transform, false);
 			return go;

@@ -90,15 +90,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnItemChosenOnThePartyScreenGoesIntoTheBattleStart()
+		public void TheStagesClearTimesShowAndAnItemChosenOnThePartyScreenGoesIntoTheBattleStart()
 		{
 			const string Party = List + "m_PartyManager(Clone)/";
 			string output = Run(LogInToFarm.Concat(ToParty).Concat(new[] {
+				"tap UiController/UiMainView/TopOrigin/UiHeader/m_ClearTimeButton", "wait 2",
 				"tap " + Party + "m_ItemShowButton", "wait 2", "screen",
 				"tap " + Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)", "wait 2", "screen",
 				"tap " + Party + "m_SortieButton", "wait 6" }).ToArray());
 			string[] screens = output.Split("> screen");
 
+			// the stage's clear-time records from quest/clear-time
+			Assert.Contains("POST /ajax/quest/clear-time 200", screens[0]);
+			Assert.Contains("UiController/PopupView/clearTimePopup(Clone)/m_NationalBestRecord  \"42.5秒\"", screens[1]);
+			Assert.Contains("UiController/PopupView/clearTimePopup(Clone)/m_NationalAverageRecord  \"95.2秒\"", screens[1]);
 			// the item list from the player's items; the first chosen, the list closes and the party shows it (no "+")
 			Assert.Contains(Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)/m_ItemName  \"スピードアップ\"", screens[1]);
 			Assert.Contains(Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)/m_ItemNum  \"3\"", screens[1]);

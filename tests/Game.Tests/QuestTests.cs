@@ -115,6 +115,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePlayerAtTheQuestTutorialIsGuidedFromTheTopScreenToTheStory()
+		{
+			string[] login = LogInToFarm.Select(c => c.Replace("player@game.example", "newbie@game.example")).ToArray();
+			string output = Run(login.Append("screen").Concat(ToHelpers.Skip(2).Take(6).SelectMany(c => c.StartsWith("wait") ? new[] { c, "screen" } : new[] { c })).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// tutorial 401 comes next: the login opens the quest with its tutorial controller, whose tap mark leads the way
+			Assert.Equal("TallafenQuest", SceneAtEnd(output));
+			Assert.Contains("View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0/m_CurrentTapEffect", screens[1]);
+			Assert.Contains(List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0/m_CurrentTapEffect", screens[2]);
+			Assert.Contains(List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0/m_CurrentTapEffect", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void TheBackButtonReturnsThroughEachLevelToTheTopScreen()
 		{
 			string output = Run(LogInToFarm.Concat(ToParty)

@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the endpoints of the quest screens (chapter/story list, stage list,
-// helpers, quest music) and charm/get-user-charm and quest/start-battle, each answering in the shape the client's parsing code
+// helpers, quest music, clear times, the event top and the guerrilla list) and charm/get-user-charm and quest/start-battle, each answering in the shape the client's parsing code
 // reads, from data/quest.json, data/quest-battle.json and the Player record.
 using System.Text.Json.Nodes;
 
@@ -39,14 +39,37 @@ namespace GameServer
 			// HelpUserListPopup: the helpers offered for a stage
 			Handle("quest/stage-helpuser-list", r => Known(r) ? new JsonObject { ["helpUsers"] = Data("quest")["helpUsers"].DeepClone() } : Unknown());
 
+			// ClearTimePopup: the clear-time records of a stage
+			Handle("quest/clear-time", r => {
+				if (!Known(r)) return Unknown();
+				var stage = Data("quest")["stages"].AsArray().FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
+				return stage?["clearTime"] == null ? Error("記録がありません。") : new JsonObject { ["recordJson"] = stage["clearTime"].DeepClone() };
+			});
+
+			// EventListView.RequestEventData: the open event's top (its text and the player's result) and its stages
+			Handle("event/top", r => {
+				if (!Known(r)) return Unknown();
+				var ev = Data("quest")["event"];
+				return new JsonObject {
+					["eventDescription"] = ev["eventDescription"].DeepClone(),
+					["userResult"] = ev["userResult"].DeepClone(),
+					["stages"] = new JsonArray(Stages((int)ev["storyId"]).Select(s => s.DeepClone()).ToArray()),
+				};
+			});
+
+			// GuerrillaListView.RequestGuerrillaList: the open guerrillas, each as its guerrillaInfo
+			Handle("guerrilla/guerrillas-list", r => Known(r) ? new JsonObject { ["guerrillaList"] = Data("quest")["guerrillas"].DeepClone() } : Unknown());
+
 			// CharmShowButton (party screen): the charm the player wears; charms are never given here, so none
 			Handle("charm/get-user-charm", r => Known(r) ? new JsonObject { ["isActive"] = false } : Unknown());
 
 			// QuestManager.StartBattle: the stage's battle with the chosen deck (and helper) as own units
 			Handle("quest/start-battle", r => {
 				if (!Known(r)) return Unknown();
-				var stage = Stages(r.GetInt("storyId")).FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
+				var stage = Data("quest")["stages"].AsArray().FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
 				if (stage == null || (bool)stage["lockFlg"]) return Error("このステージはまだ遊べません。");
+				// a stage's stamina: the player's mana (my.m) must cover it
+				if ((int?)stage["mana"] > (int)Player.Record["my"]["m"]) return Error("マナが足りません。");
 				var deck = Player.Record["userDecks"].AsArray().FirstOrDefault(d => (int)d["id"] == r.GetInt("deckNum"));
 				if (deck == null) return Error("デッキがありません。");
 				var battle = Data("quest-battle").AsObject();
@@ -60,12 +83,20 @@ namespace GameServer
 				var helper = Data("quest")["helpUsers"].AsArray().FirstOrDefault(h => (int)h["id"] == r.GetInt("friendUserId"));
 				if (helper != null) units.Add(OwnUnit(helper["userChara"], positions[units.Count], (int)helper["id"]));
 				foreach (var enemy in battle["enemies"].AsArray()) units.Add(enemy.DeepClone());
+				// the chosen item goes into the battle (BattleData's "item") and one of it is used
+				var item = Player.Record["userItems"].AsArray().FirstOrDefault(i => (int)i["id"] == r.GetInt("userItemId") && (int)i["num"] > 0);
+				if (item != null)
+				{
+					item["num"] = (int)item["num"] - 1;
+					battle["item"] = new JsonObject { ["side"] = 1, ["id"] = item["iId"].DeepClone(), ["type"] = item["item"]["type"].DeepClone(),
+						["value"] = item["item"]["value"].DeepClone(), ["time"] = item["item"]["time"].DeepClone(), ["nm"] = item["item"]["nm"].DeepClone(), ["desc"] = item["item"]["desc"].DeepClone() };
+				}
 				battle.Remove("ownPositions");
 				battle.Remove("enemies");
 				battle["units"] = units;
 				battle["stageId"] = (int)stage["id"];
 				battle["level"] = (int)stage["level"];
-				battle["title"] = (string)Story((int)stage["storyId"])["title"];
+				battle["title"] = (string)(Story((int)stage["storyId"])?["title"] ?? stage["title"]);
 				battle["subTitle"] = (string)stage["title"];
 				return new JsonObject { ["userBattleCurrent"] = battle };
 			});

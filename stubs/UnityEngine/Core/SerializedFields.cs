@@ -32,6 +32,8 @@ namespace UnityEngine
 				JsonUtility.Apply(mb, data, mb.gameObject.name, mb.gameObject);
 				// A script that the scene holds switched off (Unity's own name for the flag).
 				if (data != null && data.TryGetValue("m_Enabled", out object on)) mb.m_enabled = (bool)on;
+				// The clips of the object's Animation whose events the script gets (clip name → function).
+				if (data != null && data.TryGetValue("animationEvents", out object clips)) Animation.AddEventClips(mb.gameObject, (Dictionary<string, object>)clips);
 			}
 			finally { s_chain.RemoveAt(s_chain.Count - 1); }
 		}
@@ -120,7 +122,7 @@ namespace UnityEngine
 		static GameObject Child(string name, GameObject owner, bool named = true)
 		{
 			// A field that holds a prefab refers to an asset, which is in no scene; a prefab named after a
-			// script ("coopManagerPrefab") carries that script.
+			// script ("coopManagerPrefab") carries that script (one of the field's own type, where it names a component).
 			if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 			{
 				GameObject prefab = GameObject.CreatePrefab(name);
@@ -130,6 +132,9 @@ namespace UnityEngine
 				if (named) Resources.AddScripts(name, prefab);
 				return prefab;
 			}
+			// the scene object the data already placed under owner by that name (a prefab's wired button), else a blank one
+			Transform placed = owner.transform.FindExisting(name);
+			if (placed != null) return placed.gameObject;
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };
 			go.transform.SetParent(owner.transform, false);
 			return go;

@@ -92,6 +92,26 @@ namespace Host
 			return true;
 		}
 
+		// Presses over from, moves over to across a few frames (a tenth of the screen from where it was pressed), releases there.
+		public bool Drag(string from, string to)
+		{
+			GameObject start = GameObject.Find(from), end = GameObject.Find(to);
+			if (start == null || end == null)
+			{
+				return false;
+			}
+			Engine.Press(start);
+			Engine.Step(Frame);
+			for (int i = 1; i <= 4; i++)
+			{
+				Engine.Move(end, new Vector3(UnityEngine.Screen.width, UnityEngine.Screen.height, 0f) * (0.025f * i));
+				Engine.Step(Frame);
+			}
+			Engine.Release();
+			Engine.Step(Frame);
+			return true;
+		}
+
 		public IEnumerable<string> Screen()
 		{
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
@@ -118,6 +138,10 @@ namespace Host
 				case "tap":
 					if (!Tap(arg)) Out.WriteLine("no active object " + arg);
 					break;
+				case "drag":
+					string[] ends = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+					if (ends.Length < 2 || !Drag(ends[0], ends[1])) Out.WriteLine("no active objects " + arg);
+					break;
 				case "type":
 					Engine.Type(arg);
 					break;
@@ -133,7 +157,7 @@ namespace Host
 				case "quit":
 					return false;
 				default:
-					Out.WriteLine("commands: tap PATH, type TEXT, wait SECONDS, screen, scene, quit");
+					Out.WriteLine("commands: tap PATH, drag FROM TO, type TEXT, wait SECONDS, screen, scene, quit");
 					break;
 			}
 			return true;

@@ -22,6 +22,7 @@ public partial class MiniMap : MonoBehaviour
 			{
 				point.charaThumb = (Tallafen.Battle.MiniMap_CharaThumb)Instantiate(m_prefabCharaThumb, Vector3.zero, Quaternion.identity);
 				point.charaThumb.transform.parent = transform;
+				point.charaThumb.Init(u);
 			}
 			m_points.Add(point);
 		}

@@ -32,6 +32,8 @@ namespace UnityEngine
 		public static void Post(Action action) { if (action != null) s_posted.Enqueue(action); }
 		public static void Press(GameObject target) => Input.s_pendingPress = target;
 		public static void Release() => Input.s_pendingRelease = true;
+		// the pressed finger moves by offset (screen pixels from the centre) and is now over target
+		public static void Move(GameObject target, Vector3 offset) { Input.s_target = target; Input.s_moved = offset; Input.s_overMoved = true; }
 		public static void Type(string text) => TouchScreenKeyboard.s_typed = text;
 		public static void SetApplicationPause(bool paused) => SendToAll("OnApplicationPause", paused);
 

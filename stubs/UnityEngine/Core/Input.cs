@@ -5,6 +5,9 @@ namespace UnityEngine
 	{
 		internal static GameObject s_pendingPress, s_target;
 		internal static bool s_pendingRelease, s_pressed;
+		// a drag (Engine.Move): how far the finger has moved from the screen centre, and whether it is over its target
+		internal static Vector3 s_moved;
+		internal static bool s_overMoved;
 		static int s_downFrame = -1, s_upFrame = -1;
 
 		internal static void BeginFrame()
@@ -17,6 +20,8 @@ namespace UnityEngine
 				s_pendingPress = null;
 				s_pressed = true;
 				s_downFrame = frame;
+				s_moved = Vector3.zero;
+				s_overMoved = false;
 				if (s_target.isPlaceholder) s_target.GetComponent<Collider>();
 			}
 			else if (s_pendingRelease)
@@ -29,7 +34,8 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_pendingPress = s_target = null;
-			s_pendingRelease = s_pressed = false;
+			s_pendingRelease = s_pressed = s_overMoved = false;
+			s_moved = Vector3.zero;
 			s_downFrame = s_upFrame = -1;
 		}
 
@@ -39,7 +45,7 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && s_downFrame == Time.frameCount;
 		public static bool GetMouseButton(int button) => button == 0 && s_pressed;
 		public static bool GetMouseButtonUp(int button) => button == 0 && s_upFrame == Time.frameCount;
-		public static Vector3 mousePosition => new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+		public static Vector3 mousePosition => new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f) + s_moved;
 		public static int touchCount => 0;
 		public static Touch GetTouch(int index) => default;
 		public static float GetAxis(string axisName) => 0f;

@@ -1,6 +1,7 @@
 // Engine stand-in for UnityEngine.Physics, RaycastHit and colliders: a ray hits the object the host presses;
 // Collider.Raycast (this collider only) also hits the collider's own box (its world bounds).
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -30,16 +31,20 @@ namespace UnityEngine
 			Vector3 pos = c.transform.position;
 			float dist = Math.Max(0f, Vector3.Dot(pos - ray.origin, ray.direction));
 			if (dist > maxDistance) return false;
-			hit = new RaycastHit { collider = c, point = ray.origin + ray.direction * dist, normal = -ray.direction, distance = dist };
+			// a finger dragged over the object is over the object itself
+			Vector3 point = Input.s_overMoved ? pos : ray.origin + ray.direction * dist;
+			hit = new RaycastHit { collider = c, point = point, normal = -ray.direction, distance = dist };
 			return true;
 		}
 
 		// A screen has no positions here: a camera's ray reaches what lies under the camera's own root, or under a root
-		// that holds no camera of its own (a popup).
+		// none of whose cameras stands over the object (a popup); a camera stands over what its parent holds (the battle's
+		// minimap camera in its UI does not stand over the field's units beside that UI).
 		static bool Sees(Camera camera, GameObject target)
 		{
 			Transform root = target.transform.root;
-			return root == camera.transform.root || root.GetComponentsInChildren<Camera>(true).Length == 0;
+			return root == camera.transform.root || !root.GetComponentsInChildren<Camera>(true)
+				.Any(c => target.transform.IsChildOf(c.transform.parent ?? c.transform));
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

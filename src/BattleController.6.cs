@@ -194,6 +194,7 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 		InitUnitPos(ownCrystal != null ? ownCrystal.id : 0, false);
 		SetEnemyAppearanceDatas();
 		CreateBattleAIs(IsOwner);
+		uiMain.Init();
 	}
 
 	/// <summary>

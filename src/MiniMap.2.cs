@@ -24,6 +24,12 @@ public partial class MiniMap : MonoBehaviour
 				point.charaThumb.transform.parent = transform;
 				point.charaThumb.Init(u);
 			}
+			if (m_prefabCombineText != null)
+			{
+				point.combineText = (SpriteRenderer)Instantiate(m_prefabCombineText, Vector3.zero, Quaternion.identity);
+				point.combineText.transform.parent = transform;
+				point.combineText.gameObject.SetActive(false);
+			}
 			m_points.Add(point);
 		}
 		if (point.obj != null)

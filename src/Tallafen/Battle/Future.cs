@@ -13,8 +13,10 @@ namespace Tallafen.Battle
 		/// </summary>
 		public static Future Empty()
 		{
+			// 完了済みなので, 呼ぶ側が action を差し替えても待たない.
 			var f = new Future();
-			f.action = () => { f.completed = true; };
+			f.action = () => { };
+			f.completed = true;
 			return f;
 		}
 	}

@@ -65,7 +65,8 @@ namespace Tallafen.Battle{
 					// ゲームデータからバトルデータを削除
 					UiController.GetInstance().NativeSceneManager.GameData.BattleData.Clear();
 
-					// 次のチュートリアルを開始
+					// 次のチュートリアルを開始 (完了を反映した tuId を読み直す)
+					ModelManager<MyModelManager, MyModel>.I.ClearModel();
 					UiController.GetInstance().NativeSceneManager.TutorialManager.StartTutorial(null);
 				}
 			);

@@ -81,6 +81,8 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in s_behaviours.ToArray())
 					if (mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
 				RunInvokes();
+				Animator.Tick();
+				Physics.Tick();
 				RunCoroutines(false);
 				foreach (MonoBehaviour mb in s_behaviours.ToArray())
 					if (mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");

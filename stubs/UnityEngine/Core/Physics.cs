@@ -1,6 +1,7 @@
 // Engine stand-in for UnityEngine.Physics, RaycastHit and colliders: a ray hits the object the host presses;
 // Collider.Raycast (this collider only) also hits the collider's own box (its world bounds).
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -45,6 +46,32 @@ namespace UnityEngine
 			Transform root = target.transform.root;
 			return root == camera.transform.root || !root.GetComponentsInChildren<Camera>(true)
 				.Any(c => target.transform.IsChildOf(c.transform.parent ?? c.transform));
+		}
+
+		// Trigger colliders (isTrigger) that a script moves: each frame, a trigger whose box meets another active collider's
+		// box tells both objects' scripts OnTriggerEnter(other) once, until they part; as in Unity, only where one of the
+		// two has a Rigidbody.
+		static readonly Dictionary<Collider, HashSet<Collider>> s_touching = new Dictionary<Collider, HashSet<Collider>>();
+
+		internal static void Tick()
+		{
+			List<Collider> all = Engine.SceneObjects().Where(g => g.activeInHierarchy)
+				.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled).ToList();
+			foreach (Collider key in s_touching.Keys.Where(k => !all.Contains(k)).ToList()) s_touching.Remove(key);
+			foreach (Collider trigger in all.Where(c => c.isTrigger))
+			{
+				if (!s_touching.TryGetValue(trigger, out HashSet<Collider> touching)) s_touching[trigger] = touching = new HashSet<Collider>();
+				Bounds b = trigger.bounds;
+				foreach (Collider other in all)
+				{
+					if (other == trigger || (trigger.attachedRigidbody == null && other.attachedRigidbody == null)) continue;
+					if (!b.Intersects(other.bounds)) { touching.Remove(other); continue; }
+					if (!touching.Add(other)) continue;
+					trigger.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+					if (Object.IsAlive(other) && other.gameObject.activeInHierarchy)
+						other.gameObject.SendMessage("OnTriggerEnter", trigger, SendMessageOptions.DontRequireReceiver);
+				}
+			}
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

@@ -35,7 +35,11 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			if (m_assets.TryGetValue(name, out var text) && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(name, text);
-			return Resources.Blank(name, type);
+			Object blank = Resources.Blank(name, type);
+			// a prefab carries the scripts that Prefabs.json gives its bundle (by the path after "/bundle/")
+			int at = this.name.IndexOf("/bundle/", StringComparison.Ordinal);
+			if (at >= 0 && blank is GameObject prefab) Resources.AddPrefabScripts(prefab, this.name.Substring(at + 8).Split('?')[0]);
+			return blank;
 		}
 
 		public AssetBundleRequest LoadAsync(string name, Type type) => new AssetBundleRequest(LoadAsset(name, type));

@@ -27,7 +27,14 @@ namespace UnityEngine
 			if (systemTypeInstance != typeof(Object) && systemTypeInstance != typeof(GameObject) && !typeof(Component).IsAssignableFrom(systemTypeInstance))
 				return Blank(Path.GetFileName(path), systemTypeInstance);
 			GameObject prefab = GameObject.CreatePrefab(Path.GetFileName(path));
-			// The scripts a prefab carries, as "Type" or "Child/Path: Type" (Resources/Prefabs.json, keyed by path).
+			AddPrefabScripts(prefab, path);
+			return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : prefab;
+		}
+
+		// The scripts a prefab carries, as "Type" or "Child/Path: Type" (Resources/Prefabs.json, keyed by path, or by an
+		// asset bundle's path for every prefab in that bundle).
+		internal static void AddPrefabScripts(GameObject prefab, string path)
+		{
 			if (Prefabs().TryGetValue(path, out object parts) && parts is List<object> list)
 				foreach (string part in list)
 				{
@@ -35,7 +42,6 @@ namespace UnityEngine
 					Transform at = colon < 0 ? prefab.transform : prefab.transform.Find(part.Substring(0, colon));
 					at.gameObject.AddComponent(part.Substring(colon + 1).Trim());
 				}
-			return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : prefab;
 		}
 
 		static Dictionary<string, object> s_prefabs;

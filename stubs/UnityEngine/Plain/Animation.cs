@@ -177,8 +177,61 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { m_params[id] = value; }
 		public void SetInteger(string name, int value) { m_params[StringToHash(name)] = value; }
-		public void SetTrigger(string name) { m_params[StringToHash(name)] = true; }
-		public void SetTrigger(int id) { m_params[id] = true; }
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { m_params[id] = true; PlayClip(id); }
+
+		// A controller's clips with the animation events a job relies on (Resources/RuntimeAnimatorController.json): a
+		// trigger named there enters the base-layer state of that name, whose clip plays for its length; each event goes
+		// to the object's scripts (as SendMessage) at its time, and at the end the state is left.
+		static Dictionary<string, object> s_clips;
+		static readonly List<Animator> s_playing = new List<Animator>();
+		Dictionary<string, object> m_clip;
+		float m_clipStart;
+		int m_nextEvent;
+
+		void PlayClip(int id)
+		{
+			if (runtimeAnimatorController == null) return;
+			if (s_clips == null)
+			{
+				TextAsset text = Resources.Data("RuntimeAnimatorController");
+				s_clips = (text != null ? JsonUtility.ParseObject(text.text) : null) ?? new Dictionary<string, object>();
+			}
+			foreach (var clip in s_clips)
+				if (StringToHash(clip.Key) == id)
+				{
+					m_state = StringToHash("Base Layer." + clip.Key);
+					m_clip = (Dictionary<string, object>)clip.Value;
+					m_clipStart = Time.time;
+					m_nextEvent = 0;
+					if (!s_playing.Contains(this)) s_playing.Add(this);
+				}
+		}
+
+		// each frame, for the clips that play (speed honoured, 0 holds the clip)
+		internal static void Tick()
+		{
+			foreach (Animator a in s_playing.ToArray())
+			{
+				if (!IsAlive(a) || a.m_clip == null) { s_playing.Remove(a); continue; }
+				if (a.speed == 0f || !a.gameObject.activeInHierarchy) { a.m_clipStart += Time.deltaTime; continue; }
+				float t = (Time.time - a.m_clipStart) * a.speed;
+				var events = a.m_clip.TryGetValue("events", out object e) ? (List<object>)e : new List<object>();
+				while (a.m_clip != null && a.m_nextEvent < events.Count)
+				{
+					var ev = (Dictionary<string, object>)events[a.m_nextEvent];
+					if (Convert.ToSingle(ev["time"]) > t) break;
+					a.m_nextEvent++;
+					a.gameObject.SendMessage((string)ev["functionName"], ev.TryGetValue("intParameter", out object n) ? (object)Convert.ToInt32(n) : null, SendMessageOptions.DontRequireReceiver);
+				}
+				if (a.m_clip != null && t >= Convert.ToSingle(a.m_clip["length"]))
+				{
+					a.m_clip = null;
+					a.m_state = 0;
+					s_playing.Remove(a);
+				}
+			}
+		}
 		public void ResetTrigger(string name) { m_params[StringToHash(name)] = false; }
 
 		// A state named without its layer is taken to be on the base layer, so IsName and nameHash see its full path.

@@ -1,3 +1,5 @@
+using Tallafen.Battle;
+using UnityEngine;
 using Xunit;
 using static Game.Tests.HostRun;
 
@@ -27,6 +29,82 @@ namespace Game.Tests
 			// Past its start effects, the battle is on: its clock counts down from 300 seconds.
 			Assert.Matches("m_TimeBox/m_TimeText_Second  \"2[0-9][0-9]\"", output);
 			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void FirstTutorialIsWonAfterItsGuidedDragAndGoesOnToTheNext()
+		{
+			const string episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
+			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5",
+				"tap RegisterButton", "wait 14", "screen",
+				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:スライム", "wait 1", "screen",
+				"wait 25", "tap " + episode, "wait 1.5", "tap " + episode, "wait 6", "screen");
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// The guided step shows the move example until the player drags a unit to an enemy.
+			Assert.Contains("TutorialController/m_Tutorial1/m_MoveExampleEffect\n", screens[1]);
+			Assert.DoesNotContain("m_MoveExampleEffect", screens[2]);
+			// The golems fight to the win: the server records tutorial 101, the episode after it
+			// plays, and the next tutorial's battle (102, with its ウィスプ) opens.
+			Assert.Contains("POST /ajax/tutorial/complete 200\n[http] POST /ajax/episode/show 200", screens[2]);
+			Assert.Equal(2, output.Split("POST /ajax/tutorial/battle 200").Length - 1);
+			Assert.Contains("BattleController/m_view3D/Unit:2-4:ウィスプ\n", screens[3]);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		// The rules the battle rests on, in this process against the game's own classes.
+		[Fact]
+		public void SweepIsWonWithNoEnemyLeftAndLostWithNoOwnUnitLeft()
+		{
+			Engine.Reset();
+			try
+			{
+				var battle = new GameObject("BattleController").AddComponent<BattleController>();
+				var own = new GameObject("Own").AddComponent<Unit>();
+				var enemy = new GameObject("Enemy").AddComponent<Unit>();
+				own.side = (int)BattleSide.Own;
+				enemy.side = (int)BattleSide.Enemy;
+				own.inField = enemy.inField = true;
+				battle.units.Add(own);
+				battle.units.Add(enemy);
+				var judge = new GameObject("Judge").AddComponent<JudgeActionSweep>();
+
+				Assert.Equal(JudgeResult.None, judge.Execute());
+				enemy.inField = false;
+				Assert.Equal(JudgeResult.Win, judge.Execute());
+				enemy.inField = true;
+				own.inField = false;
+				Assert.Equal(JudgeResult.Lose, judge.Execute());
+			}
+			finally
+			{
+				Engine.Reset();
+			}
+		}
+
+		[Fact]
+		public void DamageIsTheAttackTimesTheTypeTablesRate()
+		{
+			Engine.Reset();
+			try
+			{
+				new GameObject("UnitTypeHelper").AddComponent<UnitTypeHelper>();
+				var fencer = new GameObject("Fencer").AddComponent<Unit>();
+				var magician = new GameObject("Magician").AddComponent<Unit>();
+				fencer.m_type = Unit.Type.Fencer;
+				magician.m_type = Unit.Type.Magician;
+				fencer.baseAttack = new XorInt(1000);
+				magician.baseAttack = new XorInt(1000);
+
+				// TypeParamList: a fencer against a magician rates 10, the magician back 2.5 (base 5).
+				Assert.Equal(1000 / 100f * 10 / 5, magician.CalcDamage(fencer), 3);
+				Assert.Equal(1000 / 100f * 2.5f / 5, fencer.CalcDamage(magician), 3);
+			}
+			finally
+			{
+				Engine.Reset();
+			}
 		}
 	}
 }

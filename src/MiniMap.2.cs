@@ -22,6 +22,13 @@ public partial class MiniMap : MonoBehaviour
 			{
 				point.charaThumb = (Tallafen.Battle.MiniMap_CharaThumb)Instantiate(m_prefabCharaThumb, Vector3.zero, Quaternion.identity);
 				point.charaThumb.transform.parent = transform;
+				point.charaThumb.Init(u);
+			}
+			if (m_prefabCombineText != null)
+			{
+				point.combineText = (SpriteRenderer)Instantiate(m_prefabCombineText, Vector3.zero, Quaternion.identity);
+				point.combineText.transform.parent = transform;
+				point.combineText.gameObject.SetActive(false);
 			}
 			m_points.Add(point);
 		}

@@ -32,6 +32,8 @@ namespace UnityEngine
 		public static void Post(Action action) { if (action != null) s_posted.Enqueue(action); }
 		public static void Press(GameObject target) => Input.s_pendingPress = target;
 		public static void Release() => Input.s_pendingRelease = true;
+		// the pressed finger moves by offset (screen pixels from the centre) and is now over target
+		public static void Move(GameObject target, Vector3 offset) { Input.s_target = target; Input.s_moved = offset; Input.s_overMoved = true; }
 		public static void Type(string text) => TouchScreenKeyboard.s_typed = text;
 		// The GUI controls the last OnGUI pass showed; a tap on a button or text field by its text (false if none shows it).
 		public static IEnumerable<string> GUIControls() => GUI.s_drawn.ToArray();
@@ -88,6 +90,8 @@ namespace UnityEngine
 					if (mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) Messages.Call(mb, "Update");
 				Animation.FireEvents();
 				RunInvokes();
+				Animator.Tick();
+				Physics.Tick();
 				RunCoroutines(false);
 				foreach (MonoBehaviour mb in s_behaviours.ToArray())
 					if (mb.m_started && Object.IsAlive(mb) && mb.isActiveAndEnabled) Messages.Call(mb, "LateUpdate");

@@ -1,6 +1,8 @@
 // Engine stand-in for UnityEngine.Physics, RaycastHit and colliders: a ray hits the object the host presses;
 // Collider.Raycast (this collider only) also hits the collider's own box (its world bounds).
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -30,16 +32,46 @@ namespace UnityEngine
 			Vector3 pos = c.transform.position;
 			float dist = Math.Max(0f, Vector3.Dot(pos - ray.origin, ray.direction));
 			if (dist > maxDistance) return false;
-			hit = new RaycastHit { collider = c, point = ray.origin + ray.direction * dist, normal = -ray.direction, distance = dist };
+			// a finger dragged over the object is over the object itself
+			Vector3 point = Input.s_overMoved ? pos : ray.origin + ray.direction * dist;
+			hit = new RaycastHit { collider = c, point = point, normal = -ray.direction, distance = dist };
 			return true;
 		}
 
 		// A screen has no positions here: a camera's ray reaches what lies under the camera's own root, or under a root
-		// that holds no camera of its own (a popup).
+		// none of whose cameras stands over the object (a popup); a camera stands over what its parent holds (the battle's
+		// minimap camera in its UI does not stand over the field's units beside that UI).
 		static bool Sees(Camera camera, GameObject target)
 		{
 			Transform root = target.transform.root;
-			return root == camera.transform.root || root.GetComponentsInChildren<Camera>(true).Length == 0;
+			return root == camera.transform.root || !root.GetComponentsInChildren<Camera>(true)
+				.Any(c => target.transform.IsChildOf(c.transform.parent ?? c.transform));
+		}
+
+		// Trigger colliders (isTrigger) that a script moves: each frame, a trigger whose box meets another active collider's
+		// box tells both objects' scripts OnTriggerEnter(other) once, until they part; as in Unity, only where one of the
+		// two has a Rigidbody.
+		static readonly Dictionary<Collider, HashSet<Collider>> s_touching = new Dictionary<Collider, HashSet<Collider>>();
+
+		internal static void Tick()
+		{
+			List<Collider> all = Engine.SceneObjects().Where(g => g.activeInHierarchy)
+				.SelectMany(g => g.GetComponents<Collider>()).Where(c => c.enabled).ToList();
+			foreach (Collider key in s_touching.Keys.Where(k => !all.Contains(k)).ToList()) s_touching.Remove(key);
+			foreach (Collider trigger in all.Where(c => c.isTrigger))
+			{
+				if (!s_touching.TryGetValue(trigger, out HashSet<Collider> touching)) s_touching[trigger] = touching = new HashSet<Collider>();
+				Bounds b = trigger.bounds;
+				foreach (Collider other in all)
+				{
+					if (other == trigger || (trigger.attachedRigidbody == null && other.attachedRigidbody == null)) continue;
+					if (!b.Intersects(other.bounds)) { touching.Remove(other); continue; }
+					if (!touching.Add(other)) continue;
+					trigger.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+					if (Object.IsAlive(other) && other.gameObject.activeInHierarchy)
+						other.gameObject.SendMessage("OnTriggerEnter", trigger, SendMessageOptions.DontRequireReceiver);
+				}
+			}
 		}
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

@@ -31,8 +31,8 @@ namespace UnityEngine
 			return typeof(Component).IsAssignableFrom(systemTypeInstance) ? prefab.GetComponent(systemTypeInstance) : prefab;
 		}
 
-		// The scripts a prefab carries, as "Type" or "Child/Path: Type" (Resources/Prefabs.json, keyed by path, or
-		// by the name of the field that holds the prefab).
+		// The scripts a prefab carries, as "Type" or "Child/Path: Type" (Resources/Prefabs.json, keyed by path, by
+		// the name of the field that holds the prefab, or by an asset bundle's path for every prefab in that bundle).
 		internal static void AddScripts(string key, GameObject prefab)
 		{
 			if (Prefabs().TryGetValue(key, out object parts) && parts is List<object> list)

@@ -68,6 +68,8 @@ namespace GameServer
 			RegisterQuest();
 			RegisterScreens();
 			RegisterFarm();
+			RegisterGacha();
+			RegisterUnit();
 		}
 
 		// The endpoints of each part of the game, in Endpoints.<part>.cs.
@@ -75,6 +77,8 @@ namespace GameServer
 		partial void RegisterQuest();
 		partial void RegisterScreens();
 		partial void RegisterFarm();
+		partial void RegisterGacha();
+		partial void RegisterUnit();
 
 		private bool Known(Request r)
 		{

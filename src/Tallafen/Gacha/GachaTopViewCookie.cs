@@ -76,9 +76,7 @@ namespace Tallafen.Gacha {
       double min = Math.Floor( dt.Minute/10.0f )*10;
       string min_s = min.ToString();
       string dt_s = DateTime.Now.ToString( "yyyyMMddHH" );
-      // The format string has no {0} placeholder, so m_GachaData.Id is not included and the path
-      // holds only the chara id.
-      return string.Format( "gacha/banner/cookie/" + charaId + ".png?" + dt_s + min_s , m_GachaData.Id );
+      return string.Format( "gacha/banner/cookie/{0}/" + charaId + ".png?" + dt_s + min_s , m_GachaData.Id );
     }
 
     // ガチャバナー：期間終了時のURL取得

@@ -69,6 +69,10 @@ namespace UnityEngine
 			if (t.IsEnum && v is string member) return Enum.Parse(t, member);
 			if (t.IsEnum) return Enum.ToObject(t, System.Convert.ToInt64(v, CultureInfo.InvariantCulture));
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
+			// The object itself or one above it in the same prefab, by its name (a prefab's reference to its own root).
+			if (owner != null && t == typeof(GameObject) && v is string above)
+				for (Transform tr = owner.transform; tr != null; tr = tr.parent)
+					if (tr.gameObject.name == above) return tr.gameObject;
 			// An asset reference by its path; a scene object (under owner) by its name.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
 				return owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) && path.IndexOf('/') < 0

@@ -101,6 +101,8 @@ namespace UnityEngine
 				list.CopyTo(array, 0);
 				return array;
 			}
+			// A [Serializable] class of such a list: a new one, its fields filled as the serializer would.
+			if (v is string && owner != null && SerializedFields.IsSerializableClass(t)) return SerializedFields.Create(t, (string)v, owner);
 			object obj = Activator.CreateInstance(t, true);
 			Assign(obj, v as Dictionary<string, object>, owner);
 			return obj;

@@ -1,0 +1,67 @@
+using Xunit;
+using static Game.Tests.HostRun;
+
+namespace Game.Tests
+{
+	// Gacha and the unit screens, from the farm of the stored account (50 cookies), each run a fresh host process.
+	public class GachaUnitTests
+	{
+		private static string Gacha(params string[] commands)
+		{
+			return Run(LogInToFarm.Concat(new[] { "tap GachaButton", "wait 5" }).Concat(commands).Concat(new[] { "screen" }).ToArray());
+		}
+
+		private static string After(string output, string command)
+		{
+			return output.Substring(output.LastIndexOf("> " + command));
+		}
+
+		[Fact]
+		public void SingleDrawSpendsCookiesAndShowsTheDrawnUnit()
+		{
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_SingleGachaButton", "wait 1",
+				"tap ButtonYes", "wait 2", "tap SkipButton", "wait 2");
+
+			// the first lottery's content: its banners under its own id
+			Assert.Contains("GET /img/gacha/banner/cookie/1/11.png", output);
+			Assert.Contains("Desc  \"クッキーを消費して1人召喚しますか？\"", output);
+			Assert.Contains("Items  \"5 / 50\"", output);
+			Assert.Contains("POST /ajax/gacha/draw-cookie 200", output);
+			// the result screen: one of the lottery's charas, as the server drew it
+			string screen = After(output, "screen");
+			Assert.Matches("Background/Title  \"(リリアナ|セレス|ミント|ロゼ|ポポ|ネネ)\"", screen);
+			Assert.Contains("m_ResultCharaPrefab(Clone)/m_LevelValue  \"1/<color=#fe8422>30</color>\"", screen);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void PackDrawShowsElevenUnits()
+		{
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_PackGachaButton", "wait 1",
+				"tap ButtonYes", "wait 2", "tap m_SkipButton", "wait 2");
+
+			Assert.Contains("Desc  \"クッキーを消費して11人召喚しますか？\"", output);
+			Assert.Contains("Items  \"50 / 50\"", output);
+			Assert.Contains("POST /ajax/gacha/draw-cookie-pack 200", output);
+			string screen = After(output, "screen");
+			Assert.Contains("Background/Title  \"以下のキャラをゲットしました\"", screen);
+			Assert.Equal(11, screen.Split('\n').Count(l => l.TrimEnd('\r').EndsWith("/m_ResultCharaList/m_RareCharaPrefab(Clone)")));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void StoryGachaShowsItsBannersAndRefusesADrawItCannotAfford()
+		{
+			string output = Gacha("tap m_ScenarioGachaTab", "wait 2", "tap m_SingleGachaButton", "wait 1");
+
+			Assert.Contains("GET /img/gacha/banner/story/3/1.png 200", output);
+			Assert.Contains("GET /img/gacha/banner/story/3/chapter.png 200", output);
+			// 60 cookies asked, 50 held: the game's own message, and no draw
+			string screen = After(output, "screen");
+			Assert.Contains("Background/Title  \"ストーリーキャラ召喚\"", screen);
+			Assert.Contains("m_popup/Desc  \"クッキーが足りません。", screen);
+			Assert.Contains("Button2/Text  \"移動する\"", screen);
+			Assert.DoesNotContain("/ajax/gacha/draw", output);
+		}
+	}
+}

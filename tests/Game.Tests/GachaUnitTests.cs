@@ -19,11 +19,12 @@ namespace Game.Tests
 		[Fact]
 		public void SingleDrawSpendsCookiesAndShowsTheDrawnUnit()
 		{
-			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_SingleGachaButton", "wait 1",
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_SingleGachaButton", "wait 1", "screen",
 				"tap ButtonYes", "wait 2", "tap SkipButton", "wait 2");
 
 			// the first lottery's content: its banners under its own id
 			Assert.Contains("GET /img/gacha/banner/cookie/1/11.png", output);
+			// the lottery's cost against the cookies held, then the draw
 			Assert.Contains("Desc  \"クッキーを消費して1人召喚しますか？\"", output);
 			Assert.Contains("Items  \"5 / 50\"", output);
 			Assert.Contains("POST /ajax/gacha/draw-cookie 200", output);
@@ -37,7 +38,7 @@ namespace Game.Tests
 		[Fact]
 		public void PackDrawShowsElevenUnits()
 		{
-			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_PackGachaButton", "wait 1",
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_PackGachaButton", "wait 1", "screen",
 				"tap ButtonYes", "wait 2", "tap m_SkipButton", "wait 2");
 
 			Assert.Contains("Desc  \"クッキーを消費して11人召喚しますか？\"", output);

@@ -19,7 +19,8 @@ namespace Host
 			["TallafenQuest"] = new[] { "Tallafen.Quest.QuestController", "View:" },
 			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
 			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
-			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController" },
+			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController", "UnitController/m_TopView/m_PartyButton: Tallafen.Common.EventHandler",
+				"UnitController/m_PartyView/m_infoC/m_partyName: Tallafen.Common.EventHandler", "UnitController/m_DetailView/m_DecideButton: Tallafen.Common.EventHandler" },
 			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController", "DetailCamera: Camera" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
 			["TallafenBattle"] = new[] { "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
@@ -55,7 +56,8 @@ namespace Host
 				int colon = root.IndexOf(':');
 				string[] types = root.Substring(colon + 1).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
-				var go = new GameObject(name);
+				// "Root/Child: Component": the scripts the scene gives an object that a root listed before it holds
+				var go = name.Contains('/') ? GameObject.Find(name) : new GameObject(name);
 				foreach (string type in types) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}

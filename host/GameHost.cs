@@ -20,7 +20,8 @@ namespace Host
 			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
 			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
 			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController", "UnitController/m_TopView/m_PartyButton: Tallafen.Common.EventHandler",
-				"UnitController/m_PartyView/m_infoC/m_partyName: Tallafen.Common.EventHandler", "UnitController/m_DetailView/m_DecideButton: Tallafen.Common.EventHandler" },
+				"UnitController/m_PartyView/m_infoC/m_partyName: Tallafen.Common.EventHandler", "UnitController/m_DetailView/m_DecideButton: Tallafen.Common.EventHandler",
+				"UnitController/m_TopView/m_CharaCountButton: Tallafen.Common.EventHandler", "UnitController/m_TopView/m_maxCharaPopup/Frame/SubmitButton: Tallafen.Common.EventHandler" },
 			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController", "DetailCamera: Camera" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
 			["TallafenBattle"] = new[] { "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
@@ -48,6 +49,15 @@ namespace Host
 			Engine.SceneNames = Enum.GetNames(typeof(Tallafen.Common.NativeSceneManager.Scene));
 		}
 
+		// a path below a root, step by step (a placeholder on the way gives the named child)
+		private static GameObject Child(string path)
+		{
+			string[] parts = path.Split('/');
+			Transform t = GameObject.Find(parts[0]).transform;
+			foreach (string part in parts.Skip(1)) t = t.Find(part);
+			return t.gameObject;
+		}
+
 		private static void LoadRoots(string scene)
 		{
 			if (!Scenes.TryGetValue(scene, out string[] roots)) return;
@@ -57,7 +67,7 @@ namespace Host
 				string[] types = root.Substring(colon + 1).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
 				// "Root/Child: Component": the scripts the scene gives an object that a root listed before it holds
-				var go = name.Contains('/') ? GameObject.Find(name) : new GameObject(name);
+				var go = name.Contains('/') ? Child(name) : new GameObject(name);
 				foreach (string type in types) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}

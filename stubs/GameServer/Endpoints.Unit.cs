@@ -21,6 +21,18 @@ namespace GameServer
 				return new JsonObject { ["userDecks"] = Player.Model("userDecks") };
 			});
 
+			// TopView.OnTouchSubmitMaxCharaButton: the box grows by 5 for 5 cookies, up to 200
+			Handle("chara/add-max-user-chara-count", r => {
+				if (!Known(r)) return Unknown();
+				var my = Player.Record["my"];
+				var myExt = Player.Record["myExt"];
+				if ((int)my["maxUc"] + 5 > 200) return Error("これ以上増やせません。");
+				if ((int)myExt["gold"] < 5) return Error("クッキーが足りません。");
+				myExt["gold"] = (int)myExt["gold"] - 5;
+				my["maxUc"] = (int)my["maxUc"] + 5;
+				return new JsonObject { ["success"] = true };
+			});
+
 			// PartyView.UpdateDeckName: deckName, deckNum → success, newDeckName and the decks
 			Handle("deck/editdeckname", r => {
 				if (!Known(r)) return Unknown();

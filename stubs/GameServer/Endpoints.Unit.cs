@@ -33,6 +33,42 @@ namespace GameServer
 				return new JsonObject { ["success"] = true };
 			});
 
+			// EnhancementView.OnTouchCompoStartButton: ucId (the base) takes materialUcId's experience
+			// (data/screens_unit.json: per level of the material) and levels up each nExp; the material
+			// leaves the box and the decks; the changed charas go back
+			Handle("chara/compo", r => {
+				if (!Known(r)) return Unknown();
+				var userCharas = Player.Record["userCharas"].AsArray();
+				var baseChara = userCharas.FirstOrDefault(c => (int)c["id"] == r.GetInt("ucId"));
+				var material = userCharas.FirstOrDefault(c => (int)c["id"] == r.GetInt("materialUcId"));
+				if (baseChara == null || material == null || baseChara == material) return Error("合成できません。");
+				int exp = (int)baseChara["exp"] + (int)material["lv"] * (int)Data("screens_unit")["compoExpPerLevel"];
+				int lv = (int)baseChara["lv"];
+				while (exp >= (int)baseChara["nExp"] && lv < (int)baseChara["maxLv"]) { exp -= (int)baseChara["nExp"]; lv++; }
+				baseChara["lv"] = lv;
+				baseChara["exp"] = lv < (int)baseChara["maxLv"] ? exp : 0;
+				userCharas.Remove(material);
+				foreach (var unit in Player.Record["userDecks"].AsArray().SelectMany(d => d["units"].AsArray()))
+					if ((int)unit["ucId"] == r.GetInt("materialUcId")) unit["ucId"] = 0;
+				return new JsonObject { ["userCharas"] = new JsonArray(baseChara.DeepClone()) };
+			});
+
+			// CorrectionListView: every chara of the catalog (data/screens_unit.json), with "id" and the
+			// chara where the player has one
+			Handle("chara/collection", r => {
+				if (!Known(r)) return Unknown();
+				var userCharas = Player.Record["userCharas"].AsArray();
+				var collections = new JsonArray();
+				foreach (var chara in Data("screens_unit")["collection"].AsArray())
+				{
+					var owned = userCharas.FirstOrDefault(c => (int)c["chara"]["id"] == (int)chara["id"]);
+					var entry = new JsonObject { ["cId"] = (int)chara["id"] };
+					if (owned != null) { entry["id"] = (int)owned["id"]; entry["chara"] = chara.DeepClone(); }
+					collections.Add(entry);
+				}
+				return new JsonObject { ["collections"] = collections };
+			});
+
 			// PartyView.UpdateDeckName: deckName, deckNum → success, newDeckName and the decks
 			Handle("deck/editdeckname", r => {
 				if (!Known(r)) return Unknown();

@@ -64,5 +64,42 @@ namespace Game.Tests
 			Assert.Contains("Button2/Text  \"移動する\"", screen);
 			Assert.DoesNotContain("/ajax/gacha/draw", output);
 		}
+
+		private static string Unit(params string[] commands)
+		{
+			return Run(LogInToFarm.Concat(new[] { "tap UnitButton", "wait 5" }).Concat(commands).ToArray());
+		}
+
+		[Fact]
+		public void DeckTakesAUnitAndANameThatComeBackOnTheNextVisit()
+		{
+			string output = Unit("tap m_PartyButton", "wait 2", "tap Body2", "wait 2", "tap th001", "wait 2", "screen",
+				"tap m_DecideButton", "wait 2", "type ミントの班", "tap UnitController/m_PartyView/m_infoC/m_partyName", "wait 2",
+				"tap ButtonOk", "wait 1", "tap BackButton", "wait 2", "tap FarmButton", "wait 8", "tap UnitButton", "wait 5", "screen");
+
+			// the empty slot 2 lists the box; the unit chosen is shown, then put in
+			Assert.Contains("UnitController/m_DetailView/m_Name  \"ミント\"", output);
+			Assert.Contains("POST /ajax/deck/edit-unit 200", output);
+			Assert.Contains("POST /ajax/deck/editdeckname 200", output);
+			// the next visit: the deck's new name and its second slot filled
+			string screen = After(output, "screen");
+			Assert.Contains("UnitController/m_TopView/m_partyName  \"ミントの班\"", screen);
+			Assert.Contains("UnitController/m_TopView/m_PartyButton/CharaList/Chara2/m_unitIcon", screen);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void BoxExtensionShowsItsCostAndGrowsTheBox()
+		{
+			string output = Unit("tap m_CharaCountButton", "wait 1", "screen", "tap SubmitButton", "wait 2", "screen",
+				"tap ButtonOk", "wait 1", "tap FarmButton", "wait 8", "tap UnitButton", "wait 5", "screen");
+
+			Assert.Contains("UnitController/m_TopView/m_cookieCost  \"5\"", output);
+			Assert.Contains("UnitController/m_TopView/m_addCharaCount  \"55\"", output);
+			Assert.Contains("POST /ajax/chara/add-max-user-chara-count 200", output);
+			Assert.Contains("Desc  \"キャラ所持数の上限を増やしました。\"", output);
+			Assert.Contains("UnitController/m_TopView/m_maxCharaCount  \"55\"", After(output, "screen"));
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

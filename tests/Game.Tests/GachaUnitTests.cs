@@ -101,5 +101,19 @@ namespace Game.Tests
 			Assert.Contains("UnitController/m_TopView/m_maxCharaCount  \"55\"", After(output, "screen"));
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void CollectionListsTheCatalogWithTheUnitsOwned()
+		{
+			string output = Unit("tap m_CollectionButton", "wait 3", "screen");
+			string[] lines = After(output, "screen").Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+
+			Assert.Contains("POST /ajax/chara/collection 200", output);
+			Assert.Contains("UnitController/m_CorrectionListView/m_PageText  \"1/1\"", lines);
+			// the catalog's seven charas, the three the player owns drawn with their unit icon
+			Assert.Equal(7, lines.Count(l => l.EndsWith("/m_ThumbRoot/m_ThumbnailPrefab(Clone)")));
+			Assert.Equal(3, lines.Count(l => l.EndsWith("/m_ThumbRoot/m_ThumbnailPrefab(Clone)/m_unitIcon")));
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -53,8 +53,10 @@ namespace Game.Tests
 		[Fact]
 		public void StoryGachaShowsItsBannersAndRefusesADrawItCannotAfford()
 		{
-			string output = Gacha("tap m_ScenarioGachaTab", "wait 2", "tap m_SingleGachaButton", "wait 1");
+			string output = Gacha("tap m_ScenarioGachaTab", "wait 2", "tap m_SingleGachaLoadButton", "wait 1");
 
+			// the single-draw button as the image the server lists ("buttonStory"), the lottery's banners
+			Assert.Contains("GET /img/gacha/button/story-single.png 200", output);
 			Assert.Contains("GET /img/gacha/banner/story/3/1.png 200", output);
 			Assert.Contains("GET /img/gacha/banner/story/3/chapter.png 200", output);
 			// 60 cookies asked, 50 held: the game's own message, and no draw

@@ -105,6 +105,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ComposeTakesAMaterialAndShowsTheNewLevel()
+		{
+			// base ミント (Lv 3, 20 exp), material ポポ (Lv 1, same skill): 100 exp, one level up
+			string output = Unit("tap m_CompoButton", "wait 2", "tap th001", "wait 2", "tap m_AddMaterial", "wait 2",
+				"tap th002", "wait 2", "screen", "tap m_CompoStartButton", "wait 2", "screen");
+
+			Assert.Contains("UnitController/m_EnhancementView/m_MaterialName  \"ポポ\"", output);
+			Assert.Contains("POST /ajax/chara/compo 200", output);
+			string screen = After(output, "screen");
+			Assert.Contains("m_CompoResultLevelPopup/m_BeforeLv  \"3\"", screen);
+			Assert.Contains("m_CompoResultLevelPopup/m_AfterLvUp  \"4\"", screen);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void CollectionListsTheCatalogWithTheUnitsOwned()
 		{
 			string output = Unit("tap m_CollectionButton", "wait 3", "screen");

@@ -210,7 +210,7 @@ namespace Tallafen.Units
 				return;
 			}
 			// 合成チュートリアル中はチュートリアルが許すまで押せない
-			if (!Controller.UiController.NativeSceneManager.TutorialManager.IsTutorialEnd(503) && !TutorialCompoStart)
+			if (Controller.UiController.NativeSceneManager.TutorialManager.CurrentTutorialId == 503 && !TutorialCompoStart)
 			{
 				return;
 			}

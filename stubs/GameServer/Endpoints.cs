@@ -74,6 +74,8 @@ namespace GameServer
 			RegisterEpisode();
 			RegisterCoop();
 			RegisterStatus();
+			RegisterGacha();
+			RegisterUnit();
 		}
 
 		// The endpoints of each part of the game, in Endpoints.<part>.cs.
@@ -90,6 +92,8 @@ namespace GameServer
 			Player.Record.Remove(key);
 			return waiting;
 		}
+		partial void RegisterGacha();
+		partial void RegisterUnit();
 
 		private bool Known(Request r)
 		{

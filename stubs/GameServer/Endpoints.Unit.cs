@@ -1,0 +1,88 @@
+// Stand-in for the game's server: the endpoints of the unit screens (decks, the box, growth), each
+// answering in the shape the client's parsing code reads, from the Player record: the decks the
+// client edits are the "userDecks" it reads back.
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		partial void RegisterUnit()
+		{
+			// DetailView.OnTouchDecideButton: N (deck), uNo (slot), ucId (the player's chara) → the decks
+			Handle("deck/edit-unit", r => {
+				if (!Known(r)) return Unknown();
+				var deck = Deck(r.GetInt("N"));
+				var unit = deck?["units"].AsArray().FirstOrDefault(u => (int)u["uNo"] == r.GetInt("uNo"));
+				if (unit == null) return Error("編成できません。");
+				int ucId = r.GetInt("ucId");
+				if (ucId != 0 && !Player.Record["userCharas"].AsArray().Any(c => (int)c["id"] == ucId)) return Error("キャラがいません。");
+				unit["ucId"] = ucId;
+				return new JsonObject { ["userDecks"] = Player.Model("userDecks") };
+			});
+
+			// TopView.OnTouchSubmitMaxCharaButton: the box grows by 5 for 5 cookies, up to 200
+			Handle("chara/add-max-user-chara-count", r => {
+				if (!Known(r)) return Unknown();
+				var my = Player.Record["my"];
+				var myExt = Player.Record["myExt"];
+				if ((int)my["maxUc"] + 5 > 200) return Error("これ以上増やせません。");
+				if ((int)myExt["gold"] < 5) return Error("クッキーが足りません。");
+				myExt["gold"] = (int)myExt["gold"] - 5;
+				my["maxUc"] = (int)my["maxUc"] + 5;
+				return new JsonObject { ["success"] = true };
+			});
+
+			// EnhancementView.OnTouchCompoStartButton: ucId (the base) takes materialUcId's experience
+			// (data/screens_unit.json: per level of the material) and levels up each nExp; the material
+			// leaves the box and the decks; the changed charas go back
+			Handle("chara/compo", r => {
+				if (!Known(r)) return Unknown();
+				var userCharas = Player.Record["userCharas"].AsArray();
+				var baseChara = userCharas.FirstOrDefault(c => (int)c["id"] == r.GetInt("ucId"));
+				var material = userCharas.FirstOrDefault(c => (int)c["id"] == r.GetInt("materialUcId"));
+				if (baseChara == null || material == null || baseChara == material) return Error("合成できません。");
+				int exp = (int)baseChara["exp"] + (int)material["lv"] * (int)Data("screens_unit")["compoExpPerLevel"];
+				int lv = (int)baseChara["lv"];
+				while (exp >= (int)baseChara["nExp"] && lv < (int)baseChara["maxLv"]) { exp -= (int)baseChara["nExp"]; lv++; }
+				baseChara["lv"] = lv;
+				baseChara["exp"] = lv < (int)baseChara["maxLv"] ? exp : 0;
+				userCharas.Remove(material);
+				foreach (var unit in Player.Record["userDecks"].AsArray().SelectMany(d => d["units"].AsArray()))
+					if ((int)unit["ucId"] == r.GetInt("materialUcId")) unit["ucId"] = 0;
+				return new JsonObject { ["userCharas"] = new JsonArray(baseChara.DeepClone()) };
+			});
+
+			// CorrectionListView: every chara of the catalog (data/screens_unit.json), with "id" and the
+			// chara where the player has one
+			Handle("chara/collection", r => {
+				if (!Known(r)) return Unknown();
+				var userCharas = Player.Record["userCharas"].AsArray();
+				var collections = new JsonArray();
+				foreach (var chara in Data("screens_unit")["collection"].AsArray())
+				{
+					var owned = userCharas.FirstOrDefault(c => (int)c["chara"]["id"] == (int)chara["id"]);
+					var entry = new JsonObject { ["cId"] = (int)chara["id"] };
+					if (owned != null) { entry["id"] = (int)owned["id"]; entry["chara"] = chara.DeepClone(); }
+					collections.Add(entry);
+				}
+				return new JsonObject { ["collections"] = collections };
+			});
+
+			// PartyView.UpdateDeckName: deckName, deckNum → success, newDeckName and the decks
+			Handle("deck/editdeckname", r => {
+				if (!Known(r)) return Unknown();
+				var deck = Deck(r.GetInt("deckNum"));
+				string name = r.Get("deckName", "");
+				if (deck == null || name.Length == 0 || name.Length > 12) return Error("パーティ名を変更できません。");
+				deck["nm"] = name;
+				return new JsonObject { ["success"] = true, ["newDeckName"] = name, ["userDecks"] = Player.Model("userDecks") };
+			});
+		}
+
+		private JsonNode Deck(int number)
+		{
+			return Player.Record["userDecks"].AsArray().FirstOrDefault(d => (int)d["id"] == number);
+		}
+	}
+}

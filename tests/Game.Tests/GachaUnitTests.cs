@@ -1,0 +1,136 @@
+using Xunit;
+using static Game.Tests.HostRun;
+
+namespace Game.Tests
+{
+	// Gacha and the unit screens, from the farm of the stored account (50 cookies), each run a fresh host process.
+	public class GachaUnitTests
+	{
+		private static string Gacha(params string[] commands)
+		{
+			return Run(LogInToFarm.Concat(new[] { "tap GachaButton", "wait 5" }).Concat(commands).Concat(new[] { "screen" }).ToArray());
+		}
+
+		private static string After(string output, string command)
+		{
+			return output.Substring(output.LastIndexOf("> " + command));
+		}
+
+		[Fact]
+		public void SingleDrawSpendsCookiesAndShowsTheDrawnUnit()
+		{
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_SingleGachaButton", "wait 1", "screen",
+				"tap ButtonYes", "wait 2", "tap SkipButton", "wait 2");
+
+			// the first lottery's content: its banners under its own id
+			Assert.Contains("GET /img/gacha/banner/cookie/1/11.png", output);
+			// the lottery's cost against the cookies held, then the draw
+			Assert.Contains("Desc  \"クッキーを消費して1人召喚しますか？\"", output);
+			Assert.Contains("Items  \"5 / 50\"", output);
+			Assert.Contains("POST /ajax/gacha/draw-cookie 200", output);
+			// the result screen: one of the lottery's charas, as the server drew it
+			string screen = After(output, "screen");
+			Assert.Matches("Background/Title  \"(リリアナ|セレス|ミント|ロゼ|ポポ|ネネ)\"", screen);
+			Assert.Contains("m_ResultCharaPrefab(Clone)/m_LevelValue  \"1/<color=#fe8422>30</color>\"", screen);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void PackDrawShowsElevenUnits()
+		{
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_PackGachaButton", "wait 1", "screen",
+				"tap ButtonYes", "wait 2", "tap m_SkipButton", "wait 2");
+
+			Assert.Contains("Desc  \"クッキーを消費して11人召喚しますか？\"", output);
+			Assert.Contains("Items  \"50 / 50\"", output);
+			Assert.Contains("POST /ajax/gacha/draw-cookie-pack 200", output);
+			string screen = After(output, "screen");
+			Assert.Contains("Background/Title  \"以下のキャラをゲットしました\"", screen);
+			Assert.Equal(11, screen.Split('\n').Count(l => l.TrimEnd('\r').EndsWith("/m_ResultCharaList/m_RareCharaPrefab(Clone)")));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void StoryGachaShowsItsBannersAndRefusesADrawItCannotAfford()
+		{
+			string output = Gacha("tap m_ScenarioGachaTab", "wait 2", "tap m_SingleGachaLoadButton", "wait 1");
+
+			// the single-draw button as the image the server lists ("buttonStory"), the lottery's banners
+			Assert.Contains("GET /img/gacha/button/story-single.png 200", output);
+			Assert.Contains("GET /img/gacha/banner/story/3/1.png 200", output);
+			Assert.Contains("GET /img/gacha/banner/story/3/chapter.png 200", output);
+			// 60 cookies asked, 50 held: the game's own message, and no draw
+			string screen = After(output, "screen");
+			Assert.Contains("Background/Title  \"ストーリーキャラ召喚\"", screen);
+			Assert.Contains("m_popup/Desc  \"クッキーが足りません。", screen);
+			Assert.Contains("Button2/Text  \"移動する\"", screen);
+			Assert.DoesNotContain("/ajax/gacha/draw", output);
+		}
+
+		private static string Unit(params string[] commands)
+		{
+			return Run(LogInToFarm.Concat(new[] { "tap UnitButton", "wait 5" }).Concat(commands).ToArray());
+		}
+
+		[Fact]
+		public void DeckTakesAUnitAndANameThatComeBackOnTheNextVisit()
+		{
+			string output = Unit("tap m_PartyButton", "wait 2", "tap Body2", "wait 2", "tap th001", "wait 2", "screen",
+				"tap m_DecideButton", "wait 2", "type ミントの班", "tap UnitController/m_PartyView/m_infoC/m_partyName", "wait 2",
+				"tap ButtonOk", "wait 1", "tap BackButton", "wait 2", "tap FarmButton", "wait 8", "tap UnitButton", "wait 5", "screen");
+
+			// the empty slot 2 lists the box; the unit chosen is shown, then put in
+			Assert.Contains("UnitController/m_DetailView/m_Name  \"ミント\"", output);
+			Assert.Contains("POST /ajax/deck/edit-unit 200", output);
+			Assert.Contains("POST /ajax/deck/editdeckname 200", output);
+			// the next visit: the deck's new name and its second slot filled
+			string screen = After(output, "screen");
+			Assert.Contains("UnitController/m_TopView/m_partyName  \"ミントの班\"", screen);
+			Assert.Contains("UnitController/m_TopView/m_PartyButton/CharaList/Chara2/m_unitIcon", screen);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void BoxExtensionShowsItsCostAndGrowsTheBox()
+		{
+			string output = Unit("tap m_CharaCountButton", "wait 1", "screen", "tap SubmitButton", "wait 2", "screen",
+				"tap ButtonOk", "wait 1", "tap FarmButton", "wait 8", "tap UnitButton", "wait 5", "screen");
+
+			Assert.Contains("UnitController/m_TopView/m_cookieCost  \"5\"", output);
+			Assert.Contains("UnitController/m_TopView/m_addCharaCount  \"55\"", output);
+			Assert.Contains("POST /ajax/chara/add-max-user-chara-count 200", output);
+			Assert.Contains("Desc  \"キャラ所持数の上限を増やしました。\"", output);
+			Assert.Contains("UnitController/m_TopView/m_maxCharaCount  \"55\"", After(output, "screen"));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void ComposeTakesAMaterialAndShowsTheNewLevel()
+		{
+			// base ミント (Lv 3, 20 exp), material ポポ (Lv 1, same skill): 100 exp, one level up
+			string output = Unit("tap m_CompoButton", "wait 2", "tap th001", "wait 2", "tap m_AddMaterial", "wait 2",
+				"tap th002", "wait 2", "screen", "tap m_CompoStartButton", "wait 2", "screen");
+
+			Assert.Contains("UnitController/m_EnhancementView/m_MaterialName  \"ポポ\"", output);
+			Assert.Contains("POST /ajax/chara/compo 200", output);
+			string screen = After(output, "screen");
+			Assert.Contains("m_CompoResultLevelPopup/m_BeforeLv  \"3\"", screen);
+			Assert.Contains("m_CompoResultLevelPopup/m_AfterLvUp  \"4\"", screen);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void CollectionListsTheCatalogWithTheUnitsOwned()
+		{
+			string output = Unit("tap m_CollectionButton", "wait 3", "screen");
+			string[] lines = After(output, "screen").Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+
+			Assert.Contains("POST /ajax/chara/collection 200", output);
+			Assert.Contains("UnitController/m_CorrectionListView/m_PageText  \"1/1\"", lines);
+			// the catalog's seven charas, the three the player owns drawn with their unit icon
+			Assert.Equal(7, lines.Count(l => l.EndsWith("/m_ThumbRoot/m_ThumbnailPrefab(Clone)")));
+			Assert.Equal(3, lines.Count(l => l.EndsWith("/m_ThumbRoot/m_ThumbnailPrefab(Clone)/m_unitIcon")));
+			Assert.DoesNotContain("Exception:", output);
+		}
+	}
+}

@@ -34,7 +34,6 @@ namespace Host
 				"UnitController/m_TopView/m_CompoButton: Tallafen.Common.EventHandler", "UnitController/m_TopView/m_CollectionButton: Tallafen.Common.EventHandler",
 				"UnitController/m_EnhancementView/m_AddMaterial: Tallafen.Common.EventHandler", "UnitController/m_EnhancementView/m_CompoStartButton: Tallafen.Common.EventHandler" },
 			["TallafenStatus"] = new[] { "Tallafen.Status.StatusController", "DetailCamera: Camera",
-				"UiController/UiMainView/TopOrigin/UiHeader/BackButton: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_myStatus: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_present: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_friend: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_setting: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_cookie: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_serial: Tallafen.Common.EventHandler",

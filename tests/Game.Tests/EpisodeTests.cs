@@ -15,7 +15,7 @@ namespace Game.Tests
 		{
 			string output = Run(LogInToFarm.Concat(new[] {
 				"tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)", "wait 3",
-				"tap " + ChapterZero, "wait 1", "tap ButtonYes", "wait 8", "tap " + Simple, "wait 1.5", "tap " + Simple, "wait 6", "screen",
+				"tap " + ChapterZero, "wait 1", "tap ButtonYes", "wait 8", "tap " + Simple, "wait 1", "tap " + Simple, "wait 1", "tap " + Simple, "wait 1", "tap " + Simple, "wait 6", "screen",
 				"tap " + Story, "wait 1", "screen",
 				"tap " + Story, "wait 6", "tap " + Story, "wait 3", "screen",
 				"tap SkipButton(Clone)", "wait 4", "screen", "tap BackButton", "wait 4", "screen" }).ToArray());

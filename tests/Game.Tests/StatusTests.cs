@@ -112,11 +112,11 @@ namespace Game.Tests
 			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"プレゼントを受け取りました。\"", screens[2]);
 			Assert.DoesNotContain(Rows + "/m_title  \"クッキー ×5\"", screens[2]);
 			Assert.Contains(Rows + "/m_title  \"クッキー ×10\"", screens[2]);
-			// then all: none left, and the chara received is in the player's charas (the leader list)
+			// then all: none left, and the chara received is in the player's charas (the leader list: the stored four and one more)
 			Assert.Contains("POST /ajax/present/all-accept 200", screens[2]);
 			Assert.Contains(Presents + "m_noPresentText", screens[3]);
 			Assert.DoesNotContain(Rows, screens[3]);
-			Assert.Contains("StatusController/m_LeaderListView/charaCount  \"2/50\"", screens[3]);
+			Assert.Contains("StatusController/m_LeaderListView/charaCount  \"5/50\"", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

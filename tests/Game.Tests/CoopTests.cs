@@ -42,22 +42,7 @@ namespace Game.Tests
 		// Runs one host per command list at the same time, all against this test's server.
 		private string[] RunHosts(params IEnumerable<string>[] players)
 		{
-			var runs = players.Select(commands => Task.Run(() => {
-				string file = Path.GetTempFileName();
-				File.WriteAllLines(file, commands.Prepend("wait 3").Append("quit"));
-				var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" \"" + file + "\"")
-				{
-					RedirectStandardOutput = true,
-					RedirectStandardError = true,
-				};
-				start.Environment["GAME_SERVER"] = m_Server.BaseUrl;
-				using Process host = Process.Start(start);
-				Task<string> errors = host.StandardError.ReadToEndAsync();
-				string output = host.StandardOutput.ReadToEnd();
-				host.WaitForExit();
-				File.Delete(file);
-				return output + errors.Result;
-			})).ToArray();
+			var runs = players.Select(commands => Task.Run(() => Start(commands.Prepend("wait 3").Append("quit"), m_Server.BaseUrl))).ToArray();
 			return runs.Select(r => r.Result).ToArray();
 		}
 

@@ -8,15 +8,22 @@ namespace Game.Tests
 	{
 		public static string Run(params string[] commands)
 		{
+			return Start(commands.Prepend("wait 3").Append("scene").Append("quit"), null);
+		}
+
+		// Runs the host with these command lines against the given server stand-in (GAME_SERVER), or with its
+		// own where server is null (a GAME_SERVER set in this process is another test's).
+		public static string Start(IEnumerable<string> lines, string server)
+		{
 			string file = Path.GetTempFileName();
-			File.WriteAllLines(file, commands.Prepend("wait 3").Append("scene").Append("quit"));
+			File.WriteAllLines(file, lines);
 			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" \"" + file + "\"")
 			{
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
 			};
-			// each run starts its own server stand-in (a GAME_SERVER set in this process is another test's)
-			start.Environment.Remove("GAME_SERVER");
+			if (server == null) start.Environment.Remove("GAME_SERVER");
+			else start.Environment["GAME_SERVER"] = server;
 			using Process host = Process.Start(start);
 			Task<string> errors = host.StandardError.ReadToEndAsync();
 			string output = host.StandardOutput.ReadToEnd();

@@ -95,17 +95,19 @@ namespace Game.Tests
 			[Fact]
 		public void TheLabUpgradesAGolemForItsCosts()
 		{
-			const string Lab = "FarmController/m_LabView/";
+			const string Lab = "FarmController/LabView/";
 			string output = Run(LogInToFarm.Concat(new[] {
 				"tap FarmController/m_FarmView/m_WitchHouse", "wait 2",
 				"tap " + Lab + "SelectUnitView/m_SlideFramePrefab(Clone)/SlideOrigin/Fencer", "wait 1",
 				"tap " + Lab + "UpgradeUnitView/GolemInfo/UpgradeFrame/UpgradeButton", "wait 1", "screen",
-				"tap " + Popup + "ButtonYes", "wait 1" }).ToArray());
+				"tap " + Popup + "ButtonYes", "wait 1", "screen" }).ToArray());
 
-			// The confirmation names the golem and its costs (mana and strength golems), then the upgrade is sent.
+			// The confirmation names the golem and its costs (mana and strength golems), then the upgrade is sent
+			// and its effect raises the level shown.
 			Assert.Contains(Popup + "Desc  \"剣士を強化しますか？\"", output);
 			Assert.Contains(Popup + "Items  \"Money 100\nStrengthGolemFencer 1\"", output);
 			Assert.Contains("POST /ajax/unit/upgrade-unit 200", output);
+			Assert.Contains(Lab + "UpgradeUnitView/GolemInfo/InfoFrame/Title/Level  \"2\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
 			[Fact]

@@ -45,6 +45,7 @@ namespace UnityEngine
 						mb.EngineAwake();
 						if (mb.enabled && Object.IsAlive(mb) && x.gameObject.activeInHierarchy) mb.EngineEnable();
 					}
+					else if (c is Animation anim && Object.IsAlive(anim) && x.gameObject.activeInHierarchy) anim.PlayOnStart();
 			return root;
 		}
 

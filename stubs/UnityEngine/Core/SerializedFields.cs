@@ -26,23 +26,27 @@ namespace UnityEngine
 			s_chain.Add(mb.GetType());
 			try
 			{
-				FillObject(mb, mb.GetType(), typeof(MonoBehaviour), mb.gameObject);
 				// What the scene or prefab would set: Resources/<type name>.json, its fields keyed by object name where they differ.
 				Dictionary<string, object> data = Data(mb.GetType());
+				FillObject(mb, mb.GetType(), typeof(MonoBehaviour), mb.gameObject, data);
 				JsonUtility.Apply(mb, data, mb.gameObject.name, mb.gameObject);
 				// A script that the scene holds switched off (Unity's own name for the flag).
 				if (data != null && data.TryGetValue("m_Enabled", out object on)) mb.m_enabled = (bool)on;
 				// The clips of the object's Animation whose events the script gets (clip name → function).
 				if (data != null && data.TryGetValue("animationEvents", out object clips)) Animation.AddEventClips(mb.gameObject, (Dictionary<string, object>)clips);
+				// The object's Animation's default clip, which plays by itself (Animation.playAutomatically).
+				if (data != null && data.TryGetValue("playAutomatically", out object clip)) Animation.SetDefaultClip(mb.gameObject, (string)clip);
 			}
 			finally { s_chain.RemoveAt(s_chain.Count - 1); }
 		}
 
-		static void FillObject(object target, Type type, Type stop, GameObject owner)
+		static void FillObject(object target, Type type, Type stop, GameObject owner, Dictionary<string, object> data = null)
 		{
 			foreach (FieldInfo f in Fields(type, stop))
 			{
 				if (!IsSerialized(f) || f.FieldType.IsValueType) continue;
+				// (a scene object that the data names, { "name": … }, is made once, by the data, under that name)
+				if (data != null && data.TryGetValue(f.Name, out object given) && given is Dictionary<string, object> place && place.ContainsKey("name")) continue;
 				try
 				{
 					if (f.GetValue(target) != null) continue;

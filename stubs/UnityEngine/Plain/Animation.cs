@@ -85,6 +85,15 @@ namespace UnityEngine
 			}
 		}
 
+		// As in Unity: a default clip that a data file names (`"playAutomatically": clip` in a script's file) plays by itself
+		// when the object is instantiated.
+		public bool playAutomatically = true;
+		internal static void SetDefaultClip(GameObject go, string clipName)
+		{
+			(go.GetComponents<Animation>().FirstOrDefault() ?? go.AddComponent<Animation>()).clip = new AnimationClip { name = clipName };
+		}
+		internal void PlayOnStart() { if (playAutomatically && enabled && m_clip != null && !string.IsNullOrEmpty(m_clip.name)) Play(); }
+
 		// Without a clip of its own (the art is missing) the default clip is blank: length 0.
 		public AnimationClip clip
 		{

@@ -26,9 +26,9 @@ namespace UnityEngine
 			s_chain.Add(mb.GetType());
 			try
 			{
-				FillObject(mb, mb.GetType(), typeof(MonoBehaviour), mb.gameObject);
 				// What the scene or prefab would set: Resources/<type name>.json, its fields keyed by object name where they differ.
 				Dictionary<string, object> data = Data(mb.GetType());
+				FillObject(mb, mb.GetType(), typeof(MonoBehaviour), mb.gameObject, data);
 				JsonUtility.Apply(mb, data, mb.gameObject.name, mb.gameObject);
 				// A script that the scene holds switched off (Unity's own name for the flag).
 				if (data != null && data.TryGetValue("m_Enabled", out object on)) mb.m_enabled = (bool)on;
@@ -38,11 +38,13 @@ namespace UnityEngine
 			finally { s_chain.RemoveAt(s_chain.Count - 1); }
 		}
 
-		static void FillObject(object target, Type type, Type stop, GameObject owner)
+		static void FillObject(object target, Type type, Type stop, GameObject owner, Dictionary<string, object> data = null)
 		{
 			foreach (FieldInfo f in Fields(type, stop))
 			{
 				if (!IsSerialized(f) || f.FieldType.IsValueType) continue;
+				// (a field the scene leaves empty, "name": null in the data file, gets no blank object)
+				if (data != null && data.TryGetValue(f.Name, out object given) && given == null) continue;
 				try
 				{
 					if (f.GetValue(target) != null) continue;

@@ -262,7 +262,8 @@ namespace UnityEngine
 
 		void PlayClip(int id)
 		{
-			if (runtimeAnimatorController == null) return;
+			// (a prefab's Animator, blank here, carries the prefab's controller)
+			if (runtimeAnimatorController == null && !gameObject.isPlaceholder) return;
 			if (s_clips == null)
 			{
 				TextAsset text = Resources.Data("RuntimeAnimatorController");

@@ -78,10 +78,10 @@ namespace GameServer
 				foreach (var slot in deck["units"].AsArray())
 				{
 					var uc = Player.Record["userCharas"].AsArray().FirstOrDefault(c => (int)c["id"] == (int)slot["ucId"]);
-					if (uc != null) units.Add(OwnUnit(uc, positions[units.Count], 0));
+					if (uc != null) units.Add(OwnUnit(uc, positions[units.Count], 0, units.Count + 1));
 				}
 				var helper = Data("quest")["helpUsers"].AsArray().FirstOrDefault(h => (int)h["id"] == r.GetInt("friendUserId"));
-				if (helper != null) units.Add(OwnUnit(helper["userChara"], positions[units.Count], (int)helper["id"]));
+				if (helper != null) units.Add(OwnUnit(helper["userChara"], positions[units.Count], (int)helper["id"], units.Count + 1));
 				foreach (var enemy in battle["enemies"].AsArray()) units.Add(enemy.DeepClone());
 				// the chosen item goes into the battle (BattleData's "item") and one of it is used
 				var item = Player.Record["userItems"].AsArray().FirstOrDefault(i => (int)i["id"] == r.GetInt("userItemId") && (int)i["num"] > 0);
@@ -112,8 +112,8 @@ namespace GameServer
 			return Data("quest")["stages"].AsArray().Where(s => (int)s["storyId"] == storyId);
 		}
 
-		/// <summary>A user chara as a battle unit of the own side (LevelEditor unit keys); a helper's carries its user id.</summary>
-		private JsonObject OwnUnit(JsonNode userChara, JsonNode pos, int helperUserId)
+		/// <summary>A user chara as a battle unit of the own side (LevelEditor unit keys); a helper's carries its user id; startNum is its sortie slot.</summary>
+		private JsonObject OwnUnit(JsonNode userChara, JsonNode pos, int helperUserId, int startNum)
 		{
 			var chara = userChara["chara"];
 			int type = (int)chara["type"];
@@ -125,7 +125,7 @@ namespace GameServer
 				["isFriend"] = helperUserId != 0 ? 1 : 0, ["uId"] = helperUserId,
 				["cId"] = chara["id"].DeepClone(), ["cLv"] = userChara["lv"].DeepClone(), ["CI"] = chara["cIId"].DeepClone(),
 				["CR"] = chara["r"].DeepClone(), ["CT"] = type, ["cNm"] = chara["nm"].DeepClone(), ["cV"] = chara["id"].DeepClone(),
-				["ucId"] = helperUserId != 0 ? 0 : (int)userChara["id"], ["eId"] = 0, ["boss"] = 0, ["combineId"] = "",
+				["ucId"] = helperUserId != 0 ? 0 : (int)userChara["id"], ["eId"] = 0, ["boss"] = 0, ["combineId"] = "", ["startNum"] = startNum,
 			};
 		}
 	}

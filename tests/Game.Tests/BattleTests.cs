@@ -53,6 +53,31 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
+		[Fact]
+		public void StoryBattlePassesItsReadyScreenAndTheDeckTakesTheFieldToBeDirected()
+		{
+			const string List = "View/questListViewPrefab(Clone)/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
+				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 8", "screen",
+				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-2:スライム", "wait 2", "screen" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// The ready screen lists the deck and the stage's condition, its boss clip sorties, and the
+			// 180-second clock runs with the deck's golems in the sortie frame; dragged to an enemy, a golem targets it.
+			Assert.Contains("UIReady(Clone)/m_MyReadyList/1/クレア/m_readyCharaStatus/m_HpValue  \"120\"", screens[1]);
+			Assert.Contains("UIReady(Clone)/m_WinText  \"敵をすべて倒せ！\"", screens[1]);
+			Assert.Matches("m_TimeText_Second  \"1[0-7][0-9]\"", screens[1]);
+			Assert.Contains("m_uiCharaThumbList/m_ShutsugekiWaku/m_prefabCharaThumb(Clone)\n", screens[1]);
+			Assert.DoesNotContain("Unit:1-0:クレア/Line/Tip/BattleTarget", screens[1]);
+			Assert.Contains("BattleController/m_view3D/Unit:1-0:クレア/Line/Tip/BattleTarget\n", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
 		// The rules the battle rests on, in this process against the game's own classes.
 		[Fact]
 		public void SweepIsWonWithNoEnemyLeftAndLostWithNoOwnUnitLeft()

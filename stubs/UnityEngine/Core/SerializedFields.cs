@@ -45,8 +45,10 @@ namespace UnityEngine
 			foreach (FieldInfo f in Fields(type, stop))
 			{
 				if (!IsSerialized(f) || f.FieldType.IsValueType) continue;
-				// (a scene object that the data names, { "name": … }, is made once, by the data, under that name)
-				if (data != null && data.TryGetValue(f.Name, out object given) && given is Dictionary<string, object> place && place.ContainsKey("name")) continue;
+				// (a field the scene leaves empty, null in the data file, gets no blank object; a scene object that the
+				// data names, { "name": … }, is made once, by the data, under that name)
+				if (data != null && data.TryGetValue(f.Name, out object given)
+					&& (given == null || given is Dictionary<string, object> place && place.ContainsKey("name"))) continue;
 				try
 				{
 					if (f.GetValue(target) != null) continue;

@@ -37,6 +37,7 @@ namespace Host
 				"StatusController/m_TopView/m_myStatus: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_present: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_friend: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_setting: Tallafen.Common.EventHandler",
 				"StatusController/m_TopView/m_cookie: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_serial: Tallafen.Common.EventHandler",
+				"StatusController/m_TopView/m_news: Tallafen.Common.EventHandler", "StatusController/m_TopView/m_help: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_appealStatus: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_myStatus/m_LeaderChara: Tallafen.Common.EventHandler",
 				"StatusController/m_LeaderSetView/m_setButton: Tallafen.Common.EventHandler",

@@ -65,7 +65,7 @@ namespace GameServer
 			Handle("friendhelpincentive/receive", r => Known(r) && Player.Record["friendHelpIncentive"] is JsonObject help
 				? new JsonObject { ["receiveFriendHelpIncentives"] = Take("friendHelpIncentive", help) } : new JsonObject());
 			Handle("loginbonus/check-image", r => Known(r) && Player.Record["loginBonus"] is JsonObject bonus
-				? new JsonObject { ["isCheck"] = true, ["imagePath"] = (string)Take("loginBonus", bonus)["imagePath"] } : new JsonObject { ["isCheck"] = false });
+				? new JsonObject { ["isCheck"] = true, ["imagePath"] = (string)bonus["imagePath"], ["url"] = Take("loginBonus", bonus)["url"]?.DeepClone() } : new JsonObject { ["isCheck"] = false });
 
 			RegisterBattle();
 			RegisterQuest();

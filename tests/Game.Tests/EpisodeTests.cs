@@ -42,6 +42,53 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheStatusNewsAndHelpAndTheLoginBonusOpenTheirPagesInTheWebView()
+		{
+			const string WebView = "UiController/PopupView/m_WebViewManagerPrefab(Clone)/";
+			string output = Run(LogInToFarm.Select(c => c.Replace("player@game.example", "returning@game.example")).Concat(new[] {
+				"tap UiController/PopupView/ReceiveFriendHelpIncentivePopup(Clone)/Frame/OkButton", "wait 2",
+				"tap UiController/PopupView/LoginBonusPopup(Clone)", "wait 1", "tap " + WebView + "webViewCloseBtnBase", "wait 1",
+				"tap StatusButton", "wait 4", "tap StatusController/m_TopView/m_news", "wait 1", "screen",
+				"tap " + WebView + "webViewCloseBtnBase", "wait 1", "screen",
+				"tap StatusController/m_TopView/m_help", "wait 1", "screen" }).ToArray());
+
+			string[] screens = output.Split("> screen");
+			// The login bonus's page (the url of loginbonus/check-image), then the status top's news and help.
+			Assert.Contains("WebView LoadURL http://www.game.example/news-unity/show/id/2?t=", output);
+			Assert.Contains("WebView LoadURL http://www.game.example/news-unity/list?t=", screens[0]);
+			Assert.Contains(WebView + "m_title  \"お知らせ\"", screens[1]);
+			// The close button puts the web view away.
+			Assert.DoesNotContain(WebView, screens[2]);
+			Assert.Contains("WebView LoadURL http://www.game.example/help?t=", screens[2]);
+			Assert.Contains(WebView + "m_title  \"ヘルプ\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void ThePvPRoomsRecruitmentDialogHandsItsCodeToTheDeviceForTwitterAndMailAndAsksForLine()
+		{
+			const string Room = "View/multiPlayViewPrefab(Clone)/PvPMatchingRoom(Clone)/m_OfferButton";
+			const string Dialog = "UiController/PopupView/PopupDialog(Clone)/m_popup/RecruitmentDialog/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeMultiButton(Clone)/Child0", "wait 3",
+				"tap View/multiPlayViewPrefab(Clone)/PvPTopView(Clone)/FreeBoshuButton", "wait 4",
+				"tap " + Room, "wait 0.5", "screen", "tap " + Dialog + "TwitterButton", "wait 0.5",
+				"tap " + Room, "wait 0.5", "tap " + Dialog + "MailButton", "wait 0.5",
+				"tap " + Room, "wait 0.5", "tap " + Dialog + "LineButton", "wait 0.5", "screen" }).ToArray());
+
+			string[] screens = output.Split("> screen");
+			Assert.Contains(Dialog + "m_CodeText  \"10001\"", screens[1]);
+			// The message with the room's code and the store address, to the device's bridge.
+			Assert.Contains("Native.OpenURL https://twitter.com/intent/tweet?text=%e3%81%84%e3%81%a3%e3%81%97%e3%82%87%e3%81%ab%e5%af%be%e6%88%a6%e3%81%97%e3%82%88%e3%81%86%ef%bc%81%0a%e7%95%aa%e5%8f%b7%ef%bc%9a10001%0ahttp%3a%2f%2fpublisher.example%2fgame%2f", output);
+			Assert.Contains("Native.LaunchMailerInvitation to= subject= body=いっしょに対戦しよう！\n番号：10001\nhttp://publisher.example/game/", output.Replace("\r", ""));
+			// LINE is not installed on this device: the dialog asks to install it.
+			Assert.DoesNotContain("Native.PostLine", output);
+			Assert.Contains("UiController/PopupView/PopupDialog(Clone)/m_popup/Desc  \"LINEがインストールされていません。", screens[2]);
+			Assert.DoesNotContain(Dialog, screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void TheDebugSimulatorTakesTypedFieldsAndFetchesTheStageAndCharaParameters()
 		{
 			string output = Run("scene SimuController", "wait 0.5", "type 31013", "tap 31012", "type 110002", "tap 110001",

@@ -42,15 +42,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheStatusNewsAndHelpAndTheLoginBonusOpenTheirPagesInTheWebView()
+		public void TheLoginBonusTheStatusNewsAndHelpAndTheStageBannerOpenTheirPagesInTheWebView()
 		{
 			const string WebView = "UiController/PopupView/m_WebViewManagerPrefab(Clone)/";
+			const string List = "View/questListViewPrefab(Clone)/";
 			string output = Run(LogInToFarm.Select(c => c.Replace("player@game.example", "returning@game.example")).Concat(new[] {
 				"tap UiController/PopupView/ReceiveFriendHelpIncentivePopup(Clone)/Frame/OkButton", "wait 2",
 				"tap UiController/PopupView/LoginBonusPopup(Clone)", "wait 1", "tap " + WebView + "webViewCloseBtnBase", "wait 1",
 				"tap StatusButton", "wait 4", "tap StatusController/m_TopView/m_news", "wait 1", "screen",
 				"tap " + WebView + "webViewCloseBtnBase", "wait 1", "screen",
-				"tap StatusController/m_TopView/m_help", "wait 1", "screen" }).ToArray());
+				"tap StatusController/m_TopView/m_help", "wait 1", "screen", "tap " + WebView + "webViewCloseBtnBase", "wait 1",
+				"tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 3",
+				"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/m_BannerField/stageBanner(Clone)", "wait 1" }).ToArray());
 
 			string[] screens = output.Split("> screen");
 			// The login bonus's page (the url of loginbonus/check-image), then the status top's news and help.
@@ -61,6 +66,8 @@ namespace Game.Tests
 			Assert.DoesNotContain(WebView, screens[2]);
 			Assert.Contains("WebView LoadURL http://www.game.example/help?t=", screens[2]);
 			Assert.Contains(WebView + "m_title  \"ヘルプ\"", screens[3]);
+			// The stage list's banner (info/list's stageBannerImage) opens its notice.
+			Assert.Contains("WebView LoadURL http://www.game.example/news-unity/show/id/3?t=", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

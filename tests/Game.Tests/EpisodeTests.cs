@@ -78,12 +78,16 @@ namespace Game.Tests
 			const string Dialog = "UiController/PopupView/PopupDialog(Clone)/m_popup/RecruitmentDialog/";
 			string output = Run(LogInToFarm.Concat(new[] {
 				"tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeMultiButton(Clone)/Child0", "wait 3",
+				"tap View/multiPlayViewPrefab(Clone)/PvPTopView(Clone)/PvPHelpButton", "wait 1",
+				"tap UiController/PopupView/m_WebViewManagerPrefab(Clone)/webViewCloseBtnBase", "wait 1",
 				"tap View/multiPlayViewPrefab(Clone)/PvPTopView(Clone)/FreeBoshuButton", "wait 4",
 				"tap " + Room, "wait 0.5", "screen", "tap " + Dialog + "TwitterButton", "wait 0.5",
 				"tap " + Room, "wait 0.5", "tap " + Dialog + "MailButton", "wait 0.5",
 				"tap " + Room, "wait 0.5", "tap " + Dialog + "LineButton", "wait 0.5", "screen" }).ToArray());
 
 			string[] screens = output.Split("> screen");
+			// The PvP top's help page (a web page, job 2), closed before the room is made.
+			Assert.Contains("WebView LoadURL http://www.game.example/pvp/help?t=", screens[0]);
 			Assert.Contains(Dialog + "m_CodeText  \"10001\"", screens[1]);
 			// The message with the room's code and the store address, to the device's bridge.
 			Assert.Contains("Native.OpenURL https://twitter.com/intent/tweet?text=%e3%81%84%e3%81%a3%e3%81%97%e3%82%87%e3%81%ab%e5%af%be%e6%88%a6%e3%81%97%e3%82%88%e3%81%86%ef%bc%81%0a%e7%95%aa%e5%8f%b7%ef%bc%9a10001%0ahttp%3a%2f%2fpublisher.example%2fgame%2f", output);

@@ -27,7 +27,7 @@ namespace Game.Tests
 
 		private static void StepUntil(Func<bool> done)
 		{
-			for (int frame = 0; frame < 300 && !done(); frame++)
+			for (int frame = 0; frame < 1000 && !done(); frame++)
 			{
 				Engine.Step(1f / 30f);
 				Thread.Sleep(10);

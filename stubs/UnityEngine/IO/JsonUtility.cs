@@ -72,12 +72,9 @@ namespace UnityEngine
 			return null;
 		}
 
-		static Object SceneObject(string path, Type t, GameObject owner)
-		{
-			GameObject go = owner != null ? GameObject.Find(path) : null;
-			if (go == null || t == typeof(GameObject)) return go;
-			return typeof(Component).IsAssignableFrom(t) ? go.GetComponent(t) : null;
-		}
+		// the object, or its component of type t
+		static object Pick(GameObject go, Type t) =>
+			go == null || t == typeof(GameObject) ? go : typeof(Component).IsAssignableFrom(t) ? go.GetComponent(t) : null;
 
 		static object Convert(object v, Type t, string name, GameObject owner)
 		{
@@ -88,15 +85,16 @@ namespace UnityEngine
 			if (t.IsPrimitive) return System.Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
 			// "..": the object above owner, as a prefab's part refers to the prefab's root.
 			if (owner != null && owner.transform.parent != null && "..".Equals(v) && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
-				return t == typeof(GameObject) ? owner.transform.parent.gameObject : (object)owner.transform.parent.GetComponent(t);
+				return Pick(owner.transform.parent.gameObject, t);
 			// An asset reference by its path; a scene object (under owner) by its name, or by its path from its root;
 			// the owner itself, or one that holds it (a prefab's root), by its own name.
 			if (typeof(Object).IsAssignableFrom(t) && v is string path)
 			{
 				bool inScene = owner != null && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t));
 				GameObject holder = inScene ? Holder(owner, path) : null;
-				if (holder != null) return t == typeof(GameObject) ? holder : (object)holder.GetComponent(t);
-				return inScene && path.IndexOf('/') < 0 ? SerializedFields.Create(t, path, owner) : SceneObject(path, t, owner) ?? Resources.Load(path, t);
+				if (holder != null) return Pick(holder, t);
+				return inScene && path.IndexOf('/') < 0 ? SerializedFields.Create(t, path, owner)
+					: Pick(owner != null ? GameObject.Find(path) : null, t) ?? Resources.Load(path, t);
 			}
 			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))

@@ -72,7 +72,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ThePvPRoomsRecruitmentDialogHandsItsCodeToTheDeviceForTwitterAndMailAndAsksForLine()
+		public void ThePvPRoomsRecruitmentDialogHandsItsCodeToTheDeviceForTwitterMailAndLine()
 		{
 			const string Room = "View/multiPlayViewPrefab(Clone)/PvPMatchingRoom(Clone)/m_OfferButton";
 			const string Dialog = "UiController/PopupView/PopupDialog(Clone)/m_popup/RecruitmentDialog/";
@@ -92,9 +92,8 @@ namespace Game.Tests
 			// The message with the room's code and the store address, to the device's bridge.
 			Assert.Contains("Native.OpenURL https://twitter.com/intent/tweet?text=%e3%81%84%e3%81%a3%e3%81%97%e3%82%87%e3%81%ab%e5%af%be%e6%88%a6%e3%81%97%e3%82%88%e3%81%86%ef%bc%81%0a%e7%95%aa%e5%8f%b7%ef%bc%9a10001%0ahttp%3a%2f%2fpublisher.example%2fgame%2f", output);
 			Assert.Contains("Native.LaunchMailerInvitation to= subject= body=いっしょに対戦しよう！\n番号：10001\nhttp://publisher.example/game/", output.Replace("\r", ""));
-			// LINE is not installed on this device: the dialog asks to install it.
-			Assert.DoesNotContain("Native.PostLine", output);
-			Assert.Contains("UiController/PopupView/PopupDialog(Clone)/m_popup/Desc  \"LINEがインストールされていません。", screens[2]);
+			// LINE, installed on this device: the same message to the device's LINE post, and the dialog closes.
+			Assert.Contains("Native.PostLine いっしょに対戦しよう！\n番号：10001\nhttp://publisher.example/game/", output.Replace("\r", ""));
 			Assert.DoesNotContain(Dialog, screens[2]);
 			Assert.DoesNotContain("Exception:", output);
 		}

@@ -10,8 +10,8 @@ public static class Native
 
 	public static void TrackPageView(string path) { Debug.Log("Native.TrackPageView " + path); }
 
-	// No other app is installed on this device.
-	public static bool CheckInstallPackage(string packageName) { return false; }
+	// LINE is the one other app installed on this device (no Twitter app: its posts go to the web).
+	public static bool CheckInstallPackage(string packageName) { return packageName == "jp.naver.line.android"; }
 
 	public static void LaunchMailerInvitation(string address, string subject, string message)
 	{

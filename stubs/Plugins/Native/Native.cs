@@ -1,6 +1,6 @@
 // Stands in for Native, the game's bridge to the device's native side (billing, notifications,
-// mailer, LINE, analytics): a plain device. Requests are logged; the billing stand-in answers
-// every purchase unpaid (UiController.OnCompletePurchase with an empty product id).
+// mailer, LINE, analytics): a plain device with LINE installed. Requests are logged; the billing
+// stand-in answers every purchase unpaid (UiController.OnCompletePurchase with an empty product id).
 using System;
 using UnityEngine;
 

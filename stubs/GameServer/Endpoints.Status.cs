@@ -24,6 +24,17 @@ namespace GameServer
 				Player.Record["my"]["lCIID"] = chara["chara"]["cIId"].DeepClone();
 				return new JsonObject();
 			});
+			// a chat stamp: its balloon and line, kept in the record's userChats (chat/status)
+			Handle("chat/update", r => {
+				if (!Known(r)) return Unknown();
+				var chat = Player.Record["userChats"].AsArray().FirstOrDefault(c => (int)c["no"] == r.GetInt("no"));
+				var line = Data("screens_status")["lines"].AsArray().FirstOrDefault(l => (int)l["id"] == r.GetInt("lineId"));
+				if (chat == null || line == null) return Error("チャットを変更できませんでした。");
+				chat["balloonId"] = r.GetInt("balloonId");
+				chat["lineId"] = r.GetInt("lineId");
+				chat["text"] = (string)line["text"];
+				return new JsonObject { ["userChat"] = chat.DeepClone() };
+			});
 
 			// friends: data's users; the player's follows kept in the record, its followers from the data
 			Handle("friend/followlist", r => {

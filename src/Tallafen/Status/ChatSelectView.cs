@@ -73,10 +73,11 @@ namespace Tallafen.Status
 		{
 		}
 
-		public void OnTouchBalloon( string param )
+		public void OnTouchBalloon( EventHandler handler )
 		{
-			// param comes from the touched balloon and must be a plain integer, otherwise
-			// int.Parse throws.
+			// The touched balloon's EventHandler sends itself; its param must be a plain integer,
+			// otherwise int.Parse throws.
+			string param = handler.param;
 			chatNo = int.Parse(param);
 			m_controller.chatChangeView.Show(chatNo);
 			Hide();

@@ -91,6 +91,13 @@ namespace GameServer
 				foreach (var (key, value) in r.Params) Player.Record["setting"][key] = value;
 				return new JsonObject { ["setting"] = Player.Model("setting") };
 			});
+			// the purchase password: whether one is registered (its value is not sent back), and its registration
+			Handle("usersetting/password", r => !Known(r) ? Unknown() : Player.Record["goldPassword"] == null ? new JsonObject() : new JsonObject { ["password"] = true });
+			Handle("usersetting/createpassword", r => {
+				if (!Known(r)) return Unknown();
+				Player.Record["goldPassword"] = r.Get("password");
+				return new JsonObject();
+			});
 
 			// serial codes: a campaign's code gives its cookies once
 			Handle("campaign/list", r => Known(r) ? new JsonObject { ["campaigns"] = Data("screens_status")["campaigns"].DeepClone() } : Unknown());

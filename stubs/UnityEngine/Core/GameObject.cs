@@ -93,6 +93,8 @@ namespace UnityEngine
 					if (mb.enabled && IsAlive(mb) && activeInHierarchy) mb.EngineEnable();
 				}
 			}
+			// an engine component's values that the scene sets (a view camera's projection), keyed by object name in Resources/<type name>.json
+			else if (SerializedFields.Data(type) is Dictionary<string, object> data) JsonUtility.Apply(comp, data, name, this);
 			return comp;
 		}
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

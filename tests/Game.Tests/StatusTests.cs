@@ -183,5 +183,62 @@ namespace Game.Tests
 			Assert.Contains("StatusController/m_AdvancedView/m_advancedAlreadyView/m_mailAddress  \"player@game.example\"", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		// The cache cleared (the settings' own button), the game starts again from the title and reads the player back from the server.
+		private static readonly string[] NewStart =
+		{
+			"tap StatusController/m_SettingView/CacheClearButton", "wait 0.5", "tap ButtonYes", "wait 6",
+			"tap StartButton", "wait 12", "tap StatusButton", "wait 4",
+		};
+
+		[Fact]
+		public void ChatStampChangedAndReadBackAfterANewStart()
+		{
+			const string Chat = MyStatus + "m_chatSelectView/m_chats1/Text";
+			string output = Status(new[] { "tap " + Top + "m_myStatus", "wait 1",
+				"tap " + MyStatus + "m_topView/Frame/ChatSettingButton", "wait 0.5", "tap " + MyStatus + "m_chatSelectView/m_chats1", "wait 0.5",
+				"tap " + MyStatus + "m_chatChangeView/m_lineBox/m_linePrefab(Clone)", "tap " + MyStatus + "m_chatChangeView/m_submitButton", "wait 1", "screen",
+				"tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1", "tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1",
+				"tap " + Top + "m_setting", "wait 1.5" }.Concat(NewStart).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// the second stamp ("ありがとう！") takes the first line, which the server keeps
+			Assert.Contains("POST /ajax/chat/update 200", screens[0]);
+			Assert.Contains(Chat + "  \"よろしく！\"", screens[1]);
+			// after the new start, chat/status gives it back
+			Assert.Contains("POST /ajax/chat/status 200", output.Substring(output.IndexOf("> tap StartButton")));
+			Assert.Contains(Chat + "  \"よろしく！\"", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void SettingsSwitchesAndPurchasePasswordAreKeptOverANewStart()
+		{
+			const string S = "StatusController/m_SettingView/";
+			const string Edit = S + "m_goldPassEditView/";
+			string[] drags = { "drag " + S + "m_stopperBox/m_button " + S + "m_stopperBox/m_button", "drag " + S + "m_goldPassBox/m_button " + S + "m_goldPassBox/m_button", "wait 1" };
+			string output = Status(new[] { "tap " + Top + "m_setting", "wait 1.5",
+				"drag " + S + "m_farmNightNoticeBox/m_button " + S + "m_farmNightNoticeBox/m_button", "wait 1", "screen", "tap ButtonOk" }
+				.Concat(drags).Concat(new[] {
+				"type 1234", "tap " + Edit + "m_password", "type 1234", "tap " + Edit + "m_passwordConf", "tap " + Edit + "m_submitButton", "wait 1", "screen",
+				"tap ButtonOk", "wait 1" }).Concat(NewStart).Append("tap " + Top + "m_setting").Append("wait 1.5").Concat(drags).ToArray());
+			string[] screens = output.Split("> screen");
+			string restarted = output.Substring(output.IndexOf("> tap StartButton"));
+
+			// a switch dragged to on is sent (the night notice: the game's note on farm notices)
+			Assert.Contains("POST /ajax/usersetting/replace 200", screens[0]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"ゴーレムが収穫できるようになったら通知でお知らせします。\"", screens[1]);
+			// the stopper; the purchase password, registered first, then the switch sent
+			Assert.Contains("POST /ajax/usersetting/replace 200", screens[1]);
+			Assert.Contains("POST /ajax/usersetting/password 200", screens[1]);
+			Assert.Contains("POST /ajax/usersetting/createpassword 200", screens[1]);
+			Assert.Contains(Edit + "m_passwordConf  \"****\"", screens[2]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"パスワードを登録しました\"", screens[2]);
+			Assert.Contains("POST /ajax/usersetting/replace 200", screens[2].Substring(0, screens[2].IndexOf("> tap StartButton")));
+			// after the new start the settings are read back: the same switches dropped on on send nothing
+			Assert.Contains("POST /ajax/usersetting/my 200", restarted);
+			Assert.DoesNotContain("POST /ajax/usersetting/", restarted.Replace("POST /ajax/usersetting/my 200", ""));
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

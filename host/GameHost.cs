@@ -45,6 +45,8 @@ namespace Host
 				"StatusController/m_MyStatusView/m_myStatusController/m_chatSelectView/m_chats0: Tallafen.Common.EventHandler", "StatusController/m_MyStatusView/m_myStatusController/m_chatSelectView/m_chats1: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_chatSelectView/m_chats2: Tallafen.Common.EventHandler", "StatusController/m_MyStatusView/m_myStatusController/m_chatSelectView/m_chats3: Tallafen.Common.EventHandler",
 				"StatusController/m_MyStatusView/m_myStatusController/m_chatChangeView/m_submitButton: Tallafen.Common.EventHandler",
+				"StatusController/m_MyStatusView/m_myStatusController/m_chatChangeView/m_prevButton: Tallafen.Common.EventHandler",
+				"StatusController/m_MyStatusView/m_myStatusController/m_chatChangeView/m_nextButton: Tallafen.Common.EventHandler",
 				"StatusController/m_FriendTopView/SearchButton: Tallafen.Common.EventHandler",
 				"StatusController/m_FriendTopView/FollowListButton: Tallafen.Common.EventHandler",
 				"StatusController/m_FriendTopView/FollowerListButton: Tallafen.Common.EventHandler",

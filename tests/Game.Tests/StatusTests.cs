@@ -195,19 +195,24 @@ namespace Game.Tests
 		public void ChatStampChangedAndReadBackAfterANewStart()
 		{
 			const string Chat = MyStatus + "m_chatSelectView/m_chats1/Text";
-			string output = Status(new[] { "tap " + Top + "m_myStatus", "wait 1",
-				"tap " + MyStatus + "m_topView/Frame/ChatSettingButton", "wait 0.5", "tap " + MyStatus + "m_chatSelectView/m_chats1", "wait 0.5",
-				"tap " + MyStatus + "m_chatChangeView/m_lineBox/m_linePrefab(Clone)", "tap " + MyStatus + "m_chatChangeView/m_submitButton", "wait 1", "screen",
+			string[] open = { "tap " + Top + "m_myStatus", "wait 1",
+				"tap " + MyStatus + "m_topView/Frame/ChatSettingButton", "wait 0.5", "tap " + MyStatus + "m_chatSelectView/m_chats1", "wait 0.5" };
+			string output = Status(open.Concat(new[] {
+				"tap " + MyStatus + "m_chatChangeView/m_nextButton", "tap " + MyStatus + "m_chatChangeView/m_lineBox/m_linePrefab(Clone)",
+				"tap " + MyStatus + "m_chatChangeView/m_submitButton", "wait 1", "screen",
 				"tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1", "tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1",
-				"tap " + Top + "m_setting", "wait 1.5" }.Concat(NewStart).ToArray());
+				"tap " + Top + "m_setting", "wait 1.5" }).Concat(NewStart).Concat(open).ToArray());
 			string[] screens = output.Split("> screen");
 
-			// the second stamp ("ありがとう！") takes the first line, which the server keeps
+			// the second stamp ("ありがとう！", balloon 2 of 3) takes the next balloon and the first line, which the server keeps
 			Assert.Contains("POST /ajax/chat/update 200", screens[0]);
 			Assert.Contains(Chat + "  \"よろしく！\"", screens[1]);
-			// after the new start, chat/status gives it back
+			// after the new start, chat/status gives it back: its text, and the last balloon (no next button)
 			Assert.Contains("POST /ajax/chat/status 200", output.Substring(output.IndexOf("> tap StartButton")));
 			Assert.Contains(Chat + "  \"よろしく！\"", screens[2]);
+			Assert.Contains(MyStatus + "m_chatChangeView/m_selectLine  \"よろしく！\"", screens[2]);
+			Assert.Contains(MyStatus + "m_chatChangeView/m_prevButton\n", screens[2]);
+			Assert.DoesNotContain(MyStatus + "m_chatChangeView/m_nextButton", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

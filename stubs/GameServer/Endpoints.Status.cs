@@ -98,6 +98,13 @@ namespace GameServer
 				Player.Record["goldPassword"] = r.Get("password");
 				return new JsonObject();
 			});
+			// the password checked (a new one, where sent, kept in its place)
+			Handle("usersetting/updatepassword", r => {
+				if (!Known(r)) return Unknown();
+				if ((string)Player.Record["goldPassword"] != r.Get("password")) return Error("パスワードが正しくありません。");
+				if (r.Get("newPassword") != null) Player.Record["goldPassword"] = r.Get("newPassword");
+				return new JsonObject { ["type"] = "reset", ["success"] = "パスワードを確認しました。" };
+			});
 
 			// serial codes: a campaign's code gives its cookies once
 			Handle("campaign/list", r => Known(r) ? new JsonObject { ["campaigns"] = Data("screens_status")["campaigns"].DeepClone() } : Unknown());

@@ -221,12 +221,17 @@ namespace Game.Tests
 		{
 			const string S = "StatusController/m_SettingView/";
 			const string Edit = S + "m_goldPassEditView/";
+			const string Change = S + "m_goldPassChangeView/";
 			string[] drags = { "drag " + S + "m_stopperBox/m_button " + S + "m_stopperBox/m_button", "drag " + S + "m_goldPassBox/m_button " + S + "m_goldPassBox/m_button", "wait 1" };
 			string output = Status(new[] { "tap " + Top + "m_setting", "wait 1.5",
 				"drag " + S + "m_farmNightNoticeBox/m_button " + S + "m_farmNightNoticeBox/m_button", "wait 1", "screen", "tap ButtonOk" }
 				.Concat(drags).Concat(new[] {
 				"type 1234", "tap " + Edit + "m_password", "type 1234", "tap " + Edit + "m_passwordConf", "tap " + Edit + "m_submitButton", "wait 1", "screen",
-				"tap ButtonOk", "wait 1" }).Concat(NewStart).Append("tap " + Top + "m_setting").Append("wait 1.5").Concat(drags).ToArray());
+				"tap ButtonOk", "wait 1",
+				"tap " + S + "m_goldPassBox/m_resetButton", "wait 0.5", "type 9999", "tap " + Change + "m_password",
+				"type 5678", "tap " + Change + "m_newPassword", "type 5678", "tap " + Change + "m_passwordConf", "tap " + Change + "m_submitButton", "wait 1", "screen",
+				"tap ButtonOk", "type 1234", "tap " + Change + "m_password", "tap " + Change + "m_submitButton", "wait 1", "screen",
+				"tap ButtonOk", "wait 0.5" }).Concat(NewStart).Append("tap " + Top + "m_setting").Append("wait 1.5").Concat(drags).ToArray());
 			string[] screens = output.Split("> screen");
 			string restarted = output.Substring(output.IndexOf("> tap StartButton"));
 
@@ -239,7 +244,11 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/usersetting/createpassword 200", screens[1]);
 			Assert.Contains(Edit + "m_passwordConf  \"****\"", screens[2]);
 			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"パスワードを登録しました\"", screens[2]);
-			Assert.Contains("POST /ajax/usersetting/replace 200", screens[2].Substring(0, screens[2].IndexOf("> tap StartButton")));
+			Assert.Contains("POST /ajax/usersetting/replace 200", screens[2]);
+			// its change: a wrong current password refused by the server, then the right one
+			Assert.Contains("POST /ajax/usersetting/updatepassword 200", screens[2]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"パスワードが正しくありません。\"", screens[3]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"パスワードを変更しました\"", screens[4]);
 			// after the new start the settings are read back: the same switches dropped on on send nothing
 			Assert.Contains("POST /ajax/usersetting/my 200", restarted);
 			Assert.DoesNotContain("POST /ajax/usersetting/", restarted.Replace("POST /ajax/usersetting/my 200", ""));

@@ -24,6 +24,17 @@ namespace GameServer
 				Player.Record["my"]["lCIID"] = chara["chara"]["cIId"].DeepClone();
 				return new JsonObject();
 			});
+			// a chat stamp: its balloon and line, kept in the record's userChats (chat/status)
+			Handle("chat/update", r => {
+				if (!Known(r)) return Unknown();
+				var chat = Player.Record["userChats"].AsArray().FirstOrDefault(c => (int)c["no"] == r.GetInt("no"));
+				var line = Data("screens_status")["lines"].AsArray().FirstOrDefault(l => (int)l["id"] == r.GetInt("lineId"));
+				if (chat == null || line == null) return Error("チャットを変更できませんでした。");
+				chat["balloonId"] = r.GetInt("balloonId");
+				chat["lineId"] = r.GetInt("lineId");
+				chat["text"] = (string)line["text"];
+				return new JsonObject { ["userChat"] = chat.DeepClone() };
+			});
 
 			// friends: data's users; the player's follows kept in the record, its followers from the data
 			Handle("friend/followlist", r => {
@@ -79,6 +90,20 @@ namespace GameServer
 				if (!Known(r)) return Unknown();
 				foreach (var (key, value) in r.Params) Player.Record["setting"][key] = value;
 				return new JsonObject { ["setting"] = Player.Model("setting") };
+			});
+			// the purchase password: whether one is registered (its value is not sent back), and its registration
+			Handle("usersetting/password", r => !Known(r) ? Unknown() : Player.Record["goldPassword"] == null ? new JsonObject() : new JsonObject { ["password"] = true });
+			Handle("usersetting/createpassword", r => {
+				if (!Known(r)) return Unknown();
+				Player.Record["goldPassword"] = r.Get("password");
+				return new JsonObject();
+			});
+			// the password checked (a new one, where sent, kept in its place)
+			Handle("usersetting/updatepassword", r => {
+				if (!Known(r)) return Unknown();
+				if ((string)Player.Record["goldPassword"] != r.Get("password")) return Error("パスワードが正しくありません。");
+				if (r.Get("newPassword") != null) Player.Record["goldPassword"] = r.Get("newPassword");
+				return new JsonObject { ["type"] = "reset", ["success"] = "パスワードを確認しました。" };
 			});
 
 			// serial codes: a campaign's code gives its cookies once

@@ -194,5 +194,22 @@ namespace Game.Tests
 			int seconds = int.Parse(System.Text.RegularExpressions.Regex.Match(output, @"MakeLocalNotification #10001 in (\d+)s").Groups[1].Value);
 			Assert.True(seconds > 24 * 60 * 60, seconds + " s");
 		}
+		[Fact]
+		public void AfterBothTutorialBattlesANewPlayerIsGuidedOnTheFarm()
+		{
+			const string Episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
+			const string Story = "m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
+			const string Unit = "BattleController/m_view3D/Unit:";
+			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5", "tap RegisterButton", "wait 14",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 25", "tap " + Episode, "wait 1.5", "tap " + Episode, "wait 6",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 0.5", "drag " + Unit + "1-1:ミル " + Unit + "2-4:ウィスプ", "wait 0.5",
+				"drag " + Unit + "1-2:ロゼ " + Unit + "2-5:スライム", "wait 18", "tap " + Story, "wait 1", "tap " + Story, "wait 1", "tap " + Story, "wait 8", "screen");
+
+			// The opening, 101 and 102 are recorded; the episode after 102 ends in the farm, at tutorial 201's first guide.
+			Assert.Equal(3, output.Split("POST /ajax/tutorial/complete 200").Length - 1);
+			Assert.Contains("POST /ajax/home/home-status 200", output);
+			Assert.Contains("FarmController/TutorialController(Clone)/" + Episode + "/m_messageText  \"<color=#ffffffff>実ったゴーレムをタップして収穫しましょう。</color>\"", output);
+			Assert.Equal("TallafenFarm", SceneAtEnd(output));
+		}
 	}
 }

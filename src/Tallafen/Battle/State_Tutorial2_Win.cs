@@ -63,11 +63,12 @@ namespace Tallafen.Battle
 			var episodeController = Owner.TutorialController.CreateEpisodeController();
 			episodeController.SetEpisodeSceneCallback(EpisodeScene.SCENE_TYPE_STORY, EpisodeSceneCallback);
 			// The completion callback tears down battle objects and clears battle data before
-			// starting the next tutorial with a null argument; this order keeps the next tutorial
-			// from seeing stale battle data.
+			// starting the next tutorial with a null argument (from a fresh player model, which has
+			// the completed id); this order keeps the next tutorial from seeing stale battle data.
 			episodeController.Play(SECTION_ID, EPISODE_NO, false, false, false, true, () => {
 				Owner.BattleController.DestroyBattleObjects();
 				UiController.GetInstance().NativeSceneManager.GameData.BattleData.Clear();
+				ModelManager<MyModelManager, MyModel>.I.ClearModel();
 				UiController.GetInstance().NativeSceneManager.TutorialManager.StartTutorial( null );
 			});
 		}

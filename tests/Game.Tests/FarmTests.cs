@@ -203,7 +203,7 @@ namespace Game.Tests
 			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5", "tap RegisterButton", "wait 14",
 				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 25", "tap " + Episode, "wait 1.5", "tap " + Episode, "wait 6",
 				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 0.5", "drag " + Unit + "1-1:ミル " + Unit + "2-4:ウィスプ", "wait 0.5",
-				"drag " + Unit + "1-2:ロゼ " + Unit + "2-5:スライム", "wait 18", "tap " + Story, "wait 1", "tap " + Story, "wait 1", "tap " + Story, "wait 8", "screen");
+				"drag " + Unit + "1-2:ロゼ " + Unit + "2-5:スライム", "wait 14", "tap " + Story, "wait 1", "tap " + Story, "wait 1", "tap " + Story, "wait 6", "screen");
 
 			// The opening, 101 and 102 are recorded; the episode after 102 ends in the farm, at tutorial 201's first guide.
 			Assert.Equal(3, output.Split("POST /ajax/tutorial/complete 200").Length - 1);

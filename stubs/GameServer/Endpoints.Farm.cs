@@ -140,11 +140,29 @@ namespace GameServer
 				item["status"] = 3;
 				none.Remove(item);
 				lists["clear"].AsArray().Add(item);
-				Player.Record["my"]["exp"] = (int)Player.Record["my"]["exp"] + (int)item["exp"];
+				var my = Player.Record["my"];
+				my["exp"] = (int)my["exp"] + (int)item["exp"];
 				Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + (int)item["gold"];
+				// The exp that reaches the next level's (nExp) raises the player's level by one, with the level-up
+				// step of data/farm.json: its cookies and the higher limits of chara exp (mxce) and mana (mxm).
+				JsonObject levelUp = null, levelUpIncentive = null;
+				if ((int)my["exp"] >= (int)my["nExp"])
+				{
+					var step = Data("farm")["levelUp"];
+					levelUp = new JsonObject { ["beforeLevel"] = (int)my["lv"], ["afterLevel"] = (int)my["lv"] + 1 };
+					levelUpIncentive = new JsonObject {
+						["gold"] = (int)step["gold"], ["beforeMaxCE"] = (int)my["mxce"], ["afterMaxCE"] = (int)my["mxce"] + (int)step["mxce"],
+						["beforeMaxM"] = (int)my["mxm"], ["afterMaxM"] = (int)my["mxm"] + (int)step["mxm"],
+					};
+					my["exp"] = (int)my["exp"] - (int)my["nExp"];
+					my["lv"] = (int)levelUp["afterLevel"];
+					my["mxce"] = (int)levelUpIncentive["afterMaxCE"];
+					my["mxm"] = (int)levelUpIncentive["afterMaxM"];
+					Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + (int)step["gold"];
+				}
 				return new JsonObject {
 					["clearIncentive"] = new JsonObject { ["exp"] = (int)item["exp"], ["gold"] = (int)item["gold"] },
-					["levelUp"] = null, ["achievements"] = item.DeepClone(),
+					["levelUp"] = levelUp, ["levelUpIncentive"] = levelUpIncentive, ["achievements"] = item.DeepClone(),
 				};
 			});
 

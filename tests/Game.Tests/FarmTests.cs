@@ -211,5 +211,28 @@ namespace Game.Tests
 			Assert.Contains("FarmController/TutorialController(Clone)/" + Episode + "/m_messageText  \"<color=#ffffffff>実ったゴーレムをタップして収穫しましょう。</color>\"", output);
 			Assert.Equal("TallafenFarm", SceneAtEnd(output));
 		}
+			[Fact]
+		public void TheArugiraChallengeTutorialGuidesToAnAchievementsRewardAndIsRecordedComplete()
+		{
+			const string Message = "FarmController/TutorialController(Clone)/m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer/m_messageText";
+			string output = Run(LogInToFarm.Select(c => c.Replace("player@game.example", "achiever@game.example")).Concat(new[] {
+				"wait 2", "screen", "tap " + Popup + "TutorialConfirmDialog/TutorialOkButton", "wait 2", "screen",
+				"tap FarmController/m_FarmView/m_Arugira", "wait 2", "tap " + Shop + "ShopMainView/ArugiraChallenge", "wait 1.5",
+				"tap " + Shop + "ArugiraChallengeView/m_SlideFramePrefab(Clone)/SlideOrigin/ArugiraChallengeItem(Clone)", "wait 1",
+				"tap " + Popup + "AchievementDialog/ReceiveButton", "wait 1.5", "tap " + Popup + "ButtonOk", "wait 3.5", "screen",
+				"tap " + Popup + "ButtonOk", "wait 2", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// Offered on the farm (an achieved reward not received yet), the tutorial guides from Arugira to the reward;
+			// the reward raises the player's level, and once its rank-up reward is closed, 202 is recorded complete.
+			Assert.Contains(Popup + "TutorialConfirmDialog/m_Desc  \"「アルギラチャレンジ」のチュートリアルを始めますか？\"", screens[1]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>アルギラをタップして、お店に入りましょう。</color>\"", screens[2]);
+			Assert.Contains("POST /ajax/achievement/get-incentive 200", output);
+			Assert.Contains(Popup + "Desc  \"ランクアップ報酬を獲得しました！\"", screens[3]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>チャレンジを達成して、報酬をもらいましょう。</color>\"", screens[3]);
+			Assert.Contains("POST /ajax/tutorial/complete 200", screens[3]);
+			Assert.DoesNotContain("TutorialController(Clone)", screens[4]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

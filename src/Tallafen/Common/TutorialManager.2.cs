@@ -9,8 +9,8 @@ namespace Tallafen.Common
         {
             HARVEST_AND_PURCHASE_1 = TUTORIAL_ID_FARM1,
             HARVEST_AND_PURCHASE_2 = TUTORIAL_ID_FARM2,
-            GOLEM_UPGRADE = 601,
-            ARUGIRA_CHALLENGE = 602,
+            GOLEM_UPGRADE = TUTORIAL_ID_FARM3,
+            ARUGIRA_CHALLENGE = TUTORIAL_ID_FARM2,
         }
     }
 }

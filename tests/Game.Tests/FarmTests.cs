@@ -234,5 +234,28 @@ namespace Game.Tests
 			Assert.DoesNotContain("TutorialController(Clone)", screens[4]);
 			Assert.DoesNotContain("Exception:", output);
 		}
+			[Fact]
+		public void TheGolemUpgradeTutorialGuidesThroughTheLabAndIsRecordedComplete()
+		{
+			const string Message = "FarmController/TutorialController(Clone)/m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer/m_messageText";
+			const string Lab = "FarmController/LabView/";
+			string output = Run(LogInToFarm.Select(c => c.Replace("player@game.example", "upgrader@game.example")).Concat(new[] {
+				"wait 2", "tap " + Popup + "TutorialConfirmDialog/TutorialOkButton", "wait 2", "screen",
+				"tap FarmController/m_FarmView/m_WitchHouse", "wait 2", "screen",
+				"tap " + Lab + "SelectUnitView/m_SlideFramePrefab(Clone)/SlideOrigin/Fencer", "wait 1", "screen",
+				"tap " + Lab + "UpgradeUnitView/GolemInfo/UpgradeFrame/UpgradeButton", "wait 3", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// Offered on the farm (strength golems in hand, the fencer at level 1): the witch's house, the fencer, then
+			// its upgrade with no confirmation; the fencer's level is raised and 203 is recorded complete.
+			Assert.Contains(Message + "  \"<color=#ffffffff>魔女の家をタップして、ラボに入りましょう。</color>\"", screens[1]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>剣士のゴーレムをタップしましょう。</color>\"", screens[2]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>強化ボタンをタップして、ゴーレムを強化しましょう。</color>\"", screens[3]);
+			Assert.Contains("POST /ajax/unit/upgrade-unit 200", screens[3]);
+			Assert.Contains("POST /ajax/tutorial/complete 200", screens[3]);
+			Assert.Contains(Lab + "UpgradeUnitView/GolemInfo/InfoFrame/Title/Level  \"2\"", screens[4]);
+			Assert.DoesNotContain("TutorialController(Clone)", screens[4]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -74,7 +74,9 @@ namespace GameServer
 			if (!TutorialCompleted(id)) Record["tutorials"].AsArray().Add(id);
 		}
 
-		/// <summary>The first id of data/tutorials.json not completed yet.</summary>
+		/// <summary>The first id of data/tutorials.json not completed yet. That list holds the tutorials the client starts
+		/// from the current id (TutorialManager); the farm asks about 202 and 203 itself (tutorial/check), and nothing
+		/// in the client plays or completes 103.</summary>
 		private int CurrentTutorial()
 		{
 			foreach (var id in m_Server.Data("tutorials").AsArray())

@@ -194,5 +194,68 @@ namespace Game.Tests
 			int seconds = int.Parse(System.Text.RegularExpressions.Regex.Match(output, @"MakeLocalNotification #10001 in (\d+)s").Groups[1].Value);
 			Assert.True(seconds > 24 * 60 * 60, seconds + " s");
 		}
+		[Fact]
+		public void AfterBothTutorialBattlesANewPlayerIsGuidedOnTheFarm()
+		{
+			const string Episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
+			const string Story = "m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
+			const string Unit = "BattleController/m_view3D/Unit:";
+			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5", "tap RegisterButton", "wait 14",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 25", "tap " + Episode, "wait 1.5", "tap " + Episode, "wait 6",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 0.5", "drag " + Unit + "1-1:ミル " + Unit + "2-4:ウィスプ", "wait 0.5",
+				"drag " + Unit + "1-2:ロゼ " + Unit + "2-5:スライム", "wait 14", "tap " + Story, "wait 1", "tap " + Story, "wait 1", "tap " + Story, "wait 6", "screen");
+
+			// The opening, 101 and 102 are recorded; the episode after 102 ends in the farm, at tutorial 201's first guide.
+			Assert.Equal(3, output.Split("POST /ajax/tutorial/complete 200").Length - 1);
+			Assert.Contains("POST /ajax/home/home-status 200", output);
+			Assert.Contains("FarmController/TutorialController(Clone)/" + Episode + "/m_messageText  \"<color=#ffffffff>実ったゴーレムをタップして収穫しましょう。</color>\"", output);
+			Assert.Equal("TallafenFarm", SceneAtEnd(output));
+		}
+			[Fact]
+		public void TheArugiraChallengeTutorialGuidesToAnAchievementsRewardAndIsRecordedComplete()
+		{
+			const string Message = "FarmController/TutorialController(Clone)/m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer/m_messageText";
+			string output = Run(LogInToFarm.Select(c => c.Replace("player@game.example", "achiever@game.example")).Concat(new[] {
+				"wait 2", "screen", "tap " + Popup + "TutorialConfirmDialog/TutorialOkButton", "wait 2", "screen",
+				"tap FarmController/m_FarmView/m_Arugira", "wait 2", "tap " + Shop + "ShopMainView/ArugiraChallenge", "wait 1.5",
+				"tap " + Shop + "ArugiraChallengeView/m_SlideFramePrefab(Clone)/SlideOrigin/ArugiraChallengeItem(Clone)", "wait 1",
+				"tap " + Popup + "AchievementDialog/ReceiveButton", "wait 1.5", "tap " + Popup + "ButtonOk", "wait 3.5", "screen",
+				"tap " + Popup + "ButtonOk", "wait 2", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// Offered on the farm (an achieved reward not received yet), the tutorial guides from Arugira to the reward;
+			// the reward raises the player's level, and once its rank-up reward is closed, 202 is recorded complete.
+			Assert.Contains(Popup + "TutorialConfirmDialog/m_Desc  \"「アルギラチャレンジ」のチュートリアルを始めますか？\"", screens[1]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>アルギラをタップして、お店に入りましょう。</color>\"", screens[2]);
+			Assert.Contains("POST /ajax/achievement/get-incentive 200", output);
+			Assert.Contains(Popup + "Desc  \"ランクアップ報酬を獲得しました！\"", screens[3]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>チャレンジを達成して、報酬をもらいましょう。</color>\"", screens[3]);
+			Assert.Contains("POST /ajax/tutorial/complete 200", screens[3]);
+			Assert.DoesNotContain("TutorialController(Clone)", screens[4]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+			[Fact]
+		public void TheGolemUpgradeTutorialGuidesThroughTheLabAndIsRecordedComplete()
+		{
+			const string Message = "FarmController/TutorialController(Clone)/m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer/m_messageText";
+			const string Lab = "FarmController/LabView/";
+			string output = Run(LogInToFarm.Select(c => c.Replace("player@game.example", "upgrader@game.example")).Concat(new[] {
+				"wait 2", "tap " + Popup + "TutorialConfirmDialog/TutorialOkButton", "wait 2", "screen",
+				"tap FarmController/m_FarmView/m_WitchHouse", "wait 2", "screen",
+				"tap " + Lab + "SelectUnitView/m_SlideFramePrefab(Clone)/SlideOrigin/Fencer", "wait 1", "screen",
+				"tap " + Lab + "UpgradeUnitView/GolemInfo/UpgradeFrame/UpgradeButton", "wait 3", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// Offered on the farm (strength golems in hand, the fencer at level 1): the witch's house, the fencer, then
+			// its upgrade with no confirmation; the fencer's level is raised and 203 is recorded complete.
+			Assert.Contains(Message + "  \"<color=#ffffffff>魔女の家をタップして、ラボに入りましょう。</color>\"", screens[1]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>剣士のゴーレムをタップしましょう。</color>\"", screens[2]);
+			Assert.Contains(Message + "  \"<color=#ffffffff>強化ボタンをタップして、ゴーレムを強化しましょう。</color>\"", screens[3]);
+			Assert.Contains("POST /ajax/unit/upgrade-unit 200", screens[3]);
+			Assert.Contains("POST /ajax/tutorial/complete 200", screens[3]);
+			Assert.Contains(Lab + "UpgradeUnitView/GolemInfo/InfoFrame/Title/Level  \"2\"", screens[4]);
+			Assert.DoesNotContain("TutorialController(Clone)", screens[4]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

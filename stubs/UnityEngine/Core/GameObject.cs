@@ -83,6 +83,8 @@ namespace UnityEngine
 			var comp = (Component)Activator.CreateInstance(type, true);
 			comp.m_gameObject = this;
 			m_components.Add(comp);
+			// the prefab's renderer that a placeholder stands in for carries a (blank) material
+			if (isPlaceholder && comp is Renderer r) r.sharedMaterial = new Material(new Shader());
 			if (comp is MonoBehaviour mb)
 			{
 				Engine.RegisterBehaviour(mb);

@@ -314,7 +314,7 @@ public partial class BattleController : Singleton<BattleController>, Tallafen.Co
 		}
 		if (Singleton<CoopManager>.I.IsRoomOwner())
 		{
-			foreach (RoomModel.SlotInfo slotInfo in Singleton<CoopManager>.I.SlotInfos)
+			foreach (RoomModel.SlotInfo slotInfo in Singleton<CoopManager>.I.SlotInfos.ToList())
 			{
 				// The owner removes every non-host player whose join packet was never received, so
 				// no empty seat stays in the room.

@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the co-op/PvP lobby endpoints (pvp/status, pvp/create, pvp/apply,
 // pvp/search-or-create, pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads, and the room's battle
-// (pvp/prepare, pvp/start: data/pvp-battle.json in BattleData's shape). A lobby's id is its room
+// (pvp/prepare, pvp/start: data/pvp-battle.json in BattleData's shape; pvp/finish: the result and each player's PvP record). A lobby's id is its room
 // code (five digits, in order from 10001); its members meet on the WebSocket relay (Relay.cs) at wsHost.
 using System.Text.Json.Nodes;
 
@@ -13,9 +13,7 @@ namespace GameServer
 
 		partial void RegisterCoop()
 		{
-			Handle("pvp/status", r => Known(r) ? new JsonObject { ["pvpUserStatus"] = new JsonObject {
-				["totalBattleCount"] = 0, ["maxConsecutiveVictories"] = 0, ["consecutiveVictories"] = 0,
-				["totalWinCount"] = 0, ["dayConsecutiveVictories"] = 0, ["connectionLevel"] = 0 } } : Unknown());
+			Handle("pvp/status", r => Known(r) ? new JsonObject { ["pvpUserStatus"] = PvPStatus(Player).DeepClone() } : Unknown());
 			Handle("pvp/create", r => Known(r) ? Lobby(NewLobby(r, r.GetInt("playerNum", 2))) : Unknown());
 			// a random match: the first waiting random lobby with a free slot, else a new one with this player as host
 			Handle("pvp/search-or-create", r => {
@@ -49,6 +47,28 @@ namespace GameServer
 			// the battle of the room: the host (pvp/prepare) plays side 1, the guest (pvp/start) side 2
 			Handle("pvp/prepare", r => PvPBattle(r, 1));
 			Handle("pvp/start", r => PvPBattle(r, 2));
+			// the battle's end (result 1 win, 2 draw, 0 lose): the player's record counted, and what BattleUIResultPvp reads
+			Handle("pvp/finish", r => {
+				if (!Known(r)) return Unknown();
+				var status = PvPStatus(Player);
+				bool win = r.GetInt("result") == 1;
+				status["totalBattleCount"] = (int)status["totalBattleCount"] + 1;
+				status["totalWinCount"] = (int)status["totalWinCount"] + (win ? 1 : 0);
+				status["consecutiveVictories"] = win ? (int)status["consecutiveVictories"] + 1 : 0;
+				status["maxConsecutiveVictories"] = Math.Max((int)status["maxConsecutiveVictories"], (int)status["consecutiveVictories"]);
+				Player target;
+				lock (m_Players) m_Players.TryGetValue(Player.Record["pvpTargetId"]?.ToString() ?? "", out target);
+				return new JsonObject { ["exp"] = 0, ["pvpUserStatus"] = status.DeepClone(),
+					["targetMy"] = target?.Model("my"), ["targetPvpUserStatus"] = target != null ? PvPStatus(target).DeepClone() : null };
+			});
+		}
+
+		/// <summary>The player's PvP record (pvp/status), kept in its record from the first ask.</summary>
+		private static JsonObject PvPStatus(Player player)
+		{
+			return (player.Record["pvpUserStatus"] ??= new JsonObject {
+				["totalBattleCount"] = 0, ["maxConsecutiveVictories"] = 0, ["consecutiveVictories"] = 0,
+				["totalWinCount"] = 0, ["dayConsecutiveVictories"] = 0, ["connectionLevel"] = 0 }).AsObject();
 		}
 
 		/// <summary>A new lobby (its id the next room code) with this player as its host in the first slot.</summary>
@@ -74,6 +94,7 @@ namespace GameServer
 			var players = lobby["slotInfos"].AsArray().Select(s => (int?)s["userInfo"]?["id"] ?? 0).ToArray();
 			var battle = Data("pvp-battle").AsObject();
 			battle["ownSide"] = side;
+			Player.Record["pvpTargetId"] = players[2 - side];
 			foreach (var unit in battle["units"].AsArray()) unit["uId"] = players[(int)unit["side"] - 1];
 			battle["hostPvpUserStatus"]["userId"] = players[0];
 			battle["clientPvpUserStatus"]["userId"] = players[1];

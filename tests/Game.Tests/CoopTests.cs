@@ -126,5 +126,26 @@ namespace Game.Tests
 			Assert.DoesNotContain(View + "PvPMatchingRoom(Clone)/m_CodeText", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void ThePvPBattleRunsOnBothToTheResultScreen()
+		{
+			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 45", "screen" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 42", "screen" }));
+			string log = ServerLog();
+
+			// The 30 s clock runs out with one crystal each: a draw, judged by the host and handed to the guest
+			// (BATTLE_INFO_SYNC); both send their result and show the PvP result, their own record and the opponent's.
+			Assert.Equal(2, log.Split('\n').Count(l => l == "POST /ajax/pvp/finish 200"));
+			string result = "BattleController/m_view2D/UIResultPvp(Clone)/";
+			Assert.Contains(result + "OwnStatus.m_name  \"ひきつぎ\"", outputs[0]);
+			Assert.Contains(result + "m_name  \"ライバル\"", outputs[0]);
+			Assert.Contains(result + "OwnStatus.m_name  \"ライバル\"", outputs[1]);
+			Assert.Contains(result + "m_name  \"ひきつぎ\"", outputs[1]);
+			Assert.All(outputs, output => Assert.Contains(result + "OwnStatus.m_battleNum  \"1\"", output));
+			Assert.All(outputs, output => Assert.DoesNotContain("Exception:", output));
+		}
 	}
 }

@@ -147,5 +147,23 @@ namespace Game.Tests
 			Assert.All(outputs, output => Assert.Contains(result + "OwnStatus.m_battleNum  \"1\"", output));
 			Assert.All(outputs, output => Assert.DoesNotContain("Exception:", output));
 		}
+
+		[Fact]
+		public void WhenTheHostDropsInThePvPBattleTheGuestIsToldAndPlaysOnToItsResult()
+		{
+			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
+			string[] outputs = RunHosts(
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 8" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle)
+					.Concat(new[] { "wait 12", "screen", "tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonOk", "wait 34", "screen" }));
+			string[] screens = outputs[1].Replace("\r", "").Split("> screen\n");
+
+			// The host's socket closes mid-battle: the relay's DISCONNECT pauses the guest's battle with the game's message;
+			// on OK the enemy side goes to the AI and the guest plays on to its own time-up judge and the PvP result.
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"ホストの通信が切断されました。", screens[1]);
+			Assert.Contains("BattleController/m_view2D/UIResultPvp(Clone)/OwnStatus.m_name  \"ライバル\"", screens[2]);
+			Assert.Equal(1, ServerLog().Split('\n').Count(l => l == "POST /ajax/pvp/finish 200"));
+			Assert.DoesNotContain("Exception:", outputs[1]);
+		}
 	}
 }

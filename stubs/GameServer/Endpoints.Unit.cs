@@ -53,6 +53,15 @@ namespace GameServer
 				return new JsonObject { ["userCharas"] = new JsonArray(baseChara.DeepClone()) };
 			});
 
+			// CharaInject.Init: the experience needed in each level, at 20/40/60/80/100 % (data/screens_unit.json, the same
+			// for every level, as compose counts nExp)
+			Handle("chara/get-chara-exp-map", r => {
+				if (!Known(r)) return Unknown();
+				var map = new JsonObject();
+				for (int lv = 1; lv < 100; lv++) map[lv.ToString()] = Data("screens_unit")["charaExpMap"].DeepClone();
+				return new JsonObject { ["charaExpMap"] = map };
+			});
+
 			// CorrectionListView: every chara of the catalog (data/screens_unit.json), with "id" and the
 			// chara where the player has one
 			Handle("chara/collection", r => {

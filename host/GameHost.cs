@@ -11,8 +11,8 @@ namespace Host
 		// order; without a name, the root is named after its last component): the scene's controller and
 		// the objects its scripts look up by name or type. Entrance also holds the sound player (AppHelper
 		// needs its three AudioSources: music, effects, voice), which lives through every scene. A name that
-		// is a path ("Root/Child: Component") is an object that a root before it already holds (or, under a
-		// placeholder, a new child there), given the scripts that the scene puts on it (a button's EventHandler).
+		// is a path ("Root/Child: Component") is an object that a root before it already holds (or a new child
+		// there), given the scripts that the scene puts on it (a button's EventHandler).
 		public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
 		{
 			["Entrance"] = new[] { "Tallafen.Entrance", "AudioSource, AudioSource, AudioSource, AudioListener, AppHelper" },
@@ -27,7 +27,9 @@ namespace Host
 				"FarmController/m_StorageView/SlideFrame/SlideOrigin/ItemGallery: Tallafen.Common.EventHandler, Tallafen.Common.EventHandler" },
 			["TallafenQuest"] = new[] { "Tallafen.Quest.QuestController", "View:" },
 			["TallafenGacha"] = new[] { "Tallafen.Gacha.GachaController" },
-			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController" },
+			["TutorialTallafenGacha"] = new[] { "Tallafen.Gacha.TutorialGachaController", "TutorialGachaController/ResultView/Background:",
+				"TutorialGachaController/ResultView/TopOrigin:", "TutorialGachaController/ResultView/ResultCamera: Camera, Tallafen.Common.EventDispatcher",
+				"TutorialGachaController/ResultView/BottomOrigin/OkButton: BoxCollider, Tallafen.Common.EventHandler" },
 			["TallafenUnit"] = new[] { "Tallafen.Units.UnitController", "UnitController/m_TopView/m_PartyButton: Tallafen.Common.EventHandler",
 				"UnitController/m_PartyView/m_infoC/m_partyName: Tallafen.Common.EventHandler", "UnitController/m_DetailView/m_DecideButton: Tallafen.Common.EventHandler",
 				"UnitController/m_TopView/m_CharaCountButton: Tallafen.Common.EventHandler", "UnitController/m_TopView/m_maxCharaPopup/Frame/SubmitButton: Tallafen.Common.EventHandler",
@@ -96,12 +98,19 @@ namespace Host
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
 				// (Transform.Find reaches inactive children too, and on a placeholder adds the child it names)
 				string[] path = name.Split('/');
-				GameObject go = path.Length == 1 ? new GameObject(name) : path.Skip(1).Aggregate(GameObject.Find(path[0]).transform, (at, child) => at.Find(child)).gameObject;
+				GameObject go = path.Length == 1 ? new GameObject(name) : path.Skip(1).Aggregate(GameObject.Find(path[0]).transform, (at, child) => at.Find(child) ?? NewChild(at, child)).gameObject;
 				// (an object kept from an earlier scene keeps what it was given there)
 				var had = go.GetComponents<Component>().Select(c => c.GetType().FullName).ToList();
 				foreach (string type in types.Where(t => !had.Contains(t))) go.AddComponent(type);
 				if (name == "AppHelper") UnityEngine.Object.DontDestroyOnLoad(go);
 			}
+		}
+
+		private static Transform NewChild(Transform parent, string name)
+		{
+			Transform child = new GameObject(name).transform;
+			child.SetParent(parent, false);
+			return child;
 		}
 
 		public void Start()

@@ -45,7 +45,10 @@ namespace UnityEngine
 		internal static void Apply(object target, Dictionary<string, object> values, string name, GameObject owner)
 		{
 			Assign(target, values, owner);
-			if (values == null || name == null || !values.TryGetValue(name, out object own)) return;
+			if (values == null || name == null) return;
+			// (where two objects share a name, "Parent/Name" gives the one under that parent)
+			object own = null;
+			if (!(owner != null && owner.transform.parent != null && values.TryGetValue(owner.transform.parent.name + "/" + name, out own)) && !values.TryGetValue(name, out own)) return;
 			// Two scripts of one type on one object: a list, one entry per script in the order they were added.
 			if (own is List<object> each && target is Component c) own = each.ElementAtOrDefault(Array.IndexOf(owner.GetComponents(c.GetType()), c));
 			Assign(target, own as Dictionary<string, object>, owner);

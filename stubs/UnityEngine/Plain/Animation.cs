@@ -254,7 +254,7 @@ namespace UnityEngine
 			return (int)~crc;
 		}
 
-		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; }
+		public void SetBool(string name, bool value) { m_params[StringToHash(name)] = value; if (value) PlayClip(StringToHash(name)); }
 		public void SetBool(int id, bool value) { m_params[id] = value; }
 		public void SetInteger(string name, int value) { m_params[StringToHash(name)] = value; }
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
@@ -262,7 +262,8 @@ namespace UnityEngine
 
 		// A controller's clips with the animation events a job relies on (Resources/RuntimeAnimatorController.json): a
 		// trigger named there enters the base-layer state of that name, whose clip plays for its length; each event goes
-		// to the object's scripts (as SendMessage) at its time, and at the end the state is left.
+		// to the object's scripts (as SendMessage) at its time, and at the end the state is left. A bool set true that is
+		// named there enters the state its entry names ("state"), as the controller's transition on that bool would.
 		static Dictionary<string, object> s_clips;
 		static readonly List<Animator> s_playing = new List<Animator>();
 		Dictionary<string, object> m_clip;
@@ -281,8 +282,8 @@ namespace UnityEngine
 			foreach (var clip in s_clips)
 				if (StringToHash(clip.Key) == id)
 				{
-					m_state = StringToHash("Base Layer." + clip.Key);
 					m_clip = (Dictionary<string, object>)clip.Value;
+					m_state = StringToHash("Base Layer." + (m_clip.TryGetValue("state", out object state) ? state : clip.Key));
 					m_clipStart = Time.time;
 					m_nextEvent = 0;
 					if (!s_playing.Contains(this)) s_playing.Add(this);

@@ -37,6 +37,11 @@ namespace Tallafen.Units
 		{
 			UnitController.ListState state = Controller.currentListState;
 			m_DecideButton.SetActive(state == UnitController.ListState.ADD || state == UnitController.ListState.CHANGE || state == UnitController.ListState.CHANGE_DETAIL);
+			// 編成中の位置から来たときは、その位置のキャラ
+			if (state == UnitController.ListState.CHANGE_DETAIL)
+			{
+				m_UserCharaId = Controller.beforeUserCharaId;
+			}
 
 			ModelManager<UserCharaModelManager, UserCharaModel>.I.GetModel((JSONObject userCharas) => {
 				JSONObject userChara = userCharas.list.Cast<JSONObject>().FirstOrDefault(j => j.GetField("id") != null && j.GetField("id").i == m_UserCharaId);

@@ -132,5 +132,76 @@ namespace Game.Tests
 			Assert.Equal(3, lines.Count(l => l.EndsWith("/m_ThumbRoot/m_ThumbnailPrefab(Clone)/m_unitIcon")));
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void LevelUpOpensOnTheBaseWithItsExpToTheNextLevelAndAFilledSlotShowsItsUnit()
+		{
+			string output = Unit("tap m_LevelUpButton", "wait 2", "tap th001", "wait 2", "screen",
+				"tap BackButton", "wait 1", "tap BackButton", "wait 2", "tap m_PartyButton", "wait 2", "tap Body1", "wait 2", "screen");
+			string[] screens = output.Split("> screen");
+
+			// base ミント (Lv 3, 20 of 100 exp): 80 to the next level, by the server's exp map; no chara exp stored
+			Assert.Contains("POST /ajax/chara/get-chara-exp-map 200", output);
+			Assert.Contains("UnitController/m_EnhancementView/m_CharaName  \"ミント\"", screens[1]);
+			Assert.Contains("UnitController/m_EnhancementView/m_CharaLevel  \"3\"", screens[1]);
+			Assert.Contains("UnitController/m_EnhancementView/m_NextExp  \"80\"", screens[1]);
+			Assert.Contains("UnitController/m_EnhancementView/m_MyCharaExp  \"0\"", screens[1]);
+			// the party's filled slot 1: its unit's detail
+			Assert.Contains("UnitController/m_DetailView/m_Name  \"クレア\"", screens[2]);
+			Assert.Contains("UnitController/m_DetailView/m_Level  \"1\"", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void GachaTutorialDrawsItsUnitThenCompletesAndOpensTheQuest()
+		{
+			const string Episode = "TutorialGachaController/m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
+			string output = Run(LogInToFarm.Take(LogInToFarm.Length - 1).Select(c => c.Replace("player@game.example", "drawer@game.example")).Concat(new[] {
+				"wait 6", "screen", "tap TutorialGachaController/ResultView/BottomOrigin/OkButton", "wait 3", "tap " + Episode, "wait 6",
+				"tap SkipButton(Clone)", "wait 4", "tap BackButton", "wait 6" }).ToArray());
+
+			// tutorial 301's scene: its free draw, the unit drawn on the result screen
+			Assert.Contains("POST /ajax/tutorial/gacha 200", output);
+			string result = output.Substring(output.IndexOf("> screen"));
+			Assert.Contains("UiHeader/Background/Title  \"リリアナ\"", result);
+			Assert.Contains("TutorialGachaController/ResultView/TopOrigin/m_ResultCharaPrefab(Clone)/m_LevelValue  \"1/<color=#fe8422>30</color>\"", result);
+			// OK: the closing episode, its ending and promo, then the tutorial's end and the quest
+			Assert.Contains("POST /ajax/tutorial/complete 200", output);
+			Assert.Equal("TallafenQuest", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void UnitTutorialsPutAUnitInTheDeckThenLevelUpAndComposeInTurn()
+		{
+			const string Page = "tap m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
+			string[] logIn = LogInToFarm.Select(c => c.Replace("player@game.example", "trainee@game.example")).ToArray();
+			string output = Run(logIn.Concat(new[] {
+				// 501: the party, its "+" slot, the chara met in the gacha, decide
+				"tap UnitButton", "wait 6", Page, "wait 1", "tap m_PartyButton", "wait 3", Page, "wait 1", Page, "wait 2",
+				"tap Body2", "wait 3", "tap th001", "wait 3", "tap m_DecideButton", "wait 3", Page, "wait 1", Page, "wait 2", "screen",
+				// 502: level-up, its base; with too little chara exp the guided injection is skipped
+				"tap BackButton", "wait 1", "tap TutorialConfirmDialog/OkButton", "wait 3", Page, "wait 1", Page, "wait 2",
+				"tap m_LevelUpButton", "wait 3", Page, "wait 1", Page, "wait 2", "tap th002", "wait 3", Page, "wait 1", Page, "wait 1", Page, "wait 3", "screen",
+				// 503: compose, its base, "+", the second chara as the material, start, the result
+				"tap BackButton", "wait 1", "tap BackButton", "wait 1", "tap TutorialConfirmDialog/OkButton", "wait 3", Page, "wait 1", Page, "wait 2",
+				"tap m_CompoButton", "wait 3", Page, "wait 1", Page, "wait 2", "tap th001", "wait 3", Page, "wait 1", Page, "wait 2",
+				"tap m_AddMaterial", "wait 3", Page, "wait 1", Page, "wait 1", Page, "wait 2", "tap th003", "wait 3", Page, "wait 1", Page, "wait 2",
+				"tap m_CompoStartButton", "wait 3", "screen", "tap m_CompoResultLevelPopup/OkButton", "wait 2",
+				Page, "wait 1", Page, "wait 1", Page, "wait 1", Page, "wait 1", Page, "wait 3", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			Assert.Contains("POST /ajax/deck/edit-unit 200", screens[0]);
+			Assert.Contains("m_popup/TutorialConfirmDialog/m_Desc  \"「レベルアップ」のチュートリアルを始めますか？\"", screens[1]);
+			Assert.Contains("POST /ajax/chara/get-chara-exp-map 200", screens[1]);
+			Assert.Contains("m_popup/TutorialConfirmDialog/m_Desc  \"「合成」のチュートリアルを始めますか？\"", screens[2]);
+			Assert.Contains("POST /ajax/chara/compo 200", screens[2]);
+			Assert.Contains("m_CompoResultLevelPopup/m_AfterLvUp  \"2\"", screens[3]);
+			// each tutorial reported done (501, 502, 503), and the unit screen's top at the end
+			Assert.Equal(3, output.Split("POST /ajax/tutorial/complete 200").Length - 1);
+			Assert.Contains("UiHeader/Background/Title  \"パーティ\"", screens[4]);
+			Assert.DoesNotContain("m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer/m_messageText", screens[4]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -20,7 +20,7 @@ namespace Game.Tests
 		public void SingleDrawSpendsCookiesAndShowsTheDrawnUnit()
 		{
 			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_SingleGachaButton", "wait 1", "screen",
-				"tap ButtonYes", "wait 2", "tap SkipButton", "wait 2");
+				"tap ButtonYes", "wait 2");
 
 			// the first lottery's content: its banners under its own id
 			Assert.Contains("GET /img/gacha/banner/cookie/1/11.png", output);
@@ -28,7 +28,8 @@ namespace Game.Tests
 			Assert.Contains("Desc  \"クッキーを消費して1人召喚しますか？\"", output);
 			Assert.Contains("Items  \"5 / 50\"", output);
 			Assert.Contains("POST /ajax/gacha/draw-cookie 200", output);
-			// the result screen: one of the lottery's charas, as the server drew it
+			// the reveal plays to its end by itself (its Animator's LastRoom), then the result screen: one of the
+			// lottery's charas, as the server drew it
 			string screen = After(output, "screen");
 			Assert.Matches("Background/Title  \"(リリアナ|セレス|ミント|ロゼ|ポポ|ネネ)\"", screen);
 			Assert.Contains("m_ResultCharaPrefab(Clone)/m_LevelValue  \"1/<color=#fe8422>30</color>\"", screen);

@@ -113,7 +113,7 @@ namespace Tallafen.Units
 				if (m_CurrentFieldState == FieldState.LEVELUP)
 				{
 					// 次のレベルまでの経験値（CharaInject がここから数える）
-					m_NextExp.text = m_BaseUserChara.GetField("nExp") != null ? (m_BaseUserChara.GetField("nExp").i - m_BaseUserChara.GetField("exp").i).ToString() : "0";
+					m_NextExp.text = (m_BaseUserChara.GetField("nExp").i - m_BaseUserChara.GetField("exp").i).ToString();
 					m_ExpInjectButton.GetComponent<CharaInject>().Init(Controller, m_BaseUserChara);
 				}
 				else

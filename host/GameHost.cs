@@ -185,6 +185,18 @@ namespace Host
 			return true;
 		}
 
+		// Presses over path and keeps the finger there, still, for seconds (the unit level-up's exp flows while it is held), then releases.
+		public bool Hold(string path, float seconds)
+		{
+			GameObject target = GameObject.Find(path);
+			if (target == null) return false;
+			Engine.Press(target);
+			Wait(seconds);
+			Engine.Release();
+			Engine.Step(Frame);
+			return true;
+		}
+
 		public IEnumerable<string> Screen()
 		{
 			foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
@@ -216,6 +228,10 @@ namespace Host
 					string[] ends = arg.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
 					if (ends.Length < 2 || !Drag(ends[0], ends[1])) Out.WriteLine("no active objects " + arg);
 					break;
+				case "hold":
+					int cut = arg.LastIndexOf(' ');
+					if (cut < 0 || !Hold(arg.Substring(0, cut), float.Parse(arg.Substring(cut + 1), System.Globalization.CultureInfo.InvariantCulture))) Out.WriteLine("no active object " + arg);
+					break;
 				case "type":
 					Engine.Type(arg);
 					break;
@@ -233,7 +249,7 @@ namespace Host
 				case "quit":
 					return false;
 				default:
-					Out.WriteLine("commands: tap PATH, drag FROM TO, type TEXT, wait SECONDS, screen, scene, quit");
+					Out.WriteLine("commands: tap PATH, drag FROM TO, hold PATH SECONDS, type TEXT, wait SECONDS, screen, scene, quit");
 					break;
 			}
 			return true;

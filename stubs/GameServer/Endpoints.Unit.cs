@@ -42,15 +42,24 @@ namespace GameServer
 				var baseChara = userCharas.FirstOrDefault(c => (int)c["id"] == r.GetInt("ucId"));
 				var material = userCharas.FirstOrDefault(c => (int)c["id"] == r.GetInt("materialUcId"));
 				if (baseChara == null || material == null || baseChara == material) return Error("合成できません。");
-				int exp = (int)baseChara["exp"] + (int)material["lv"] * (int)Data("screens_unit")["compoExpPerLevel"];
-				int lv = (int)baseChara["lv"];
-				while (exp >= (int)baseChara["nExp"] && lv < (int)baseChara["maxLv"]) { exp -= (int)baseChara["nExp"]; lv++; }
-				baseChara["lv"] = lv;
-				baseChara["exp"] = lv < (int)baseChara["maxLv"] ? exp : 0;
+				Grow(baseChara, (int)material["lv"] * (int)Data("screens_unit")["compoExpPerLevel"]);
 				userCharas.Remove(material);
 				foreach (var unit in Player.Record["userDecks"].AsArray().SelectMany(d => d["units"].AsArray()))
 					if ((int)unit["ucId"] == r.GetInt("materialUcId")) unit["ucId"] = 0;
 				return new JsonObject { ["userCharas"] = new JsonArray(baseChara.DeepClone()) };
+			});
+
+			// CharaInject.InjectEnd: ucId takes iExp of the player's stored chara exp ("ce") and levels up each
+			// nExp, as compose does; the changed chara goes back
+			Handle("chara/inject", r => {
+				if (!Known(r)) return Unknown();
+				var my = Player.Record["my"];
+				var chara = Player.Record["userCharas"].AsArray().FirstOrDefault(c => (int)c["id"] == r.GetInt("ucId"));
+				int iExp = r.GetInt("iExp");
+				if (chara == null || iExp <= 0 || iExp > (int)my["ce"]) return Error("経験値が足りません。");
+				my["ce"] = (int)my["ce"] - iExp;
+				Grow(chara, iExp);
+				return new JsonObject { ["userCharas"] = new JsonArray(chara.DeepClone()) };
 			});
 
 			// CharaInject.Init: the experience needed in each level, at 20/40/60/80/100 % (data/screens_unit.json, the same
@@ -92,6 +101,16 @@ namespace GameServer
 		private JsonNode Deck(int number)
 		{
 			return Player.Record["userDecks"].AsArray().FirstOrDefault(d => (int)d["id"] == number);
+		}
+
+		// The chara takes exp and levels up each nExp, up to its maxLv
+		private static void Grow(JsonNode chara, int exp)
+		{
+			exp += (int)chara["exp"];
+			int lv = (int)chara["lv"];
+			while (exp >= (int)chara["nExp"] && lv < (int)chara["maxLv"]) { exp -= (int)chara["nExp"]; lv++; }
+			chara["lv"] = lv;
+			chara["exp"] = lv < (int)chara["maxLv"] ? exp : 0;
 		}
 	}
 }

@@ -135,21 +135,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LevelUpOpensOnTheBaseWithItsExpToTheNextLevelAndAFilledSlotShowsItsUnit()
+		public void LevelUpPoursStoredExpIntoTheBaseWhileHeldAndAFilledSlotShowsItsUnit()
 		{
 			string output = Unit("tap m_LevelUpButton", "wait 2", "tap th001", "wait 2", "screen",
+				"hold UnitController/m_EnhancementView/m_ExpInjectButton 2.5", "wait 2", "screen",
 				"tap BackButton", "wait 1", "tap BackButton", "wait 2", "tap m_PartyButton", "wait 2", "tap Body1", "wait 2", "screen");
 			string[] screens = output.Split("> screen");
 
-			// base ミント (Lv 3, 20 of 100 exp): 80 to the next level, by the server's exp map; no chara exp stored
+			// base ミント (Lv 3, 20 of 100 exp): 80 to the next level, by the server's exp map; 300 chara exp stored
 			Assert.Contains("POST /ajax/chara/get-chara-exp-map 200", output);
 			Assert.Contains("UnitController/m_EnhancementView/m_CharaName  \"ミント\"", screens[1]);
 			Assert.Contains("UnitController/m_EnhancementView/m_CharaLevel  \"3\"", screens[1]);
 			Assert.Contains("UnitController/m_EnhancementView/m_NextExp  \"80\"", screens[1]);
-			Assert.Contains("UnitController/m_EnhancementView/m_MyCharaExp  \"0\"", screens[1]);
+			Assert.Contains("UnitController/m_EnhancementView/m_MyCharaExp  \"300\"", screens[1]);
+			// the held button pours exp in: Lv 4, kept to the 40 % mark, sent and read back
+			Assert.Contains("POST /ajax/chara/inject 200", output);
+			Assert.Contains("UnitController/m_EnhancementView/m_CharaLevel  \"4\"", screens[2]);
+			Assert.Contains("UnitController/m_EnhancementView/m_NextExp  \"60\"", screens[2]);
 			// the party's filled slot 1: its unit's detail
-			Assert.Contains("UnitController/m_DetailView/m_Name  \"クレア\"", screens[2]);
-			Assert.Contains("UnitController/m_DetailView/m_Level  \"1\"", screens[2]);
+			Assert.Contains("UnitController/m_DetailView/m_Name  \"クレア\"", screens[3]);
+			Assert.Contains("UnitController/m_DetailView/m_Level  \"1\"", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

@@ -57,8 +57,9 @@ namespace GameServer
 				};
 			});
 
-			// GuerrillaListView.RequestGuerrillaList: the open guerrillas, each as its guerrillaInfo
-			Handle("guerrilla/guerrillas-list", r => Known(r) ? new JsonObject { ["guerrillaList"] = Data("quest")["guerrillas"].DeepClone() } : Unknown());
+			// GuerrillaListView.RequestGuerrillaList: the open guerrillas, each as its guerrillaInfo and its stages (the level list's)
+			Handle("guerrilla/guerrillas-list", r => Known(r) ? new JsonObject { ["guerrillaList"] = new JsonArray(Data("quest")["guerrillas"].AsArray().Select(g => new JsonObject {
+				["guerrillaInfo"] = g["guerrillaInfo"].DeepClone(), ["stages"] = new JsonArray(Stages((int)g["guerrillaInfo"]["id"]).Select(s => s.DeepClone()).ToArray()) }).ToArray()) } : Unknown());
 
 			// CharmShowButton (party screen): the charm the player wears; charms are never given here, so none
 			Handle("charm/get-user-charm", r => Known(r) ? new JsonObject { ["isActive"] = false } : Unknown());

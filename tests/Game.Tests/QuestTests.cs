@@ -154,5 +154,30 @@ namespace Game.Tests
 			Assert.Equal("TallafenQuest", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void TheGuerrillaListsItsLevelsFromTheServerAndStartsItsBattle()
+		{
+			const string Guerrilla = "View/guerrillaListViewPrefab(Clone)/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeGuerrillaButton(Clone)/Child0", "wait 3", "screen",
+				"tap " + Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0", "wait 2", "screen",
+				"tap " + Guerrilla + "m_LevelListManager(Clone)/m_ButtonFeild/m_LevelSelectButton(Clone)/ButtonInner", "wait 3",
+				"tap " + Guerrilla + "m_LevelListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2", "screen",
+				"tap " + Guerrilla + "m_PartyManager(Clone)/m_SortieButton", "wait 6", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// guerrilla/guerrillas-list's guerrilla as a button, then its two levels, the helpers and the party
+			Assert.Contains("POST /ajax/guerrilla/guerrillas-list 200", screens[0]);
+			Assert.Contains(Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0/m_Title  \"ゴールドラッシュ\"", screens[1]);
+			Assert.Equal(2, screens[2].Split('\n').Count(l => l.TrimEnd('\r') == Guerrilla + "m_LevelListManager(Clone)/m_ButtonFeild/m_LevelSelectButton(Clone)/ButtonInner"));
+			Assert.Contains("POST /ajax/quest/stage-helpuser-list 200", screens[2]);
+			Assert.Contains(Title + "\"パーティ選択\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+			// the guerrilla stage's battle with the first deck's クレア and the helper's ミル
+			Assert.Contains("POST /ajax/quest/start-battle 200", screens[3]);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
+		}
 	}
 }

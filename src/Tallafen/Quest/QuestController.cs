@@ -162,6 +162,29 @@ namespace Tallafen.Quest
 			public string stageTermText;
 			public bool isOpenStage;
 			public string imagePath = string.Empty;
+
+			public LevelInfo()
+			{
+			}
+
+			/// <summary>
+			/// From a stage entry of the server (the keys of quest/stage-list's stages, as a
+			/// guerrilla's stages come with guerrillas-list); a key that is absent leaves its default.
+			/// </summary>
+			public LevelInfo(JSONObject json)
+			{
+				if (json.HasField("type")) type = (TYPE)json.GetField("type").i;
+				if (json.HasField("storyId")) storyId = (int)json.GetField("storyId").n;
+				if (json.HasField("id")) stageId = (int)json.GetField("id").n;
+				if (json.HasField("no")) no = (int)json.GetField("no").n;
+				if (json.HasField("level")) level = (int)json.GetField("level").n;
+				if (json.HasField("title")) name = json.GetField("title").str;
+				if (json.HasField("newFlg")) isNew = json.GetField("newFlg").b;
+				if (json.HasField("clearFlg")) isClear = json.GetField("clearFlg").b;
+				if (json.HasField("lockFlg")) isLock = json.GetField("lockFlg").b;
+				if (json.HasField("nextAutoPlay")) isNextAutoPlay = json.GetField("nextAutoPlay").b;
+				if (json.HasField("lastStageInStory")) isLastStageInStory = json.GetField("lastStageInStory").b;
+			}
 		}
 
 		public enum State

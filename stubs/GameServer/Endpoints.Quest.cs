@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the endpoints of the quest screens (chapter/story list, stage list,
-// helpers, quest music, clear times, the event top and the guerrilla list) and charm/get-user-charm and quest/start-battle, each answering in the shape the client's parsing code
+// helpers, quest music, clear times, the event top and the guerrilla list), the charms and quest/start-battle, each answering in the shape the client's parsing code
 // reads, from data/quest.json, data/quest-battle.json and the Player record.
 using System.Text.Json.Nodes;
 
@@ -61,8 +61,25 @@ namespace GameServer
 			Handle("guerrilla/guerrillas-list", r => Known(r) ? new JsonObject { ["guerrillaList"] = new JsonArray(Data("quest")["guerrillas"].AsArray().Select(g => new JsonObject {
 				["guerrillaInfo"] = g["guerrillaInfo"].DeepClone(), ["stages"] = new JsonArray(Stages((int)g["guerrillaInfo"]["id"]).Select(s => s.DeepClone()).ToArray()) }).ToArray()) } : Unknown());
 
-			// CharmShowButton (party screen): the charm the player wears; charms are never given here, so none
-			Handle("charm/get-user-charm", r => Known(r) ? new JsonObject { ["isActive"] = false } : Unknown());
+			// CharmShowButton (party screen): the charm the player wears (the player record's "userCharm"), until its end time
+			Handle("charm/get-user-charm", r => {
+				if (!Known(r)) return Unknown();
+				var worn = Player.Record["userCharm"];
+				return worn == null ? new JsonObject { ["isActive"] = false } : new JsonObject { ["isActive"] = true, ["endTime"] = worn["endTime"].DeepClone() };
+			});
+
+			// CharmList: the charms (data/quest.json), each with the player's state
+			Handle("charm/get-charm-list", r => Known(r) ? new JsonObject { ["charms"] = CharmStates(true), ["useMessage"] = Data("quest")["charmUseMessage"].DeepClone() } : Unknown());
+
+			// CharmSelect.UseItem: a charm costs its price in cookies (myExt.gold) and is worn for its hours; the list's new states
+			Handle("charm/use-charm", r => {
+				if (!Known(r)) return Unknown();
+				var charm = Data("quest")["charms"].AsArray().FirstOrDefault(c => (int)c["id"] == r.GetInt("itemId"));
+				if (charm == null) return Error("お札がありません。");
+				if (!Pay("gold", (int)charm["price"])) return Error("クッキーが足りません。");
+				Player.Record["userCharm"] = new JsonObject { ["id"] = (int)charm["id"], ["endTime"] = DateTime.Now.AddHours((int)charm["hours"]).ToString("yyyy-MM-dd HH:mm:ss") };
+				return new JsonObject { ["userCharm"] = CharmStates(false) };
+			});
 
 			// QuestManager.StartBattle: the stage's battle with the chosen deck (and helper) as own units
 			Handle("quest/start-battle", r => {
@@ -101,6 +118,19 @@ namespace GameServer
 				battle["subTitle"] = (string)stage["title"];
 				return new JsonObject { ["userBattleCurrent"] = battle };
 			});
+		}
+
+		/// <summary>Each charm's state for CharmSelect (isActive, userTime), with its catalog entry where whole.</summary>
+		private JsonArray CharmStates(bool whole)
+		{
+			var worn = Player.Record["userCharm"];
+			return new JsonArray(Data("quest")["charms"].AsArray().Select(c => {
+				var state = whole ? c.DeepClone().AsObject() : new JsonObject();
+				bool active = worn != null && (int)worn["id"] == (int)c["id"];
+				state["isActive"] = active;
+				if (active) state["userTime"] = worn["endTime"].DeepClone();
+				return (JsonNode)state;
+			}).ToArray());
 		}
 
 		private JsonNode Story(int storyId)

@@ -179,5 +179,34 @@ namespace Game.Tests
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
 		}
+
+		[Fact]
+		public void ACharmChosenOnThePartyScreenIsWornIntoTheBattleStart()
+		{
+			const string Charm = "View/charmViewPrefab(Clone)/m_CharmList/m_SlideOrigin/m_CharmSelectPrefab(Clone)/";
+			const string Circle = List + "m_PartyManager(Clone)/m_CharmShowButton/";
+			string output = Run(LogInToFarm.Concat(ToParty).Concat(new[] {
+				"tap " + List + "m_PartyManager(Clone)/m_CharmShowButton", "wait 2", "tap m_CharmSelectPrefab(Clone)", "wait 1", "screen",
+				"tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonYes", "wait 2", "screen", Back, "wait 2", "screen",
+				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 6" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// info/list opens charms: the party's charm button lists charm/get-charm-list's charms, the first asks for its cookies
+			Assert.Contains("POST /ajax/charm/get-charm-list 200", screens[0]);
+			Assert.Contains(Charm + "m_CharmName  \"経験値のお札\"", screens[1]);
+			Assert.Contains(Charm + "m_CharmName  \"マナのお札\"", screens[1]);
+			Assert.Contains("UiController/PopupView/PopupDialog(Clone)/m_popup/Desc  \"経験値のお札を使いますか？\"", screens[1]);
+			Assert.Contains("UiController/PopupView/PopupDialog(Clone)/m_popup/Items  \"5 / 50\"", screens[1]);
+			Assert.Contains(Circle + "m_NonActiveCircle", screens[1]);
+			// charm/use-charm: the charm worn, its time counting down; back on the party its circle is lit
+			Assert.Contains("POST /ajax/charm/use-charm 200", screens[1]);
+			Assert.Contains(Charm + "m_Time  \"59:5", screens[2]);
+			Assert.Contains(Circle + "m_ActiveCircle", screens[3]);
+			Assert.DoesNotContain(Circle + "m_NonActiveCircle", screens[3]);
+			Assert.Contains(Title + "\"パーティ選択\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+			Assert.Contains("POST /ajax/quest/start-battle 200", screens[3]);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+		}
 	}
 }

@@ -116,6 +116,8 @@ namespace GameServer
 				battle["level"] = (int)stage["level"];
 				battle["title"] = (string)(Story((int)stage["storyId"])?["title"] ?? stage["title"]);
 				battle["subTitle"] = (string)stage["title"];
+				// the quest tutorial (401) guides the player to this sortie, its last step; no client call reports it, so it is recorded here
+				if ((int)Player.Model("my")["tuId"] == 401) Player.CompleteTutorial(401);
 				return new JsonObject { ["userBattleCurrent"] = battle };
 			});
 		}

@@ -208,5 +208,21 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/quest/start-battle 200", screens[3]);
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
 		}
+
+		[Fact]
+		public void TheQuestTutorialGuidesPastItsStageStepToTheSortieAndItsBattle()
+		{
+			string[] login = LogInToFarm.Select(c => c.Replace("player@game.example", "newbie@game.example")).ToArray();
+			string output = Run(login.Concat(ToParty.Skip(2)).Append("screen")
+				.Append("tap " + List + "m_PartyManager(Clone)/m_SortieButton").Append("wait 6").Append("screen").ToArray());
+			string[] screens = output.Split("> screen");
+
+			// past the stage step (its two stages found) the guide's last mark is on the party's sortie button
+			Assert.Contains(List + "m_PartyManager(Clone)/m_SortieButton/m_CurrentTapEffect", screens[1]);
+			Assert.DoesNotContain("Exception:", output);
+			// the sortie starts the tutorial's battle (the server stand-in records 401 there)
+			Assert.Contains("POST /ajax/quest/start-battle 200", screens[1]);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+		}
 	}
 }

@@ -143,12 +143,10 @@ namespace Tallafen.Quest
                 case State.StageEnter:
                     {
                         StageSelectButton[] buttons = (StageSelectButton[])FindObjectsOfType(typeof(StageSelectButton));
-                        // 0 doubles as "not found". A matching stage at array index 0 therefore
-                        // counts as missing, and the step keeps waiting until both stages are
-                        // found at later indices.
+                        // -1 is "not found"; a matching stage may sit at any index.
                         int lp = 0;
-                        int episodePos = 0;
-                        int battlePos = 0;
+                        int episodePos = -1;
+                        int battlePos = -1;
                         foreach (StageSelectButton button in buttons)
                         {
                             if (button.m_StageInfo.stageId == EPISODE_STAGE_ID)
@@ -161,7 +159,7 @@ namespace Tallafen.Quest
                             }
                             lp++;
                         }
-                        if ((episodePos > 0) && (battlePos > 0))
+                        if ((episodePos >= 0) && (battlePos >= 0))
                         {
                             // An unlocked battle stage skips the episode and goes straight to
                             // friend selection. Otherwise the episode stage is highlighted and
@@ -220,7 +218,7 @@ namespace Tallafen.Quest
                         {
                             StageSelectButton[] stages = (StageSelectButton[])FindObjectsOfType(typeof(StageSelectButton));
                             int lp = 0;
-                            int battlePos = 0;
+                            int battlePos = -1;
                             foreach (StageSelectButton stage in stages)
                             {
                                 if (stage.m_StageInfo.stageId == FIRST_BATTLE_STAGE_ID)
@@ -229,7 +227,7 @@ namespace Tallafen.Quest
                                 }
                                 lp++;
                             }
-                            if ((battlePos > 0) && (stages[battlePos].m_StageInfo.isLock == false))
+                            if ((battlePos >= 0) && (stages[battlePos].m_StageInfo.isLock == false))
                             {
                                 if (Owner.m_CurrentTapEffect == null)
                                 {

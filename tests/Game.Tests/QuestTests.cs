@@ -210,19 +210,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheQuestTutorialGuidesPastItsStageStepToTheSortieAndItsBattle()
+		public void TheQuestTutorialGuidesPastItsStageStepToTheSortieAndTheServerRecordsIt()
 		{
-			string[] login = LogInToFarm.Select(c => c.Replace("player@game.example", "newbie@game.example")).ToArray();
-			string output = Run(login.Concat(ToParty.Skip(2)).Append("screen")
-				.Append("tap " + List + "m_PartyManager(Clone)/m_SortieButton").Append("wait 6").Append("screen").ToArray());
+			// one server stand-in for two runs: the tutorial, then the same account's next login
+			using var server = new GameServer.Server();
+			var log = new List<string>();
+			server.Log = line => { lock (log) log.Add(line); };
+			server.Start();
+			string[] login = LogInToFarm.Select(c => c.Replace("player@game.example", "newbie@game.example")).Prepend("wait 3").ToArray();
+			string output = Start(login.Concat(ToParty.Skip(2)).Append("screen")
+				.Append("tap " + List + "m_PartyManager(Clone)/m_SortieButton").Append("wait 6").Append("scene").Append("quit"), server.BaseUrl);
+			string next = Start(login.Append("scene").Append("quit"), server.BaseUrl);
 			string[] screens = output.Split("> screen");
 
 			// past the stage step (its two stages found) the guide's last mark is on the party's sortie button
 			Assert.Contains(List + "m_PartyManager(Clone)/m_SortieButton/m_CurrentTapEffect", screens[1]);
 			Assert.DoesNotContain("Exception:", output);
-			// the sortie starts the tutorial's battle (the server stand-in records 401 there)
-			Assert.Contains("POST /ajax/quest/start-battle 200", screens[1]);
+			// the sortie starts the tutorial's battle; 401 is recorded: the next login goes to the farm, not the quest's tutorial
+			lock (log) Assert.Contains("POST /ajax/quest/start-battle 200", log);
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.Equal("TallafenFarm", SceneAtEnd(next));
 		}
 	}
 }

@@ -143,7 +143,6 @@ namespace Tallafen.Quest
                 case State.StageEnter:
                     {
                         StageSelectButton[] buttons = (StageSelectButton[])FindObjectsOfType(typeof(StageSelectButton));
-                        // -1 is "not found"; a matching stage may sit at any index.
                         int lp = 0;
                         int episodePos = -1;
                         int battlePos = -1;
@@ -218,7 +217,7 @@ namespace Tallafen.Quest
                         {
                             StageSelectButton[] stages = (StageSelectButton[])FindObjectsOfType(typeof(StageSelectButton));
                             int lp = 0;
-                            int battlePos = -1;
+                            int battlePos = 0;
                             foreach (StageSelectButton stage in stages)
                             {
                                 if (stage.m_StageInfo.stageId == FIRST_BATTLE_STAGE_ID)
@@ -227,7 +226,7 @@ namespace Tallafen.Quest
                                 }
                                 lp++;
                             }
-                            if ((battlePos >= 0) && (stages[battlePos].m_StageInfo.isLock == false))
+                            if ((battlePos > 0) && (stages[battlePos].m_StageInfo.isLock == false))
                             {
                                 if (Owner.m_CurrentTapEffect == null)
                                 {

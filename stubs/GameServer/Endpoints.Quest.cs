@@ -57,9 +57,15 @@ namespace GameServer
 				};
 			});
 
-			// GuerrillaListView.RequestGuerrillaList: the open guerrillas, each as its guerrillaInfo and its stages (the level list's)
-			Handle("guerrilla/guerrillas-list", r => Known(r) ? new JsonObject { ["guerrillaList"] = new JsonArray(Data("quest")["guerrillas"].AsArray().Select(g => new JsonObject {
-				["guerrillaInfo"] = g["guerrillaInfo"].DeepClone(), ["stages"] = new JsonArray(Stages((int)g["guerrillaInfo"]["id"]).Select(s => s.DeepClone()).ToArray()) }).ToArray()) } : Unknown());
+			// GuerrillaListView.RequestGuerrillaList: the open guerrillas, each as its guerrillaInfo (open for its "hours" from now) and its stages (the level list's)
+			Handle("guerrilla/guerrillas-list", r => {
+				if (!Known(r)) return Unknown();
+				return new JsonObject { ["guerrillaList"] = new JsonArray(Data("quest")["guerrillas"].AsArray().Select(g => {
+					var info = g["guerrillaInfo"].DeepClone().AsObject();
+					info["expiredAt"] = DateTime.Now.AddHours((int)g["hours"]).ToString("yyyy-MM-dd HH:mm:ss");
+					return (JsonNode)new JsonObject { ["guerrillaInfo"] = info, ["stages"] = new JsonArray(Stages((int)info["id"]).Select(s => s.DeepClone()).ToArray()) };
+				}).ToArray()) };
+			});
 
 			// CharmShowButton (party screen): the charm the player wears (the player record's "userCharm"), until its end time
 			Handle("charm/get-user-charm", r => {

@@ -167,9 +167,10 @@ namespace Game.Tests
 				"tap " + Guerrilla + "m_PartyManager(Clone)/m_SortieButton", "wait 6", "screen" }).ToArray());
 			string[] screens = output.Split("> screen");
 
-			// guerrilla/guerrillas-list's guerrilla as a button, then its two levels, the helpers and the party
+			// guerrilla/guerrillas-list's guerrilla as a button with its time left, then its two levels, the helpers and the party
 			Assert.Contains("POST /ajax/guerrilla/guerrillas-list 200", screens[0]);
 			Assert.Contains(Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0/m_Title  \"ゴールドラッシュ\"", screens[1]);
+			Assert.Contains(Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0/m_text  \"残り 2日\"", screens[1]);
 			Assert.Equal(2, screens[2].Split('\n').Count(l => l.TrimEnd('\r') == Guerrilla + "m_LevelListManager(Clone)/m_ButtonFeild/m_LevelSelectButton(Clone)/ButtonInner"));
 			Assert.Contains("POST /ajax/quest/stage-helpuser-list 200", screens[2]);
 			Assert.Contains(Title + "\"パーティ選択\"", screens[3]);

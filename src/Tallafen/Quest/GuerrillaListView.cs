@@ -360,9 +360,8 @@ namespace Tallafen.Quest
 
           // Each entry must hold a guerrillaInfo field; the whole list is replaced, not merged.
           m_AreaInfos = new List<QuestController.StoryInfo>(from v in list select new QuestController.StoryInfo(v.GetField("guerrillaInfo")));
-          // The list buttons read them as GuerrillaInfos (a guerrilla is a story of its own), the level list
-          // the stages that come with each guerrilla.
-          m_GuerrillaInfos = new List<QuestController.GuerrillaInfo>(from a in m_AreaInfos select new QuestController.GuerrillaInfo { guerrillaId = a.storyId, level = a.level, gNo = a.no, title = a.name, isNew = a.isNew, isClear = a.isClear });
+          // The list buttons read them as GuerrillaInfos, the level list the stages that come with each guerrilla.
+          m_GuerrillaInfos = new List<QuestController.GuerrillaInfo>(from v in list select new QuestController.GuerrillaInfo(v.GetField("guerrillaInfo")));
           m_LevelInfos = new List<QuestController.LevelInfo>(from v in list from JSONObject s in v.GetField("stages").list select new QuestController.LevelInfo(s));
           GetLevelListController().LevelInfoAll = m_LevelInfos;
           GetGuerrillaListController().Init(m_GuerrillaInfos, this);

@@ -136,6 +136,26 @@ namespace Tallafen.Quest
 			public bool isGooglePlayReview; // レビュー投稿ボタンを表示する
 			public string text = string.Empty;
 			public DateTime expiredAt = new DateTime(0);
+
+			public GuerrillaInfo()
+			{
+			}
+
+			/// <summary>
+			/// From a guerrillaInfo of guerrilla/guerrillas-list; a key that is absent leaves its default.
+			/// </summary>
+			public GuerrillaInfo(JSONObject json)
+			{
+				if (json.HasField("id")) guerrillaId = (int)json.GetField("id").n;
+				if (json.HasField("level")) level = (int)json.GetField("level").n;
+				if (json.HasField("no")) gNo = (int)json.GetField("no").n;
+				if (json.HasField("title")) title = json.GetField("title").str;
+				if (json.HasField("imagePath")) imagePath = json.GetField("imagePath").str;
+				if (json.HasField("newFlg")) isNew = json.GetField("newFlg").b;
+				if (json.HasField("clearFlg")) isClear = json.GetField("clearFlg").b;
+				if (json.HasField("text")) text = json.GetField("text").str;
+				if (json.HasField("expiredAt")) expiredAt = DateTime.Parse(json.GetField("expiredAt").str);
+			}
 		}
 
 		[Serializable]

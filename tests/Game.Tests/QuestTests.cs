@@ -154,5 +154,83 @@ namespace Game.Tests
 			Assert.Equal("TallafenQuest", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void TheGuerrillaListsItsLevelsFromTheServerAndStartsItsBattle()
+		{
+			const string Guerrilla = "View/guerrillaListViewPrefab(Clone)/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeGuerrillaButton(Clone)/Child0", "wait 3", "screen",
+				"tap " + Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0", "wait 2", "screen",
+				"tap " + Guerrilla + "m_LevelListManager(Clone)/m_ButtonFeild/m_LevelSelectButton(Clone)/ButtonInner", "wait 3",
+				"tap " + Guerrilla + "m_LevelListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2", "screen",
+				"tap " + Guerrilla + "m_PartyManager(Clone)/m_SortieButton", "wait 6", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// guerrilla/guerrillas-list's guerrilla as a button with its time left, then its two levels, the helpers and the party
+			Assert.Contains("POST /ajax/guerrilla/guerrillas-list 200", screens[0]);
+			Assert.Contains(Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0/m_Title  \"ゴールドラッシュ\"", screens[1]);
+			Assert.Contains(Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0/m_text  \"残り 2日\"", screens[1]);
+			Assert.Equal(2, screens[2].Split('\n').Count(l => l.TrimEnd('\r') == Guerrilla + "m_LevelListManager(Clone)/m_ButtonFeild/m_LevelSelectButton(Clone)/ButtonInner"));
+			Assert.Contains("POST /ajax/quest/stage-helpuser-list 200", screens[2]);
+			Assert.Contains(Title + "\"パーティ選択\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+			// the guerrilla stage's battle with the first deck's クレア and the helper's ミル
+			Assert.Contains("POST /ajax/quest/start-battle 200", screens[3]);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
+		}
+
+		[Fact]
+		public void ACharmChosenOnThePartyScreenIsWornIntoTheBattleStart()
+		{
+			const string Charm = "View/charmViewPrefab(Clone)/m_CharmList/m_SlideOrigin/m_CharmSelectPrefab(Clone)/";
+			const string Circle = List + "m_PartyManager(Clone)/m_CharmShowButton/";
+			string output = Run(LogInToFarm.Concat(ToParty).Concat(new[] {
+				"tap " + List + "m_PartyManager(Clone)/m_CharmShowButton", "wait 2", "tap m_CharmSelectPrefab(Clone)", "wait 1", "screen",
+				"tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonYes", "wait 2", "screen", Back, "wait 2", "screen",
+				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 6" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// info/list opens charms: the party's charm button lists charm/get-charm-list's charms, the first asks for its cookies
+			Assert.Contains("POST /ajax/charm/get-charm-list 200", screens[0]);
+			Assert.Contains(Charm + "m_CharmName  \"経験値のお札\"", screens[1]);
+			Assert.Contains(Charm + "m_CharmName  \"マナのお札\"", screens[1]);
+			Assert.Contains("UiController/PopupView/PopupDialog(Clone)/m_popup/Desc  \"経験値のお札を使いますか？\"", screens[1]);
+			Assert.Contains("UiController/PopupView/PopupDialog(Clone)/m_popup/Items  \"5 / 50\"", screens[1]);
+			Assert.Contains(Circle + "m_NonActiveCircle", screens[1]);
+			// charm/use-charm: the charm worn, its time counting down; back on the party its circle is lit
+			Assert.Contains("POST /ajax/charm/use-charm 200", screens[1]);
+			Assert.Contains(Charm + "m_Time  \"59:5", screens[2]);
+			Assert.Contains(Circle + "m_ActiveCircle", screens[3]);
+			Assert.DoesNotContain(Circle + "m_NonActiveCircle", screens[3]);
+			Assert.Contains(Title + "\"パーティ選択\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+			Assert.Contains("POST /ajax/quest/start-battle 200", screens[3]);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+		}
+
+		[Fact]
+		public void TheQuestTutorialGuidesPastItsStageStepToTheSortieAndTheServerRecordsIt()
+		{
+			// one server stand-in for two runs: the tutorial, then the same account's next login
+			using var server = new GameServer.Server();
+			var log = new List<string>();
+			server.Log = line => { lock (log) log.Add(line); };
+			server.Start();
+			string[] login = LogInToFarm.Select(c => c.Replace("player@game.example", "newbie@game.example")).Prepend("wait 3").ToArray();
+			string output = Start(login.Concat(ToParty.Skip(2)).Append("screen")
+				.Append("tap " + List + "m_PartyManager(Clone)/m_SortieButton").Append("wait 6").Append("scene").Append("quit"), server.BaseUrl);
+			string next = Start(login.Append("scene").Append("quit"), server.BaseUrl);
+			string[] screens = output.Split("> screen");
+
+			// past the stage step (its two stages found) the guide's last mark is on the party's sortie button
+			Assert.Contains(List + "m_PartyManager(Clone)/m_SortieButton/m_CurrentTapEffect", screens[1]);
+			Assert.DoesNotContain("Exception:", output);
+			// the sortie starts the tutorial's battle; 401 is recorded: the next login goes to the farm, not the quest's tutorial
+			lock (log) Assert.Contains("POST /ajax/quest/start-battle 200", log);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.Equal("TallafenFarm", SceneAtEnd(next));
+		}
 	}
 }

@@ -360,6 +360,11 @@ namespace Tallafen.Quest
 
           // Each entry must hold a guerrillaInfo field; the whole list is replaced, not merged.
           m_AreaInfos = new List<QuestController.StoryInfo>(from v in list select new QuestController.StoryInfo(v.GetField("guerrillaInfo")));
+          // The list buttons read them as GuerrillaInfos, the level list the stages that come with each guerrilla.
+          m_GuerrillaInfos = new List<QuestController.GuerrillaInfo>(from v in list select new QuestController.GuerrillaInfo(v.GetField("guerrillaInfo")));
+          m_LevelInfos = new List<QuestController.LevelInfo>(from v in list from JSONObject s in v.GetField("stages").list select new QuestController.LevelInfo(s));
+          GetLevelListController().LevelInfoAll = m_LevelInfos;
+          GetGuerrillaListController().Init(m_GuerrillaInfos, this);
 
           if(onComplete != null)
             onComplete();

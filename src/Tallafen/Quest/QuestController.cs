@@ -136,6 +136,26 @@ namespace Tallafen.Quest
 			public bool isGooglePlayReview; // レビュー投稿ボタンを表示する
 			public string text = string.Empty;
 			public DateTime expiredAt = new DateTime(0);
+
+			public GuerrillaInfo()
+			{
+			}
+
+			/// <summary>
+			/// From a guerrillaInfo of guerrilla/guerrillas-list; a key that is absent leaves its default.
+			/// </summary>
+			public GuerrillaInfo(JSONObject json)
+			{
+				if (json.HasField("id")) guerrillaId = (int)json.GetField("id").n;
+				if (json.HasField("level")) level = (int)json.GetField("level").n;
+				if (json.HasField("no")) gNo = (int)json.GetField("no").n;
+				if (json.HasField("title")) title = json.GetField("title").str;
+				if (json.HasField("imagePath")) imagePath = json.GetField("imagePath").str;
+				if (json.HasField("newFlg")) isNew = json.GetField("newFlg").b;
+				if (json.HasField("clearFlg")) isClear = json.GetField("clearFlg").b;
+				if (json.HasField("text")) text = json.GetField("text").str;
+				if (json.HasField("expiredAt")) expiredAt = DateTime.Parse(json.GetField("expiredAt").str);
+			}
 		}
 
 		[Serializable]
@@ -162,6 +182,29 @@ namespace Tallafen.Quest
 			public string stageTermText;
 			public bool isOpenStage;
 			public string imagePath = string.Empty;
+
+			public LevelInfo()
+			{
+			}
+
+			/// <summary>
+			/// From a stage entry of the server (the keys of quest/stage-list's stages, as a
+			/// guerrilla's stages come with guerrillas-list); a key that is absent leaves its default.
+			/// </summary>
+			public LevelInfo(JSONObject json)
+			{
+				if (json.HasField("type")) type = (TYPE)json.GetField("type").i;
+				if (json.HasField("storyId")) storyId = (int)json.GetField("storyId").n;
+				if (json.HasField("id")) stageId = (int)json.GetField("id").n;
+				if (json.HasField("no")) no = (int)json.GetField("no").n;
+				if (json.HasField("level")) level = (int)json.GetField("level").n;
+				if (json.HasField("title")) name = json.GetField("title").str;
+				if (json.HasField("newFlg")) isNew = json.GetField("newFlg").b;
+				if (json.HasField("clearFlg")) isClear = json.GetField("clearFlg").b;
+				if (json.HasField("lockFlg")) isLock = json.GetField("lockFlg").b;
+				if (json.HasField("nextAutoPlay")) isNextAutoPlay = json.GetField("nextAutoPlay").b;
+				if (json.HasField("lastStageInStory")) isLastStageInStory = json.GetField("lastStageInStory").b;
+			}
 		}
 
 		public enum State

@@ -53,7 +53,7 @@ namespace Host
 				"StatusController/m_SettingView/CacheClearButton: Tallafen.Common.EventHandler",
 				"StatusController/m_SettingView/AdvancedButton: Tallafen.Common.EventHandler" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
-			["TallafenBattle"] = new[] { "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
+			["TallafenBattle"] = new[] { "BattleController/m_view3D:", "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
 				"CameraUIOverlay: Camera", "ReadyChara3DCamera: Camera", "ReadyUIOverlayView:", "UICutInView: Tallafen.Battle.CutInManager",
 				"CombineEffectField:", "View3D:", "UnitTypeHelper", "Tallafen.Battle.UnitModelGenerator", "BattlePackTextureManager", "BattleVoice",
 				"Tallafen.Battle.SlimeControllerCommon", "Tallafen.Battle.UnitCombiner", "Tallafen.Battle.CombineSkillSprite" },
@@ -87,6 +87,9 @@ namespace Host
 		private static void LoadRoots(string scene)
 		{
 			if (!Scenes.TryGetValue(scene, out string[] roots)) return;
+			// (an entry "Root/Child:" ahead of its root's own makes that child an ordinary object of the scene, which
+			// the root's script then finds in its field: a container, not a placeholder)
+			var made = new Dictionary<string, GameObject>();
 			foreach (string root in roots)
 			{
 				int colon = root.IndexOf(':');
@@ -94,7 +97,9 @@ namespace Host
 				string name = colon >= 0 ? root.Substring(0, colon) : types[types.Length - 1].Substring(types[types.Length - 1].LastIndexOf('.') + 1);
 				// (Transform.Find reaches inactive children too, and on a placeholder adds the child it names)
 				string[] path = name.Split('/');
-				GameObject go = path.Length == 1 ? new GameObject(name) : path.Skip(1).Aggregate(GameObject.Find(path[0]).transform, (at, child) => at.Find(child)).gameObject;
+				GameObject go = path.Length == 1 ? (made.TryGetValue(name, out GameObject first) ? first : new GameObject(name))
+					: path.Skip(1).Aggregate((GameObject.Find(path[0]) ?? (made[path[0]] = new GameObject(path[0]))).transform,
+						(at, child) => at.Find(child) ?? new GameObject(child) { transform = { parent = at } }.transform).gameObject;
 				// (an object kept from an earlier scene keeps what it was given there)
 				var had = go.GetComponents<Component>().Select(c => c.GetType().FullName).ToList();
 				foreach (string type in types.Where(t => !had.Contains(t))) go.AddComponent(type);

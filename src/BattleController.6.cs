@@ -1179,6 +1179,10 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 			{
 				uiResultPvp.Init(result);
 			}
+			else if (m_resultType == ResultType.Story)
+			{
+				uiResultStory.Init(result);
+			}
 		});
 		StartCoroutine(WaitWinEffect(() => effectDone, EndWin));
 	}

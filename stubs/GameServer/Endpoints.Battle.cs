@@ -2,7 +2,9 @@
 // battle ({"userBattleCurrent": …}, the shape of LevelEditor.Level.SerializeImpl that BattleData reads,
 // plus units[].ft_chara_id for TutorialController) from data/battle_tutorial.json, and each field's
 // position data (bundle BattleFieldPosData/fpNNNNNNNNNN) and lightmap UV text (BattleLightmap/fNNNNNNNNNN_lightmap)
-// from data/battle_fields.json; story/continue takes a continue's cookies from the player record.
+// from data/battle_fields.json; story/continue takes a continue's cookies from the player record; story/finish answers
+// a story battle's result (data/quest-result.json).
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -25,6 +27,34 @@ namespace GameServer
 				if ((int)ext["gold"] < 5) return new JsonObject { ["lackGold"] = true };
 				ext["gold"] = (int)ext["gold"] - 5;
 				return new JsonObject();
+			});
+
+			// BattleController.SendData: a story battle's result, which BattleUIResultStory shows and QuestController routes by
+			// (currentStage, clearType 0 lost / 1 cleared); a win adds data/quest-result.json's experience (baseExp a defeated
+			// enemy, clearTimeExp) and mana (incentive.money) to the player, with the stage's first-clear bonus while the stage data has it uncleared
+			Handle("story/finish", r => {
+				if (!Known(r)) return Unknown();
+				var stage = Data("quest")["stages"].AsArray().FirstOrDefault(s => "quest-" + s["id"] + "-" + s["level"] == r.Get("key"));
+				if (stage == null) return Error("バトルがありません。");
+				bool win = r.GetInt("result") == 1;
+				var reward = Data("quest-result");
+				int destroyed = win ? Data("quest-battle")["enemies"].AsArray().Count : 0;
+				int destroyExp = destroyed * (int)reward["baseExp"], clearTimeExp = win ? (int)reward["clearTimeExp"] : 0;
+				var my = Player.Record["my"];
+				var result = new JsonObject {
+					["currentStage"] = new JsonObject { ["chapterId"] = stage["chapterId"].DeepClone(), ["storyId"] = stage["storyId"].DeepClone(),
+						["stageId"] = stage["id"].DeepClone(), ["level"] = stage["level"].DeepClone() },
+					["clearType"] = win ? 1 : 0,
+					["detail"] = new JsonObject { ["baseExp"] = reward["baseExp"].DeepClone(), ["destroyCount"] = destroyed, ["clearTime"] = r.GetInt("turn") / 5 },
+					["destroyExp"] = destroyExp, ["clearTimeExp"] = clearTimeExp, ["mutualFollowExp"] = reward["mutualFollowExp"].DeepClone(),
+					["etcExp"] = reward["etcExp"].DeepClone(), ["exp"] = destroyExp + clearTimeExp + (int)reward["etcExp"],
+				};
+				if (!win) return result;
+				my["exp"] = (int)my["exp"] + (int)result["exp"];
+				my["m"] = (int)my["m"] + (int)reward["incentive"]["money"];
+				result["incentive"] = reward["incentive"].DeepClone();
+				if (!(bool)stage["clearFlg"]) result["firstClear"] = reward["firstClear"].DeepClone();
+				return result;
 			});
 
 			// each field's bundles: its position data, and its lightmaps' UV text ("lightmap")

@@ -94,6 +94,7 @@ namespace GameServer
 				battle.Remove("ownPositions");
 				battle.Remove("enemies");
 				battle["units"] = units;
+				battle["key"] = "quest-" + stage["id"] + "-" + stage["level"];
 				battle["stageId"] = (int)stage["id"];
 				battle["level"] = (int)stage["level"];
 				battle["title"] = (string)(Story((int)stage["storyId"])?["title"] ?? stage["title"]);

@@ -143,6 +143,11 @@ namespace Tallafen.Quest
 				int mmId = battle != null && battle.HasField("mmId") ? (int)battle.GetField("mmId").i : 0;
 				astKeyList.Add(AstHelper.Create(Ast.BattleField, mmId));
 				astKeyList.Add(AstHelper.Create(Ast.BattleLightmap, mmId));
+				// ゴーレム: the golems' models and skeletons, as the tutorial's battle loads them
+				astKeyList.Add(AstHelper.CreateFromStr(Ast.GolemModel, "All"));
+				astKeyList.Add(AstHelper.CreateFromStr(Ast.GolemModel, "Parts/Devil/DevilSkeleton"));
+				astKeyList.Add(AstHelper.CreateFromStr(Ast.GolemModel, "Parts/Dragon/DragonSkeleton"));
+				astKeyList.Add(AstHelper.CreateFromStr(Ast.GolemModel, "Parts/Human/HumanSkeleton"));
 				sceneManager.OpenScene(NativeSceneManager.Scene.TallafenBattle.ToString(), astKeyList);
 			});
 		}

@@ -64,7 +64,7 @@ namespace Game.Tests
 				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
 				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
 				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 8", "screen",
-				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-2:スライム", "wait 2", "screen" }).ToArray());
+				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:ウィスプ", "wait 0.5", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The ready screen lists the deck and the stage's condition, its boss clip sorties, and the
@@ -130,6 +130,37 @@ namespace Game.Tests
 			{
 				Engine.Reset();
 			}
+		}
+
+		[Fact]
+		public void StoryBattleIsWonByTakingTheEnemyCrystalAndShowsTheServersResult()
+		{
+			const string List = "View/questListViewPrefab(Clone)/", Result = "BattleController/m_view2D/UIResultStory(Clone)/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
+				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 8",
+				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:ウィスプ", "wait 8",
+				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Crystal2", "wait 30", "screen",
+				"tap " + Result + "m_resultOkButton", "wait 8", "screen" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// Attacks land on golems and crystals; with the enemies down and their crystal taken the battle is won,
+			// the result is posted and the result screen counts up what the server gave: experience per enemy and
+			// for the clear time, the mana bonus and the first-clear bonus.
+			Assert.Contains("POST /ajax/story/finish 200", screens[0]);
+			Assert.Contains(Result + "m_destroyedDetail  \"3体　×10pt\"", screens[1]);
+			Assert.Contains(Result + "m_sumExp  \"50\"", screens[1]);
+			Assert.Contains("ClearIncentiveBox/m_clearIncentivePrefab(Clone)/m_itemNumText  \"100\"", screens[1]);
+			Assert.Contains(Result + "m_firstClear/m_firstClearBonusPrefab(Clone)/m_num  \"1\"", screens[1]);
+			// OK goes back to the story's stage list, the mana given counted in the header.
+			Assert.Equal("TallafenQuest", SceneAtEnd(output));
+			Assert.Contains("UiHeader/m_Mana/m_Count  \"900\"", screens[2]);
+			Assert.Contains("UiHeader/Background/Title  \"森の入口\"", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
 		}
 	}
 }

@@ -29,6 +29,11 @@ namespace GameServer
 				return new JsonObject();
 			});
 
+			// BattleController.SendFailed: a lost story battle before the continue popup, which reads nothing of the reply
+			Handle("story/failed", r => Known(r) ? new JsonObject() : Unknown());
+			// BattleUIContinue.CloseBattle: the retired battle's stats, before the retire posts its result; the reply is not read
+			Handle("story/result", r => Known(r) ? new JsonObject() : Unknown());
+
 			// BattleController.SendData: a story battle's result, which BattleUIResultStory shows and QuestController routes by
 			// (currentStage, clearType 0 lost / 1 cleared); a win adds data/quest-result.json's experience (baseExp a defeated
 			// enemy, clearTimeExp) and mana (incentive.money) to the player, with the stage's first-clear bonus while the stage data has it uncleared

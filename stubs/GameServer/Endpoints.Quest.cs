@@ -91,6 +91,8 @@ namespace GameServer
 					battle["item"] = new JsonObject { ["side"] = 1, ["id"] = item["iId"].DeepClone(), ["type"] = item["item"]["type"].DeepClone(),
 						["value"] = item["item"]["value"].DeepClone(), ["time"] = item["item"]["time"].DeepClone(), ["nm"] = item["item"]["nm"].DeepClone(), ["desc"] = item["item"]["desc"].DeepClone() };
 				}
+				// an account's own battle values over the shared ones (the short clock of the accounts that lose by time)
+				foreach (var (name, value) in Player.Record["battle"]?.AsObject() ?? new JsonObject()) battle[name] = value.DeepClone();
 				battle.Remove("ownPositions");
 				battle.Remove("enemies");
 				battle["units"] = units;

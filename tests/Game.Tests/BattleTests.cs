@@ -162,5 +162,58 @@ namespace Game.Tests
 			Assert.Contains("UiHeader/Background/Title  \"森の入口\"", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		// The story battle's sortie for an account whose battles have a 12-second clock, to its loss and the continue popup.
+		private static string[] ToContinuePopup(string account)
+		{
+			const string List = "View/questListViewPrefab(Clone)/";
+			return LogInToFarm.Select(c => c.Replace("player@", account + "@")).Concat(new[] {
+				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
+				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 21",
+				"tap UiController/PopupView/UIContinue(Clone)/ContinueButton", "wait 1", "screen" }).ToArray();
+		}
+
+		[Fact]
+		public void AfterALossByTimeContinueCostsCookiesAndTheBattleGoesOn()
+		{
+			string output = Run(ToContinuePopup("loser").Concat(new[] {
+				"tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonYes", "wait 3", "screen" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// Time is up with enemies left: the loss is reported and the continue popup asks for 5 of the 50 cookies;
+			// confirmed, story/continue takes them and the battle goes on with its clock.
+			Assert.Contains("POST /ajax/story/failed 200", screens[0]);
+			Assert.Contains("UiController/PopupView/UIContinue(Clone)/m_BattleTipsText", screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Items  \"5 / 50\"", screens[1]);
+			Assert.Contains("POST /ajax/story/continue 200", screens[1]);
+			Assert.DoesNotContain("UIContinue(Clone)", screens[2]);
+			Assert.Contains("m_TimeBox/m_TimeText_Second", screens[2]);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void ContinueIsRefusedWithoutCookiesAndRetireGoesBackToTheQuest()
+		{
+			const string P = "UiController/PopupView/";
+			string output = Run(ToContinuePopup("broke").Concat(new[] {
+				"tap " + P + "PopupDialog(Clone)/m_popup/ButtonYes", "wait 2", "screen",
+				"tap " + P + "PopupDialog(Clone)/m_popup/Button1", "wait 1", "tap " + P + "UIContinue(Clone)/RetireButton", "wait 1",
+				"tap " + P + "UIContinue(Clone)/HintOkButton", "wait 6" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// With no cookies the server refuses the continue and the game offers its shop; declined, the player
+			// retires: the battle's result is posted and the quest's stage list opens again.
+			Assert.Contains("PopupDialog(Clone)/m_popup/Items  \"5 / 0\"", screens[1]);
+			Assert.Contains("POST /ajax/story/continue 200", screens[1]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"クッキーが足りません。\nショップへ移動しますか？\"", screens[2]);
+			Assert.Contains("POST /ajax/story/result 200\n[http] POST /ajax/story/finish 200", screens[2]);
+			Assert.Equal("TallafenQuest", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -3,7 +3,7 @@
 // plus units[].ft_chara_id for TutorialController) from data/battle_tutorial.json, and each field's
 // position data (bundle BattleFieldPosData/fpNNNNNNNNNN) and lightmap UV text (BattleLightmap/fNNNNNNNNNN_lightmap)
 // from data/battle_fields.json; story/continue takes a continue's cookies from the player record; story/finish answers
-// a story battle's result (data/quest-result.json).
+// a story battle's result (data/quest-result.json); story/failed and story/result (a loss, a retire) are acknowledged.
 using System.Linq;
 using System.Text.Json.Nodes;
 

@@ -96,6 +96,7 @@ namespace GameServer
 				battle.Remove("ownPositions");
 				battle.Remove("enemies");
 				battle["units"] = units;
+				// the battle's key names its stage, which story/finish answers for
 				battle["key"] = "quest-" + stage["id"] + "-" + stage["level"];
 				battle["stageId"] = (int)stage["id"];
 				battle["level"] = (int)stage["level"];

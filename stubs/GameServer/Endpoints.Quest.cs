@@ -115,9 +115,13 @@ namespace GameServer
 					battle["item"] = new JsonObject { ["side"] = 1, ["id"] = item["iId"].DeepClone(), ["type"] = item["item"]["type"].DeepClone(),
 						["value"] = item["item"]["value"].DeepClone(), ["time"] = item["item"]["time"].DeepClone(), ["nm"] = item["item"]["nm"].DeepClone(), ["desc"] = item["item"]["desc"].DeepClone() };
 				}
+				// an account's own battle values over the shared ones (the short clock of the accounts that lose by time)
+				foreach (var (name, value) in Player.Record["battle"]?.AsObject() ?? new JsonObject()) battle[name] = value.DeepClone();
 				battle.Remove("ownPositions");
 				battle.Remove("enemies");
 				battle["units"] = units;
+				// the battle's key names its stage, which story/finish answers for
+				battle["key"] = "quest-" + stage["id"] + "-" + stage["level"];
 				battle["stageId"] = (int)stage["id"];
 				battle["level"] = (int)stage["level"];
 				battle["title"] = (string)(Story((int)stage["storyId"])?["title"] ?? stage["title"]);

@@ -166,6 +166,11 @@ namespace Game.Tests
 		// The story battle's sortie for an account whose battles have a 12-second clock, to its loss and the continue popup.
 		private static string[] ToContinuePopup(string account)
 		{
+			return ToSortie(account).Concat(new[] { "wait 21", "tap UiController/PopupView/UIContinue(Clone)/ContinueButton", "wait 1", "screen" }).ToArray();
+		}
+
+		private static string[] ToSortie(string account)
+		{
 			const string List = "View/questListViewPrefab(Clone)/";
 			return LogInToFarm.Select(c => c.Replace("player@", account + "@")).Concat(new[] {
 				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
@@ -173,8 +178,7 @@ namespace Game.Tests
 				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
 				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
 				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
-				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 21",
-				"tap UiController/PopupView/UIContinue(Clone)/ContinueButton", "wait 1", "screen" }).ToArray();
+				"tap " + List + "m_PartyManager(Clone)/m_SortieButton" }).ToArray();
 		}
 
 		[Fact]
@@ -212,6 +216,25 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/story/continue 200", screens[1]);
 			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"クッキーが足りません。\nショップへ移動しますか？\"", screens[2]);
 			Assert.Contains("POST /ajax/story/result 200\n[http] POST /ajax/story/finish 200", screens[2]);
+			Assert.Equal("TallafenQuest", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void TheMenuGoesBackToTheBattleOrGivesItUp()
+		{
+			const string Pause = "tap BattleController/m_view2D/UI(Clone)/m_PauseButton", Menu = "UiController/PopupView/UIMenu(Clone)/";
+			string output = Run(ToSortie("player").Concat(new[] { "wait 8", Pause, "wait 0.5", "screen",
+				"tap " + Menu + "MenuBackButton", "wait 0.5", "screen", Pause, "wait 0.5", "tap " + Menu + "MenuGiveupButton", "wait 6" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// The menu opens over the battle; back closes it and the battle goes on; give up ends the battle as a
+			// retire: its result is posted and the quest's stage list opens again.
+			Assert.Contains(Menu + "MenuGiveupButton", screens[1]);
+			string back = screens[2].Split("> tap")[0];
+			Assert.DoesNotContain("UIMenu(Clone)", back);
+			Assert.Contains("m_TimeBox/m_TimeText_Second", back);
+			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
 			Assert.Equal("TallafenQuest", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}

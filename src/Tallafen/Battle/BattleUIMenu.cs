@@ -17,6 +17,26 @@ namespace Tallafen.Battle
 		}
 
 		/// <summary>
+		/// 開いている間は戦闘の入力が止まるので, メニューのボタン (BattleUIButton) は自分で受ける:
+		/// 押して離したボタンが「戻る」なら閉じ, 「リタイア」なら閉じて降参する.
+		/// </summary>
+		private void Update()
+		{
+			if (Input.GetMouseButtonDown(0)) { BattleUIButton.Raycast(Input.mousePosition); }
+			if (!Input.GetMouseButtonUp(0)) { return; }
+			switch (BattleUIButton.hitButtonType)
+			{
+			case BattleUIButton.Type.MenuBack:
+				Hide();
+				break;
+			case BattleUIButton.Type.MenuGiveup:
+				Hide();
+				battleController.GiveUp();
+				break;
+			}
+		}
+
+		/// <summary>
 		/// 閉じて戦闘に戻る.
 		/// </summary>
 		public void Hide()

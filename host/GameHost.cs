@@ -75,7 +75,7 @@ namespace Host
 				"StatusController/m_SettingView/m_goldPassChangeView/m_submitButton: Tallafen.Common.EventHandler",
 				"StatusController/m_SettingView/AdvancedButton: Tallafen.Common.EventHandler" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
-			["TallafenBattle"] = new[] { "BattleController/m_view3D:", "BattleController", "CameraMain: Camera, BattleCameraMain", "CameraUI: Camera, BattleCameraUI",
+			["TallafenBattle"] = new[] { "CameraMain: Camera, BattleCameraMain", "BattleController/m_view3D:", "BattleController", "CameraUI: Camera, BattleCameraUI",
 				"CameraUIOverlay: Camera", "ReadyChara3DCamera: Camera", "ReadyUIOverlayView:", "UICutInView: Tallafen.Battle.CutInManager",
 				"CombineEffectField:", "View3D:", "UnitTypeHelper", "Tallafen.Battle.UnitModelGenerator", "BattlePackTextureManager", "BattleVoice",
 				"Tallafen.Battle.SlimeControllerCommon", "Tallafen.Battle.UnitCombiner", "Tallafen.Battle.CombineSkillSprite" },

@@ -102,10 +102,10 @@ namespace GameServer
 				foreach (var slot in deck["units"].AsArray())
 				{
 					var uc = Player.Record["userCharas"].AsArray().FirstOrDefault(c => (int)c["id"] == (int)slot["ucId"]);
-					if (uc != null) units.Add(OwnUnit(uc, positions[units.Count], 0, units.Count + 1));
+					if (uc != null) units.Add(OwnUnit(uc, positions[units.Count], 0, units.Count + 1, battle));
 				}
 				var helper = Data("quest")["helpUsers"].AsArray().FirstOrDefault(h => (int)h["id"] == r.GetInt("friendUserId"));
-				if (helper != null) units.Add(OwnUnit(helper["userChara"], positions[units.Count], (int)helper["id"], units.Count + 1));
+				if (helper != null) units.Add(OwnUnit(helper["userChara"], positions[units.Count], (int)helper["id"], units.Count + 1, battle));
 				foreach (var enemy in battle["enemies"].AsArray()) units.Add(enemy.DeepClone());
 				// the chosen item goes into the battle (BattleData's "item") and one of it is used
 				var item = Player.Record["userItems"].AsArray().FirstOrDefault(i => (int)i["id"] == r.GetInt("userItemId") && (int)i["num"] > 0);
@@ -155,13 +155,16 @@ namespace GameServer
 			return Data("quest")["stages"].AsArray().Where(s => (int)s["storyId"] == storyId);
 		}
 
-		/// <summary>A user chara as a battle unit of the own side (LevelEditor unit keys); a helper's carries its user id; startNum is its sortie slot.</summary>
-		private JsonObject OwnUnit(JsonNode userChara, JsonNode pos, int helperUserId, int startNum)
+		/// <summary>A user chara as a battle unit of the own side (LevelEditor unit keys); a helper's carries its user id; startNum is its sortie slot;
+		/// its skill ("sk") is the battle's skill of the chara's skill id and level.</summary>
+		private JsonObject OwnUnit(JsonNode userChara, JsonNode pos, int helperUserId, int startNum, JsonNode battle)
 		{
+			var skill = userChara["skill"];
+			var sk = skill?["id"] == null ? null : battle["skills"]?.AsArray().FirstOrDefault(s => (int)s["id"] == (int)skill["id"] && (int)s["lv"] == ((int?)skill["lv"] ?? 1));
 			var chara = userChara["chara"];
 			int type = (int)chara["type"];
 			var unit = Player.Record["userUnit"].AsArray().FirstOrDefault(u => (int)u["type"] == type);
-			return new JsonObject {
+			var own = new JsonObject {
 				["side"] = 1, ["x"] = pos["x"].DeepClone(), ["y"] = pos["y"].DeepClone(),
 				["hp"] = userChara["hp"].DeepClone(), ["atk"] = userChara["atk"].DeepClone(),
 				["spd"] = unit?["ut"]?["spd"]?.DeepClone() ?? 1, ["t"] = type, ["tLv"] = unit != null ? (int)unit["level"] : 1,
@@ -170,6 +173,8 @@ namespace GameServer
 				["CR"] = chara["r"].DeepClone(), ["CT"] = type, ["cNm"] = chara["nm"].DeepClone(), ["cV"] = chara["id"].DeepClone(),
 				["ucId"] = helperUserId != 0 ? 0 : (int)userChara["id"], ["eId"] = 0, ["boss"] = 0, ["combineId"] = "", ["startNum"] = startNum,
 			};
+			if (sk != null) own["sk"] = sk.DeepClone();
+			return own;
 		}
 	}
 }

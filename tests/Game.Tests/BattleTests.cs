@@ -238,5 +238,25 @@ namespace Game.Tests
 			Assert.Equal("TallafenQuest", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}
+
+		[Fact]
+		public void ASkillChosenAndConfirmedStrikesTheEnemies()
+		{
+			const string Confirm = "BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/";
+			string output = Run(ToSortie("player").Concat(new[] { "wait 8", "tap BattleController/m_view3D/Unit:1-0:クレア", "wait 0.5",
+				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// The chosen unit's skill button opens the confirm window with its skill (from quest/start-battle's "sk");
+			// confirmed, the skill (damage 60 to every enemy) downs both slimes on the field and its icon goes off.
+			Assert.Contains(Confirm + "UnitName  \"クレア\"", screens[1]);
+			Assert.Contains(Confirm + "SkillDescWaku/SkillDesc1  \"敵1体に中ダメージ\"", screens[1]);
+			Assert.Contains("m_MiniMap/MiniMapCharaThumb(Clone)_ウィスプ", screens[1]);
+			Assert.DoesNotContain("m_uiConfirmSkill", screens[2]);
+			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[2]);
+			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_スライム", screens[2]);
+			Assert.Contains("m_prefabCharaThumb(Clone)/m_skillIconOff", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
 	}
 }

@@ -56,14 +56,8 @@ namespace Game.Tests
 		[Fact]
 		public void StoryBattlePassesItsReadyScreenAndTheDeckTakesTheFieldToBeDirected()
 		{
-			const string List = "View/questListViewPrefab(Clone)/";
-			string output = Run(LogInToFarm.Concat(new[] {
-				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
-				"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
-				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
-				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
-				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
-				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 8", "screen",
+			string output = Run(ToSortie("player").Concat(new[] {
+				"wait 8", "screen",
 				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:ウィスプ", "wait 0.5", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
@@ -135,14 +129,9 @@ namespace Game.Tests
 		[Fact]
 		public void StoryBattleIsWonByTakingTheEnemyCrystalAndShowsTheServersResult()
 		{
-			const string List = "View/questListViewPrefab(Clone)/", Result = "BattleController/m_view2D/UIResultStory(Clone)/";
-			string output = Run(LogInToFarm.Concat(new[] {
-				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
-				"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
-				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
-				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
-				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
-				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 8",
+			const string Result = "BattleController/m_view2D/UIResultStory(Clone)/";
+			string output = Run(ToSortie("player").Concat(new[] {
+				"wait 8",
 				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:ウィスプ", "wait 8",
 				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Crystal2", "wait 30", "screen",
 				"tap " + Result + "m_resultOkButton", "wait 8", "screen" }).ToArray());

@@ -239,7 +239,7 @@ namespace Game.Tests
 			// The chosen unit's skill button opens the confirm window with its skill (from quest/start-battle's "sk");
 			// confirmed, the skill (damage 60 to every enemy) downs both slimes on the field and its icon goes off.
 			Assert.Contains(Confirm + "UnitName  \"クレア\"", screens[1]);
-			Assert.Contains(Confirm + "SkillDescWaku/SkillDesc1  \"敵1体に中ダメージ\"", screens[1]);
+			Assert.Contains(Confirm + "SkillDescWaku/SkillDesc1  \"敵全体に中ダメージ\"", screens[1]);
 			Assert.Contains("m_MiniMap/MiniMapCharaThumb(Clone)_ウィスプ", screens[1]);
 			Assert.DoesNotContain("m_uiConfirmSkill", screens[2]);
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[2]);

@@ -5,6 +5,8 @@ using static Game.Tests.HostRun;
 namespace Game.Tests
 {
 	// Co-op/PvP: two players are two host processes against one server stand-in started here.
+	// Two hosts meet in real time: they run alone, after the other classes, so that no other host slows one of them.
+	[Collection("Two hosts")]
 	public class CoopTests : IDisposable
 	{
 		private readonly GameServer.Server m_Server = new GameServer.Server();
@@ -88,7 +90,7 @@ namespace Game.Tests
 		{
 			string[] outputs = RunHosts(
 				LogInToFarm.Concat(ToPvPTop).Concat(MakeRoom),
-				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 4", "screen" }));
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 8", "screen" }));
 
 			// The leader's host ends: the relay sends its DISCONNECT, and the rival gets the game's message.
 			Assert.Contains(View + "PvPMatchingRoom(Clone)/m_PlayersGrid/Player_1/m_name  \"ひきつぎ\"", outputs[1]);
@@ -165,5 +167,13 @@ namespace Game.Tests
 			Assert.Equal(1, ServerLog().Split('\n').Count(l => l == "POST /ajax/pvp/finish 200"));
 			Assert.DoesNotContain("Exception:", outputs[1]);
 		}
+	}
+}
+
+namespace Game.Tests
+{
+	[CollectionDefinition("Two hosts", DisableParallelization = true)]
+	public class TwoHosts
+	{
 	}
 }

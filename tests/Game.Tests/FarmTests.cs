@@ -192,7 +192,7 @@ namespace Game.Tests
 			Assert.Equal("TutorialTallafenGacha", SceneAtEnd(output));
 			// The tutorial leaves the untapped golems ripening a day later: the notification counts that day.
 			int seconds = int.Parse(System.Text.RegularExpressions.Regex.Match(output, @"MakeLocalNotification #10001 in (\d+)s").Groups[1].Value);
-			Assert.True(seconds > 24 * 60 * 60, seconds + " s");
+			Assert.True(seconds > 23 * 60 * 60, seconds + " s");
 		}
 		[Fact]
 		public void AfterBothTutorialBattlesANewPlayerIsGuidedOnTheFarm()

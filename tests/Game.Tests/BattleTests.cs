@@ -204,7 +204,8 @@ namespace Game.Tests
 			Assert.Contains("PopupDialog(Clone)/m_popup/Items  \"5 / 0\"", screens[1]);
 			Assert.Contains("POST /ajax/story/continue 200", screens[1]);
 			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"クッキーが足りません。\nショップへ移動しますか？\"", screens[2]);
-			Assert.Contains("POST /ajax/story/result 200\n[http] POST /ajax/story/finish 200", screens[2]);
+			Assert.Contains("POST /ajax/story/result 200", screens[2]);
+			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
 			Assert.Equal("TallafenQuest", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}

@@ -75,9 +75,9 @@ namespace Host
 				"StatusController/m_SettingView/m_goldPassChangeView/m_submitButton: Tallafen.Common.EventHandler",
 				"StatusController/m_SettingView/AdvancedButton: Tallafen.Common.EventHandler" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
-			["TallafenBattle"] = new[] { "CameraMain: Camera, BattleCameraMain", "BattleController/m_view3D:", "BattleController", "CameraUI: Camera, BattleCameraUI",
+			["TallafenBattle"] = new[] { "CameraMain: Camera, BattleCameraMain", "BattleController/View3D:", "BattleController", "CameraUI: Camera, BattleCameraUI",
 				"CameraUIOverlay: Camera", "ReadyChara3DCamera: Camera", "ReadyUIOverlayView:", "UICutInView: Tallafen.Battle.CutInManager",
-				"CombineEffectField:", "View3D:", "UnitTypeHelper", "Tallafen.Battle.UnitModelGenerator", "BattlePackTextureManager", "BattleVoice",
+				"CombineEffectField:", "UnitTypeHelper", "Tallafen.Battle.UnitModelGenerator", "BattlePackTextureManager", "BattleVoice",
 				"Tallafen.Battle.SlimeControllerCommon", "Tallafen.Battle.UnitCombiner", "Tallafen.Battle.CombineSkillSprite" },
 			["TutorialTallafenBattle"] = new[] { "Tallafen.Battle.TutorialController" },
 			["TallafenEpisode"] = new[] { "Tallafen.Episode.EpisodeLauncher" },
@@ -155,7 +155,7 @@ namespace Host
 
 		public bool Tap(string path)
 		{
-			GameObject target = GameObject.Find(path);
+			GameObject target = Find(path);
 			if (target == null)
 			{
 				// a GUI button or text field, by the text it shows
@@ -173,7 +173,7 @@ namespace Host
 		// Presses over from, moves over to across a few frames (a tenth of the screen from where it was pressed), releases there.
 		public bool Drag(string from, string to)
 		{
-			GameObject start = GameObject.Find(from), end = GameObject.Find(to);
+			GameObject start = Find(from), end = Find(to);
 			if (start == null || end == null)
 			{
 				return false;
@@ -193,7 +193,7 @@ namespace Host
 		// Presses over path and keeps the finger there, still, for seconds (the unit level-up's exp flows while it is held), then releases.
 		public bool Hold(string path, float seconds)
 		{
-			GameObject target = GameObject.Find(path);
+			GameObject target = Find(path);
 			if (target == null) return false;
 			Engine.Press(target);
 			Wait(seconds);
@@ -211,6 +211,15 @@ namespace Host
 				yield return PathOf(t) + (string.IsNullOrEmpty(text) ? "" : "  \"" + text + "\"");
 			}
 			foreach (string control in Engine.GUIControls()) yield return control;
+		}
+
+		// An object by its path; PATH[N] is the N-th (from 0) of the active objects that share that path (a list's rows).
+		private static GameObject Find(string path)
+		{
+			int open = path.EndsWith("]") ? path.LastIndexOf('[') : -1;
+			if (open < 0 || !int.TryParse(path.Substring(open + 1, path.Length - open - 2), out int n)) return GameObject.Find(path);
+			string shared = path.Substring(0, open);
+			return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => PathOf(t) == shared).Skip(n).FirstOrDefault()?.gameObject;
 		}
 
 		private static string PathOf(Transform t)

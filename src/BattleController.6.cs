@@ -513,6 +513,8 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 				m_executedTurnTime = Time.time;
 				m_nextTurnTime = Time.time + TURN_INTERVAL;
 				state = startState;
+				// 出撃前に選んだアイテムは戦闘の始まりから効く.
+				m_battleData.itemDatas.ForEach(AddItemEffect);
 				BattleVoice.I.RandomPlay(BattleVoice.VoiceType.Nina, BattleVoice.ActionType.Start);
 			});
 		});
@@ -625,6 +627,8 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 			m_ItemEffectFactory.Add(u);
 		}
 		m_statusEffectAddUnits.Clear();
+		uiMain.ExecuteTurn();
+		uiMain.ActiveCombineButton();
 
 		m_battleStats.restTurn = m_turn;
 		m_battleStats.remainTime = Mathf.Max(0, m_battleData.timeLimit - Mathf.FloorToInt(m_turn * TURN_INTERVAL));

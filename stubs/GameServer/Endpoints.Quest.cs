@@ -174,6 +174,8 @@ namespace GameServer
 				["ucId"] = helperUserId != 0 ? 0 : (int)userChara["id"], ["eId"] = 0, ["boss"] = 0, ["combineId"] = "", ["startNum"] = startNum,
 			};
 			if (sk != null) own["sk"] = sk.DeepClone();
+			// the chara's combine skill (BattleData reads it as "csk")
+			if (chara["csk"] != null) own["csk"] = chara["csk"].DeepClone();
 			return own;
 		}
 	}

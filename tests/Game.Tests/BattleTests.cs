@@ -21,10 +21,10 @@ namespace Game.Tests
 			Assert.Contains("GET /bundle/BattleLightmap/f0000000001_lightmap 200", output);
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			// BattleController read the reply: the crystals and the player's units of data/battle_tutorial.json.
-			Assert.Contains("BattleController/m_view3D/Crystal1\n", output.Replace("\r", ""));
-			Assert.Contains("BattleController/m_view3D/Crystal2\n", output.Replace("\r", ""));
-			Assert.Contains("BattleController/m_view3D/Unit:1-0:クレア\n", output.Replace("\r", ""));
-			Assert.Contains("BattleController/m_view3D/Unit:1-2:ロゼ\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Crystal1\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Crystal2\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Unit:1-0:クレア\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Unit:1-2:ロゼ\n", output.Replace("\r", ""));
 			Assert.Contains("TutorialController/m_Tutorial1", output);
 			// Past its start effects, the battle is on: its clock counts down from 300 seconds.
 			Assert.Matches("m_TimeBox/m_TimeText_Second  \"2[0-9][0-9]\"", output);
@@ -37,7 +37,7 @@ namespace Game.Tests
 			const string episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
 			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5",
 				"tap RegisterButton", "wait 14", "screen",
-				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:スライム", "wait 1", "screen",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:スライム", "wait 1", "screen",
 				"wait 25", "tap " + episode, "wait 1.5", "tap " + episode, "wait 6", "screen");
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
@@ -48,7 +48,7 @@ namespace Game.Tests
 			// plays, and the next tutorial's battle (102, with its ウィスプ) opens.
 			Assert.Contains("POST /ajax/tutorial/complete 200\n[http] POST /ajax/episode/show 200", screens[2]);
 			Assert.Equal(2, output.Split("POST /ajax/tutorial/battle 200").Length - 1);
-			Assert.Contains("BattleController/m_view3D/Unit:2-4:ウィスプ\n", screens[3]);
+			Assert.Contains("BattleController/View3D/Unit:2-4:ウィスプ\n", screens[3]);
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}
@@ -58,7 +58,7 @@ namespace Game.Tests
 		{
 			string output = Run(ToSortie("player").Concat(new[] {
 				"wait 8", "screen",
-				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:ウィスプ", "wait 0.5", "screen" }).ToArray());
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:ウィスプ", "wait 0.5", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The ready screen lists the deck and the stage's condition, its boss clip sorties, and the
@@ -68,7 +68,7 @@ namespace Game.Tests
 			Assert.Matches("m_TimeText_Second  \"1[0-7][0-9]\"", screens[1]);
 			Assert.Contains("m_uiCharaThumbList/m_ShutsugekiWaku/m_prefabCharaThumb(Clone)\n", screens[1]);
 			Assert.DoesNotContain("Unit:1-0:クレア/Line/Tip/BattleTarget", screens[1]);
-			Assert.Contains("BattleController/m_view3D/Unit:1-0:クレア/Line/Tip/BattleTarget\n", screens[2]);
+			Assert.Contains("BattleController/View3D/Unit:1-0:クレア/Line/Tip/BattleTarget\n", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 
@@ -132,8 +132,8 @@ namespace Game.Tests
 			const string Result = "BattleController/m_view2D/UIResultStory(Clone)/";
 			string output = Run(ToSortie("player").Concat(new[] {
 				"wait 8",
-				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Unit:2-3:ウィスプ", "wait 8",
-				"drag BattleController/m_view3D/Unit:1-0:クレア BattleController/m_view3D/Crystal2", "wait 30", "screen",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:ウィスプ", "wait 8",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 30", "screen",
 				"tap " + Result + "m_resultOkButton", "wait 8", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
@@ -230,10 +230,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnItemChosenBeforeTheBattleFillsTheGaugeAndTwoGolemsCombine()
+		{
+			const string Party = "View/questListViewPrefab(Clone)/m_PartyManager(Clone)/", Popup = "BattleController/m_view2D/UICombinePopup(Clone)/";
+			string[] sortie = ToSortie("combiner");
+			string output = Run(sortie.Take(sortie.Length - 1).Concat(new[] {
+				"tap " + Party + "m_ItemShowButton", "wait 2", "tap " + Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)[5]", "wait 2",
+				sortie.Last(), "wait 8", "screen", "tap BattleController/m_view2D/UI(Clone)/m_CombineButton", "wait 1",
+				"tap " + Popup + "m_CharaPoints0/m_CharaImage", "wait 0.3", "tap " + Popup + "m_CharaPoints1/m_CharaImage", "wait 0.3", "screen",
+				"tap " + Popup + "m_Button", "wait 8", "screen" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// The combine gauge item (4 steps) lights the gauge from the battle's start; the combine button opens
+			// the popup with the own golems, and the first chosen gives the combined golem its skill.
+			Assert.Contains("m_BattleUICombineGauge/m_Points4\n", screens[1]);
+			Assert.Contains(Popup + "m_CombineSkillDetailDesc  \"合体したゴーレムの攻撃力が上がる。\"", screens[2]);
+			// Combined after the cut-in: the base golem leaves the field for the combined one, the material stays,
+			// the gauge pays the two steps and the battle goes on.
+			Assert.Contains("BattleController/View3D/Unit:1-100000:クレア\n", screens[3]);
+			Assert.DoesNotContain("BattleController/View3D/Unit:1-0:クレア\n", screens[3]);
+			Assert.Contains("BattleController/View3D/Unit:1-1:チェイン\n", screens[3]);
+			Assert.DoesNotContain("m_Points3", screens[3]);
+			Assert.DoesNotContain("UICombinePopup(Clone)", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void ASkillChosenAndConfirmedStrikesTheEnemies()
 		{
 			const string Confirm = "BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/";
-			string output = Run(ToSortie("player").Concat(new[] { "wait 8", "tap BattleController/m_view3D/Unit:1-0:クレア", "wait 0.5",
+			string output = Run(ToSortie("player").Concat(new[] { "wait 8", "tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5",
 				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 

@@ -199,7 +199,7 @@ namespace Game.Tests
 		{
 			const string Episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
 			const string Story = "m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
-			const string Unit = "BattleController/m_view3D/Unit:";
+			const string Unit = "BattleController/View3D/Unit:";
 			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5", "tap RegisterButton", "wait 14",
 				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 25", "tap " + Episode, "wait 1.5", "tap " + Episode, "wait 6",
 				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 0.5", "drag " + Unit + "1-1:ミル " + Unit + "2-4:ウィスプ", "wait 0.5",

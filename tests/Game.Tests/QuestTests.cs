@@ -59,8 +59,8 @@ namespace Game.Tests
 			// the battle of that stage, with the second deck's ロゼ and the helper's ミル as own units
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			Assert.Contains("GET /bundle/BattleLightmap/f0000000001_lightmap 200", output);
-			Assert.Contains("BattleController/m_view3D/Unit:1-0:ロゼ\n", output.Replace("\r", ""));
-			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Unit:1-0:ロゼ\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
 		}
 
 		[Fact]
@@ -86,8 +86,8 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception:", beforeBattle);
 			// the event stage's battle with the first deck's クレア and the helper's ミル
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
-			Assert.Contains("BattleController/m_view3D/Unit:1-0:クレア\n", output.Replace("\r", ""));
-			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Unit:1-0:クレア\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
 		}
 
 		[Fact]
@@ -106,7 +106,7 @@ namespace Game.Tests
 			Assert.Contains("UiController/PopupView/clearTimePopup(Clone)/m_NationalBestRecord  \"42.5秒\"", screens[1]);
 			Assert.Contains("UiController/PopupView/clearTimePopup(Clone)/m_NationalAverageRecord  \"95.2秒\"", screens[1]);
 			// the item list from the player's items; the first chosen, the list closes and the party shows it (no "+")
-			Assert.Contains(Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)/m_ItemName  \"スピードアップ\"", screens[1]);
+			Assert.Contains(Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)/m_ItemName  \"HPアップ\"", screens[1]);
 			Assert.Contains(Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)/m_ItemNum  \"3\"", screens[1]);
 			Assert.Contains(Party + "m_ItemShowButton/m_Plus\n", screens[1].Replace("\r", ""));
 			Assert.DoesNotContain(Party + "itemListPopup(Clone)", screens[2]);
@@ -178,7 +178,7 @@ namespace Game.Tests
 			// the guerrilla stage's battle with the first deck's クレア and the helper's ミル
 			Assert.Contains("POST /ajax/quest/start-battle 200", screens[3]);
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
-			Assert.Contains("BattleController/m_view3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
+			Assert.Contains("BattleController/View3D/Unit:1-1:ミル\n", output.Replace("\r", ""));
 		}
 
 		[Fact]

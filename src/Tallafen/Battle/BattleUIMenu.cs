@@ -18,7 +18,7 @@ namespace Tallafen.Battle
 
 		/// <summary>
 		/// 開いている間は戦闘の入力が止まるので, メニューのボタン (BattleUIButton) は自分で受ける:
-		/// 押して離したボタンが「戻る」なら閉じ, 「リタイア」なら閉じて降参する.
+		/// 押して離したボタンが「ヘルプ」ならヘルプのページを開き, 「戻る」なら閉じ, 「リタイア」なら閉じて降参する.
 		/// </summary>
 		private void Update()
 		{
@@ -26,6 +26,9 @@ namespace Tallafen.Battle
 			if (!Input.GetMouseButtonUp(0)) { return; }
 			switch (BattleUIButton.hitButtonType)
 			{
+			case BattleUIButton.Type.MenuHelp:
+				battleController.UiController.WebViewManager.Open("/help", null, true, null);
+				break;
 			case BattleUIButton.Type.MenuBack:
 				Hide();
 				break;

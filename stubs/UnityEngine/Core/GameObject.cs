@@ -83,8 +83,9 @@ namespace UnityEngine
 			var comp = (Component)Activator.CreateInstance(type, true);
 			comp.m_gameObject = this;
 			m_components.Add(comp);
-			// the prefab's renderer that a placeholder stands in for carries a (blank) material
+			// the prefab's renderer that a placeholder stands in for carries a (blank) material, a skinned one a (blank) mesh
 			if (isPlaceholder && comp is Renderer r) r.sharedMaterial = new Material(new Shader());
+			if (isPlaceholder && comp is SkinnedMeshRenderer skinned) skinned.sharedMesh = new Mesh();
 			if (comp is MonoBehaviour mb)
 			{
 				Engine.RegisterBehaviour(mb);

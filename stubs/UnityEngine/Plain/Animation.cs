@@ -322,7 +322,12 @@ namespace UnityEngine
 			m_state = StringToHash(stateName.Contains(".") ? stateName : "Base Layer." + stateName);
 		}
 
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) { m_state = stateNameHash; }
+		// A state entered from its start plays its clip (one that Resources/RuntimeAnimatorController.json names, with its events).
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			m_state = stateNameHash;
+			if (normalizedTime < 1f) PlayClip(stateNameHash);
+		}
 
 		// With no controller content every state is blank (length 0), so it has always played to its end.
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -13,7 +13,8 @@ namespace UnityEngine
 		readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 		public Shader shader;
 
-		public Material() { }
+		// a material asset always has a shader (a blank one, as the art is missing)
+		public Material() { shader = new Shader(); }
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source)
 		{

@@ -158,7 +158,7 @@ namespace Game.Tests
 			return ToSortie(account).Concat(new[] { "wait 21", "tap UiController/PopupView/UIContinue(Clone)/ContinueButton", "wait 1", "screen" }).ToArray();
 		}
 
-		private static string[] ToSortie(string account)
+		internal static string[] ToSortie(string account)
 		{
 			const string List = "View/questListViewPrefab(Clone)/";
 			return LogInToFarm.Select(c => c.Replace("player@", account + "@")).Concat(new[] {
@@ -214,44 +214,21 @@ namespace Game.Tests
 		public void TheMenuGoesBackToTheBattleOrGivesItUp()
 		{
 			const string Pause = "tap BattleController/m_view2D/UI(Clone)/m_PauseButton", Menu = "UiController/PopupView/UIMenu(Clone)/";
-			string output = Run(ToSortie("player").Concat(new[] { "wait 8", Pause, "wait 0.5", "screen",
+			string output = Run(ToSortie("player").Concat(new[] { "wait 8", Pause, "wait 0.5", "tap " + Menu + "MenuHelpButton", "wait 1", "screen",
+				"tap UiController/PopupView/m_WebViewManagerPrefab(Clone)/webViewCloseBtnBase", "wait 0.5",
 				"tap " + Menu + "MenuBackButton", "wait 0.5", "screen", Pause, "wait 0.5", "tap " + Menu + "MenuGiveupButton", "wait 6" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
-			// The menu opens over the battle; back closes it and the battle goes on; give up ends the battle as a
-			// retire: its result is posted and the quest's stage list opens again.
+			// The menu opens over the battle, its help the game's help page; back closes it and the battle goes on;
+			// give up ends the battle as a retire: its result is posted and the quest's stage list opens again.
 			Assert.Contains(Menu + "MenuGiveupButton", screens[1]);
+			Assert.Contains("WebView LoadURL http://www.game.example/help?t=", screens[0]);
+			Assert.Contains("UiController/PopupView/m_WebViewManagerPrefab(Clone)/webViewCloseBtnBase", screens[1]);
 			string back = screens[2].Split("> tap")[0];
 			Assert.DoesNotContain("UIMenu(Clone)", back);
 			Assert.Contains("m_TimeBox/m_TimeText_Second", back);
 			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
 			Assert.Equal("TallafenQuest", SceneAtEnd(output));
-			Assert.DoesNotContain("Exception:", output);
-		}
-
-		[Fact]
-		public void AnItemChosenBeforeTheBattleFillsTheGaugeAndTwoGolemsCombine()
-		{
-			const string Party = "View/questListViewPrefab(Clone)/m_PartyManager(Clone)/", Popup = "BattleController/m_view2D/UICombinePopup(Clone)/";
-			string[] sortie = ToSortie("combiner");
-			string output = Run(sortie.Take(sortie.Length - 1).Concat(new[] {
-				"tap " + Party + "m_ItemShowButton", "wait 2", "tap " + Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)[5]", "wait 2",
-				sortie.Last(), "wait 8", "screen", "tap BattleController/m_view2D/UI(Clone)/m_CombineButton", "wait 1",
-				"tap " + Popup + "m_CharaPoints0/m_CharaImage", "wait 0.3", "tap " + Popup + "m_CharaPoints1/m_CharaImage", "wait 0.3", "screen",
-				"tap " + Popup + "m_Button", "wait 8", "screen" }).ToArray());
-			string[] screens = output.Replace("\r", "").Split("> screen\n");
-
-			// The combine gauge item (4 steps) lights the gauge from the battle's start; the combine button opens
-			// the popup with the own golems, and the first chosen gives the combined golem its skill.
-			Assert.Contains("m_BattleUICombineGauge/m_Points4\n", screens[1]);
-			Assert.Contains(Popup + "m_CombineSkillDetailDesc  \"合体したゴーレムの攻撃力が上がる。\"", screens[2]);
-			// Combined after the cut-in: the base golem leaves the field for the combined one, the material stays,
-			// the gauge pays the two steps and the battle goes on.
-			Assert.Contains("BattleController/View3D/Unit:1-100000:クレア\n", screens[3]);
-			Assert.DoesNotContain("BattleController/View3D/Unit:1-0:クレア\n", screens[3]);
-			Assert.Contains("BattleController/View3D/Unit:1-1:チェイン\n", screens[3]);
-			Assert.DoesNotContain("m_Points3", screens[3]);
-			Assert.DoesNotContain("UICombinePopup(Clone)", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

@@ -140,6 +140,7 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 		if (IsPvp || IsCoop)
 		{
 			InitPvp(m_param);
+			uiMain.Init();
 			if (IsCoop)
 			{
 				m_PartnerList = CoopManager.I.SlotInfos.Where(s => s.userInfo != null).Select(s => s.userInfo.id).ToList();

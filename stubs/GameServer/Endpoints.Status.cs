@@ -24,6 +24,19 @@ namespace GameServer
 				Player.Record["my"]["lCIID"] = chara["chara"]["cIId"].DeepClone();
 				return new JsonObject();
 			});
+			// a chara's lock: each {ucId, lock} of userLocks kept in that chara's locked; the charas changed are sent back
+			Handle("chara/lock", r => {
+				if (!Known(r)) return Unknown();
+				var changed = new JsonArray();
+				foreach (var userLock in JsonNode.Parse(r.Get("userLocks", "[]")).AsArray())
+				{
+					var chara = Player.Record["userCharas"].AsArray().FirstOrDefault(c => (int)c["id"] == (int)userLock["ucId"]);
+					if (chara == null) continue;
+					chara["locked"] = (bool)userLock["lock"];
+					changed.Add(chara.DeepClone());
+				}
+				return new JsonObject { ["userCharas"] = changed };
+			});
 			// a chat stamp: its balloon and line, kept in the record's userChats (chat/status)
 			Handle("chat/update", r => {
 				if (!Known(r)) return Unknown();
@@ -42,10 +55,12 @@ namespace GameServer
 				var follows = Users(Follows());
 				return new JsonObject { ["friends"] = follows, ["followCount"] = follows.Count };
 			});
+			// ten a page (or from the offset that the client sends once rows were removed; -1 for 0)
 			Handle("friend/followerlist", r => {
 				if (!Known(r)) return Unknown();
-				var followers = Users(Data("screens_status")["followers"].AsArray().Select(n => (int)n));
-				return new JsonObject { ["friends"] = followers, ["followerCount"] = followers.Count };
+				var followers = Data("screens_status")["followers"].AsArray().Select(n => (int)n).ToList();
+				int from = r.Get("offset") != null ? Math.Max(r.GetInt("offset"), 0) : (Math.Max(r.GetInt("page", 1), 1) - 1) * 10;
+				return new JsonObject { ["friends"] = Users(followers.Skip(from).Take(10)), ["followerCount"] = followers.Count };
 			});
 			// the message partners: who the player follows and who follows back
 			Handle("friend/mutuallist", r => {
@@ -68,7 +83,15 @@ namespace GameServer
 			});
 			Handle("friend/messagelist", r => {
 				if (!Known(r)) return Unknown();
-				return new JsonObject { ["messages"] = Data("screens_status")["messages"][r.GetInt("userId").ToString()]?.DeepClone() ?? new JsonArray() };
+				return new JsonObject { ["messages"] = Messages(r.GetInt("userId")).DeepClone() };
+			});
+			// a message to a friend, kept (newest first) with the data's in the record's messages
+			Handle("friend/sendmessage", r => {
+				if (!Known(r)) return Unknown();
+				if (r.Get("body", "").Length == 0) return Error("メッセージを入力してください。");
+				Messages(r.GetInt("userId")).Insert(0, new JsonObject { ["fromUserName"] = Player.Name, ["body"] = r.Get("body"),
+					["time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm"), ["fromUserLCI"] = Player.Record["my"]["lCIID"]?.DeepClone() ?? 0 });
+				return new JsonObject();
 			});
 
 			// presents: the data's, kept in the record until accepted; a page holds 10, an empty one is [null]
@@ -83,7 +106,21 @@ namespace GameServer
 			// the cookie shop: the products, and the player's age and month's spending that the client checks
 			// before it asks the device to buy (which never completes here)
 			Handle("billingproduct/list", r => Known(r) ? new JsonObject { ["priceList"] = Data("screens_status")["products"].DeepClone() } : Unknown());
-			Handle("userage/my", r => Known(r) ? Data("screens_status")["userAge"].DeepClone() : Unknown());
+			// the birthday is the player's own (the stored accounts' from the data), null where none was given
+			Handle("userage/my", r => {
+				if (!Known(r)) return Unknown();
+				var age = Data("screens_status")["userAge"].DeepClone();
+				age["userAge"]["birthday"] = (Player.Record["birthday"] ?? Data("screens_status")["birthdays"][Player.Id.ToString()])?.DeepClone();
+				return age;
+			});
+			// AgeDialog: "yyyy-mm-01"
+			Handle("userage/updatebirthday", r => {
+				if (!Known(r)) return Unknown();
+				string[] birthday = r.Get("birthday", "").Split('-');
+				if (birthday.Length != 3) return Error("生年月日が正しくありません。");
+				Player.Record["birthday"] = new JsonObject { ["year"] = birthday[0], ["month"] = int.Parse(birthday[1]).ToString() };
+				return new JsonObject();
+			});
 
 			// settings: each field sent is kept in the record's setting, which usersetting/my gives back
 			Handle("usersetting/replace", r => {
@@ -152,6 +189,13 @@ namespace GameServer
 				accepted.Add((int)present["id"]);
 			}
 			return new JsonObject { ["result"] = new JsonObject { ["delIds"] = accepted, ["receiveUserCharas"] = charas, ["acceptPopupMessage"] = "プレゼントを受け取りました。" } };
+		}
+
+		// The messages with one friend: the data's, then those sent, kept in the record
+		private JsonArray Messages(int userId)
+		{
+			Player.Record["messages"] ??= new JsonObject();
+			return (Player.Record["messages"][userId.ToString()] ??= Data("screens_status")["messages"][userId.ToString()]?.DeepClone() ?? new JsonArray()).AsArray();
 		}
 
 		private List<int> Follows()

@@ -50,6 +50,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LockingAUnitShowsItLockedInTheLeaderList()
+		{
+			const string Icon = "StatusController/m_LeaderListView/m_SlideFramePrefab(Clone)/SlideOrigin/th000/m_lockIcon";
+			string output = Status("tap " + Top + "m_myStatus", "wait 1", "tap " + MyStatus + "m_myStatus/m_LeaderChara", "wait 1", "screen",
+				"tap StatusController/m_LeaderListView/m_SlideFramePrefab(Clone)/SlideOrigin/th000", "wait 1",
+				"tap StatusController/m_LeaderSetView/m_lock", "wait 1", "tap UiController/UiMainView/TopOrigin/UiHeader/BackButton", "wait 1");
+			string[] screens = output.Split("> screen");
+
+			Assert.DoesNotContain(Icon, screens[1]);
+			// the lock sent, and the unit's thumb in the list drawn again from the charas it answered
+			Assert.Contains("POST /ajax/chara/lock 200", screens[1]);
+			Assert.Contains(Icon, screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void FriendsSearchFollowAndList()
 		{
 			const string Friend = "StatusController/m_FriendTopView/";
@@ -94,6 +110,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMessageTypedIsConfirmedSentAndListed()
+		{
+			const string Friend = "StatusController/m_FriendTopView/";
+			const string Body = "StatusController/m_MessageView/m_rowRoot/m_messageRowPrefab(Clone)/m_body  \"こんにちは！\"";
+			string output = Status("tap " + Top + "m_friend", "wait 1",
+				"type T2", "tap " + Friend + "SearchButton", "tap " + Friend + "m_friendSearchView/m_friendBox", "tap " + Friend + "m_friendSearchView/OKButton", "wait 1",
+				"tap " + Friend + "m_friendSearchView/m_followButton", "wait 1", "tap ButtonOk", "wait 0.5",
+				"tap " + Friend + "MessageListButton", "wait 1",
+				"tap StatusController/m_friendListView/TopOrigin/m_SlideFramePrefab(Clone)/SlideOrigin/m_userStatusBoxPrefab(Clone)", "wait 1",
+				"type こんにちは！", "tap StatusController/m_MessageView/MessageInputBox", "wait 1", "screen",
+				"tap UiController/PopupView/SendMessageConfPopup/MessageSubmitButton", "wait 2");
+			string[] screens = output.Split("> screen");
+
+			// the text typed waits in the confirmation popup; sent, the list read again shows it
+			Assert.Contains("UiController/PopupView/SendMessageConfPopup/MessageSubmitButton", screens[1]);
+			Assert.DoesNotContain(Body, screens[1]);
+			Assert.Contains("POST /ajax/friend/sendmessage 200", screens[1]);
+			Assert.Contains("POST /ajax/friend/messagelist 200", screens[1]);
+			Assert.Contains(Body, screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void PresentsAcceptOneThenAll()
 		{
 			const string Presents = "StatusController/m_PresentView/m_presentController/";
@@ -134,6 +173,32 @@ namespace Game.Tests
 			Assert.Contains("Native.RequestPurchase cookie.10 (not paid)", output);
 			Assert.DoesNotContain("購入しました", output);
 			Assert.Contains("UiHeader/m_Cookie/m_Count  \"50\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void APlayerWithNoBirthdayGivesItInTheAgeDialogBeforeBuying()
+		{
+			const string Age = "UiController/PopupView/PopupDialog(Clone)/m_popup/AgeDialog/";
+			const string Buy = "tap StatusController/m_CookieView/m_cookieController/m_cookiePriceView/m_cookiePriceList(Clone)/kounyu";
+			string output = Run(LogInToFarm.Select(c => c == "type player@game.example" ? "type rival@game.example" : c).Concat(new[] {
+				"tap StatusButton", "wait 4", "tap " + Top + "m_cookie", "wait 1.5", Buy, "wait 1", "screen",
+				"type 2000", "tap " + Age + "m_YyyyBorder", "wait 0.5", "type 4", "tap " + Age + "m_MmBorder", "wait 0.5",
+				"tap " + Age + "AgeYesButton", "wait 0.5", "screen", "tap ButtonYes", "wait 1", "screen", "tap ButtonClose", "wait 0.5",
+				Buy, "wait 1" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// the rival has no birthday recorded: the age dialog, and no purchase asked of the device
+			Assert.Contains("POST /ajax/userage/my 200", screens[0]);
+			Assert.Contains(Age + "m_Yyyy  \"0000\"", screens[1]);
+			Assert.DoesNotContain("Native.RequestPurchase", screens[0]);
+			// the year and month typed, confirmed, and kept by the server
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"生年月日は2000年4月でよろしいですか？\"", screens[2]);
+			Assert.Contains("POST /ajax/userage/updatebirthday 200", screens[2]);
+			Assert.Contains("PopupDialog(Clone)/m_popup/Desc  \"生年月日を登録しました。\"", screens[3]);
+			// the next purchase passes the age check and stays unpaid
+			Assert.Contains("Native.RequestPurchase cookie.10 (not paid)", screens[3]);
+			Assert.DoesNotContain("購入しました", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

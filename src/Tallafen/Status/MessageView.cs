@@ -8,6 +8,7 @@ namespace Tallafen.Status
 	/// <summary>
 	/// 選んだフレンド（StatusController.selectedFriend）とのメッセージ一覧
 	/// friend/messagelist {userId} → { messages:[{fromUserName, body, time, fromUserLCI}] } を新しい順に上から並べる
+	/// キーボードで書いたメッセージは SendMessageConfPopup で確かめてから friend/sendmessage {userId, body} で送り、一覧を読み直す
 	/// </summary>
 	public class MessageView : ViewBase<StatusController>
 	{
@@ -27,6 +28,9 @@ namespace Tallafen.Status
 
 		[SerializeField]
 		private GameObject m_rowRoot;
+
+		[SerializeField]
+		private SendMessageConfPopup m_sendMessageConfPopupPrefab;
 
 		private List<MessageRow> m_rows = new List<MessageRow>();
 
@@ -54,6 +58,41 @@ namespace Tallafen.Status
 		public override void OnTouchBackButton()
 		{
 			Controller.ChangeState(StatusController.StatusState.MESSAGE_LIST);
+		}
+
+		/// <summary>
+		/// 入力欄：キーボードで書き終えたら送信確認のポップアップ（戻るキーで閉じられるよう名前を付ける）
+		/// </summary>
+		public void OnTouchInputBox()
+		{
+			Keyboard.OpenInfo info = new Keyboard.OpenInfo();
+			info.multiline = true;
+			Keyboard.GetInstance().Open(info, delegate(string inputText) {
+				if (string.IsNullOrEmpty(inputText))
+				{
+					return;
+				}
+				SendMessageConfPopup popup = Instantiate(m_sendMessageConfPopupPrefab) as SendMessageConfPopup;
+				popup.name = "SendMessageConfPopup";
+				popup.Init(() => Send(inputText));
+			});
+		}
+
+		private void Send(string body)
+		{
+			Hashtable param = new Hashtable();
+			param.Add("userId", Controller.selectedFriend);
+			param.Add("body", body);
+			UiController.GetInstance().NativeSceneManager.ShowCommunicating();
+			HTTP.AjaxRequest("friend/sendmessage", param, (JSONObject data) => {
+				UiController.GetInstance().NativeSceneManager.HideLoading();
+				if (data.GetField("error") != null)
+				{
+					PopupDialog.I.OpenOk(data.GetField("error").str, (bType) => { });
+					return;
+				}
+				OnShow();
+			});
 		}
 
 		private void Draw(JSONObject messages)

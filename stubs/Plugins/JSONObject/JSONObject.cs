@@ -154,8 +154,9 @@ public class JSONObject
 	// Flat fields as text: strings as they are, numbers and bools printed; nested values left out.
 	public Dictionary<string, string> ToDictionary()
 	{
+		// null for a node that is no object (a birthday not given)
+		if (type != Type.OBJECT) return null;
 		var d = new Dictionary<string, string>();
-		if (type != Type.OBJECT) return d;
 		for (int k = 0; k < list.Count; k++)
 		{
 			var v = At(k);

@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the endpoints of what the status screen opens (my status, friends,
-// messages, presents, the cookie shop, settings, serial codes, account transfer), each answering in
+// messages, presents, the cookie shop, settings, serial codes, account transfer and its registration), each answering in
 // the shape the client's parsing code reads, from data/screens_status.json and the Player record.
 using System.Text.Json.Nodes;
 
@@ -119,12 +119,48 @@ namespace GameServer
 				return new JsonObject { ["success"] = true };
 			});
 
-			// account transfer: the game account (email) that the player logged in with, if any
+			// account transfer: the game account (email) that the player logged in with or registered, if any
 			Handle("advanced/already", r => {
 				if (!Known(r)) return Unknown();
-				var account = m_Accounts?.FirstOrDefault(a => a["record"] == Player.Record);
+				var account = Account();
 				return account == null ? new JsonObject() : new JsonObject { ["accountType"] = "Advanced", ["account"] = new JsonObject { ["email"] = (string)account["email"] } };
 			});
+			// its registration: a new account over the player's record, which advanced/auth-game then logs in with
+			Handle("advanced/create-game-account", r => {
+				if (!Known(r)) return Unknown();
+				m_Accounts ??= Data("accounts").AsArray();
+				if (m_Accounts.Any(a => (string)a["email"] == r.Get("email"))) return new JsonObject { ["errorMessage"] = "このメールアドレスは既に登録されています。" };
+				if (r.Get("password") != r.Get("confirmPassword")) return new JsonObject { ["errorMessage"] = "パスワードが一致しません。" };
+				m_Accounts.Add(new JsonObject { ["email"] = r.Get("email"), ["password"] = r.Get("password"), ["secretQuestionType"] = r.GetInt("secretQuestionType"),
+					["secretQuestionAnswer"] = r.Get("secretQuestionAnswer"), ["record"] = Player.Record });
+				return new JsonObject { ["success"] = true };
+			});
+			// its changes, each with the current password
+			Handle("advanced/change-password", r => ChangeAccount(r, account => {
+				if (r.Get("newPassword") != r.Get("newPasswordConf")) return "パスワードが一致しません。";
+				account["password"] = r.Get("newPassword");
+				return null;
+			}));
+			Handle("advanced/change-secret-question", r => ChangeAccount(r, account => {
+				account["secretQuestionType"] = r.GetInt("secretQuestionType");
+				account["secretQuestionAnswer"] = r.Get("secretQuestionAnswer");
+				return null;
+			}));
+		}
+
+		private JsonNode Account()
+		{
+			return m_Accounts?.FirstOrDefault(a => a["record"] == Player.Record);
+		}
+
+		// The player's account changed where the current password is right (change gives an error message, or null).
+		private JsonNode ChangeAccount(Request r, Func<JsonNode, string> change)
+		{
+			if (!Known(r)) return Unknown();
+			var account = Account();
+			string error = account == null ? "アカウントが登録されていません。"
+				: (string)account["password"] != r.Get("currentPassword") ? "パスワードが正しくありません。" : change(account);
+			return error == null ? new JsonObject { ["success"] = true } : new JsonObject { ["errorMessage"] = error };
 		}
 
 		private JsonArray Presents()

@@ -184,6 +184,63 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
+		// A player registered from the title registers a game account in the account settings (a taken address first,
+		// then its own) and changes its password (a wrong current one first); a second host logs in with it.
+		[Fact]
+		public void AccountRegisteredInTheSettingsLogsInOnASecondHost()
+		{
+			const string A = "StatusController/m_AdvancedView/";
+			const string Edit = A + "m_advancedEditView/";
+			const string Question = A + "m_advancedQuestionView/";
+			const string Change = A + "m_advancedChangeView/";
+			const string Unit = "BattleController/View3D/Unit:";
+			const string Episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
+			const string Story = "m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
+			string[] settings = { "tap " + Top + "m_setting", "wait 1.5", "tap StatusController/m_SettingView/AdvancedButton", "wait 1.5" };
+			using var server = new GameServer.Server();
+			var log = new List<string>();
+			server.Log = line => { lock (log) log.Add(line); };
+			server.Start();
+			string first = Start(new[] { "wait 3", "tap StartButton", "wait 2", "type Sora", "tap NameInputButton", "wait 0.5", "tap RegisterButton", "wait 14",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 25", "tap " + Episode, "wait 1.5", "tap " + Episode, "wait 6",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 0.5", "drag " + Unit + "1-1:ミル " + Unit + "2-4:ウィスプ", "wait 0.5",
+				"drag " + Unit + "1-2:ロゼ " + Unit + "2-5:スライム", "wait 14", "tap " + Story, "wait 1", "tap " + Story, "wait 1", "tap " + Story, "wait 6",
+				"tap StatusButton", "wait 4" }.Concat(settings).Concat(new[] {
+				"tap " + A + "m_advancedNoneView/RegistButton", "wait 0.5", "type player@game.example", "tap " + Edit + "m_mailAddress",
+				"type sora1234", "tap " + Edit + "m_password", "type sora1234", "tap " + Edit + "m_passwordConf", "tap " + Edit + "m_nextButton", "wait 0.5",
+				"tap " + Question + "m_question", "wait 0.5", "tap " + Question + "m_secretQuestionView/Question1",
+				"type tama", "tap " + Question + "m_answer", "tap " + Question + "m_nextButton", "wait 0.5", "screen",
+				"tap " + Question + "m_advancedConfView/RegistButton", "wait 1", "screen", "tap ButtonOk", "wait 0.5",
+				"type sora@game.example", "tap " + Edit + "m_mailAddress", "tap " + Edit + "m_nextButton", "wait 0.5", "tap " + Question + "m_nextButton", "wait 0.5",
+				"tap " + Question + "m_advancedConfView/RegistButton", "wait 1", "screen", "tap ButtonOk" }).Concat(settings).Concat(new[] { "screen",
+				"tap " + A + "m_advancedAlreadyView/ChangePasswordButton", "wait 0.5", "type wrong1", "tap " + Change + "m_password",
+				"type sora5678", "tap " + Change + "m_newPassword", "type sora5678", "tap " + Change + "m_passwordConf", "tap " + Change + "m_submitButton", "wait 1", "screen",
+				"tap ButtonOk", "type sora1234", "tap " + Change + "m_password", "tap " + Change + "m_submitButton", "wait 1", "screen", "tap ButtonOk", "wait 1", "quit" }), server.BaseUrl);
+			string second = Start(new[] { "wait 3" }.Concat(LogInToFarm.Select(c => c.Replace("player@game.example", "sora@game.example").Replace("tallafen", "sora5678")))
+				.Concat(new[] { "tap StatusButton", "wait 4", "screen", "quit" }), server.BaseUrl);
+			string[] screens = first.Split("> screen");
+			string requests = string.Join("\n", log);
+
+			// the confirmation shows what was entered; the taken address: the server's message, back to the edit view
+			Assert.Contains(Question + "m_advancedConfView/m_password  \"********\"", screens[1]);
+			Assert.Contains(Question + "m_advancedConfView/m_question  \"生まれた町の名前は？\"", screens[1]);
+			Assert.Equal(2, requests.Split("POST /ajax/advanced/create-game-account 200").Length - 1);
+			Assert.Contains("Desc  \"このメールアドレスは既に登録されています。\"", screens[2]);
+			Assert.Contains("Desc  \"登録完了しました\"", screens[3]);
+			// opened again: ALREADY with the address; the password change refused with a wrong current one, then made
+			Assert.Contains(A + "m_advancedAlreadyView/m_mailAddress  \"sora@game.example\"", screens[4]);
+			Assert.Equal(2, requests.Split("POST /ajax/advanced/change-password 200").Length - 1);
+			Assert.Contains("Desc  \"パスワードが正しくありません。\"", screens[5]);
+			Assert.Contains("Desc  \"パスワードを変更しました\"", screens[6]);
+			// each view tapped was open; no exception from the status screen (the tutorial's win episode logs its own)
+			Assert.DoesNotContain("no active object", first.Substring(first.IndexOf("> tap StatusButton")));
+			Assert.DoesNotContain("at Tallafen.Status.", first);
+			// the second host logs in with the address and the new password, as that player
+			Assert.Contains("POST /ajax/advanced/auth-game 200", requests);
+			Assert.Contains("m_myStatus/m_myName  \"Sora\"", second);
+			Assert.DoesNotContain("Exception:", second);
+		}
+
 		// The cache cleared (the settings' own button), the game starts again from the title and reads the player back from the server.
 		private static readonly string[] NewStart =
 		{

@@ -9,6 +9,14 @@ namespace Tallafen.Status
 		private Action<int> m_callback;
 
 		public bool isShow;
+
+		// 質問の文言（種類の順）
+		[SerializeField] private string[] m_questionTexts;
+
+		public string[] questionTexts
+		{
+			get { return m_questionTexts; }
+		}
 		
 		/// <summary>
 		/// The callback is stored before Show, so a tap on a question always reaches the latest
@@ -39,6 +47,14 @@ namespace Tallafen.Status
 			int questionType = int.Parse(param);
 			m_callback(questionType);
 			Hide();
+		}
+
+		/// <summary>
+		/// 質問ボタン（EventHandlerのparamが質問の種類）
+		/// </summary>
+		public void OnTouchQuestionButton(Tallafen.Common.EventHandler handler)
+		{
+			OnTouchQuestion(handler.param);
 		}
 	}
 }

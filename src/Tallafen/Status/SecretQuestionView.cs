@@ -40,21 +40,14 @@ namespace Tallafen.Status
 			isShow = false;
 		}
 
-		public void OnTouchQuestion(string param)
+		/// <param name="handler">the question button's EventHandler, which sends itself; its param is the question type</param>
+		public void OnTouchQuestion(Tallafen.Common.EventHandler handler)
         {
 			// The button parameter must be an integer string; int.Parse throws on anything else,
 			// and then the callback and Hide never run.
-			int questionType = int.Parse(param);
+			int questionType = int.Parse(handler.param);
 			m_callback(questionType);
 			Hide();
-		}
-
-		/// <summary>
-		/// 質問ボタン（EventHandlerのparamが質問の種類）
-		/// </summary>
-		public void OnTouchQuestionButton(Tallafen.Common.EventHandler handler)
-		{
-			OnTouchQuestion(handler.param);
 		}
 	}
 }

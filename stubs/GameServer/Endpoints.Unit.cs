@@ -9,7 +9,8 @@ namespace GameServer
 	{
 		partial void RegisterUnit()
 		{
-			// DetailView.OnTouchDecideButton: N (deck), uNo (slot), ucId (the player's chara) → the decks
+			// DetailView.OnTouchDecideButton: N (deck), uNo (slot), ucId (the player's chara) → the decks; a chara from
+			// another slot of the deck changes places with the one it replaces
 			Handle("deck/edit-unit", r => {
 				if (!Known(r)) return Unknown();
 				var deck = Deck(r.GetInt("N"));
@@ -17,8 +18,18 @@ namespace GameServer
 				if (unit == null) return Error("編成できません。");
 				int ucId = r.GetInt("ucId");
 				if (ucId != 0 && !Player.Record["userCharas"].AsArray().Any(c => (int)c["id"] == ucId)) return Error("キャラがいません。");
+				var other = ucId == 0 ? null : deck["units"].AsArray().FirstOrDefault(u => (int)u["ucId"] == ucId);
+				if (other != null) other["ucId"] = (int)unit["ucId"];
 				unit["ucId"] = ucId;
 				return new JsonObject { ["userDecks"] = Player.Model("userDecks") };
+			});
+
+			// PartyView.OnTouchChangeMainDeck: N (deck) becomes the main deck, the player's "dN"
+			Handle("deck/change-deck", r => {
+				if (!Known(r)) return Unknown();
+				if (Deck(r.GetInt("N")) == null) return Error("デッキがありません。");
+				Player.Record["my"]["dN"] = r.GetInt("N");
+				return new JsonObject { ["success"] = true };
 			});
 
 			// TopView.OnTouchSubmitMaxCharaButton: the box grows by 5 for 5 cookies, up to 200
@@ -34,8 +45,9 @@ namespace GameServer
 			});
 
 			// EnhancementView.OnTouchCompoStartButton: ucId (the base) takes materialUcId's experience
-			// (data/screens_unit.json: per level of the material) and levels up each nExp; the material
-			// leaves the box and the decks; the changed charas go back
+			// (data/screens_unit.json: per level of the material) and levels up each nExp, and a material of the same
+			// skill raises the base's skill a level (sLv, up to the skill's maxLv); the material leaves the box and the
+			// decks; the changed charas go back
 			Handle("chara/compo", r => {
 				if (!Known(r)) return Unknown();
 				var userCharas = Player.Record["userCharas"].AsArray();
@@ -43,6 +55,12 @@ namespace GameServer
 				var material = userCharas.FirstOrDefault(c => (int)c["id"] == r.GetInt("materialUcId"));
 				if (baseChara == null || material == null || baseChara == material) return Error("合成できません。");
 				Grow(baseChara, (int)material["lv"] * (int)Data("screens_unit")["compoExpPerLevel"]);
+				var skill = baseChara["skill"];
+				if (skill != null && (int?)material["skill"]?["id"] == (int)skill["id"] && (int)baseChara["sLv"] < (int)skill["maxLv"])
+				{
+					baseChara["sLv"] = (int)baseChara["sLv"] + 1;
+					skill["lv"] = (int)baseChara["sLv"];
+				}
 				userCharas.Remove(material);
 				foreach (var unit in Player.Record["userDecks"].AsArray().SelectMany(d => d["units"].AsArray()))
 					if ((int)unit["ucId"] == r.GetInt("materialUcId")) unit["ucId"] = 0;
@@ -71,8 +89,8 @@ namespace GameServer
 				return new JsonObject { ["charaExpMap"] = map };
 			});
 
-			// CorrectionListView: every chara of the catalog (data/screens_unit.json), with "id" and the
-			// chara where the player has one
+			// CorrectionListView: every chara of the catalog (data/screens_unit.json) with its type and rarity (the list's
+			// filters), and "id" where the player has one
 			Handle("chara/collection", r => {
 				if (!Known(r)) return Unknown();
 				var userCharas = Player.Record["userCharas"].AsArray();
@@ -80,8 +98,8 @@ namespace GameServer
 				foreach (var chara in Data("screens_unit")["collection"].AsArray())
 				{
 					var owned = userCharas.FirstOrDefault(c => (int)c["chara"]["id"] == (int)chara["id"]);
-					var entry = new JsonObject { ["cId"] = (int)chara["id"] };
-					if (owned != null) { entry["id"] = (int)owned["id"]; entry["chara"] = chara.DeepClone(); }
+					var entry = new JsonObject { ["cId"] = (int)chara["id"], ["chara"] = chara.DeepClone() };
+					if (owned != null) entry["id"] = (int)owned["id"];
 					collections.Add(entry);
 				}
 				return new JsonObject { ["collections"] = collections };

@@ -11,7 +11,9 @@ namespace Tallafen.Quest
 	public class QuestContext
 	{
 		// ユーザーモデル
-		public JSONObject My { get; set; }
+		// (読み込まれたとき、パーティはメインデッキ「dN」から始める)
+		public JSONObject My { get { return m_My; } set { m_My = value; if (value != null && value.GetField("dN") != null) SelectedDeckNum = value.GetField("dN").i; } }
+		private JSONObject m_My;
 		public JSONObject UserCharas { get; set; }
 		public JSONObject UserDecks { get; set; }
 		public JSONObject UserUnits { get; set; }

@@ -6,7 +6,7 @@ using Tallafen.Common;
 namespace Tallafen.Units
 {
 	/// <summary>
-	/// キャラ図鑑（コレクション）の一覧。chara/collection の全件を cId 順に1ページ25枠で表示する
+	/// キャラ図鑑（コレクション）の一覧。chara/collection の全件を cId 順に、タイプ・レア度で絞り込んで1ページ25枠で表示する
 	/// 応答: { collections:[{ cId, id?, chara:{…}, cv? }] }（idの無い枠は未入手）
 	/// </summary>
 	public class CorrectionListView : ViewBase<UnitController>
@@ -17,9 +17,15 @@ namespace Tallafen.Units
 		[SerializeField] private GameObject m_ThumbRoot;
 		[SerializeField] private SortAndFilterField m_SortFilter;
 		[SerializeField] private TextMesh m_PageText;
+		[SerializeField] private List<GameObject> m_WhereUnitTypeButtons;
+		[SerializeField] private List<GameObject> m_WhereRarityButtons;
 
+		private List<JSONObject> m_allCollections = new List<JSONObject>();
+		// 絞り込み後
 		private List<JSONObject> m_collections = new List<JSONObject>();
 		private int m_page = 1;
+		private ListView.WhereUnitState m_whereUnitType = ListView.WhereUnitState.ALL;
+		private ListView.WhereRarityState m_whereRarity = ListView.WhereRarityState.ALL;
 
 		/// <summary>
 		/// 表示中のページのサムネイル（cIdの昇順）
@@ -49,7 +55,7 @@ namespace Tallafen.Units
 			Controller.currentListState = UnitController.ListState.Collection;
 			m_SortFilter.Init(UnitController.ListState.Collection);
 			// 詳細から戻ったときは読み込み済みのページをそのまま出す
-			if (m_collections.Count > 0)
+			if (m_allCollections.Count > 0)
 			{
 				ChangeSelectPage(m_page);
 				return;
@@ -58,8 +64,8 @@ namespace Tallafen.Units
 			HTTP.AjaxRequest("chara/collection", null, (JSONObject data) => {
 				UiController.GetInstance().NativeSceneManager.HideLoading();
 				JSONObject collections = data.GetField("collections");
-				m_collections = collections != null && collections.list != null ? collections.list.Cast<JSONObject>().OrderBy(c => c.GetField("cId") != null ? c.GetField("cId").i : 0).ToList() : new List<JSONObject>();
-				ChangeSelectPage(1);
+				m_allCollections = collections != null && collections.list != null ? collections.list.Cast<JSONObject>().OrderBy(c => c.GetField("cId") != null ? c.GetField("cId").i : 0).ToList() : new List<JSONObject>();
+				DrawWhere();
 			});
 		}
 
@@ -69,13 +75,61 @@ namespace Tallafen.Units
 
 		public override void OnTouchBackButton()
 		{
-			m_collections.Clear();
+			m_allCollections.Clear();
 			Controller.ChangeState(UnitController.UnitState.TOP);
 		}
 
 		public void ResetSortButton()
 		{
 			m_page = 1;
+			m_whereUnitType = ListView.WhereUnitState.ALL;
+			m_whereRarity = ListView.WhereRarityState.ALL;
+		}
+
+		/// <summary>
+		/// タイプの絞り込みを次へ（全て→戦士→…→特殊→全て）
+		/// </summary>
+		public void OnTouchWhereUnitTypeButton()
+		{
+			m_whereUnitType = m_whereUnitType == ListView.WhereUnitState.SPECIAL ? ListView.WhereUnitState.ALL : m_whereUnitType + 1;
+			DrawWhere();
+		}
+
+		/// <summary>
+		/// レア度の絞り込みを次へ（全て→N→…→SR→全て）
+		/// </summary>
+		public void OnTouchWhereRarityButton()
+		{
+			m_whereRarity = m_whereRarity == ListView.WhereRarityState.SR ? ListView.WhereRarityState.ALL : m_whereRarity + 1;
+			DrawWhere();
+		}
+
+		public void OnTouchPrevPageButton()
+		{
+			ChangeSelectPage(m_page - 1);
+		}
+
+		public void OnTouchNextPageButton()
+		{
+			ChangeSelectPage(m_page + 1);
+		}
+
+		/// <summary>
+		/// 絞り込みに合う枠（キャラ情報の無い枠は「全て」のときだけ）で1ページ目から出し直す
+		/// </summary>
+		private void DrawWhere()
+		{
+			for (int i = 0; i < m_WhereUnitTypeButtons.Count; i++) m_WhereUnitTypeButtons[i].SetActive(i == (int)m_whereUnitType);
+			for (int i = 0; i < m_WhereRarityButtons.Count; i++) m_WhereRarityButtons[i].SetActive(i == (int)m_whereRarity);
+			m_collections = m_allCollections.Where(c => {
+				JSONObject chara = c.GetField("chara");
+				if (chara == null || chara.GetField("type") == null || chara.GetField("r") == null)
+				{
+					return m_whereUnitType == ListView.WhereUnitState.ALL && m_whereRarity == ListView.WhereRarityState.ALL;
+				}
+				return ListView.IsWhere(m_whereUnitType, m_whereRarity, chara.GetField("type").i, chara.GetField("r").i, c.GetField("cId").i);
+			}).ToList();
+			ChangeSelectPage(1);
 		}
 
 		/// <summary>
@@ -100,6 +154,8 @@ namespace Tallafen.Units
 				int slot = i - start;
 				thumb.transform.localPosition = new Vector3((slot % 5) * 125 - 250, -(slot / 5) * 150 - 50, -1);
 				thumb.InitAtCollection(Controller, collection, cId);
+				// 入手済みの枠はタッチで詳細へ（未入手の枠はタッチを受けない）
+				thumb.SetFadeOnOff(false);
 				m_sortCharas.Add(thumb);
 			}
 			m_PageText.text = m_page + "/" + MaxPage;

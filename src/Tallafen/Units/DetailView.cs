@@ -7,6 +7,7 @@ namespace Tallafen.Units
 {
 	/// <summary>
 	/// 一覧で選んだキャラの詳細。編成から来たときは決定ボタンで編成中のデッキの位置へ入れる
+	/// （編成中の位置のキャラの詳細からは、入れ替えるキャラを選ぶ一覧へ）
 	/// deck/edit-unit { N:デッキ番号, uNo:位置, ucId } → { userDecks:[…] }
 	/// </summary>
 	public class DetailView : ViewBase<UnitController>
@@ -69,6 +70,12 @@ namespace Tallafen.Units
 		/// </summary>
 		public void OnTouchDecideButton()
 		{
+			if (Controller.currentListState == UnitController.ListState.CHANGE_DETAIL)
+			{
+				Controller.currentListState = UnitController.ListState.CHANGE;
+				Controller.ChangeState(UnitController.UnitState.LIST);
+				return;
+			}
 			Hashtable param = new Hashtable();
 			param.Add("N", Controller.selectUserDeckNumber);
 			param.Add("uNo", Controller.selectUserDeckUnitNumber);

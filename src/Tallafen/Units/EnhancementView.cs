@@ -8,7 +8,8 @@ namespace Tallafen.Units
 	/// <summary>
 	/// 強化画面：ベースキャラ（UnitController.selectUserCharaId）のレベルアップ（経験値注入、CharaInject）と
 	/// 素材キャラ（materialUserId）との合成
-	/// 合成は chara/compo { ucId, materialUcId } → { userCharas:[更新分], deleteUcId }
+	/// 合成は chara/compo { ucId, materialUcId } → { userCharas:[更新分], deleteUcId }。スキルレベル（sLv、skill の nm・maxLv）が
+	/// 上がったときはレベルの結果の後にスキルの結果を出す
 	/// </summary>
 	public class EnhancementView : ViewBase<UnitController>
 	{
@@ -33,6 +34,7 @@ namespace Tallafen.Units
 		[SerializeField] private GameObject m_LevelupEffect;
 		[SerializeField] private LevelupResultPopup m_LevelupResultPopup;
 		[SerializeField] private CompoResultLevelPopup m_CompoResultLevelPopup;
+		[SerializeField] private CompoResultSkillPopup m_CompoResultSkillPopup;
 
 		private FieldState m_CurrentFieldState = FieldState.LEVELUP;
 		private JSONObject m_BaseUserChara;
@@ -217,6 +219,7 @@ namespace Tallafen.Units
 				return;
 			}
 			int beforeLv = m_BaseUserChara != null ? m_BaseUserChara.GetField("lv").i : 0;
+			int beforeSkillLv = m_BaseUserChara != null && m_BaseUserChara.GetField("sLv") != null ? m_BaseUserChara.GetField("sLv").i : 0;
 			Hashtable param = new Hashtable();
 			param.Add("ucId", Controller.selectUserCharaId);
 			param.Add("materialUcId", materialUserId);
@@ -236,9 +239,24 @@ namespace Tallafen.Units
 				JSONObject baseChara = FindUserChara(UserCharaModelManager.I.Json, Controller.selectUserCharaId);
 				int afterLv = baseChara != null ? baseChara.GetField("lv").i : beforeLv;
 				int maxLv = baseChara != null && baseChara.GetField("maxLv") != null ? baseChara.GetField("maxLv").i : afterLv;
+				int afterSkillLv = baseChara != null && baseChara.GetField("sLv") != null ? baseChara.GetField("sLv").i : beforeSkillLv;
+				JSONObject skill = baseChara != null ? baseChara.GetField("skill") : null;
 				m_CompoResultLevelPopup.Init(() => {
-					TutorialCompoResultOK = true;
-					OnShow();
+					m_CompoResultLevelPopup.Hide(true);
+					if (afterSkillLv <= beforeSkillLv || skill == null)
+					{
+						TutorialCompoResultOK = true;
+						OnShow();
+						return;
+					}
+					m_CompoResultSkillPopup.Init(() => {
+						m_CompoResultSkillPopup.Hide(true);
+						TutorialCompoResultOK = true;
+						OnShow();
+					}, Camera);
+					m_CompoResultSkillPopup.SetSkillName(skill.GetField("nm") != null ? skill.GetField("nm").str : string.Empty);
+					m_CompoResultSkillPopup.SetSkillLevelBeforeAfter(beforeSkillLv, afterSkillLv, 0, 0, skill.GetField("maxLv") != null ? skill.GetField("maxLv").i : afterSkillLv);
+					m_CompoResultSkillPopup.Show();
 				}, Camera);
 				m_CompoResultLevelPopup.SetLevelBeforeAfter(beforeLv, afterLv, maxLv);
 				m_CompoResultLevelPopup.Show();
@@ -248,6 +266,7 @@ namespace Tallafen.Units
 		private void ShowLevelupResult(int beforeLv, int afterLv, int maxLv)
 		{
 			m_LevelupResultPopup.Init(() => {
+				m_LevelupResultPopup.Hide();
 				TutorialLevelupResultOK = true;
 			}, Camera);
 			m_LevelupResultPopup.SetLevelBeforeAfter(beforeLv, afterLv, maxLv);

@@ -29,13 +29,46 @@ namespace Tallafen.Units
 			ATK,
 		}
 
+		/// <summary>
+		/// タイプの絞り込み（戦士～ドラゴンはタイプ1～5）
+		/// </summary>
+		[Serializable]
+		public enum WhereUnitState
+		{
+			ALL,
+			SOLDIER,
+			MAGICIAN,
+			ANGEL,
+			DEAMON,
+			DRAGON,
+			SPECIAL,
+		}
+
+		/// <summary>
+		/// レア度の絞り込み（N～SRはレア度10～40）
+		/// </summary>
+		public enum WhereRarityState
+		{
+			ALL,
+			N,
+			N_PLUS,
+			R,
+			SR,
+		}
+
 		[SerializeField] private GameObject m_SlideFramePrefab;
 		[SerializeField] private CharaThumbCommon m_ThumbnailPrefab;
 		[SerializeField] private TextMesh m_CharaCount;
 		[SerializeField] private SortAndFilterField m_SortFilter;
+		// 絞り込み・並び順のボタンの表示（状態ごとに1つ、並び順は名前 Level / Atk / Hp）
+		[SerializeField] private List<GameObject> m_WhereUnitTypeButtons;
+		[SerializeField] private List<GameObject> m_WhereRarityButtons;
+		[SerializeField] private List<GameObject> m_OrderTypeButtons;
 
 		private SlideFrame m_SlideFrame;
 		private OrderState m_OrderType = OrderState.LEVEL;
+		private WhereUnitState m_whereUnitType = WhereUnitState.ALL;
+		private WhereRarityState m_whereRarity = WhereRarityState.ALL;
 
 		public SelectType selectType { get; set; }
 
@@ -122,11 +155,61 @@ namespace Tallafen.Units
 		}
 
 		/// <summary>
-		/// 並び順を初期値（レベル順）へ戻す。一覧は描き直さない
+		/// 並び順と絞り込みを初期値（レベル順・全て）へ戻す。一覧は描き直さない
 		/// </summary>
 		public void ResetSortButton()
 		{
 			m_OrderType = OrderState.LEVEL;
+			m_whereUnitType = WhereUnitState.ALL;
+			m_whereRarity = WhereRarityState.ALL;
+			ChangeSortButtons();
+		}
+
+		/// <summary>
+		/// タイプの絞り込みを次へ（全て→戦士→…→特殊→全て）
+		/// </summary>
+		public void OnTouchWhereUnitTypeButton()
+		{
+			m_whereUnitType = m_whereUnitType == WhereUnitState.SPECIAL ? WhereUnitState.ALL : m_whereUnitType + 1;
+			ChangeSortButtons();
+			DrawUserCharaList();
+		}
+
+		/// <summary>
+		/// レア度の絞り込みを次へ（全て→N→…→SR→全て）
+		/// </summary>
+		public void OnTouchWhereRarityButton()
+		{
+			m_whereRarity = m_whereRarity == WhereRarityState.SR ? WhereRarityState.ALL : m_whereRarity + 1;
+			ChangeSortButtons();
+			DrawUserCharaList();
+		}
+
+		/// <summary>
+		/// 並び順を次へ（レベル→攻撃力→HP→レベル）
+		/// </summary>
+		public void OnTouchSortButton()
+		{
+			m_OrderType = m_OrderType == OrderState.LEVEL ? OrderState.ATK : m_OrderType == OrderState.ATK ? OrderState.HP : OrderState.LEVEL;
+			ChangeSortButtons();
+			DrawUserCharaList();
+		}
+
+		private void ChangeSortButtons()
+		{
+			for (int i = 0; i < m_WhereUnitTypeButtons.Count; i++) m_WhereUnitTypeButtons[i].SetActive(i == (int)m_whereUnitType);
+			for (int i = 0; i < m_WhereRarityButtons.Count; i++) m_WhereRarityButtons[i].SetActive(i == (int)m_whereRarity);
+			foreach (GameObject order in m_OrderTypeButtons) order.SetActive(order.name.ToUpper() == m_OrderType.ToString());
+		}
+
+		/// <summary>
+		/// 絞り込みに合うキャラか（特殊キャラはcIdの頭で見る）
+		/// </summary>
+		public static bool IsWhere(WhereUnitState whereUnitType, WhereRarityState whereRarity, int type, int rarity, int cId)
+		{
+			bool unitType = whereUnitType == WhereUnitState.ALL
+				|| (whereUnitType == WhereUnitState.SPECIAL ? cId / 100000 == UnitController.DefautlSpecialCharaHeadId : type == (int)whereUnitType);
+			return unitType && (whereRarity == WhereRarityState.ALL || rarity == (int)whereRarity * 10);
 		}
 
 		/// <summary>
@@ -149,7 +232,7 @@ namespace Tallafen.Units
 		}
 
 		/// <summary>
-		/// 並べ替えて5列の格子に並べる
+		/// 並べ替えて、絞り込みに合うキャラを5列の格子に並べる
 		/// </summary>
 		private void DrawUserCharaList(bool sort = true)
 		{
@@ -169,22 +252,25 @@ namespace Tallafen.Units
 				}
 			}
 
+			int setCount = 0;
 			for (int i = 0; i < m_userCharas.Count; i++)
 			{
 				CharaThumbCommon thumb = m_userCharas[i];
+				bool isVisible = IsWhere(m_whereUnitType, m_whereRarity, thumb.charaThumbInfo.type, thumb.charaThumbInfo.rarity, thumb.charaThumbInfo.cId);
 				thumb.showParam(m_OrderType);
 				thumb.transform.parent = m_SlideFrame.OriginTrans;
-				thumb.transform.localPosition = new Vector3((i % 5) * 125 - 250, -(i / 5) * 150 - 50, -1);
-				thumb.gameObject.SetActive(true);
+				thumb.transform.localPosition = new Vector3((setCount % 5) * 125 - 250, -(setCount / 5) * 150 - 50, -1);
+				thumb.gameObject.SetActive(isVisible);
+				setCount += isVisible ? 1 : 0;
 			}
 
 			JSONObject my = ModelManager<MyModelManager, MyModel>.I.Json;
 			m_CharaCount.text = string.Format(Util.Translate("UNIT_LIST_CHARA_NUM"), m_userCharas.Count.ToString(), my != null && my.GetField("maxUc") != null ? my.GetField("maxUc").n.ToString() : string.Empty);
 
 			// 5行（25体）を超えた分だけスライドできる
-			if (m_userCharas.Count > 25)
+			if (setCount > 25)
 			{
-				m_SlideFrame.SetSlideRange(((m_userCharas.Count + 4) / 5 - 5) * 150);
+				m_SlideFrame.SetSlideRange(((setCount + 4) / 5 - 5) * 150);
 				m_SlideFrame.SetEnable(true);
 			}
 			else

@@ -46,9 +46,12 @@ namespace UnityEngine
 		{
 			Assign(target, values, owner);
 			if (values == null || name == null) return;
-			// (where two objects share a name, "Parent/Name" gives the one under that parent)
+			// (where two objects share a name, "Parent/Name" gives the one under that parent, and a longer path of the
+			// objects above it, "Grandparent/Parent/Name", the one under those; the longest path listed wins)
 			object own = null;
-			if (!(owner != null && owner.transform.parent != null && values.TryGetValue(owner.transform.parent.name + "/" + name, out own)) && !values.TryGetValue(name, out own)) return;
+			var paths = new List<string>();
+			for (Transform at = owner?.transform.parent; at != null; at = at.parent) paths.Insert(0, at.name + "/" + (paths.Count > 0 ? paths[0] : name));
+			if (!paths.Any(p => values.TryGetValue(p, out own)) && !values.TryGetValue(name, out own)) return;
 			// Two scripts of one type on one object: a list, one entry per script in the order they were added.
 			if (own is List<object> each && target is Component c) own = each.ElementAtOrDefault(Array.IndexOf(owner.GetComponents(c.GetType()), c));
 			Assign(target, own as Dictionary<string, object>, owner);

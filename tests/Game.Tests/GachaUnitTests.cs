@@ -92,6 +92,67 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void FilledSlotTakesAnotherUnitFromTheListAndKeepsItOnTheNextVisit()
+		{
+			// slot 1 (クレア): her detail's decide opens the list to change her; she is faded there, ロゼ goes in
+			string output = Unit("tap m_PartyButton", "wait 2", "tap Body1", "wait 2", "tap m_DecideButton", "wait 2", "tap th000", "wait 1",
+				"screen", "tap ButtonOk", "wait 1", "tap th003", "wait 2", "tap m_DecideButton", "wait 2", "tap BackButton", "wait 2",
+				"tap FarmButton", "wait 8", "tap UnitButton", "wait 5", "tap m_PartyButton", "wait 2", "tap Body1", "wait 2", "screen");
+			string[] screens = output.Split("> screen");
+
+			Assert.Contains("m_popup/Desc  \"選択中のキャラです。\"", screens[1]);
+			Assert.Contains("POST /ajax/deck/edit-unit 200", screens[1]);
+			// the next visit: slot 1's detail shows ロゼ
+			Assert.Contains("UnitController/m_DetailView/m_Name  \"ロゼ\"", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void DeckSwipeAndMainDeckButtonMakeTheSecondDeckTheOneTheQuestOpensOn()
+		{
+			const string List = "tap View/questListViewPrefab(Clone)/";
+			string output = Unit("tap m_PartyButton", "wait 2",
+				"drag UnitController/m_PartyView/m_infoC/m_deck/Chara4 UnitController/m_PartyView/m_infoC/m_deck/Chara4", "wait 1",
+				"tap MainDeckButton", "wait 2", "screen", "tap ButtonOk", "wait 2",
+				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
+				List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
+				List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0", "wait 3",
+				List + "m_StageListManager(Clone)/m_PointField/Point101", "wait 3",
+				List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
+				List + "m_PartyManager(Clone)/m_SortieButton", "wait 6", "screen");
+			string[] screens = output.Split("> screen");
+
+			// the swipe brings deck 2 to the middle, its button makes it the main deck
+			Assert.Contains("UnitController/m_PartyView/m_infoC/m_partyName  \"デッキ2\"", screens[1]);
+			Assert.Contains("POST /ajax/deck/change-deck 200", screens[0]);
+			Assert.Contains("m_popup/Desc  \"メインパーティを変更しました。\"", screens[1]);
+			// the quest's party opens on it: the battle with deck 2's ロゼ
+			Assert.Contains("BattleController/View3D/Unit:1-0:ロゼ", screens[2]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void UnitListShowsAtkThenHpByItsOrderButtonAndFiltersByTypeAndRarity()
+		{
+			const string Sort = "tap UnitController/m_ListView/m_SortFilter/", Th = "UnitController/m_ListView/m_SlideFramePrefab(Clone)/SlideOrigin/th00";
+			string output = Unit("tap m_ExpChangeButton", "wait 2", Sort + "m_sortBox/ButtonSort", "wait 1", "screen",
+				Sort + "m_sortBox/ButtonSort", "wait 1", "screen", Sort + "m_unitTypeBox/ButtonWhereUnitType", "wait 1",
+				Sort + "m_rarityBox/ButtonWhereRarity", "wait 1", Sort + "m_rarityBox/ButtonWhereRarity", "wait 1", "screen");
+			string[] screens = output.Split("> screen");
+
+			// ordered by ATK, then by HP: each unit shows that value
+			Assert.Contains(Th + "3/m_atk/Value  \"50\"", screens[1]);
+			Assert.Contains(Th + "0/m_atk/Value  \"40\"", screens[1]);
+			Assert.DoesNotContain(Th + "0/m_level", screens[1]);
+			Assert.Contains(Th + "3/m_hp/Value  \"150\"", screens[2]);
+			Assert.DoesNotContain(Th + "0/m_atk", screens[2]);
+			// 戦士 and ★★ (rarity 20): ロゼ alone
+			Assert.Equal(1, screens[3].Split('\n').Count(l => l.TrimEnd('\r').StartsWith(Th) && l.TrimEnd('\r').Length == Th.Length + 1));
+			Assert.Contains(Th + "3/m_hp/Value", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void BoxExtensionShowsItsCostAndGrowsTheBox()
 		{
 			string output = Unit("tap m_CharaCountButton", "wait 1", "screen", "tap SubmitButton", "wait 2", "screen",
@@ -110,27 +171,46 @@ namespace Game.Tests
 		{
 			// base ミント (Lv 3, 20 exp), material ポポ (Lv 1, same skill): 100 exp, one level up
 			string output = Unit("tap m_CompoButton", "wait 2", "tap th001", "wait 2", "tap m_AddMaterial", "wait 2",
-				"tap th002", "wait 2", "screen", "tap m_CompoStartButton", "wait 2", "screen");
+				"tap th002", "wait 2", "screen", "tap m_CompoStartButton", "wait 2", "screen", "tap m_CompoResultLevelPopup/OkButton", "wait 2", "screen");
+			string[] screens = output.Split("> screen");
 
-			Assert.Contains("UnitController/m_EnhancementView/m_MaterialName  \"ポポ\"", output);
-			Assert.Contains("POST /ajax/chara/compo 200", output);
-			string screen = After(output, "screen");
-			Assert.Contains("m_CompoResultLevelPopup/m_BeforeLv  \"3\"", screen);
-			Assert.Contains("m_CompoResultLevelPopup/m_AfterLvUp  \"4\"", screen);
+			Assert.Contains("UnitController/m_EnhancementView/m_MaterialName  \"ポポ\"", screens[1]);
+			Assert.Contains("POST /ajax/chara/compo 200", screens[1]);
+			Assert.Contains("m_CompoResultLevelPopup/m_BeforeLv  \"3\"", screens[2]);
+			Assert.Contains("m_CompoResultLevelPopup/m_AfterLvUp  \"4\"", screens[2]);
+			// the same skill (こもれびの矢) rose a level: its result follows the level's
+			Assert.Contains("m_CompoResultSkillPopup/m_SkillName  \"こもれびの矢\"", screens[3]);
+			Assert.Contains("m_CompoResultSkillPopup/m_BeforeSkillLv  \"Lv.1\"", screens[3]);
+			Assert.Contains("m_CompoResultSkillPopup/m_AfterSkillLvUp  \"Lv.2\"", screens[3]);
+			Assert.DoesNotContain("m_CompoResultLevelPopup/m_AfterLvUp", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 
 		[Fact]
-		public void CollectionListsTheCatalogWithTheUnitsOwned()
+		public void CollectionTurnsToItsSecondPageOpensAnOwnedUnitThereAndFiltersByTypeAndRarity()
 		{
-			string output = Unit("tap m_CollectionButton", "wait 3", "screen");
-			string[] lines = After(output, "screen").Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+			// combiner@ owns クレア (1), チェイン (230004) and ミント (310002) of the catalog's 28
+			const string C = "UnitController/m_CorrectionListView/";
+			string output = Run(LogInToFarm.Select(c => c.Replace("player@", "combiner@")).Concat(new[] { "tap UnitButton", "wait 5",
+				"tap m_CollectionButton", "wait 3", "screen", "tap " + C + "NextPageButton", "wait 1", "screen",
+				"tap " + C + "m_ThumbRoot/m_ThumbnailPrefab(Clone)[2]", "wait 2", "screen", "tap BackButton", "wait 2",
+				"tap " + C + "m_SortFilter/m_unitTypeBox/ButtonWhereUnitType", "wait 1", "tap " + C + "m_SortFilter/m_rarityBox/ButtonWhereRarity", "wait 1",
+				"screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+			Func<int, string, int> count = (n, end) => screens[n].Split('\n').Count(l => l.TrimEnd('\r').EndsWith(C + "m_ThumbRoot/m_ThumbnailPrefab(Clone)" + end));
 
 			Assert.Contains("POST /ajax/chara/collection 200", output);
-			Assert.Contains("UnitController/m_CorrectionListView/m_PageText  \"1/1\"", lines);
-			// the catalog's seven charas, the three the player owns drawn with their unit icon
-			Assert.Equal(7, lines.Count(l => l.EndsWith("/m_ThumbRoot/m_ThumbnailPrefab(Clone)")));
-			Assert.Equal(3, lines.Count(l => l.EndsWith("/m_ThumbRoot/m_ThumbnailPrefab(Clone)/m_unitIcon")));
+			Assert.Contains(C + "m_PageText  \"1/2\"", screens[1]);
+			Assert.Equal(25, count(1, ""));
+			Assert.Equal(1, count(1, "/m_unitIcon"));
+			Assert.Contains(C + "m_PageText  \"2/2\"", screens[2]);
+			Assert.Equal(3, count(2, ""));
+			// page 2's last, the owned ミント: her detail
+			Assert.Contains("UiHeader/Background/Title  \"ミント\"", screens[3]);
+			Assert.Contains("UnitController/m_CorrectionDetailView/m_description  \"森に住む弓使い。\"", screens[3]);
+			// 戦士 and ★ (rarity 10): one chara, one page
+			Assert.Contains(C + "m_PageText  \"1/1\"", screens[4]);
+			Assert.Equal(1, count(4, ""));
 			Assert.DoesNotContain("Exception:", output);
 		}
 
@@ -138,7 +218,7 @@ namespace Game.Tests
 		public void LevelUpPoursStoredExpIntoTheBaseWhileHeldAndAFilledSlotShowsItsUnit()
 		{
 			string output = Unit("tap m_LevelUpButton", "wait 2", "tap th001", "wait 2", "screen",
-				"hold UnitController/m_EnhancementView/m_ExpInjectButton 2.5", "wait 2", "screen",
+				"hold UnitController/m_EnhancementView/m_ExpInjectButton 2.5", "wait 2", "screen", "tap m_LevelupResultPopup/OkButton", "wait 1",
 				"tap BackButton", "wait 1", "tap BackButton", "wait 2", "tap m_PartyButton", "wait 2", "tap Body1", "wait 2", "screen");
 			string[] screens = output.Split("> screen");
 
@@ -152,6 +232,8 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/chara/inject 200", output);
 			Assert.Contains("UnitController/m_EnhancementView/m_CharaLevel  \"4\"", screens[2]);
 			Assert.Contains("UnitController/m_EnhancementView/m_NextExp  \"60\"", screens[2]);
+			Assert.Contains("m_LevelupResultPopup/m_AfterLv  \"4\"", screens[2]);
+			Assert.DoesNotContain("m_LevelupResultPopup/m_AfterLv", screens[3]);
 			// the party's filled slot 1: its unit's detail
 			Assert.Contains("UnitController/m_DetailView/m_Name  \"クレア\"", screens[3]);
 			Assert.Contains("UnitController/m_DetailView/m_Level  \"1\"", screens[3]);
@@ -193,7 +275,7 @@ namespace Game.Tests
 				"tap BackButton", "wait 1", "tap BackButton", "wait 1", "tap TutorialConfirmDialog/TutorialOkButton", "wait 3", Page, "wait 1", Page, "wait 2",
 				"tap m_CompoButton", "wait 3", Page, "wait 1", Page, "wait 2", "tap th001", "wait 3", Page, "wait 1", Page, "wait 2",
 				"tap m_AddMaterial", "wait 3", Page, "wait 1", Page, "wait 1", Page, "wait 2", "tap th003", "wait 3", Page, "wait 1", Page, "wait 2",
-				"tap m_CompoStartButton", "wait 3", "screen", "tap m_CompoResultLevelPopup/OkButton", "wait 2",
+				"tap m_CompoStartButton", "wait 3", "screen", "tap m_CompoResultLevelPopup/OkButton", "wait 2", "tap m_CompoResultSkillPopup/OkButton", "wait 2",
 				Page, "wait 1", Page, "wait 1", Page, "wait 1", Page, "wait 1", Page, "wait 3", "screen" }).ToArray());
 			string[] screens = output.Split("> screen");
 

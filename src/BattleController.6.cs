@@ -261,8 +261,14 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 		unit.CoopObjId = 1 + id;
 		m_unitFolders.Add(unitFolder);
 		m_units.Add(unit);
+		// 陣営, 種類, 骨格と HP, 攻撃力は作った時に渡す (UnitStats).
 		var stats = m_battleStats.GetUnitStats(id);
 		stats.battleSide = unit.battleSide;
+		stats.unitType = unit.type;
+		stats.boneType = unit.boneType;
+		stats.hp = unit.hp;
+		stats.maxHp = stats.baseMaxHp = unit.maxHp;
+		stats.atk = stats.baseAtk = unit.baseAttack;
 		return unit;
 	}
 
@@ -991,6 +997,14 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 			unit.RelaySkill(targets);
 		}
 		BattleVoice.I.RandomPlay(unit, skill.type == BattleSkill.Type.Heal ? BattleVoice.ActionType.SkillHeal : BattleVoice.ActionType.Skill);
+		// 演出が終わったら, スキルの間止めていた戦闘を止める前の状態に戻す.
+		m_battleSkillEffect.Play(() =>
+		{
+			if (state == State.SkillEffect)
+			{
+				state = beforeState;
+			}
+		});
 	}
 
 	/// <summary>

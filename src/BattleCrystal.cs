@@ -4,7 +4,7 @@ using System.Linq;
 using Tallafen.Battle;
 
 /// <summary>
-/// 設置水晶. 攻撃されて HP が 0 になると攻撃した側の陣営になり, 範囲内の味方を回復する.
+/// 設置水晶. 攻撃されて HP が 0 になると攻撃した側の陣営になり, 範囲内の味方を回復し, 相手を攻撃する.
 /// </summary>
 public class BattleCrystal : BattleObject
 {
@@ -19,6 +19,8 @@ public class BattleCrystal : BattleObject
 	private DominateRing m_dominateRing;
 	/// <summary>陣営ごとのスティック攻撃力の上昇率. アイテムが足す.</summary>
 	private Dictionary<BattleSide, float> m_stickAttackRateMap = new Dictionary<BattleSide, float>();
+	/// <summary>今の陣営の水晶の基本値 (回復 r, rInt, rRange と攻撃 atk, atkInt, atkRange. 間隔はターン, 0 はしない).</summary>
+	private BattleData.CrystalBaseData m_baseData;
 
 	public int CoopObjId;
 	private Tallafen.Battle.Coop.CoopObject_Crystal m_CoopComponent;
@@ -69,7 +71,7 @@ public class BattleCrystal : BattleObject
 		m_maxHpBase = max;
 		m_maxHp = max;
 		m_hp = data.hp > 0 ? Mathf.Min(data.hp, max) : max;
-		sqrRecoveryRange = baseData != null && baseData.rRange > 0 ? baseData.rRange * baseData.rRange : 9f;
+		SetBaseData(baseData);
 		transform.position = new Vector3(pos.x, 0f, pos.y);
 		inField = true;
 	}
@@ -136,11 +138,19 @@ public class BattleCrystal : BattleObject
 		var stats = battleController.battleStats.GetCrystalStats(id);
 		stats.battleSide = newSide;
 		stats.hp = m_hp;
+		SetBaseData(battleController.battleData.crystalBaseDatas.FirstOrDefault(b => b.side == side));
 		UpdateRing();
 	}
 
+	private void SetBaseData(BattleData.CrystalBaseData baseData)
+	{
+		m_baseData = baseData ?? new BattleData.CrystalBaseData();
+		sqrRecoveryRange = m_baseData.rRange * m_baseData.rRange;
+	}
+
 	/// <summary>
-	/// 毎ターン, 範囲内の同じ陣営の駒を少し回復する.
+	/// rInt ターンごとに rRange 内の同じ陣営の駒を r 回復し, atkInt ターンごとに atkRange 内の相手の駒を
+	/// atk (陣営のスティック攻撃力の上昇率だけ上げる) で攻撃する.
 	/// </summary>
 	public override void ExecuteTurn(ref HashSet<int> inActionUnitIds)
 	{
@@ -148,11 +158,29 @@ public class BattleCrystal : BattleObject
 		{
 			return;
 		}
-		foreach (var u in TargetUnits(BattleObject.SameSide(battleSide)))
+		int turn = battleController.turn;
+		if (m_baseData.r > 0 && m_baseData.rInt > 0 && turn % (int)m_baseData.rInt == 0)
 		{
-			if ((int)u.hp < (int)u.maxHp && !inActionUnitIds.Contains(u.id))
+			foreach (var u in TargetUnits(BattleObject.SameSide(battleSide)).Where(u => (int)u.hp < (int)u.maxHp))
 			{
-				u.Recovery(Mathf.Max(1, (int)u.maxHp / 100));
+				u.Recovery((int)m_baseData.r);
+				Util.Log("{0} recovery {1} hp {2}", name, u.name, (int)u.hp);
+			}
+		}
+		if (m_baseData.atk > 0 && m_baseData.atkInt > 0 && turn % (int)m_baseData.atkInt == 0)
+		{
+			float rate;
+			m_stickAttackRateMap.TryGetValue(battleSide, out rate);
+			int attackStick = Mathf.FloorToInt(m_baseData.atk * (1f + rate));
+			var other = BattleObject.OtherSide(battleSide);
+			foreach (var u in battleController.units.Where(u => u.inField && other.Contains(u.battleSide) && (u.pos - pos).sqrMagnitude < m_baseData.atkRange * m_baseData.atkRange).ToList())
+			{
+				if (u.Damage(u.CalcDamage(attackStick), -1, battleSide))
+				{
+					battleController.downUnitids.Add(u.id);
+					u.RelayDead();
+				}
+				Util.Log("{0} attack {1} hp {2}", name, u.name, (int)u.hp);
 			}
 		}
 	}

@@ -236,8 +236,9 @@ namespace Game.Tests
 		public void ASkillChosenAndConfirmedStrikesTheEnemies()
 		{
 			const string Confirm = "BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/";
-			string output = Run(ToSortie("player").Concat(new[] { "wait 8", "tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5",
-				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen" }).ToArray());
+			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 1", "tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5",
+				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen", "wait 30" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The chosen unit's skill button opens the confirm window with its skill (from quest/start-battle's "sk");
@@ -249,7 +250,50 @@ namespace Game.Tests
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[2]);
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_スライム", screens[2]);
 			Assert.Contains("m_prefabCharaThumb(Clone)/m_skillIconOff", screens[2]);
+			// The skill's effect ends and hands the battle back: the clock runs on, the golem sent to the enemy crystal
+			// takes it and the battle is won.
+			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void CrystalsStrikeTheOtherSideAndHealTheirOwnOnTheirIntervals()
+		{
+			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 8",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal1", "wait 8" }).ToArray());
+			string back = output.Split("View3D/Crystal1")[1];
+
+			// In the enemy crystal's atkRange the golem is struck on the crystal's interval (Unit.CalcDamage of its atk);
+			// back at its own crystal, wounded, it is healed by r on that crystal's interval.
+			Assert.Contains("Crystal2 attack Unit:1-0:クレア hp", output.Split("View3D/Crystal1")[0]);
+			var healed = System.Text.RegularExpressions.Regex.Matches(back, @"Crystal1 recovery Unit:1-0:クレア hp (\d+)");
+			Assert.True(healed.Count >= 2);
+			Assert.True(int.Parse(healed[1].Groups[1].Value) > int.Parse(healed[0].Groups[1].Value));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void AUnitsStatsCarryTheSideTypeHpAndAttackItWasMadeWith()
+		{
+			Engine.Reset();
+			try
+			{
+				new GameObject("UnitTypeHelper").AddComponent<UnitTypeHelper>();
+				var battle = new GameObject("BattleController").AddComponent<BattleController>();
+				var unit = battle.CreateUnit(new UnitFolder { side = (int)BattleSide.Enemy, type = Unit.Type.Magician, hp = new XorInt(150), attack = new XorInt(250) });
+
+				// story/finish posts these stats (BattleStats.Out).
+				var stats = battle.battleStats.GetUnitStats(unit.id).Out();
+				Assert.Equal((int)BattleSide.Enemy, (int)stats.GetField("side").n);
+				Assert.Equal((int)Unit.Type.Magician, (int)stats.GetField("type").n);
+				Assert.Equal(150, (int)stats.GetField("maxHp").n);
+				Assert.Equal(250, (int)stats.GetField("atk").n);
+			}
+			finally
+			{
+				Engine.Reset();
+			}
 		}
 	}
 }

@@ -40,7 +40,8 @@ namespace GameServer
 					if (entry == null)
 					{
 						golemList.Add(new JsonObject { ["id"] = (int)golem["id"], ["count"] = 0, ["atlas"] = (int)golem["atlas"],
-							["prop"] = (int)golem["prop"], ["type"] = (int)golem["type"], ["nm"] = (string)golem["nm"] });
+							["prop"] = (int)golem["prop"], ["type"] = (int)golem["type"], ["r"] = (int)golem["r"], ["nm"] = (string)golem["nm"],
+							["desc1"] = (string)golem["desc1"] ?? "" });
 						entry = golemList[golemList.Count - 1];
 						newGolemIds.Add((int)golem["id"]);
 					}

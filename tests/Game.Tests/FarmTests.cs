@@ -48,7 +48,7 @@ namespace Game.Tests
 		private static readonly string[] ToShop = { "tap FarmController/m_FarmView/m_Arugira", "wait 1" };
 
 		[Fact]
-		public void TheShopSellsAnItemAndRefreshesTheOneInUse()
+		public void TheShopSellsAnItemRefreshesTheOneInUseAndChangesTheFarmsSoil()
 		{
 			string output = Run(LogInToFarm.Concat(ToShop).Concat(new[] {
 				"tap " + Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/RefreshButton", "wait 1",
@@ -56,13 +56,17 @@ namespace Game.Tests
 				"tap " + Shop + "ShopMainView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/WoodBoard", "wait 1",
 				"tap " + Shop + "SelectItemView/m_SlideFramePrefab(Clone)/SlideOrigin/SOIL/SOIL_2/ItemBoard", "wait 1",
 				"tap " + Shop + "ChangeItemView/ItemInfo/BuyFrame/BuyButton", "wait 1",
-				"tap " + Popup + "ButtonYes", "wait 1", "screen" }).ToArray());
+				"tap " + Popup + "ButtonYes", "wait 1", "screen", "tap " + Popup + "ButtonYes", "wait 2", "screen" }).ToArray());
 
 			// The worn soil is refreshed, then the soft soil bought: the game offers to put it in use, its button now "change".
 			Assert.Contains("POST /ajax/home/cure-home-item 200", output);
 			Assert.Contains("POST /ajax/home/purchase-home-item 200", output);
 			Assert.Contains(Popup + "Desc  \"このアイテムに変更しますか？\"", output);
 			Assert.Contains(Shop + "ChangeItemView/ItemInfo/BuyFrame/BuyButton/Label  \"変更\"", output);
+			// Put in use, the farm's soil takes its name through its change animation, whose effect then goes.
+			Assert.Contains("POST /ajax/home/set-home-item 200", output);
+			Assert.Contains("m_FarmView/m_Soil/BalloonOrigin/Balloon/Title  \"ふかふかの土\"", output);
+			Assert.DoesNotContain("m_Soil/m_ChangeEffectPrefab1(Clone)", output);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

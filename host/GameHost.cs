@@ -23,6 +23,7 @@ namespace Host
 				"FarmController/m_ShopView/ShopController/ChangeMoleItemView/ItemInfo/BuyFrame/BuyButton: Tallafen.Common.EventHandler",
 				"FarmController/m_ShopView/ShopController/ShopMainView/ArugiraChallenge: Tallafen.Common.EventHandler",
 				"FarmController/LabView/UpgradeUnitView/GolemInfo/UpgradeFrame/UpgradeButton: Tallafen.Common.EventHandler",
+				"FarmController/LabView/UpgradeUnitView/GolemTouchArea: Tallafen.Common.EventHandler, Tallafen.Common.EventHandler",
 				"FarmController/m_StorageView/SlideFrame/SlideOrigin/ItemGrow: Tallafen.Common.EventHandler, Tallafen.Common.EventHandler",
 				"FarmController/m_StorageView/SlideFrame/SlideOrigin/ItemGallery: Tallafen.Common.EventHandler, Tallafen.Common.EventHandler",
 				"FarmController/m_GalleryView/DetailView/Arrow/Left: Tallafen.Common.EventHandler",

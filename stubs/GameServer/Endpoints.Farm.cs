@@ -18,7 +18,7 @@ namespace GameServer
 			Handle("home/home-status", r => Known(r) ? Home().DeepClone() : Unknown());
 
 			// FarmController.DoSendHarvestedGolem: param {"ugcs": [{ugcId, status, type, pos, lastCropDate}]}; each harvested
-			// golem gives its yield in mana, counts in the golem list and is replanted; the items in use wear down.
+			// golem gives its yield, counts in the golem list and is replanted; the items in use wear down.
 			Handle("home/harvest", r => {
 				if (!Known(r)) return Unknown();
 				var home = Home();
@@ -35,7 +35,10 @@ namespace GameServer
 					if (current == null) return Error("収穫できるゴーレムがいません。");
 					if (DateTime.Parse((string)current["times"]["4"]) > DateTime.Now) return Error("まだ収穫できません。");
 					var golem = current["golem"];
-					my["m"] = Math.Min((int)my["m"] + (int)golem["p"], (int)my["mxm"]);
+					// a strength golem (prop 2) counts in my.strGo under its type, the others give their yield in mana
+					string strGo = ((int)golem["type"]).ToString();
+					if ((int)golem["prop"] == 2) my["strGo"][strGo] = ((int?)my["strGo"][strGo] ?? 0) + (int)golem["p"];
+					else my["m"] = Math.Min((int)my["m"] + (int)golem["p"], (int)my["mxm"]);
 					var entry = golemList.FirstOrDefault(g => (int)g["id"] == (int)golem["id"]);
 					if (entry == null)
 					{

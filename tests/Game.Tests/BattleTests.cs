@@ -34,11 +34,11 @@ namespace Game.Tests
 		[Fact]
 		public void FirstTutorialIsWonAfterItsGuidedDragAndGoesOnToTheNext()
 		{
-			const string episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
+			const string episode = "m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
 			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5",
 				"tap RegisterButton", "wait 14", "screen",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:スライム", "wait 1", "screen",
-				"wait 25", "tap " + episode, "wait 1.5", "tap " + episode, "wait 6", "screen");
+				"wait 30", "tap " + episode, "wait 2", "tap " + episode, "wait 6", "screen");
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The guided step shows the move example until the player drags a unit to an enemy.

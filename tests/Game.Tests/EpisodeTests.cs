@@ -8,20 +8,19 @@ namespace Game.Tests
 	{
 		private const string ChapterZero = "View/questListViewPrefab(Clone)/m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterZeroButton(Clone)/Child0";
 		private const string Story = "EpisodeController(Clone)/StoryView/EpisodeSceneStoryPlayer";
-		private const string Simple = "EpisodeController(Clone)/SimpleView/EpisodeSceneSimplePlayer";
 
 		[Fact]
 		public void ChapterZeroPlaysItsEpisodesPageByPageOnTapsThenTheEndingTrailerAndStoryGachaPromoAndReturns()
 		{
 			string output = Run(LogInToFarm.Concat(new[] {
 				"tap QuestButton", "wait 5", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)", "wait 3",
-				"tap " + ChapterZero, "wait 1", "tap ButtonYes", "wait 8", "tap " + Simple, "wait 1", "tap " + Simple, "wait 1", "tap " + Simple, "wait 1", "tap " + Simple, "wait 6", "screen",
+				"tap " + ChapterZero, "wait 1", "tap ButtonYes", "wait 18", "tap " + Story, "wait 6", "screen",
 				"tap " + Story, "wait 1", "screen",
 				"tap " + Story, "wait 6", "tap " + Story, "wait 3", "screen",
 				"tap SkipButton(Clone)", "wait 4", "screen", "tap BackButton", "wait 4", "screen" }).ToArray());
 
 			string[] screens = output.Split("> screen");
-			// Past episode 3's two pages, episode 4 waits on its first page, with the speaker's name and the player's name in the text.
+			// Past episode 3's pages, episode 4 waits on its first page, with the speaker's name and the player's name in the text.
 			Assert.Contains(Story + "/m_nameText  \"ニーナ\"", screens[1]);
 			Assert.Contains("【ひきつぎ】</color>、ここがあなたの畑です。", screens[1]);
 			// A tap turns the page.

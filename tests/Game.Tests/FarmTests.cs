@@ -201,15 +201,22 @@ namespace Game.Tests
 			const string Story = "m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
 			const string Unit = "BattleController/View3D/Unit:";
 			string output = Run("tap StartButton", "wait 2", "type Mika", "tap NameInputButton", "wait 0.5", "tap RegisterButton", "wait 14",
-				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 25", "tap " + Episode, "wait 1.5", "tap " + Episode, "wait 6",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 30", "screen", "wait 3", "screen", "tap " + Story, "wait 2", "screen", "tap " + Story, "wait 6",
 				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 0.5", "drag " + Unit + "1-1:ミル " + Unit + "2-4:ウィスプ", "wait 0.5",
 				"drag " + Unit + "1-2:ロゼ " + Unit + "2-5:スライム", "wait 14", "tap " + Story, "wait 1", "tap " + Story, "wait 1", "tap " + Story, "wait 6", "screen");
 
+			// 101's win episode holds its scene 7 (the defeated golem's return) until a tap, then goes on to its last page.
+			string[] screens = output.Split("> screen");
+			const string Returns = Story + "/m_messageText  \"<color=#ffffffff>倒されたゴーレムは、しばらくするとまた出撃できます。</color>\"";
+			Assert.Contains(Returns, screens[1]);
+			Assert.Contains(Returns, screens[2]);
+			Assert.Contains(Story + "/m_messageText  \"<color=#ffffffff>さあ、次はもっと多くのゴーレムを動かしましょう。</color>\"", screens[3]);
 			// The opening, 101 and 102 are recorded; the episode after 102 ends in the farm, at tutorial 201's first guide.
 			Assert.Equal(3, output.Split("POST /ajax/tutorial/complete 200").Length - 1);
 			Assert.Contains("POST /ajax/home/home-status 200", output);
 			Assert.Contains("FarmController/TutorialController(Clone)/" + Episode + "/m_messageText  \"<color=#ffffffff>実ったゴーレムをタップして収穫しましょう。</color>\"", output);
 			Assert.Equal("TallafenFarm", SceneAtEnd(output));
+			Assert.DoesNotContain("Exception:", output);
 		}
 			[Fact]
 		public void TheArugiraChallengeTutorialGuidesToAnAchievementsRewardAndIsRecordedComplete()

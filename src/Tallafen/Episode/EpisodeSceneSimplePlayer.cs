@@ -29,13 +29,13 @@ namespace Tallafen.Episode
 		[SerializeField]
 		private GameObject m_bgObject;
 		[SerializeField]
-		private SpriteRenderer m_bgSprite;
+		protected SpriteRenderer m_bgSprite;
 		[SerializeField]
 		private SpriteRenderer m_charaSprite;
 		[SerializeField]
-		private TextMesh m_nameText;
+		protected TextMesh m_nameText;
 		[SerializeField]
-		private TextMesh m_messageText;
+		protected TextMesh m_messageText;
 
 		private State m_state = State.None;
 		private StoryMessage m_message;

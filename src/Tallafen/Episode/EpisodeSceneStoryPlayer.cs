@@ -6,25 +6,11 @@ namespace Tallafen.Episode
 	/// <summary>
 	/// ストーリーシーンの再生：背景・SE・位置ごとのキャラ・吹き出しのメッセージを出す
 	/// 待ちタイプCLEAR/NOCLEARはタップで、NONEは文字送りと演出時間の後に次のシーンへ進む
+	/// 状態はシンプルシーンと同じ：Waitでシーンコールバックを呼ぶので、呼び出し側はPauseにでき、StartClearMessageで再開する
 	/// </summary>
-	public class EpisodeSceneStoryPlayer : EpisodeScenePlayer
+	public class EpisodeSceneStoryPlayer : EpisodeSceneSimplePlayer
 	{
-		private enum State
-		{
-			None,
-			ShowMessage,
-			Wait,
-			End,
-		}
-
 		private const float DEFAULT_MESSAGE_SPEED = 30f;
-
-		[SerializeField]
-		private SpriteRenderer m_bgSprite;
-		[SerializeField]
-		private TextMesh m_nameText;
-		[SerializeField]
-		private TextMesh m_messageText;
 
 		/// <summary>
 		/// 表示位置ID → キャラ表示
@@ -32,7 +18,6 @@ namespace Tallafen.Episode
 		private Dictionary<int, SpriteRenderer> m_charas = new Dictionary<int, SpriteRenderer>();
 		private EpisodeSceneStoryBalloon m_balloon = new EpisodeSceneStoryBalloon();
 		private EpisodeSceneStory m_body;
-		private State m_state = State.None;
 		private StoryMessage m_message;
 		private int m_messageLength;
 		private float m_messageSpeed;
@@ -91,8 +76,7 @@ namespace Tallafen.Episode
 			// 演出時間（ミリ秒）の最大を待ってから進む
 			m_waitTime = Mathf.Max(Mathf.Max(m_body.startEffectTime, m_body.endEffectTime), Mathf.Max(m_body.effectTime1, m_body.effectTime2)) / 1000f;
 			m_elapsed = 0f;
-			m_state = State.ShowMessage;
-			m_episodePlayer.CallSceneCallback(this);
+			SetState(State.ShowMessage);
 		}
 
 		private string GetCharaName(string charaId)
@@ -155,7 +139,7 @@ namespace Tallafen.Episode
 		public override void HandleEvent()
 		{
 			bool tapped = Input.GetMouseButtonUp(0);
-			switch (m_state)
+			switch (state)
 			{
 			case State.ShowMessage:
 				m_elapsed += Time.deltaTime;
@@ -175,20 +159,21 @@ namespace Tallafen.Episode
 				{
 					break;
 				}
-				m_state = State.Wait;
 				m_elapsed = 0f;
-				m_episodePlayer.CallSceneCallback(this);
+				SetState(State.Wait);
 				break;
 			case State.Wait:
-				if (m_body.waitTypeId != EpisodeSceneStory.WAIT_TYPE_NONE && !tapped)
+				if (m_body.waitTypeId == EpisodeSceneStory.WAIT_TYPE_NONE || tapped)
 				{
-					break;
+					SetState(State.StartClearMessage);
 				}
+				break;
+			case State.StartClearMessage:
 				if (m_body.waitTypeId == EpisodeSceneStory.WAIT_TYPE_CLEAR)
 				{
 					ClearTalks();
 				}
-				m_state = State.End;
+				SetState(State.End);
 				if (IsLastScene())
 				{
 					ClearTalks();

@@ -156,7 +156,7 @@ namespace GameServer
 		}
 
 		/// <summary>A user chara as a battle unit of the own side (LevelEditor unit keys); a helper's carries its user id; startNum is its sortie slot;
-		/// its skill ("sk") is the battle's skill of the chara's skill id and level.</summary>
+		/// its skill ("sk") is the battle's skill of the chara's skill id and level; its voice type ("cV", BattleVoice.VoiceType) is a chara's (2).</summary>
 		private JsonObject OwnUnit(JsonNode userChara, JsonNode pos, int helperUserId, int startNum, JsonNode battle)
 		{
 			var skill = userChara["skill"];
@@ -170,7 +170,7 @@ namespace GameServer
 				["spd"] = unit?["ut"]?["spd"]?.DeepClone() ?? 1, ["t"] = type, ["tLv"] = unit != null ? (int)unit["level"] : 1,
 				["isFriend"] = helperUserId != 0 ? 1 : 0, ["uId"] = helperUserId,
 				["cId"] = chara["id"].DeepClone(), ["cLv"] = userChara["lv"].DeepClone(), ["CI"] = chara["cIId"].DeepClone(),
-				["CR"] = chara["r"].DeepClone(), ["CT"] = type, ["cNm"] = chara["nm"].DeepClone(), ["cV"] = chara["id"].DeepClone(),
+				["CR"] = chara["r"].DeepClone(), ["CT"] = type, ["cNm"] = chara["nm"].DeepClone(), ["cV"] = 2,
 				["ucId"] = helperUserId != 0 ? 0 : (int)userChara["id"], ["eId"] = 0, ["boss"] = 0, ["combineId"] = "", ["startNum"] = startNum,
 			};
 			if (sk != null) own["sk"] = sk.DeepClone();

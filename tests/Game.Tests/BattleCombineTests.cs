@@ -45,7 +45,8 @@ namespace Game.Tests
 		[Fact]
 		public void FiveGolemsCombineThroughTheirOwnSteps()
 		{
-			string[] choose = Enumerable.Range(0, 5).SelectMany(i => new[] { "tap " + Popup + "m_CharaPoints" + i + "/m_CharaImage", "wait 0.3" }).ToArray();
+			// チェイン (the second) first: the combined golem is hers, with her combine skill
+			string[] choose = new[] { 1, 0, 2, 3, 4 }.SelectMany(i => new[] { "tap " + Popup + "m_CharaPoints" + i + "/m_CharaImage", "wait 0.3" }).ToArray();
 			string output = Run(WithTheGaugeItem().Append("tap BattleController/m_view2D/UI(Clone)/m_CombineButton").Append("wait 1").Concat(choose)
 				.Concat(new[] { "tap " + Popup + "m_Button", "wait 1.5", "screen", "wait 6", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
@@ -53,8 +54,8 @@ namespace Game.Tests
 			// All five chosen (the full gauge): the five-golem combine's start, cut-in and combine lead to the
 			// combined golem's status card, then the combined golem takes the field and the gauge is spent.
 			Assert.Contains("CombineEffectField/FiveCombineShowStatus(Clone)\n", screens[1]);
-			Assert.Contains("BattleController/View3D/Unit:1-100000:クレア\n", screens[2]);
-			Assert.DoesNotContain("BattleController/View3D/Unit:1-0:クレア\n", screens[2]);
+			Assert.Contains("BattleController/View3D/Unit:1-100001:チェイン\n", screens[2]);
+			Assert.DoesNotContain("BattleController/View3D/Unit:1-1:チェイン\n", screens[2]);
 			Assert.DoesNotContain("m_Points1", screens[2]);
 			Assert.DoesNotContain("FiveCombineShowStatus(Clone)\n", screens[2]);
 			Assert.DoesNotContain("Exception:", output);

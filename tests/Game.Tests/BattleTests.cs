@@ -152,6 +152,37 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
+		[Fact]
+		public void TheSecondStagesEpisodeShowsTheEnemyCrystalAndTheMenuListsTheDecksCombineSkills()
+		{
+			const string Episode = "tap EpisodeController(Clone)/StoryView/EpisodeSceneStoryPlayer", Menu = "UiController/PopupView/UIMenu(Clone)/";
+			const string Rose = "BattleController/View3D/Unit:1-0:ロゼ";
+			// player@'s second deck (ロゼ) and the helper ミル, to stage 10102
+			string[] sortie = ToSortie("player").Select(c => c.Replace("Point101", "Point101[1]")).ToArray();
+			string output = Run(sortie.Take(sortie.Length - 1).Concat(new[] {
+				"tap View/questListViewPrefab(Clone)/m_PartyManager(Clone)/m_Party/m_RightArrow", "wait 1", sortie.Last(), "wait 8", "screen",
+				Episode, "wait 1", Episode, "wait 2", "screen", "tap BattleController/m_view2D/UI(Clone)/m_PauseButton", "wait 0.5",
+				"tap " + Menu + "m_CombineSkills1", "wait 0.5", "screen", "tap " + Menu + "m_CombineSkillPopup/CloseButton", "wait 0.5", "screen",
+				"tap " + Menu + "MenuBackButton", "wait 1", "drag " + Rose + " BattleController/View3D/Unit:2-3:ウィスプ", "wait 0.5", "tap " + Rose, "wait 0.5",
+				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "tap BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/BtnOk", "wait 1", "screen" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// At its start the stage's episode points out the enemy crystal and holds the clock; past it the clock runs.
+			Assert.Contains("StoryView/EpisodeSceneStoryPlayer/m_messageText  \"<color=#ffffffff>あれが敵の水晶です。</color>\"", screens[1]);
+			Assert.Contains("m_TimeText_Second  \"180\"", screens[1]);
+			Assert.Matches("m_TimeText_Second  \"17[0-9]\"", screens[2]);
+			// The menu lists the combine skills of the deck's units, one row each (ロゼ's and the helper's); a tap on a
+			// row shows its skill, the popup's close button closes it.
+			Assert.Contains(Menu + "m_CombineSkills1\n", screens[3]);
+			Assert.DoesNotContain(Menu + "m_CombineSkills2", screens[3]);
+			Assert.Contains(Menu + "m_CombineSkillPopup/m_CombineSkillDesc  \"合体したゴーレムの足が速くなる。\"", screens[3]);
+			Assert.Contains(Menu + "m_CombineSkills0\n", screens[4]);
+			Assert.DoesNotContain("m_CombineSkillPopup", screens[4]);
+			// ロゼ (with a chara's voice) takes her target and her skill is confirmed.
+			Assert.DoesNotContain("m_uiConfirmSkill", screens[5]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
 		// The story battle's sortie for an account whose battles have a 12-second clock, to its loss and the continue popup.
 		private static string[] ToContinuePopup(string account)
 		{

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Tallafen.Battle
 {
@@ -10,10 +11,38 @@ namespace Tallafen.Battle
 	{
 		[SerializeField]
 		private List<BattleUIMenu_CombineSkill> m_CombineSkills = new List<BattleUIMenu_CombineSkill>();
+		[SerializeField]
+		private BattleUIMenu_CombineSkillPopup m_CombineSkillPopup;
 
+		/// <summary>
+		/// 開く. 合体スキル欄には自軍のユニットが持つ合体スキルを1つずつ出し, 余った欄は隠す.
+		/// </summary>
 		public void Show(BattleData battleData)
 		{
 			gameObject.SetActive(true);
+			m_CombineSkillPopup.Init();
+			var skills = battleData.unitFolders
+				.Where(f => f.side == (int)battleData.ownSide && f.combineSkillData != null)
+				.Select(f => f.combineSkillData)
+				.GroupBy(c => c.CombineSkillId)
+				.Select(g => g.First())
+				.ToList();
+			for (int i = 0; i < m_CombineSkills.Count; i++)
+			{
+				m_CombineSkills[i].gameObject.SetActive(i < skills.Count);
+				if (i >= skills.Count) { continue; }
+				m_CombineSkills[i].CombineSkillName.sprite = CombineSkillSprite.I.GetSkillName(skills[i].CombineSkillId);
+				m_CombineSkills[i].CombineSkillType.sprite = CombineSkillSprite.I.GetSkillType(skills[i].CombineSkillId);
+				m_CombineSkills[i].CombineSkillDesc = skills[i].CombineSkillDesc;
+			}
+		}
+
+		/// <summary>
+		/// 合体スキル欄を押すと, その詳細のポップアップを出す.
+		/// </summary>
+		public void OnTouchCombineSkill(Tallafen.Common.EventHandler handler)
+		{
+			m_CombineSkillPopup.Show(handler.GetComponent<BattleUIMenu_CombineSkill>());
 		}
 
 		/// <summary>

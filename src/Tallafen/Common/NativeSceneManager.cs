@@ -191,6 +191,10 @@ namespace Tallafen.Common
 				UiController.GetInstance().RefreshTips();
 			}
 
+			// 牧場はプレイヤーのモデルをすべて読み直す（FarmController.OnGetMyModel）
+			if (sceneName == "TallafenFarm") {
+				Util.ResetModels();
+			}
 			ModelManager<MyModelManager, MyModel>.I.GetModel((my) => {
 				// A status of 3 blocks entry; the player is sent back to Opening only after
 				// confirming the dialog.

@@ -104,6 +104,7 @@ namespace Tallafen.Gacha
 		protected abstract void DrawListPage();
 		protected abstract void DrawContentPage();
 		protected abstract void DrawGachaBoxBanners();
+		protected abstract void DrawMoreInfo();
 		public abstract void SetEnabledSingleGachaButton(bool enabled);
 		public abstract void SetEnabledPackGachaButton(bool enabled);
 		public abstract void OnSingleButton();
@@ -133,10 +134,15 @@ namespace Tallafen.Gacha
 		}
 
 		/// <summary>
-		/// 毎フレームの再描画（所持ゴールド）
+		/// 毎フレームの再描画（所持ゴールド：読み込み済みのmyExtの数）
 		/// </summary>
 		public void Redraw()
 		{
+			JSONObject myExt = MyExtModelManager.I.Json;
+			if (myExt != null && myExt.HasField("gold"))
+			{
+				m_CurrentGold = (int)myExt.GetField("gold").n;
+			}
 			if (m_BeforeGold != m_CurrentGold)
 			{
 				m_BeforeGold = m_CurrentGold;
@@ -168,6 +174,15 @@ namespace Tallafen.Gacha
 					m_IsLockTab = false;
 				});
 			}, false);
+		}
+
+		/// <summary>
+		/// もっと見る：開く・閉じるボタン共通。開閉を切り替えてキャラリスト以下を描き直す
+		/// </summary>
+		public void OnTouchMoreButton()
+		{
+			m_MoreState = m_MoreState == MoreState.Close ? MoreState.Open : MoreState.Close;
+			DrawMoreInfo();
 		}
 
 		public void SetVisible(bool visible)

@@ -282,7 +282,7 @@ namespace Tallafen.Gacha {
     }
 
     // もっと見る
-    private void DrawMoreInfo() {
+    protected override void DrawMoreInfo() {
       m_OpenMoreButton.SetActive( m_MoreState == MoreState.Close );
       m_CloseMoreButton.SetActive( m_MoreState == MoreState.Open );
       m_MoreNormalChara.SetActive( m_MoreState == MoreState.Open );

@@ -382,7 +382,7 @@ namespace Tallafen.Gacha
 		#region 描画 - ガチャボックス
 		
 		// キャラリスト以下
-		private void DrawMoreInfo ()
+		protected override void DrawMoreInfo ()
 		{
 			m_OpenMoreButton.SetActive (m_MoreState == MoreState.Close);
 			m_CloseMoreButton.SetActive (m_MoreState == MoreState.Open);

@@ -102,7 +102,8 @@ namespace UnityEngine
 				return inScene && path.IndexOf('/') < 0 ? SerializedFields.Create(t, path, owner)
 					: Pick(owner != null ? GameObject.Find(path) : null, t) ?? Resources.Load(path, t);
 			}
-			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }.
+			// A scene object whose place the code reads: { "name": …, "localPosition": [x, y, z] }, "active": false where
+			// the scene holds it hidden (a popup that the code shows).
 			if (owner != null && v is Dictionary<string, object> place && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)))
 			{
 				var placed = (Object)SerializedFields.Create(t, place.TryGetValue("name", out object n) ? (string)n : name, owner);
@@ -111,6 +112,7 @@ namespace UnityEngine
 					Transform tr = placed is GameObject go ? go.transform : ((Component)placed).transform;
 					tr.localPosition = new Vector3(System.Convert.ToSingle(xyz[0]), System.Convert.ToSingle(xyz[1]), System.Convert.ToSingle(xyz[2]));
 				}
+				if (place.TryGetValue("active", out object active)) (placed is GameObject g ? g : ((Component)placed).gameObject).SetActive((bool)active);
 				return placed;
 			}
 			// An art list: as many blank placeholders as the number says.

@@ -68,6 +68,41 @@ namespace Game.Tests
 			Assert.DoesNotContain("/ajax/gacha/draw", output);
 		}
 
+		[Fact]
+		public void SeeMoreOpensAndClosesTheLotterysCharaList()
+		{
+			const string View = "GachaController/TopView(Clone)/m_SlideFrame/SlideOrigin/View(Clone)/";
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap " + View + "m_OpenMoreButton", "wait 1", "screen",
+				"tap " + View + "m_CloseMoreButton", "wait 1");
+
+			// open: the close button and the further charas in place of the open button; closed again: the open button
+			string[] opened = Lines(output.Substring(0, output.LastIndexOf("> tap " + View + "m_CloseMoreButton")), "screen");
+			string[] closed = Lines(output, "screen");
+			Assert.Contains(View + "m_CloseMoreButton", opened);
+			Assert.Contains(View + "m_MoreNormalChara", opened);
+			Assert.DoesNotContain(View + "m_OpenMoreButton", opened);
+			Assert.Contains(View + "m_OpenMoreButton", closed);
+			Assert.DoesNotContain(View + "m_CloseMoreButton", closed);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		private static string[] Lines(string output, string command)
+		{
+			return After(output, command).Split('\n').Select(l => l.TrimEnd('\r')).ToArray();
+		}
+
+		[Fact]
+		public void HeaderShowsTheServersCookiesAfterADraw()
+		{
+			string output = Gacha("tap m_ListItemPrefab(Clone)", "wait 2", "tap m_SingleGachaButton", "wait 1", "tap ButtonYes", "wait 3",
+				"tap BackButton", "wait 3", "tap FarmButton", "wait 12");
+
+			// 50 held, 5 spent: the farm reads the player's models again
+			Assert.Contains("POST /ajax/gacha/draw-cookie 200", output);
+			Assert.Contains("UiHeader/m_Cookie/m_Count  \"45\"", After(output, "screen"));
+			Assert.DoesNotContain("Exception:", output);
+		}
+
 		private static string Unit(params string[] commands)
 		{
 			return Run(LogInToFarm.Concat(new[] { "tap UnitButton", "wait 5" }).Concat(commands).ToArray());

@@ -59,6 +59,9 @@ namespace GameServer
 				my["m"] = (int)my["m"] + (int)reward["incentive"]["money"];
 				result["incentive"] = reward["incentive"].DeepClone();
 				if (!(bool)stage["clearFlg"]) result["firstClear"] = reward["firstClear"].DeepClone();
+				// a story's stage followed by an episode (QuestController plays it through story/play-episode)
+				if ((bool?)stage["nextAutoPlay"] == true) result["nextAutoPlay"] = new JsonObject { ["chapterId"] = stage["chapterId"].DeepClone(),
+					["storyId"] = stage["storyId"].DeepClone(), ["stageId"] = stage["id"].DeepClone(), ["level"] = stage["level"].DeepClone(), ["categoryId"] = 1 };
 				return result;
 			});
 

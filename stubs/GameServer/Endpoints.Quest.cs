@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the endpoints of the quest screens (chapter/story list, stage list,
-// helpers, quest music, clear times, the event top and the guerrilla list), the charms and quest/start-battle, each answering in the shape the client's parsing code
+// helpers, quest music, clear times, the event top and the guerrilla list), the charms, quest/start-battle and a stage's next episode (story/play-episode), each answering in the shape the client's parsing code
 // reads, from data/quest.json, data/quest-battle.json and the Player record.
 using System.Text.Json.Nodes;
 
@@ -34,6 +34,25 @@ namespace GameServer
 				if (!Known(r)) return Unknown();
 				if (Story(r.GetInt("storyId")) == null) return Error("ストーリーがありません。");
 				return new JsonObject { ["stages"] = new JsonArray(Stages(r.GetInt("storyId")).Select(s => s.DeepClone()).ToArray()) };
+			});
+
+			// QuestController.PlayNextAutoPlay: the episode after a stage (its "nextEpisode"); on the story's last stage the story
+			// is cleared (clearType 2) and its cookies given, which the story-clear window shows
+			Handle("story/play-episode", r => {
+				if (!Known(r)) return Unknown();
+				var stage = Data("quest")["stages"].AsArray().FirstOrDefault(s => (int)s["id"] == r.GetInt("stageId") && (int)s["level"] == r.GetInt("level"));
+				var episode = stage?["nextEpisode"];
+				if (episode == null) return new JsonObject { ["playable"] = false };
+				bool last = (bool?)stage["lastStageInStory"] == true;
+				int cookies = last ? (int)episode["givenCookieNum"] : 0;
+				Player.Record["myExt"]["gold"] = (int)Player.Record["myExt"]["gold"] + cookies;
+				var story = Story((int)stage["storyId"]);
+				return new JsonObject {
+					["playable"] = true, ["givenCookieNum"] = cookies, ["sectionId"] = episode["sectionId"].DeepClone(), ["episodeNo"] = episode["episodeNo"].DeepClone(),
+					["storyTitle"] = story["title"].DeepClone(), ["storyNo"] = story["no"].DeepClone(), ["clearType"] = last ? 2 : 1, ["isLastStageInStory"] = last,
+					["result"] = new JsonObject { ["currentStage"] = new JsonObject { ["chapterId"] = stage["chapterId"].DeepClone(), ["storyId"] = stage["storyId"].DeepClone(),
+						["stageId"] = stage["id"].DeepClone(), ["level"] = stage["level"].DeepClone() }, ["clearType"] = last ? 2 : 1 },
+				};
 			});
 
 			// HelpUserListPopup: the helpers offered for a stage
@@ -115,7 +134,8 @@ namespace GameServer
 					battle["item"] = new JsonObject { ["side"] = 1, ["id"] = item["iId"].DeepClone(), ["type"] = item["item"]["type"].DeepClone(),
 						["value"] = item["item"]["value"].DeepClone(), ["time"] = item["item"]["time"].DeepClone(), ["nm"] = item["item"]["nm"].DeepClone(), ["desc"] = item["item"]["desc"].DeepClone() };
 				}
-				// an account's own battle values over the shared ones (the short clock of the accounts that lose by time)
+				// a stage's own battle values (the guerrilla's 中級: a shorter clock), then an account's (the short clock of the accounts that lose by time)
+				foreach (var (name, value) in stage["battle"]?.AsObject() ?? new JsonObject()) battle[name] = value.DeepClone();
 				foreach (var (name, value) in Player.Record["battle"]?.AsObject() ?? new JsonObject()) battle[name] = value.DeepClone();
 				battle.Remove("ownPositions");
 				battle.Remove("enemies");

@@ -182,6 +182,53 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheGuerrillasSecondLevelStartsItsOwnStage()
+		{
+			const string Guerrilla = "View/guerrillaListViewPrefab(Clone)/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeGuerrillaButton(Clone)/Child0", "wait 3",
+				"tap " + Guerrilla + "m_GuerrillaListManager(Clone)/m_ButtonFeild/m_GuerrillaSelectButton(Clone)/Child0", "wait 2",
+				"tap " + Guerrilla + "m_LevelListManager(Clone)/m_ButtonFeild/m_LevelSelectButton(Clone)/ButtonInner[1]", "wait 3",
+				"tap " + Guerrilla + "m_LevelListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
+				"tap " + Guerrilla + "m_PartyManager(Clone)/m_SortieButton", "wait 8", "screen" }).ToArray());
+
+			// the client sends level 1 for every guerrilla level: 中級 is its own stage, whose battle has the shorter clock (120 s, not 180)
+			Assert.Contains("POST /ajax/quest/start-battle 200", output);
+			Assert.Equal("TallafenBattle", SceneAtEnd(output));
+			Assert.Contains("m_TimeBox/m_TimeText_Second  \"11", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void AStorysLastStageWonPlaysTheNextEpisodeThenTheStoryClearWindowBackToTheStories()
+		{
+			const string Window = "QuestController/storyClearAnimationPrefab(Clone)/StoryClearWindow/";
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap QuestButton", "wait 4", SinglePlay, "wait 2",
+				"tap " + List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
+				"tap " + List + "m_StoryListManager(Clone)/m_ButtonFeild/m_StorySelectButton(Clone)/Child0[1]", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/m_PointField/Point102", "wait 3",
+				"tap " + List + "m_StageListManager(Clone)/helpUserListPopup(Clone)/m_HelpUserWrap/helpUserSelectButton(Clone)", "wait 2",
+				"tap " + List + "m_PartyManager(Clone)/m_SortieButton", "wait 8",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:ウィスプ", "wait 8",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 30",
+				"tap BattleController/m_view2D/UIResultStory(Clone)/m_resultOkButton", "wait 3", "screen", "wait 5", "screen",
+				"tap storyClearAnimationPrefab(Clone)/StoryClearWindow", "wait 3", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
+
+			// story/finish names the next episode (nextAutoPlay); back in the quest, story/play-episode gives it and the story's clear
+			Assert.Contains("POST /ajax/story/finish 200", screens[0]);
+			Assert.Contains("POST /ajax/story/play-episode 200", screens[0]);
+			Assert.Contains("EpisodeController(Clone)/TitleView/EpisodeSceneTitlePlayer/m_titleText  \"小道の先\"", screens[1]);
+			// after it, the story's stage list with the story-clear window, whose tap returns to the chapter's stories
+			Assert.Contains(Window + "Texts/ChapterStory  \"第1章 第2話 クリア\"", screens[2]);
+			Assert.Contains(Window + "Cookie/num  \"×5\"", screens[2]);
+			Assert.DoesNotContain("StoryClearWindow", screens[3]);
+			Assert.Contains(Title + "\"はじまりの森\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void ACharmChosenOnThePartyScreenIsWornIntoTheBattleStart()
 		{
 			const string Charm = "View/charmViewPrefab(Clone)/m_CharmList/m_SlideOrigin/m_CharmSelectPrefab(Clone)/";

@@ -114,14 +114,16 @@ namespace UnityEngine
 				if (IsAlive(c) && type.IsInstanceOfType(c)) return c;
 			return null;
 		}
-		// on a placeholder, a component asked for is added the first time
+		// on a placeholder, a component asked for is added the first time, unless a script it carries fills the same
+		// role (a game interface both implement, as ChapterZeroButton and ChapterSelectButton do IQuestButton)
 		internal Component FindOrAdd(Type type)
 		{
 			Component c = FindComponent(type);
-			if (c == null && isPlaceholder && !m_destroyed && typeof(Component).IsAssignableFrom(type) && Engine.ConcreteType(type) != null)
+			if (c == null && isPlaceholder && !m_destroyed && typeof(Component).IsAssignableFrom(type) && Engine.ConcreteType(type) != null && !SameRole(type))
 				c = AddComponent(type);
 			return c;
 		}
+		bool SameRole(Type type) => m_components.Any(o => IsAlive(o) && o.GetType().GetInterfaces().Intersect(type.GetInterfaces()).Any(i => i.Assembly == type.Assembly && i.Assembly != typeof(GameObject).Assembly));
 
 		public Component GetComponent(Type type) => FindOrAdd(type);
 		public T GetComponent<T>() => (T)(object)FindOrAdd(typeof(T));
@@ -146,7 +148,8 @@ namespace UnityEngine
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
 			Component c = InChildren(type, includeInactive).FirstOrDefault();
-			return c ?? (isPlaceholder ? FindOrAdd(type) : null);
+			// on a placeholder, the one that a hidden child already carries rather than a second one on the placeholder
+			return c ?? (isPlaceholder ? InChildren(type, true).FirstOrDefault() ?? FindOrAdd(type) : null);
 		}
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
 		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);

@@ -259,7 +259,6 @@ namespace Game.Tests
 			const string Question = A + "m_advancedQuestionView/";
 			const string Change = A + "m_advancedChangeView/";
 			const string Unit = "BattleController/View3D/Unit:";
-			const string Episode = "m_EpisodeControllerPrefab(Clone)/SimpleView/EpisodeSceneSimplePlayer";
 			const string Story = "m_EpisodeControllerPrefab(Clone)/StoryView/EpisodeSceneStoryPlayer";
 			string[] settings = { "tap " + Top + "m_setting", "wait 1.5", "tap StatusController/m_SettingView/AdvancedButton", "wait 1.5" };
 			using var server = new GameServer.Server();
@@ -267,7 +266,7 @@ namespace Game.Tests
 			server.Log = line => { lock (log) log.Add(line); };
 			server.Start();
 			string first = Start(new[] { "wait 3", "tap StartButton", "wait 2", "type Sora", "tap NameInputButton", "wait 0.5", "tap RegisterButton", "wait 14",
-				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 25", "tap " + Episode, "wait 1.5", "tap " + Episode, "wait 6",
+				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 33", "tap " + Story, "wait 2", "tap " + Story, "wait 6",
 				"drag " + Unit + "1-0:クレア " + Unit + "2-3:スライム", "wait 0.5", "drag " + Unit + "1-1:ミル " + Unit + "2-4:ウィスプ", "wait 0.5",
 				"drag " + Unit + "1-2:ロゼ " + Unit + "2-5:スライム", "wait 14", "tap " + Story, "wait 1", "tap " + Story, "wait 1", "tap " + Story, "wait 6",
 				"tap StatusButton", "wait 4" }.Concat(settings).Concat(new[] {
@@ -299,7 +298,7 @@ namespace Game.Tests
 			Assert.Contains("Desc  \"パスワードを変更しました\"", screens[6]);
 			// each view tapped was open; no exception from the status screen (the tutorial's win episode logs its own)
 			Assert.DoesNotContain("no active object", first.Substring(first.IndexOf("> tap StatusButton")));
-			Assert.DoesNotContain("at Tallafen.Status.", first);
+			Assert.DoesNotContain("Exception:", first);
 			// the second host logs in with the address and the new password, as that player
 			Assert.Contains("POST /ajax/advanced/auth-game 200", requests);
 			Assert.Contains("m_myStatus/m_myName  \"Sora\"", second);

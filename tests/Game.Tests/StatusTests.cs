@@ -296,7 +296,7 @@ namespace Game.Tests
 			Assert.Equal(2, requests.Split("POST /ajax/advanced/change-password 200").Length - 1);
 			Assert.Contains("Desc  \"パスワードが正しくありません。\"", screens[5]);
 			Assert.Contains("Desc  \"パスワードを変更しました\"", screens[6]);
-			// each view tapped was open; no exception from the status screen (the tutorial's win episode logs its own)
+			// each view tapped was open; no exception
 			Assert.DoesNotContain("no active object", first.Substring(first.IndexOf("> tap StatusButton")));
 			Assert.DoesNotContain("Exception:", first);
 			// the second host logs in with the address and the new password, as that player

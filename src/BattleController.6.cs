@@ -196,6 +196,10 @@ public partial class BattleController : Singleton<BattleController>, ISceneEvent
 		SetEnemyAppearanceDatas();
 		CreateBattleAIs(IsOwner);
 		uiMain.Init();
+		if (m_UiController != null)
+		{
+			m_UiController.NativeSceneManager.HideLoadingScreen(null);
+		}
 	}
 
 	/// <summary>

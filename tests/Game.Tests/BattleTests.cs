@@ -49,6 +49,7 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/tutorial/complete 200\n[http] POST /ajax/episode/show 200", screens[2]);
 			Assert.Equal(2, output.Split("POST /ajax/tutorial/battle 200").Length - 1);
 			Assert.Contains("BattleController/View3D/Unit:2-4:ウィスプ\n", screens[3]);
+			Assert.DoesNotContain("m_LoadingScreen/LoadingText", screens[3]);
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}
@@ -67,6 +68,7 @@ namespace Game.Tests
 			Assert.Contains("UIReady(Clone)/m_WinText  \"敵をすべて倒せ！\"", screens[1]);
 			Assert.Matches("m_TimeText_Second  \"1[0-7][0-9]\"", screens[1]);
 			Assert.Contains("m_uiCharaThumbList/m_ShutsugekiWaku/m_prefabCharaThumb(Clone)\n", screens[1]);
+			Assert.DoesNotContain("m_LoadingScreen/LoadingText", screens[1]);
 			Assert.DoesNotContain("Unit:1-0:クレア/Line/Tip/BattleTarget", screens[1]);
 			Assert.Contains("BattleController/View3D/Unit:1-0:クレア/Line/Tip/BattleTarget\n", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
@@ -269,7 +271,8 @@ namespace Game.Tests
 			const string Confirm = "BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/";
 			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 1", "tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5",
-				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen", "wait 30" }).ToArray());
+				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen",
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The chosen unit's skill button opens the confirm window with its skill (from quest/start-battle's "sk");
@@ -281,9 +284,11 @@ namespace Game.Tests
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[2]);
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_スライム", screens[2]);
 			Assert.Contains("m_prefabCharaThumb(Clone)/m_skillIconOff", screens[2]);
-			// The skill's effect ends and hands the battle back: the clock runs on, the golem sent to the enemy crystal
-			// takes it and the battle is won.
-			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
+			Assert.DoesNotContain("Unit:1-0:クレア/Line/Tip/BattleTarget", screens[2]);
+			// The skill's effect ends and hands the battle back: a drag directs the golem again (the camera's focus
+			// on the unit is a number), the clock runs on, the golem sent to the enemy crystal takes it and the battle is won.
+			Assert.Contains("BattleController/View3D/Unit:1-0:クレア/Line/Tip/BattleTarget\n", screens[3]);
+			Assert.Contains("POST /ajax/story/finish 200", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

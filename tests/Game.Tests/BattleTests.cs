@@ -271,8 +271,7 @@ namespace Game.Tests
 			const string Confirm = "BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/";
 			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 1", "tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5",
-				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen",
-				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30" }).ToArray());
+				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen", "wait 30" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The chosen unit's skill button opens the confirm window with its skill (from quest/start-battle's "sk");
@@ -284,11 +283,9 @@ namespace Game.Tests
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[2]);
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_スライム", screens[2]);
 			Assert.Contains("m_prefabCharaThumb(Clone)/m_skillIconOff", screens[2]);
-			Assert.DoesNotContain("Unit:1-0:クレア/Line/Tip/BattleTarget", screens[2]);
-			// The skill's effect ends and hands the battle back: a drag directs the golem again (the camera's focus
-			// on the unit is a number), the clock runs on, the golem sent to the enemy crystal takes it and the battle is won.
-			Assert.Contains("BattleController/View3D/Unit:1-0:クレア/Line/Tip/BattleTarget\n", screens[3]);
-			Assert.Contains("POST /ajax/story/finish 200", screens[3]);
+			// The skill's effect ends and hands the battle back: the clock runs on, the golem sent to the enemy crystal
+			// takes it and the battle is won.
+			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

@@ -36,12 +36,7 @@ namespace Tallafen.Status
 
 		public void InputPassword()
 		{
-			Keyboard.OpenInfo info = new Keyboard.OpenInfo();
-			info.text = string.Empty;
-			info.secure = true;
-			info.autocorrection = false;
-
-			Keyboard.GetInstance().Open(info, (inputText) => {
+			InputSecure((inputText) => {
 				m_advancedView.changeData.currentPassword = inputText;
 				m_password.text = new string('*',inputText.Length);
 				CheckButtonActive();

@@ -27,24 +27,12 @@ namespace Tallafen.Status
 			CheckButtonActive();
 		}
 
-		void InputSecure(System.Action<string> callback)
-		{
-			Keyboard.OpenInfo info = new Keyboard.OpenInfo();
-			info.text = string.Empty;
-			info.secure = true;
-			info.autocorrection = false;
-
-			Keyboard.GetInstance().Open(info, (inputText) => {
-				callback(inputText);
-				CheckButtonActive();
-			});
-		}
-
 		public void InputPassword()
 		{
 			InputSecure((inputText) => {
 				m_advancedView.changeData.currentPassword = inputText;
 				m_password.text = new string('*',inputText.Length);
+				CheckButtonActive();
 			});
 		}
 
@@ -60,6 +48,7 @@ namespace Tallafen.Status
 				{
 					PopupDialog.I.OpenOk(Util.Translate("COMMON_ERROR_ALPHANUMERIC"), (bType)=>{ });
 				}
+				CheckButtonActive();
 			});
 		}
 
@@ -68,6 +57,7 @@ namespace Tallafen.Status
 			InputSecure((inputText) => {
 				m_advancedView.changeData.newPasswordConf = inputText;
 				m_passwordConf.text = new string('*',inputText.Length);
+				CheckButtonActive();
 			});
 		}
 

@@ -37,12 +37,7 @@ namespace Tallafen.Status
 
 		public void InputPassword()
 		{
-			Keyboard.OpenInfo info = new Keyboard.OpenInfo();
-			info.text = string.Empty;
-			info.secure = true;
-			info.autocorrection = false;
-
-			Keyboard.GetInstance().Open(info, (inputText) => {
+			InputSecure((inputText) => {
 				if(Util.CheckAlphanumeric(inputText))
 				{
 					m_advancedView.registData.password = inputText;
@@ -58,12 +53,7 @@ namespace Tallafen.Status
 
 		public void InputPasswordConf()
 		{
-			Keyboard.OpenInfo info = new Keyboard.OpenInfo();
-			info.text = string.Empty;
-			info.secure = true;
-			info.autocorrection = false;
-
-			Keyboard.GetInstance().Open(info, (inputText) => {
+			InputSecure((inputText) => {
 				m_advancedView.registData.passwordConf = inputText;
 				m_passwordConf.text = new string('*',inputText.Length);
 				CheckButtonActive();

@@ -37,6 +37,19 @@ namespace Tallafen.Status
 		}
 
 		/// <summary>
+		/// パスワード入力（伏せ字のキーボード）
+		/// </summary>
+		protected void InputSecure(System.Action<string> callback)
+		{
+			Keyboard.OpenInfo info = new Keyboard.OpenInfo();
+			info.text = string.Empty;
+			info.secure = true;
+			info.autocorrection = false;
+
+			Keyboard.GetInstance().Open(info, (inputText) => callback(inputText));
+		}
+
+		/// <summary>
 		/// 送信・次へボタンの見た目（入力が揃ったか）
 		/// </summary>
 		protected void SetButtonActive(GeneralButton button, bool active)

@@ -290,9 +290,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CrystalsStrikeTheOtherSideAndHealTheirOwnOnTheirIntervals()
+		public void CrystalsStrikeTheOtherSideAndHealTheirOwnOnTheirIntervalsAndTheStickItemStrengthensTheStrikes()
 		{
-			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
+			const string Party = "View/questListViewPrefab(Clone)/m_PartyManager(Clone)/";
+			string[] sortie = ToSortie("player");
+			string output = Run(sortie.Take(sortie.Length - 1).Concat(new[] {
+				"tap " + Party + "m_ItemShowButton", "wait 2", "tap " + Party + "itemListPopup(Clone)/m_ItemWrap/itemSelectButton(Clone)[3]", "wait 2",
+				sortie.Last(), "wait 8",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 8",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal1", "wait 8" }).ToArray());
 			string back = output.Split("View3D/Crystal1")[1];
@@ -303,6 +307,9 @@ namespace Game.Tests
 			var healed = System.Text.RegularExpressions.Regex.Matches(back, @"Crystal1 recovery Unit:1-0:クレア hp (\d+)");
 			Assert.True(healed.Count >= 2);
 			Assert.True(int.Parse(healed[1].Groups[1].Value) > int.Parse(healed[0].Groups[1].Value));
+			// With the stick attack item (スティックアップ, value 1) the own crystal's strikes on the enemies that come to it
+			// are doubled: 2 HP a strike where its atk alone takes 1.
+			Assert.Matches(@"Crystal1 attack Unit:2-3:ウィスプ hp 48\n(.*\n)*?Crystal1 attack Unit:2-3:ウィスプ hp 46\n", output.Replace("\r", ""));
 			Assert.DoesNotContain("Exception:", output);
 		}
 

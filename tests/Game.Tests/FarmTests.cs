@@ -43,6 +43,31 @@ namespace Game.Tests
 			Assert.DoesNotContain("Exception:", output);
 		}
 
+		[Fact]
+		public void AMoleOnAGolemIsKnockedDownByThreeTapsAndHarvested()
+		{
+			const string Mole = "tap FarmController/m_FarmView/m_GolemController/GolemPos4/m_GolemPrefab(Clone)";
+			string output = Run(LogInToFarm.Select(c => c.Replace("player@game.example", "gardener@game.example")).Concat(new[] {
+				Mole, "wait 0.5", Mole, "wait 0.5", Mole, "wait 3" }).ToArray());
+
+			// Each tap hits the mole (its attack animation back to idle), the third knocks it down and it is harvested; the
+			// farm's footer-chara check asks the tapped golem for a FooterChara and gets none.
+			Assert.Contains("POST /ajax/home/harvest 200", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
+		public void TappingAFooterCharaShowsItsNameAndGreetingInTheBalloon()
+		{
+			string output = Run(LogInToFarm.Concat(new[] {
+				"tap FarmController/m_FarmView/m_CharaController/FooterCharaPos1/m_FooterCharaPrefab(Clone)", "wait 2", "screen" }).ToArray());
+
+			// The main deck's first chara: its large image's appear animation (OnAppear) fills and shows the balloon.
+			Assert.Contains("m_CharaController/CharaBalloon/CharaName  \"クレア\"", output);
+			Assert.Contains("m_CharaController/CharaBalloon/Greets  \"よろしくね！\"", output);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
 		private const string Shop = "FarmController/m_ShopView/ShopController/";
 		private const string Popup = "UiController/PopupView/PopupDialog(Clone)/m_popup/";
 		private static readonly string[] ToShop = { "tap FarmController/m_FarmView/m_Arugira", "wait 1" };

@@ -115,7 +115,9 @@ namespace UnityEngine
 			return null;
 		}
 		// on a placeholder, a component asked for is added the first time, unless a script it carries fills the same
-		// role (a game interface both implement, as ChapterZeroButton and ChapterSelectButton do IQuestButton)
+		// role (a game interface both implement, as ChapterZeroButton and ChapterSelectButton do IQuestButton), or it is
+		// the object under the finger and carries a game script already: asked then, a script is a type check ("is this
+		// a golem, a footer chara?"), which in Unity a prefab that lacks the script answers with null
 		internal Component FindOrAdd(Type type)
 		{
 			Component c = FindComponent(type);
@@ -123,7 +125,8 @@ namespace UnityEngine
 				c = AddComponent(type);
 			return c;
 		}
-		bool SameRole(Type type) => m_components.Any(o => IsAlive(o) && o.GetType().GetInterfaces().Intersect(type.GetInterfaces()).Any(i => i.Assembly == type.Assembly && i.Assembly != typeof(GameObject).Assembly));
+		bool SameRole(Type type) => m_components.Any(o => IsAlive(o) && (o.GetType().GetInterfaces().Intersect(type.GetInterfaces()).Any(i => i.Assembly == type.Assembly && i.Assembly != typeof(GameObject).Assembly)
+			|| Input.RaycastTarget == this && o is MonoBehaviour && o.GetType().Assembly == type.Assembly && type.Assembly.GetName().Name == "Assembly-CSharp" && !o.GetType().IsAssignableFrom(type)));
 
 		public Component GetComponent(Type type) => FindOrAdd(type);
 		public T GetComponent<T>() => (T)(object)FindOrAdd(typeof(T));

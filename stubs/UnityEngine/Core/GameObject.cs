@@ -117,7 +117,8 @@ namespace UnityEngine
 		// on a placeholder, a component asked for is added the first time, unless a script it carries fills the same
 		// role (a game interface both implement, as ChapterZeroButton and ChapterSelectButton do IQuestButton), or it is
 		// the object under the finger and carries a game script already: asked then, a script is a type check ("is this
-		// a golem, a footer chara?"), which in Unity a prefab that lacks the script answers with null
+		// a golem, a footer chara?"), which in Unity a prefab that lacks the script answers with null, unless the scene
+		// data gives that script values for the object (Resources/<type name>.json keyed by its name: the battle's buttons)
 		internal Component FindOrAdd(Type type)
 		{
 			Component c = FindComponent(type);
@@ -126,7 +127,8 @@ namespace UnityEngine
 			return c;
 		}
 		bool SameRole(Type type) => m_components.Any(o => IsAlive(o) && (o.GetType().GetInterfaces().Intersect(type.GetInterfaces()).Any(i => i.Assembly == type.Assembly && i.Assembly != typeof(GameObject).Assembly)
-			|| Input.RaycastTarget == this && o is MonoBehaviour && o.GetType().Assembly == type.Assembly && type.Assembly.GetName().Name == "Assembly-CSharp" && !o.GetType().IsAssignableFrom(type)));
+			|| Input.RaycastTarget == this && o is MonoBehaviour && o.GetType().Assembly == type.Assembly && type.Assembly.GetName().Name == "Assembly-CSharp" && !o.GetType().IsAssignableFrom(type)
+			&& !(SerializedFields.Data(type)?.ContainsKey(name) ?? false)));
 
 		public Component GetComponent(Type type) => FindOrAdd(type);
 		public T GetComponent<T>() => (T)(object)FindOrAdd(typeof(T));

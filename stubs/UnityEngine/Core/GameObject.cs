@@ -115,20 +115,22 @@ namespace UnityEngine
 			return null;
 		}
 		// on a placeholder, a component asked for is added the first time, unless a script it carries fills the same
-		// role (a game interface both implement, as ChapterZeroButton and ChapterSelectButton do IQuestButton), or it is
-		// the object under the finger and carries a game script already: asked then, a script is a type check ("is this
-		// a golem, a footer chara?"), which in Unity a prefab that lacks the script answers with null, unless the scene
-		// data gives that script values for the object (Resources/<type name>.json keyed by its name: the battle's buttons)
+		// role, or the ask is a type check
 		internal Component FindOrAdd(Type type)
 		{
 			Component c = FindComponent(type);
-			if (c == null && isPlaceholder && !m_destroyed && typeof(Component).IsAssignableFrom(type) && Engine.ConcreteType(type) != null && !SameRole(type))
+			if (c == null && isPlaceholder && !m_destroyed && typeof(Component).IsAssignableFrom(type) && Engine.ConcreteType(type) != null && !SameRole(type) && !TypeCheck(type))
 				c = AddComponent(type);
 			return c;
 		}
-		bool SameRole(Type type) => m_components.Any(o => IsAlive(o) && (o.GetType().GetInterfaces().Intersect(type.GetInterfaces()).Any(i => i.Assembly == type.Assembly && i.Assembly != typeof(GameObject).Assembly)
-			|| Input.RaycastTarget == this && o is MonoBehaviour && o.GetType().Assembly == type.Assembly && type.Assembly.GetName().Name == "Assembly-CSharp" && !o.GetType().IsAssignableFrom(type)
-			&& !(SerializedFields.Data(type)?.ContainsKey(name) ?? false)));
+		// a game interface both implement, as ChapterZeroButton and ChapterSelectButton do IQuestButton
+		bool SameRole(Type type) => m_components.Any(o => IsAlive(o) && o.GetType().GetInterfaces().Intersect(type.GetInterfaces()).Any(i => i.Assembly == type.Assembly && i.Assembly != typeof(GameObject).Assembly));
+		// the object under the finger that carries another game script: asked then, a script is a type check ("is this a
+		// golem, a footer chara?"), which in Unity a prefab that lacks the script answers with null; not so where the scene
+		// data gives that script values for the object (Resources/<type name>.json keyed by its name: the battle's buttons)
+		bool TypeCheck(Type type) => Input.RaycastTarget == this && type.Assembly.GetName().Name == "Assembly-CSharp"
+			&& m_components.Any(o => IsAlive(o) && o is MonoBehaviour && o.GetType().Assembly == type.Assembly && !o.GetType().IsAssignableFrom(type))
+			&& !(SerializedFields.Data(type)?.ContainsKey(name) ?? false);
 
 		public Component GetComponent(Type type) => FindOrAdd(type);
 		public T GetComponent<T>() => (T)(object)FindOrAdd(typeof(T));

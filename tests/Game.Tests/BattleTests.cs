@@ -155,6 +155,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheEnemyCrystalTakenWithEnemiesLeftPlaysTheBattlesEpisodeAndTheBattleGoesOnToItsEnd()
+		{
+			const string Episode = "tap EpisodeController(Clone)/StoryView/EpisodeSceneStoryPlayer", Unit = "BattleController/View3D/Unit:";
+			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
+				"drag " + Unit + "1-0:クレア BattleController/View3D/Crystal2", "wait 65", "screen", Episode, "wait 1", Episode, "wait 3",
+				"drag " + Unit + "1-1:ミル " + Unit + "2-3:ウィスプ", "wait 0.5", "drag " + Unit + "1-0:クレア " + Unit + "2-3:ウィスプ", "wait 0.5", "screen",
+				"wait 40", "screen" }).ToArray());
+			string[] screens = output.Replace("\r", "").Split("> screen\n");
+
+			// With two crystals held and ウィスプ still on the field, the battle's episode (section 1, episode 1001) plays;
+			// past it the battle is handed back: the clock runs and the units take drags, to the win and its result.
+			Assert.Contains("POST /ajax/episode/show 200", screens[0]);
+			Assert.Contains("StoryView/EpisodeSceneStoryPlayer/m_messageText  \"<color=#ffffffff>敵の水晶を奪いました！</color>\"", screens[1]);
+			Assert.Contains("m_TimeBox/m_TimeText_Second", screens[2]);
+			Assert.DoesNotContain("EpisodeController(Clone)", screens[2]);
+			Assert.Contains(Unit + "1-1:ミル/Line/Tip/BattleTarget\n", screens[2]);
+			Assert.Contains("POST /ajax/story/finish 200", screens[3]);
+			Assert.Contains("BattleController/m_view2D/UIResultStory(Clone)/m_sumExp  \"50\"", screens[3]);
+			Assert.DoesNotContain("Exception:", output);
+		}
+
+		[Fact]
 		public void TheSecondStagesEpisodeShowsTheEnemyCrystalAndTheMenuListsTheDecksCombineSkills()
 		{
 			const string Episode = "tap EpisodeController(Clone)/StoryView/EpisodeSceneStoryPlayer", Menu = "UiController/PopupView/UIMenu(Clone)/";
@@ -271,7 +293,8 @@ namespace Game.Tests
 			const string Confirm = "BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/";
 			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 1", "tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5",
-				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen", "wait 30" }).ToArray());
+				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen",
+				"drag BattleController/View3D/Unit:1-1:ミル BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The chosen unit's skill button opens the confirm window with its skill (from quest/start-battle's "sk");
@@ -283,9 +306,11 @@ namespace Game.Tests
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[2]);
 			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_スライム", screens[2]);
 			Assert.Contains("m_prefabCharaThumb(Clone)/m_skillIconOff", screens[2]);
-			// The skill's effect ends and hands the battle back: the clock runs on, the golem sent to the enemy crystal
-			// takes it and the battle is won.
-			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
+			Assert.DoesNotContain("Unit:1-1:ミル/Line/Tip/BattleTarget", screens[2]);
+			// The skill's effect ends and hands the battle back: a drag directs a unit again, the clock runs on, the golem
+			// sent to the enemy crystal takes it and the battle is won.
+			Assert.Contains("BattleController/View3D/Unit:1-1:ミル/Line/Tip/BattleTarget\n", screens[3]);
+			Assert.Contains("POST /ajax/story/finish 200", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

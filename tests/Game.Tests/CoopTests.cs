@@ -132,9 +132,12 @@ namespace Game.Tests
 		[Fact]
 		public void ThePvPBattleRunsOnBothToTheResultScreen()
 		{
+			const string Unit = "BattleController/View3D/Unit:";
 			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 45", "screen" }),
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 12", "tap " + Unit + "1-0:クレア", "wait 0.5",
+					"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "tap BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/BtnOk", "wait 1",
+					"drag " + Unit + "1-1:ミル BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30", "screen" }),
 				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 42", "screen" }));
 			string log = ServerLog();
 
@@ -147,6 +150,8 @@ namespace Game.Tests
 			Assert.Contains(result + "OwnStatus.m_name  \"ライバル\"", outputs[1]);
 			Assert.Contains(result + "m_name  \"ひきつぎ\"", outputs[1]);
 			Assert.All(outputs, output => Assert.Contains(result + "OwnStatus.m_battleNum  \"1\"", output));
+			// Mid-battle the leader's unit uses its skill; a drag after it still directs a unit.
+			Assert.Contains("BattleController/View3D/Unit:1-1:ミル/Line/Tip/BattleTarget\n", outputs[0].Replace("\r", "").Split("> screen\n")[1]);
 			Assert.All(outputs, output => Assert.DoesNotContain("Exception:", output));
 		}
 

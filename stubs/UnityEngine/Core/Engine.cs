@@ -33,7 +33,7 @@ namespace UnityEngine
 		public static void Press(GameObject target) => Input.s_pendingPress = target;
 		public static void Release() => Input.s_pendingRelease = true;
 		// the pressed finger moves by offset (screen pixels from the centre) and is now over target
-		public static void Move(GameObject target, Vector3 offset) { Input.s_target = target; Input.s_moved = offset; Input.s_overMoved = true; }
+		public static void Move(GameObject target, Vector3 offset) { Input.s_target = target; Input.s_moved = offset; }
 		public static void Type(string text) => TouchScreenKeyboard.s_typed = text;
 		// The GUI controls the last OnGUI pass showed; a tap on a button or text field by its text (false if none shows it).
 		public static IEnumerable<string> GUIControls() => GUI.s_drawn.ToArray();

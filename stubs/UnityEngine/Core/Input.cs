@@ -5,9 +5,8 @@ namespace UnityEngine
 	{
 		internal static GameObject s_pendingPress, s_target;
 		internal static bool s_pendingRelease, s_pressed;
-		// a drag (Engine.Move): how far the finger has moved from the screen centre, and whether it is over its target
+		// a drag (Engine.Move): how far the finger has moved from the screen centre
 		internal static Vector3 s_moved;
-		internal static bool s_overMoved;
 		static int s_downFrame = -1, s_upFrame = -1;
 
 		internal static void BeginFrame()
@@ -21,7 +20,6 @@ namespace UnityEngine
 				s_pressed = true;
 				s_downFrame = frame;
 				s_moved = Vector3.zero;
-				s_overMoved = false;
 				if (s_target.isPlaceholder) s_target.GetComponent<Collider>();
 			}
 			else if (s_pendingRelease)
@@ -34,7 +32,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			s_pendingPress = s_target = null;
-			s_pendingRelease = s_pressed = s_overMoved = false;
+			s_pendingRelease = s_pressed = false;
 			s_moved = Vector3.zero;
 			s_downFrame = s_upFrame = -1;
 		}

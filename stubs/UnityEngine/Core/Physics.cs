@@ -32,9 +32,8 @@ namespace UnityEngine
 			Vector3 pos = c.transform.position;
 			float dist = Math.Max(0f, Vector3.Dot(pos - ray.origin, ray.direction));
 			if (dist > maxDistance) return false;
-			// a finger dragged over the object is over the object itself
-			Vector3 point = Input.s_overMoved ? pos : ray.origin + ray.direction * dist;
-			hit = new RaycastHit { collider = c, point = point, normal = -ray.direction, distance = dist };
+			// a finger on the object, pressed or dragged over it, is over the object itself (on a device the ray meets it there)
+			hit = new RaycastHit { collider = c, point = pos, normal = -ray.direction, distance = dist };
 			return true;
 		}
 

@@ -36,6 +36,9 @@ namespace UnityEngine
 				if (data != null && data.TryGetValue("animationEvents", out object clips)) Animation.AddEventClips(mb.gameObject, (Dictionary<string, object>)clips);
 				// The object's Animation's default clip, which plays by itself (Animation.playAutomatically).
 				if (data != null && data.TryGetValue("playAutomatically", out object clip)) Animation.SetDefaultClip(mb.gameObject, (string)clip);
+				// The object's rotation as the scene places it (Transform.localEulerAngles).
+				if (data != null && data.TryGetValue("localEulerAngles", out object angles) && angles is Dictionary<string, object> e)
+					mb.transform.localEulerAngles = new Vector3(Convert.ToSingle(e["x"]), Convert.ToSingle(e["y"]), Convert.ToSingle(e["z"]));
 			}
 			finally { s_chain.RemoveAt(s_chain.Count - 1); }
 		}

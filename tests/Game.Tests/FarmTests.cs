@@ -125,11 +125,17 @@ namespace Game.Tests
 		public void TheLabUpgradesAGolemForItsCosts()
 		{
 			const string Lab = "FarmController/LabView/";
+			const string Stick = "UiController/PopupView/m_StickUpradeResultPopupPrefab(Clone)/";
 			string output = Run(LogInToFarm.Concat(new[] {
 				"tap FarmController/m_FarmView/m_WitchHouse", "wait 2",
 				"tap " + Lab + "SelectUnitView/m_SlideFramePrefab(Clone)/SlideOrigin/Fencer", "wait 1",
 				"tap " + Lab + "UpgradeUnitView/GolemInfo/UpgradeFrame/UpgradeButton", "wait 1", "screen",
-				"tap " + Popup + "ButtonYes", "wait 1", "screen" }).ToArray());
+				"tap " + Popup + "ButtonYes", "wait 1", "screen",
+				"wait 2", "tap m_GolemUpradeResultPopupPrefab(Clone)/Frame/LevelUpResultOkButton", "wait 1", "tap BackButton", "wait 1",
+				"tap " + Lab + "SelectUnitView/m_SlideFramePrefab(Clone)/SlideOrigin/Stick", "wait 1",
+				"tap " + Lab + "UpgradeUnitView/GolemInfo/UpgradeFrame/UpgradeButton", "wait 1", "tap " + Popup + "ButtonYes", "wait 3", "screen",
+				"tap " + Stick + "Frame/LevelUpResultOkButton", "wait 1", "screen", "tap BackButton", "wait 1", "screen" }).ToArray());
+			string[] screens = output.Split("> screen");
 
 			// The confirmation names the golem and its costs (mana and strength golems), then the upgrade is sent
 			// and its effect raises the level shown.
@@ -137,6 +143,13 @@ namespace Game.Tests
 			Assert.Contains(Popup + "Items  \"Money 100\nStrengthGolemFencer 1\"", output);
 			Assert.Contains("POST /ajax/unit/upgrade-unit 200", output);
 			Assert.Contains(Lab + "UpgradeUnitView/GolemInfo/InfoFrame/Title/Level  \"2\"", output);
+			// The stick too: its own result popup, level, HP, attack and recovery before and after; its OK closes
+			// it and the lab goes back to its boards.
+			foreach (string text in new[] { "m_BeforeLv  \"1\"", "m_AfterLv  \"2\"", "m_BeforeHp  \"10\"", "m_AfterHp  \"12\"",
+				"m_BeforeAtk  \"10\"", "m_AfterAtk  \"12\"", "m_BeforeRec  \"10\"", "m_AfterRec  \"12\"" })
+				Assert.Contains(Stick + text, screens[3]);
+			Assert.DoesNotContain(Stick, screens[4]);
+			Assert.Contains(Lab + "SelectUnitView\n", screens[5]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 			[Fact]

@@ -254,6 +254,7 @@ namespace Game.Tests
 		{
 			string output = Unit("tap m_LevelUpButton", "wait 2", "tap th001", "wait 2", "screen",
 				"hold UnitController/m_EnhancementView/m_ExpInjectButton 2.5", "wait 2", "screen", "tap m_LevelupResultPopup/OkButton", "wait 1",
+				"hold UnitController/m_EnhancementView/m_ExpInjectButton 5", "wait 2", "screen", "tap m_LevelupResultPopup/OkButton", "wait 1",
 				"tap BackButton", "wait 1", "tap BackButton", "wait 2", "tap m_PartyButton", "wait 2", "tap Body1", "wait 2", "screen");
 			string[] screens = output.Split("> screen");
 
@@ -263,15 +264,23 @@ namespace Game.Tests
 			Assert.Contains("UnitController/m_EnhancementView/m_CharaLevel  \"3\"", screens[1]);
 			Assert.Contains("UnitController/m_EnhancementView/m_NextExp  \"80\"", screens[1]);
 			Assert.Contains("UnitController/m_EnhancementView/m_MyCharaExp  \"300\"", screens[1]);
-			// the held button pours exp in: Lv 4, kept to the 40 % mark, sent and read back
+			// the held button pours exp in: Lv 4, kept to the 40 % mark, sent and read back with the stored exp left (300 - 120)
 			Assert.Contains("POST /ajax/chara/inject 200", output);
 			Assert.Contains("UnitController/m_EnhancementView/m_CharaLevel  \"4\"", screens[2]);
 			Assert.Contains("UnitController/m_EnhancementView/m_NextExp  \"60\"", screens[2]);
+			Assert.Contains("UnitController/m_EnhancementView/m_MyCharaExp  \"180\"", screens[2]);
 			Assert.Contains("m_LevelupResultPopup/m_AfterLv  \"4\"", screens[2]);
-			Assert.DoesNotContain("m_LevelupResultPopup/m_AfterLv", screens[3]);
+			// a second pour in the same visit pours only the 180 left: Lv 6 at 20 exp, none stored, as the server holds
+			Assert.DoesNotContain("経験値が足りません", output);
+			Assert.Contains("UnitController/m_EnhancementView/m_CharaLevel  \"6\"", screens[3]);
+			Assert.Contains("UnitController/m_EnhancementView/m_NextExp  \"80\"", screens[3]);
+			Assert.Contains("UnitController/m_EnhancementView/m_MyCharaExp  \"0\"", screens[3]);
+			Assert.Contains("m_ExpInjectButton/m_charaExp  \"0\"", screens[3]);
+			Assert.Contains("m_LevelupResultPopup/m_AfterLv  \"6\"", screens[3]);
+			Assert.DoesNotContain("m_LevelupResultPopup/m_AfterLv", screens[4]);
 			// the party's filled slot 1: its unit's detail
-			Assert.Contains("UnitController/m_DetailView/m_Name  \"クレア\"", screens[3]);
-			Assert.Contains("UnitController/m_DetailView/m_Level  \"1\"", screens[3]);
+			Assert.Contains("UnitController/m_DetailView/m_Name  \"クレア\"", screens[4]);
+			Assert.Contains("UnitController/m_DetailView/m_Level  \"1\"", screens[4]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

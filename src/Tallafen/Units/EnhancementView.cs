@@ -86,12 +86,18 @@ namespace Tallafen.Units
 			m_CompoField.SetActive(m_CurrentFieldState == FieldState.COMPO);
 			m_LevelupEffect.SetActive(false);
 
-			JSONObject my = ModelManager<MyModelManager, MyModel>.I.Json;
-			if (my != null && my.GetField("ce") != null)
-			{
-				m_MyCharaExp.text = my.GetField("ce").i.ToString();
-			}
+			// 貯めた経験値（ce）は注入で減るので、見せるたびにサーバーから読み直す（CharaInject.Init もここから数える）
+			ModelManager<MyModelManager, MyModel>.I.GetModel((JSONObject my) => {
+				if (my.GetField("ce") != null)
+				{
+					m_MyCharaExp.text = my.GetField("ce").i.ToString();
+				}
+				ShowBaseUserChara();
+			}, ShowBaseUserChara, true);
+		}
 
+		private void ShowBaseUserChara()
+		{
 			ModelManager<UserCharaModelManager, UserCharaModel>.I.GetModel((JSONObject userCharas) => {
 				m_BaseUserChara = FindUserChara(userCharas, Controller.selectUserCharaId);
 				if (m_BaseUserChara == null)

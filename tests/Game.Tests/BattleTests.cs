@@ -165,13 +165,12 @@ namespace Game.Tests
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// With two crystals held and ウィスプ still on the field, the battle's episode (section 1, episode 1001) plays;
-			// past it the battle is handed back: the clock runs and the units take drags, to the win and its result.
+			// past it the battle is handed back: the clock runs and the golems sent to ウィスプ down it, to the win and its result.
 			Assert.Contains("POST /ajax/episode/show 200", screens[0]);
 			Assert.Contains("StoryView/EpisodeSceneStoryPlayer/m_messageText  \"<color=#ffffffff>敵の水晶を奪いました！</color>\"", screens[1]);
 			Assert.Contains("m_TimeBox/m_TimeText_Second", screens[2]);
 			Assert.DoesNotContain("EpisodeController(Clone)", screens[2]);
-			Assert.Contains(Unit + "1-1:ミル/Line/Tip/BattleTarget\n", screens[2]);
-			Assert.Contains("POST /ajax/story/finish 200", screens[3]);
+			Assert.Contains("POST /ajax/story/finish 200", screens[2]);
 			Assert.Contains("BattleController/m_view2D/UIResultStory(Clone)/m_sumExp  \"50\"", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}

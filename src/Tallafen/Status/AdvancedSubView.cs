@@ -46,7 +46,7 @@ namespace Tallafen.Status
 			info.secure = true;
 			info.autocorrection = false;
 
-			Keyboard.GetInstance().Open(info, (inputText) => callback(inputText));
+			Keyboard.GetInstance().Open(info, callback);
 		}
 
 		/// <summary>

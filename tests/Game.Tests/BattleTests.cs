@@ -290,26 +290,32 @@ namespace Game.Tests
 		public void ASkillChosenAndConfirmedStrikesTheEnemies()
 		{
 			const string Confirm = "BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/";
+			const string Cancel = "BattleController/m_uiConfirmSkill/Window/SkillWindow/BtnCancel";
 			string output = Run(ToSortie("player").Concat(new[] { "wait 8",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Crystal2", "wait 1", "tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5",
-				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Confirm + "BtnOk", "wait 1", "screen",
+				"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "screen", "tap " + Cancel, "wait 1", "screen",
+				"tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5", "tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5",
+				"tap " + Confirm + "BtnOk", "wait 1", "screen",
 				"drag BattleController/View3D/Unit:1-1:ミル BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The chosen unit's skill button opens the confirm window with its skill (from quest/start-battle's "sk");
-			// confirmed, the skill (damage 60 to every enemy) downs both slimes on the field and its icon goes off.
+			// its cancel closes the window and the unit keeps its skill; confirmed the second time, the skill (damage
+			// 60 to every enemy) downs both slimes on the field and its icon goes off.
 			Assert.Contains(Confirm + "UnitName  \"クレア\"", screens[1]);
 			Assert.Contains(Confirm + "SkillDescWaku/SkillDesc1  \"敵全体に中ダメージ\"", screens[1]);
 			Assert.Contains("m_MiniMap/MiniMapCharaThumb(Clone)_ウィスプ", screens[1]);
-			Assert.DoesNotContain("m_uiConfirmSkill", screens[2]);
-			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[2]);
-			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_スライム", screens[2]);
-			Assert.Contains("m_prefabCharaThumb(Clone)/m_skillIconOff", screens[2]);
-			Assert.DoesNotContain("Unit:1-1:ミル/Line/Tip/BattleTarget", screens[2]);
+			Assert.DoesNotContain("\nBattleController/m_uiConfirmSkill/", screens[2]);
+			Assert.DoesNotContain("m_skillIconOff", screens[2]);
+			Assert.DoesNotContain("m_uiConfirmSkill", screens[3]);
+			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_ウィスプ", screens[3]);
+			Assert.DoesNotContain("MiniMapCharaThumb(Clone)_スライム", screens[3]);
+			Assert.Contains("m_prefabCharaThumb(Clone)/m_skillIconOff", screens[3]);
+			Assert.DoesNotContain("Unit:1-1:ミル/Line/Tip/BattleTarget", screens[3]);
 			// The skill's effect ends and hands the battle back: a drag directs a unit again, the clock runs on, the golem
 			// sent to the enemy crystal takes it and the battle is won.
-			Assert.Contains("BattleController/View3D/Unit:1-1:ミル/Line/Tip/BattleTarget\n", screens[3]);
-			Assert.Contains("POST /ajax/story/finish 200", screens[3]);
+			Assert.Contains("BattleController/View3D/Unit:1-1:ミル/Line/Tip/BattleTarget\n", screens[4]);
+			Assert.Contains("POST /ajax/story/finish 200", screens[4]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

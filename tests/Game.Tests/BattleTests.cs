@@ -57,9 +57,12 @@ namespace Game.Tests
 		[Fact]
 		public void StoryBattlePassesItsReadyScreenAndTheDeckTakesTheFieldToBeDirected()
 		{
+			const string UI = "BattleController/m_view2D/UI(Clone)/", Thumb = UI + "m_uiCharaThumbList/m_ShutsugekiWaku/m_prefabCharaThumb(Clone)";
 			string output = Run(ToSortie("player").Concat(new[] {
 				"wait 8", "screen",
-				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:ウィスプ", "wait 0.5", "screen" }).ToArray());
+				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:ウィスプ", "wait 0.5", "screen",
+				"drag " + Thumb + "[1] BattleController/View3D/Crystal2", "wait 0.5", "screen", "tap " + Thumb + "[0]",
+				"tap " + UI + "m_MiniMap", "drag " + UI + "m_MiniMap " + UI + "m_MiniMap", "wait 0.5", "tap " + UI + "m_SkillButton", "wait 0.5", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// The ready screen lists the deck and the stage's condition, its boss clip sorties, and the
@@ -71,6 +74,11 @@ namespace Game.Tests
 			Assert.DoesNotContain("m_LoadingScreen/LoadingText", screens[1]);
 			Assert.DoesNotContain("Unit:1-0:クレア/Line/Tip/BattleTarget", screens[1]);
 			Assert.Contains("BattleController/View3D/Unit:1-0:クレア/Line/Tip/BattleTarget\n", screens[2]);
+			// A drag from a golem's thumbnail directs it, a tap on one selects it (the skill button opens its skill);
+			// the minimap's tap and drag move the camera and, unlike a tap on the field, keep the selection.
+			Assert.DoesNotContain("Unit:1-1:ミル/Line/Tip/BattleTarget", screens[2]);
+			Assert.Contains("BattleController/View3D/Unit:1-1:ミル/Line/Tip/BattleTarget\n", screens[3]);
+			Assert.Contains("m_uiConfirmSkill/Window/SkillWindow/SkillList0/UnitName  \"クレア\"", screens[4]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

@@ -105,7 +105,7 @@ namespace Host
 				"StatusController/m_AdvancedView/m_advancedChangeQuestionView/m_password: Tallafen.Common.EventHandler", "StatusController/m_AdvancedView/m_advancedChangeQuestionView/m_question: Tallafen.Common.EventHandler", "StatusController/m_AdvancedView/m_advancedChangeQuestionView/m_answer: Tallafen.Common.EventHandler", "StatusController/m_AdvancedView/m_advancedChangeQuestionView/m_submitButton: Tallafen.Common.EventHandler",
 				"StatusController/m_AdvancedView/m_advancedChangeQuestionView/m_secretQuestionView/Question0: Tallafen.Common.EventHandler", "StatusController/m_AdvancedView/m_advancedChangeQuestionView/m_secretQuestionView/Question1: Tallafen.Common.EventHandler", "StatusController/m_AdvancedView/m_advancedChangeQuestionView/m_secretQuestionView/Question2: Tallafen.Common.EventHandler" },
 			["TallafenMenus"] = new[] { "Tallafen.Menus.MenusController" },
-			["TallafenBattle"] = new[] { "CameraMain: Camera, BattleCameraMain", "BattleController/View3D:", "BattleController", "CameraUI: Camera, BattleCameraUI",
+			["TallafenBattle"] = new[] { "BattleCameraMain/CameraMain: Camera, Tallafen.Battle.FadeCamera", "BattleCameraMain/CameraMain/m_subCamera: Camera, BattleCameraSub", "BattleCameraMain", "BattleController/View3D:", "BattleController", "CameraUI: Camera, BattleCameraUI",
 				"CameraUIOverlay: Camera", "ReadyChara3DCamera: Camera", "ReadyUIOverlayView:", "UICutInView: Tallafen.Battle.CutInManager",
 				"CombineEffectField:", "UnitTypeHelper", "Tallafen.Battle.UnitModelGenerator", "BattlePackTextureManager", "BattleVoice",
 				"Tallafen.Battle.SlimeControllerCommon", "Tallafen.Battle.UnitCombiner", "Tallafen.Battle.CombineSkillSprite" },

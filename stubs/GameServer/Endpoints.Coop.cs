@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the co-op/PvP lobby endpoints (pvp/status, pvp/create, pvp/apply,
 // pvp/search-or-create, pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads, and the room's battle
-// (pvp/prepare, pvp/start: data/pvp-battle.json in BattleData's shape; pvp/finish: the result and each player's PvP record). A lobby's id is its room
+// (pvp/prepare, pvp/start: data/pvp-battle.json in BattleData's shape; pvp/use-golem; pvp/finish: the result and each player's PvP record). A lobby's id is its room
 // code (five digits, in order from 10001); its members meet on the WebSocket relay (Relay.cs) at wsHost.
 using System.Text.Json.Nodes;
 
@@ -47,6 +47,8 @@ namespace GameServer
 			// the battle of the room: the host (pvp/prepare) plays side 1, the guest (pvp/start) side 2
 			Handle("pvp/prepare", r => PvPBattle(r, 1));
 			Handle("pvp/start", r => PvPBattle(r, 2));
+			// the start from the battle's ready screen (PvPUiReady.UseGolem): no error or message, so the sortie goes on
+			Handle("pvp/use-golem", r => Known(r) ? new JsonObject() : Unknown());
 			// the battle's end (result 1 win, 2 draw, 0 lose): the player's record counted, and what BattleUIResultPvp reads
 			Handle("pvp/finish", r => {
 				if (!Known(r)) return Unknown();
@@ -58,7 +60,7 @@ namespace GameServer
 				status["maxConsecutiveVictories"] = Math.Max((int)status["maxConsecutiveVictories"], (int)status["consecutiveVictories"]);
 				Player target;
 				lock (m_Players) m_Players.TryGetValue(Player.Record["pvpTargetId"]?.ToString() ?? "", out target);
-				return new JsonObject { ["exp"] = 0, ["pvpUserStatus"] = status.DeepClone(),
+				return new JsonObject { ["exp"] = 0, ["etcExpFlg"] = "0", ["pvpUserStatus"] = status.DeepClone(),
 					["targetMy"] = target?.Model("my"), ["targetPvpUserStatus"] = target != null ? PvPStatus(target).DeepClone() : null };
 			});
 		}

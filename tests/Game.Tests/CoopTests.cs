@@ -19,6 +19,9 @@ namespace Game.Tests
 
 		private const string View = "View/multiPlayViewPrefab(Clone)/";
 
+		// The PvP ready screen's start (PvPUiReady's m_BattleStartButton), before its 30-second countdown ends.
+		private const string ReadyStart = "tap BattleController/m_view2D/PvPUIReady(Clone)/m_BattleStartButton";
+
 		public CoopTests()
 		{
 			m_Server.Log = line => { lock (m_ServerLog) m_ServerLog.Add(line); };
@@ -135,15 +138,20 @@ namespace Game.Tests
 			const string Unit = "BattleController/View3D/Unit:";
 			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 12", "tap " + Unit + "1-0:クレア", "wait 0.5",
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 5", ReadyStart, "wait 10", "tap " + Unit + "1-0:クレア", "wait 0.5",
 					"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "tap BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/BtnOk", "wait 1",
-					"drag " + Unit + "1-1:ミル BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30", "screen" }),
-				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 42", "screen" }));
+					"drag " + Unit + "1-1:ミル BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30", "screen",
+					"tap BattleController/m_view2D/UIResultPvp(Clone)/ResultDetailButton", "wait 1" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 5", ReadyStart, "wait 42", "screen" }));
 			string log = ServerLog();
 
-			// The 30 s clock runs out with one crystal each: a draw, judged by the host and handed to the guest
-			// (BATTLE_INFO_SYNC); both send their result and show the PvP result, their own record and the opponent's.
+			// Both start from the ready screen (pvp/use-golem, then the sortie); the 30 s clock runs out with one crystal each:
+			// a draw, judged by the host and handed to the guest (BATTLE_INFO_SYNC); both send their result and show the PvP
+			// result, their own record and the opponent's. (Had the countdown started it, the battle would not end in these waits.)
+			Assert.Equal(2, log.Split('\n').Count(l => l == "POST /ajax/pvp/use-golem 200"));
 			Assert.Equal(2, log.Split('\n').Count(l => l == "POST /ajax/pvp/finish 200"));
+			// The result's detail button opens its page in the web view with the result's etcExpFlg.
+			Assert.Contains("WebView LoadURL http://www.game.example/pvp/result-detail?detail=0&", outputs[0]);
 			string result = "BattleController/m_view2D/UIResultPvp(Clone)/";
 			Assert.Contains(result + "OwnStatus.m_name  \"ひきつぎ\"", outputs[0]);
 			Assert.Contains(result + "m_name  \"ライバル\"", outputs[0]);
@@ -160,9 +168,9 @@ namespace Game.Tests
 		{
 			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 8" }),
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 5", ReadyStart, "wait 10" }),
 				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle)
-					.Concat(new[] { "wait 12", "screen", "tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonOk", "wait 34", "screen" }));
+					.Concat(new[] { "wait 5", ReadyStart, "wait 12", "screen", "tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonOk", "wait 34", "screen" }));
 			string[] screens = outputs[1].Replace("\r", "").Split("> screen\n");
 
 			// The host's socket closes mid-battle: the relay's DISCONNECT pauses the guest's battle with the game's message;

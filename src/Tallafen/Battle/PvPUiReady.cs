@@ -399,7 +399,7 @@ namespace Tallafen.Battle
 				packet.startNums = m_MyReadyList.GetStartNums ();
 				// A return of -1 means the packet could not be sent; the waiting display is hidden
 				// and the disconnect flow takes over with the button still enabled.
-				if (CoopManager.I.SendRoomPacketBroadcast (packet, true) == -1) {
+				if (CoopManager.I.SendRoomPacketBroadcast (packet, true, true) == -1) {
 					this.battleController.UiController.NativeSceneManager.HideLoading ();
 					this.MySocket_Disconnected ();
 				} else {

@@ -263,7 +263,8 @@ namespace UnityEngine
 		// A controller's clips with the animation events a job relies on (Resources/RuntimeAnimatorController.json): a
 		// trigger named there enters the base-layer state of that name, whose clip plays for its length; each event goes
 		// to the object's scripts (as SendMessage) at its time, and at the end the state is left. A bool set true that is
-		// named there enters the state its entry names ("state"), as the controller's transition on that bool would.
+		// named there enters the state its entry names ("state"), as the controller's transition on that bool would. An
+		// object whose controller has clips of its own has them under its name (less "(Clone)"), in place of these.
 		static Dictionary<string, object> s_clips;
 		static readonly List<Animator> s_playing = new List<Animator>();
 		Dictionary<string, object> m_clip;
@@ -279,7 +280,9 @@ namespace UnityEngine
 				TextAsset text = Resources.Data("RuntimeAnimatorController");
 				s_clips = (text != null ? JsonUtility.ParseObject(text.text) : null) ?? new Dictionary<string, object>();
 			}
-			foreach (var clip in s_clips)
+			var clips = s_clips.TryGetValue(gameObject.name.Replace("(Clone)", ""), out object own)
+				&& own is Dictionary<string, object> table && !table.ContainsKey("length") ? table : s_clips;
+			foreach (var clip in clips)
 				if (StringToHash(clip.Key) == id)
 				{
 					m_clip = (Dictionary<string, object>)clip.Value;

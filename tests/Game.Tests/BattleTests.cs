@@ -61,7 +61,7 @@ namespace Game.Tests
 			string output = Run(ToSortie("player").Concat(new[] {
 				"wait 8", "screen",
 				"drag BattleController/View3D/Unit:1-0:クレア BattleController/View3D/Unit:2-3:ウィスプ", "wait 0.5", "screen",
-				"drag " + Thumb + "[1] BattleController/View3D/Crystal2", "wait 0.5", "screen", "tap " + Thumb + "[0]",
+				"drag " + Thumb + "[1] BattleController/View3D/Crystal2", "wait 0.5", "screen", "tap " + Thumb + "[1]",
 				"tap " + UI + "m_MiniMap", "drag " + UI + "m_MiniMap " + UI + "m_MiniMap", "wait 0.5", "tap " + UI + "m_SkillButton", "wait 0.5", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
@@ -78,7 +78,7 @@ namespace Game.Tests
 			// the minimap's tap and drag move the camera and, unlike a tap on the field, keep the selection.
 			Assert.DoesNotContain("Unit:1-1:ミル/Line/Tip/BattleTarget", screens[2]);
 			Assert.Contains("BattleController/View3D/Unit:1-1:ミル/Line/Tip/BattleTarget\n", screens[3]);
-			Assert.Contains("m_uiConfirmSkill/Window/SkillWindow/SkillList0/UnitName  \"クレア\"", screens[4]);
+			Assert.Contains("m_uiConfirmSkill/Window/SkillWindow/SkillList0/UnitName  \"ミル\"", screens[4]);
 			Assert.DoesNotContain("Exception:", output);
 		}
 

@@ -30,14 +30,14 @@ namespace Game.Tests
 
 			// The combine gauge item (4 steps) lights the gauge from the battle's start; the combine button opens
 			// the popup with the own golems, and the first chosen gives the combined golem its skill.
-			Assert.Contains("m_BattleUICombineGauge/m_Points4\n", screens[1]);
+			Assert.Contains("m_BattleUICombineGauge/Frame/Points/Point5\n", screens[1]);
 			Assert.Contains(Popup + "m_CombineSkillDetailDesc  \"合体したゴーレムの攻撃力が上がる。\"", screens[2]);
 			// Combined after the cut-in: the base golem leaves the field for the combined one, the material stays,
 			// the gauge pays the two steps and the battle goes on.
 			Assert.Contains("BattleController/View3D/Unit:1-100000:クレア\n", screens[3]);
 			Assert.DoesNotContain("BattleController/View3D/Unit:1-0:クレア\n", screens[3]);
 			Assert.Contains("BattleController/View3D/Unit:1-1:チェイン\n", screens[3]);
-			Assert.DoesNotContain("m_Points3", screens[3]);
+			Assert.DoesNotContain("Frame/Points/Point4", screens[3]);
 			Assert.DoesNotContain("UICombinePopup(Clone)", screens[3]);
 			Assert.DoesNotContain("Exception:", output);
 		}
@@ -56,7 +56,7 @@ namespace Game.Tests
 			Assert.Contains("CombineEffectField/FiveCombineShowStatus(Clone)\n", screens[1]);
 			Assert.Contains("BattleController/View3D/Unit:1-100001:チェイン\n", screens[2]);
 			Assert.DoesNotContain("BattleController/View3D/Unit:1-1:チェイン\n", screens[2]);
-			Assert.DoesNotContain("m_Points1", screens[2]);
+			Assert.DoesNotContain("Frame/Points/Point2", screens[2]);
 			Assert.DoesNotContain("FiveCombineShowStatus(Clone)\n", screens[2]);
 			Assert.DoesNotContain("Exception:", output);
 		}

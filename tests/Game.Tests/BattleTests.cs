@@ -236,7 +236,8 @@ namespace Game.Tests
 		public void AfterALossByTimeContinueCostsCookiesAndTheBattleGoesOn()
 		{
 			string output = Run(ToContinuePopup("loser").Concat(new[] {
-				"tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonYes", "wait 3", "screen" }).ToArray());
+				"tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonYes", "wait 3", "screen",
+				"tap BattleController/View3D/Unit:1-0:クレア", "wait 0.5", "tap BattleController/m_view2D/UI(Clone)/m_CombineButton", "wait 1", "screen" }).ToArray());
 			string[] screens = output.Replace("\r", "").Split("> screen\n");
 
 			// Time is up with enemies left: the loss is reported and the continue popup asks for 5 of the 50 cookies;
@@ -247,6 +248,9 @@ namespace Game.Tests
 			Assert.Contains("POST /ajax/story/continue 200", screens[1]);
 			Assert.DoesNotContain("UIContinue(Clone)", screens[2]);
 			Assert.Contains("m_TimeBox/m_TimeText_Second", screens[2]);
+			// The continue fills the combine gauge: its five points light and the combine is offered.
+			Assert.Contains("m_BattleUICombineGauge/Frame/Points/Point5\n", screens[2]);
+			Assert.Contains("BattleController/m_view2D/UICombinePopup(Clone)\n", screens[3]);
 			Assert.Equal("TallafenBattle", SceneAtEnd(output));
 			Assert.DoesNotContain("Exception:", output);
 		}

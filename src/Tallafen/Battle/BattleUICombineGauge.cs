@@ -212,6 +212,7 @@ namespace Tallafen.Battle
 		public void GaugeMaxWithoutAnim ()
 		{
 			Gauge = 5;
+			m_gaugeFinal = 5;
 			//ゲージの色を付ける（灰色から黄色へ変更）
 			var points = transform.FindChild ("Frame/Points").gameObject;
 			foreach(Transform item in points.transform)

@@ -144,6 +144,9 @@ namespace UnityEngine
 			// the scene object the data already placed under owner by that name (a prefab's wired button), else a blank one
 			Transform placed = owner.transform.FindExisting(name);
 			if (placed != null) return placed.gameObject;
+			// (a path, "Frame/Points/Point1": its last part under the objects before it)
+			int slash = name.LastIndexOf('/');
+			if (slash > 0) { owner = Child(name.Substring(0, slash), owner); name = name.Substring(slash + 1); }
 			var go = new GameObject(name) { isPlaceholder = true, layer = owner.layer };
 			go.transform.SetParent(owner.transform, false);
 			return go;

@@ -137,7 +137,11 @@ public static class App
         // This timer is never cancelled, so music started during the wait is replaced when it
         // fires.
         Util.SetTimeout (() => {
-            PlayBgmByTag (tmpBgmId, afterBgmVolume);
+            if (afterBgmId == null) {
+                PlayBgm (int.Parse (tmpBgmId), afterBgmVolume);
+            } else {
+                PlayBgmByTag (tmpBgmId, afterBgmVolume);
+            }
         },duration);
 
     }

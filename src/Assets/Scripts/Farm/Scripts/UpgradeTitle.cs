@@ -50,10 +50,9 @@ namespace Tallafen.Farm
 			{
 				m_LevelMax.gameObject.SetActive(false);
 			}
-			// Both the icon and the name image are looked up in the icon's atlas, so the name
-			// texture has to be in that atlas.
+			// The icon and the name image are each looked up in their own sprite's atlas.
 			m_Icon.SetSprite(m_IconAtlas, m_IconAtlas.GetIndexByName(data.IconTextureName));
-			m_TitleName.SetSprite(m_IconAtlas, m_IconAtlas.GetIndexByName(data.TitleTextureName));
+			m_TitleName.SetSprite(m_TitleNameAtlas, m_TitleNameAtlas.GetIndexByName(data.TitleTextureName));
 		}
 	}
 }

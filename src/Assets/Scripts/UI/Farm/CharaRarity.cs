@@ -42,7 +42,7 @@ namespace Tallafen.Farm
         {
             // Values above MAX_RARITY show all four stars, and zero or negative values hide them
             // all.
-            m_Rarity = rarity;
+            m_Rarity = Mathf.Min(rarity, MAX_RARITY);
 
             for (var i = 0; i < MAX_RARITY; ++i)
             {

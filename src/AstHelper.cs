@@ -424,10 +424,15 @@ public static class AstHelper
 		
 		var kv = new AstKv() { key = key, value = storyId };
 
-		// The callback runs Sprite.Create on tex with no null check, so a failed load reaches
-		// tex.width. The pivot is top-centre, so the map hangs down from its top edge.
+		// A failed load passes null to the callback. The pivot is top-centre, so the map hangs
+		// down from its top edge.
 		Singleton<AssetBundleLoader>.I.LoadAsync<Texture2D>(kv, "map" + storyId, (tex) =>
 		{
+			if (tex == null)
+			{
+				callback(null);
+				return;
+			}
 			var rect = new Rect(0,0,tex.width,tex.height);
 			var pivot = new Vector2(0.5f,1.0f);
 			var ret =Sprite.Create(tex,rect,pivot,1.0f);
@@ -473,7 +478,12 @@ public static class AstHelper
 		
 		Singleton<AssetBundleLoader>.I.LoadAsync<Texture2D>(kv, ToStringCharactersType(type) + charaImageId, (tex) =>
 		{
-			// Unlike the synchronous overload, there is no null check before the texture is used.
+			// As in the synchronous overload, a missing texture gives null.
+			if (tex == null)
+			{
+				callback(null);
+				return;
+			}
 			var rect = new Rect(0,0,tex.width,tex.height);
 			var pivot = new Vector2(0.5f,0.5f);
 			var ret =Sprite.Create(tex,rect,pivot,1.0f);

@@ -404,10 +404,10 @@ public class BattleCameraMain : Singleton<BattleCameraMain> {
 
 	public void ResetZoom(Vector3 centerPos, float newDeg)
 	{
-		m_cameraRotations[m_currentCameraRotationIndex].x = newDeg;
-		// A rate of 1 keeps the new pitch unchanged and only rebuilds field of view and distance
-		// from it.
-		Zoom(centerPos, 1.0f);
+		float deg = m_cameraRotations[m_currentCameraRotationIndex].x;
+		// The rate turns the current pitch into the new one, so Zoom rotates the camera there and
+		// rebuilds field of view and distance from it.
+		Zoom(centerPos, deg / newDeg);
 	}
 
 	/// <summary>
@@ -986,7 +986,7 @@ public class BattleCameraMain : Singleton<BattleCameraMain> {
 		toPos.z += focusFieldPos.y;
 		var diffPos = toPos - startPos;		
 		var startRot = transform.rotation;
-		var endRot = Quaternion.Euler(rotation, startRot.y, startRot.z);
+		var endRot = Quaternion.Euler(rotation, startRot.eulerAngles.y, startRot.eulerAngles.z);
 		//戻り先の情報を重い効果になる
 		var moveTime = BattleSkillCalc.StraightDistance(me);
 		var euler = me.direction * moveTime;
@@ -1051,6 +1051,8 @@ public class BattleCameraMain : Singleton<BattleCameraMain> {
 		if(targetUnits.Count() > 0) {
 			focusFieldPos /= targetUnits.Count;
 			focusFieldPos.x = (mpx + fpx) / 2;
+		} else {
+			fpx = mpx = 0;
 		}
 		
 		var mpxspfx = mpx - fpx + 4;	// 4は固定のオフセット
@@ -1066,7 +1068,7 @@ public class BattleCameraMain : Singleton<BattleCameraMain> {
 		var diffPos = toPos - startPos;
 		m_revertPos = startPos;
 		var startRot = transform.rotation;
-		var endRot = Quaternion.Euler(rotation, startRot.y, startRot.z);
+		var endRot = Quaternion.Euler(rotation, startRot.eulerAngles.y, startRot.eulerAngles.z);
 		m_revertRot = startRot;
 
   		isSetItweenCompleteCallback = callback != null;
@@ -1210,7 +1212,7 @@ public class BattleCameraMain : Singleton<BattleCameraMain> {
 		var diffPos = toPos - startPos;
 		m_revertPos = startPos;
 		var startRot = this.transform.rotation;
-		var endRot = Quaternion.Euler(endRotX, startRot.y, startRot.z);
+		var endRot = Quaternion.Euler(endRotX, startRot.eulerAngles.y, startRot.eulerAngles.z);
 		m_revertRot = startRot;
 
   		isSetItweenCompleteCallback = callback != null;

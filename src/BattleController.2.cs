@@ -91,6 +91,8 @@ public partial class BattleController : Singleton<BattleController>
 					m_tapType = TapType.Thumb;
 					if (thumb.unit.inField == true) {
 						m_tappedUnit = thumb.unit;
+					} else {
+						m_tappedUnit = null;
 					}
 				}
 				break;

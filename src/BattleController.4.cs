@@ -113,15 +113,18 @@ public partial class BattleController : Singleton<BattleController>, Tallafen.Co
 		state = State.Ready;
 		m_battleStats.state = BattleStats.State.Ready;
 		ClearBattleObjects();
-		// If the battle data or field cannot be built, setup stops here and the loading screen
-		// stays shown.
+		// If the battle data or field cannot be built, setup stops here, the error is logged, the
+		// loading screen is hidden and the PvP handlers are released.
 		try
 		{
 			InitJson(param);
 			fieldManager.Create(m_battleData.fieldData);
 		}
-		catch (Exception)
+		catch (Exception e)
 		{
+			Debug.LogException(e);
+			m_UiController.NativeSceneManager.HideLoading();
+			ClosePvp();
 			return;
 		}
 		App.PlayBgm(battleData.bgmId);

@@ -69,8 +69,14 @@ public class BattlePackTextureManager : Singleton<BattlePackTextureManager>
 	        case "t": // thumb
 	            break;
 	        case "f": // fight
-	            break;
 	        case "bu": // body unit
+	            foreach (var bodyManager in m_bodyPackTextureManagers)
+	            {
+	                if (bodyManager.HasTexture(name))
+	                {
+	                    return bodyManager.GetTexture(name);
+	                }
+	            }
 	            break;
 	    }
 	    return m_thumbPackTextureManager.GetTexture(name);
@@ -84,8 +90,14 @@ public class BattlePackTextureManager : Singleton<BattlePackTextureManager>
             case "t": // thumb
                 break;
             case "f": // fight
-                break;
             case "bu": // body unit
+                foreach (var bodyManager in m_bodyPackTextureManagers)
+                {
+                    if (bodyManager.HasTexture(name))
+                    {
+                        return bodyManager.GetTextureRect(name);
+                    }
+                }
                 break;
         }
         return m_thumbPackTextureManager.GetTextureRect(name);

@@ -2,6 +2,7 @@ using Tallafen.Battle;
 using Tallafen.Common;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -205,8 +206,8 @@ public partial class BattleSkill
 
 		/// <summary>
 		/// Format is "figure,p0,p1,...": the first field is the RangeFigure number, and the rest
-		/// become parameters, which may be empty. float.Parse follows the current culture, so the
-		/// decimal separator must match it.
+		/// become parameters, which may be empty. Parameters are parsed with the invariant culture,
+		/// so the decimal separator is a dot.
 		/// </summary>
 		public Range(string str)
 		{
@@ -216,7 +217,7 @@ public partial class BattleSkill
 			this.parameters = new float[parts.Length - 1];
 			for (int i = 1; i < parts.Length; i++)
 			{
-				this.parameters[i - 1] = float.Parse(parts[i]);
+				this.parameters[i - 1] = float.Parse(parts[i], CultureInfo.InvariantCulture);
 			}
 		}
 

@@ -26,6 +26,7 @@ public class BattleSkillCameraWork : MonoBehaviour {
 		public iTween.EaseType easeType = iTween.EaseType.easeInBack;
 	};
 
+	[Serializable]
 	public class ActionB {
 		/// <summary>
 		/// Pre fields set the preliminary stage; the others set the second stage.

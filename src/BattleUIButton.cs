@@ -143,6 +143,12 @@ public class BattleUIButton : MonoBehaviour
 
         if (m_hitButton != saveHitButton)
         {
+            var newHitButton = m_hitButton;
+            if (saveHitButton != null && saveHitButton.m_state == State.Active)
+            {
+                saveHitButton.Deactive();
+            }
+            m_hitButton = newHitButton;
             m_hitButton.Active();
         }
 

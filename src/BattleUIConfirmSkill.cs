@@ -646,12 +646,12 @@ public class BattleUIConfirmSkill : MonoBehaviour
 
         c.ResumeUnitMotion();
 
-        if (m_unit.IsCheckedState(UnitModel.State.Skill))
+        if (m_baseUnit.IsCheckedState(UnitModel.State.Skill))
         {
-            m_unit.ResetCheckedState();
+            m_baseUnit.ResetCheckedState();
         }
-        m_unit.BackToCheckedState();
-        m_unit.RelaySkillMotion(false);
+        m_baseUnit.BackToCheckedState();
+        m_baseUnit.RelaySkillMotion(false);
         Deactivate();
     }
 

@@ -21,7 +21,7 @@ namespace Tallafen.Farm
             m_IconList = new exSprite[MAX_COUNT];
             for (int i = 0; i < MAX_COUNT; i++)
             {
-                m_IconList[i] = transform.FindChild((i + 1).ToString("Icon0")).GetComponent<exSprite>();
+                m_IconList[i] = transform.FindChild("Icon" + (i + 1).ToString("00")).GetComponent<exSprite>();
                 m_IconList[i].renderCamera = camera;
             }
             m_Atlas = m_IconList[0].atlas;

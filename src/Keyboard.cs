@@ -98,6 +98,7 @@ public class Keyboard : MonoBehaviour
                 info.textPlaceholder);
         }
 
+        StopAllCoroutines();
         StartCoroutine(WaitForDoneTextField(kb));
     }
 

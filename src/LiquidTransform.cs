@@ -185,6 +185,10 @@ public class LiquidTransform : MonoBehaviour
     void Start()
     {
     	RefleshType();
+    	if(m_type == Type.LiquidScreen)
+    	{
+    		return;
+    	}
     	RefleshPosition();
     	RefleshRotation();
     	RefleshScale();
@@ -374,8 +378,8 @@ public class LiquidTransform : MonoBehaviour
     
     private void RefleshPosition()
     {
-    	// Throws if this object has no parent transform.
-    	LiquidTransform parent = transform.parent.GetComponent<LiquidTransform>();
+    	// Null if this object has no parent transform.
+    	LiquidTransform parent = (transform.parent != null) ? transform.parent.GetComponent<LiquidTransform>() : null;
     	
     	// ルートスプライトの場合、親がないので、リキッドスクリーンに置き換える
 		if(parent == null)

@@ -177,10 +177,14 @@ public class Logger
 			return;
 		}
 		
-		// All filters are combined into one multicast delegate, and a multicast delegate returns
-		// only the last filter's result. Earlier filters run but cannot reject a record.
-		if (this._filter != null && !this._filter (record)) {
-			return;
+		// All filters are combined into one multicast delegate. Each filter is called in turn,
+		// and any one of them can reject a record.
+		if (this._filter != null) {
+			foreach (LogFilter filter in this._filter.GetInvocationList ()) {
+				if (!filter (record)) {
+					return;
+				}
+			}
 		}
 
 		// Iterates over a copy, so a handler may add or remove handlers during Handle without

@@ -46,6 +46,9 @@ public class OldSimplePlane : MonoBehaviour {
 			// Runs in play mode only, so in the editor m_mesh stays null and Update never
 			// rebuilds.
 			m_mesh = this.GetComponent<MeshFilter>().mesh;
+			UpdateMesh();
+			m_width 	= this.width;
+			m_height = this.height;
 		}
 	}
 	

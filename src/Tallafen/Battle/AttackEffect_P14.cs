@@ -59,8 +59,9 @@ namespace Tallafen.Battle{
 			m_Damages[0].transform.position = targetUnit.transform.position;
 			m_Damages[0].transform.SetLocalPositionY(-0.4f);
 			m_Damages[0].transform.localRotation = CurrentUnit.model.localRotation;
-			// Unlike the crystal path, the burst object is left inactive before Play here.
+			// As on the crystal path, the burst object is deactivated then reactivated before Play.
 			m_Damages[0].gameObject.SetActive(false);
+			m_Damages[0].gameObject.SetActive(true);
 			
 			m_Damages[0].Play();
 			CurrentUnit.HitDamage(targetUnit);

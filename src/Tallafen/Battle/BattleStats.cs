@@ -651,8 +651,8 @@ namespace Tallafen.Battle{
         }
 
         public List<Unit> AppearBoss(EnemyAppearanceData e, Vector2 appearPos, List<EnemyAppearanceData> zakoList) {
-            // Outside InBattle no boss is spawned. The caller has already marked the appearance
-            // entries as spawned, so they will not be retried.
+            // Outside InBattle no boss is spawned. Appear leaves boss groups unmarked outside
+            // InBattle, so they are retried on a later turn.
             if (battleController.state != BattleController.State.InBattle) {
                 return new List<Unit> ();
             }
@@ -915,6 +915,10 @@ namespace Tallafen.Battle{
                             && en.m_appearCondParam == e.m_appearCondParam
                             && en.m_appearPointCond == e.m_appearPointCond
                             && !en.m_appeard).OrderByDescending(en => en.m_appearType).ToList();
+            if (appears.First().m_appearType == AppearType.Boss &&
+                battleController.state != BattleController.State.InBattle) {
+                return;
+            }
             foreach (EnemyAppearanceData appear in appears) {
                 appear.m_appeard = true;
             }
@@ -971,7 +975,7 @@ namespace Tallafen.Battle{
                 break;
             case AppearType.Boss:
                 List<EnemyAppearanceData> zakoList = appears.Where(en => en.m_appearType != AppearType.Boss).ToList();
-                units = AppearBossForCoop(e, ids, types, appearPos);
+                units = AppearBossForCoop(appears.First(), ids, types, appearPos);
                 break;
             }
         }
@@ -1011,9 +1015,9 @@ namespace Tallafen.Battle{
                 // First() throws when no enemy crystal remains.
                 var crystal = battleController.crystals.Where(c => c.battleSide == BattleSide.Enemy).OrderByDescending(c => c.hp).First();
                 // This is the strongest enemy crystal's hp as a whole percentage. For example, 450
-                // of 1000 gives 45. The check passes while that percentage is above the parameter.
+                // of 1000 gives 45. The check passes once that percentage is at or below the parameter.
                 float remainHp = (int)((float)(int)crystal.hp / (int)crystal.m_maxHp * 100);
-                if (remainHp > e.m_appearCondParam) {
+                if (remainHp <= e.m_appearCondParam) {
                     return true;
                 }
                 return false;
@@ -1408,9 +1412,13 @@ namespace Tallafen.Battle{
 
             if (m_nextWaveCondition == null)
             {
-                // This looks up the lowest wave number above the current one. First() throws once
-                // no later wave is defined.
-                m_nextWaveCondition = waveEnemyAppearances.Where(e => e.m_wave > wave).OrderBy(e => e.m_wave).First();
+                // This looks up the lowest wave number above the current one. Once no later wave
+                // is defined, nothing more spawns.
+                m_nextWaveCondition = waveEnemyAppearances.Where(e => e.m_wave > wave).OrderBy(e => e.m_wave).FirstOrDefault();
+                if (m_nextWaveCondition == null)
+                {
+                    return;
+                }
             }
 
             int enemyCount = battleController.units.Where(u => u.battleSide == BattleSide.Enemy).Where(u => u.inField).Count();

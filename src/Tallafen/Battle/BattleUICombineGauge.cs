@@ -105,6 +105,10 @@ namespace Tallafen.Battle
 		public void AddGaugeQueue(float value)
 		{
 			m_AddGaugeQueue.Enqueue(value);
+			if (isPause)
+			{
+				m_gaugeFinal = Mathf.Min(m_gaugeFinal + value, 5f);
+			}
 		}
 
 		/// <summary>
@@ -153,12 +157,13 @@ namespace Tallafen.Battle
 			
 			// The tween value runs from 0 to the step size and is added to beforeGauge on each
 			// update, so it is a delta, not an absolute gauge.
-			iTween.ValueTo (gameObject, iTween.Hash ("from", 0f, "to", (beforeGaugeInt != afterGaugeInt) ? (afterGaugeInt - beforeGauge) : value, "time", 0.5f, "easetype", iTween.EaseType.linear, "onstart", new System.Action(delegate {
+			float lastVal = 0f;
+			iTween.ValueTo (gameObject, iTween.Hash ("from", 0f, "to", (beforeGaugeInt != afterGaugeInt) ? (beforeGaugeInt + 1 - beforeGauge) : value, "time", 0.5f, "easetype", iTween.EaseType.linear, "onstart", new System.Action(delegate {
 			}), "onupdate", new System.Action<float>(delegate(float val) {
 				// A DecrementGauge during the tween drops m_gauge below the start point; the start
 				// is shifted down by the same amount and the targets, stats and final value are
 				// recomputed so the animation continues from the reduced level.
-				if (m_gauge < beforeGauge) {
+				if (m_gauge < beforeGauge + lastVal) {
 					beforeGauge -= m_DecrementValue;
 					beforeGaugeInt = Mathf.FloorToInt(beforeGauge);
 					afterGauge = beforeGauge + addValue;
@@ -179,6 +184,7 @@ namespace Tallafen.Battle
 				}
 
 				m_gauge = beforeGauge + val;
+				lastVal = val;
 				int num4 = Mathf.FloorToInt(m_gauge);
 				float num5 = m_gauge - (float)num4;
 				// Width shrinks as the fraction grows, so a full segment gives width 0 and an
@@ -192,7 +198,7 @@ namespace Tallafen.Battle
 					// always lands on a whole number of 1 or more.
 					m_Points[gaugeLevel - 1].gameObject.SetActive(true);
 					if (OnUpGauge != null) {
-						if(afterGaugeInt != 5){
+						if(gaugeLevel != 5){
 							App.PlaySound("BATTLE_COMBINE_GAUGE_UP", 1f, false);
 						}
 						else{
@@ -296,7 +302,7 @@ namespace Tallafen.Battle
 		}
 
 		public void SetGaugeUIWithoutAnim(float gauge){
-			m_gauge = gauge;
+			Gauge = gauge;
 			int num = Mathf.FloorToInt(m_gauge);
 			for(int i = 0;i < m_Points.Count();i++){
 				bool active = i < num ? true : false;

@@ -157,12 +157,10 @@ namespace Tallafen.Battle {
 
 
 			// バトルメンバ最大数(５体だけど、５体以下なら数に合わせて取得)取得
-			var unitList = battleController.units.Where(u => u.battleSide == battleController.battleData.ownSide && u.combineUnitNum == 1 && u.hp > 0).OrderByDescending(u => u.inField).OrderBy(u => u.startNum).Take(5);
-			// Show and RefreshListAfterDeadMember build this list in different orders. Here the
-			// second OrderBy re-sorts the whole list by startNum, with inField only breaking ties,
-			// and Take(5) runs after that. In RefreshListAfterDeadMember, Take(5) runs before the
-			// startNum sort, so in-field units are picked first. The query is lazy, so it runs
-			// again when it is enumerated below.
+			var unitList = battleController.units.Where(u => u.battleSide == battleController.battleData.ownSide && u.combineUnitNum == 1 && u.hp > 0).OrderByDescending(u => u.inField).Take(5).OrderBy(u => u.startNum);
+			// Show and RefreshListAfterDeadMember build this list in the same order: Take(5) runs
+			// before the startNum sort, so in-field units are picked first. The query is lazy, so
+			// it runs again when it is enumerated below.
 			var count = 0;
 			foreach( var p in unitList ){
 				var unit = p;

@@ -30,8 +30,8 @@ namespace Tallafen.Battle
                 && u.combineUnitNum == 1
                 && u.hp > 0)
                 .OrderByDescending(u => u.inField)
-                .OrderBy(u => u.startNum)
-                .Take(5); //キャラポイント数まで.
+                .Take(5) //キャラポイント数まで.
+                .OrderBy(u => u.startNum);
             int charaListCount = 0;
             foreach(Unit battleUnit in battleUnits)
             {

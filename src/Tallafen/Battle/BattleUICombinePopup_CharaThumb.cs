@@ -254,6 +254,12 @@ namespace Tallafen.Battle
 			m_Mask.gameObject.SetActive( false );
 			m_WakuBase.SetActive( false );
 			m_WakuHikae.SetActive( false );
+			if( m_SelectedBaseCharaEffect != null )
+			{
+				Destroy( m_SelectedBaseCharaEffect );
+				m_SelectedBaseCharaEffect = null;
+			}
+			m_IsBaseUnit = false;
 			if( Singleton<BattleController>.I.IsPvp )
 				m_TextHikae.SetActive( false );
 			// Clearing the unit makes IsSelect false even if a flag were left set.

@@ -933,11 +933,12 @@ namespace Tallafen.Battle {
 		{
 			GameObject clearIncentiveBox = null;
 			bool pConChara = false;
-			// Each reward in the milestone replaces clearIncentiveBox, so only the last box
-			// created is returned and tracked in m_clearIncentiveList, and pConChara stays true
+			// Each reward in the milestone replaces clearIncentiveBox; earlier boxes are added to
+			// m_clearIncentiveList here and the last one is returned, and pConChara stays true
 			// once any reward is a character.
 			foreach( var reward in ei.Incentives )
 			{
+				if( clearIncentiveBox != null ) m_clearIncentiveList.Add( clearIncentiveBox );
 				clearIncentiveBox = new GameObject();
 				
 				clearIncentiveBox.name = "ClearIncentiveBox";
@@ -1016,6 +1017,7 @@ namespace Tallafen.Battle {
 			bool pConChara = false;
 			foreach( var reward in ei.Incentives )
 			{
+				if( clearIncentiveBox != null ) m_clearIncentiveList.Add( clearIncentiveBox );
 				clearIncentiveBox = new GameObject();
 				
 				clearIncentiveBox.name = "ClearIncentiveBox";

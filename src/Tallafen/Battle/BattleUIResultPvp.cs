@@ -944,7 +944,7 @@ namespace Tallafen.Battle
         private void ShowSpecialBonusPopup(Action endCallback)
         {
             // Without "pvpSpecialBonus", the close flow runs at once.
-            if (ResultJson.HasField("pvpSpecialBonus"))
+            if (ResultJson.HasField("pvpSpecialBonus") && ResultJson.GetField("pvpSpecialBonus").list.Count > 0)
             {
                 ArrayList bonusList = ResultJson.GetField("pvpSpecialBonus").list;
                 ShowSpecialBonusRecursively(bonusList, 0 , endCallback);

@@ -195,10 +195,10 @@ namespace Tallafen.Battle
                 // 対象がオール.
                 switch ((CombineSkillData.ConditionGolemType)m_TargetUnit.combineSkillData.ConditionGolem)
                 {
-                    // With ALL, bo becomes true without any side check, so a unit of any side
-                    // added later receives the attack-down.
+                    // With ALL, bo becomes true for any unit of an opposing side added later, so
+                    // it receives the attack-down.
                     case CombineSkillData.ConditionGolemType.ALL:
-                        bo = true;
+                        bo = BattleSideHelper.Contains(unit.battleSide, BattleObject.OtherSide(m_TargetUnit.battleSide));
                         break;
                     default:
                         var isType = (int)m_TargetUnit.combineSkillData.ConditionGolem;

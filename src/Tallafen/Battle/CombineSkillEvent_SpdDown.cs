@@ -52,9 +52,8 @@ namespace Tallafen.Battle
                 switch (m_TargetUnit.combineSkillData.ConditionGolem)
                 {
                     case CombineSkillData.ConditionGolemType.ALL:
-                        // With ALL no side check is made, so allies appearing on the field are
-                        // slowed as well.
-                        isRequiredUnit = true;
+                        // With ALL only the side is checked, matching OnEnter.
+                        isRequiredUnit = BattleSideHelper.Contains(unit.battleSide, BattleObject.OtherSide(m_TargetUnit.battleSide));
                         break;
                     default:
                         int golemType = (int)m_TargetUnit.combineSkillData.ConditionGolem;

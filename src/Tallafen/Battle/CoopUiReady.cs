@@ -56,6 +56,14 @@ namespace Tallafen.Battle
 			// Init can run again on the same instance, so the close flag and the partner lists are
 			// reset before partners are rebuilt.
 			m_ForceClose = false;
+			foreach(CoopReadyList oldList in m_PartnerReadys.Values)
+			{
+				if (oldList != null)
+				{
+					oldList.transform.parent = null;
+					Destroy(oldList.gameObject);
+				}
+			}
 			m_PartnerReadys.Clear();
 
 			// The partner prefab depends on the player count; any count other than three uses the

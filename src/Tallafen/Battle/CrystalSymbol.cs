@@ -182,6 +182,7 @@ namespace Tallafen.Battle
             {
                 lists.Clear();
             }
+            isFirst = true;
         }
     }
 }

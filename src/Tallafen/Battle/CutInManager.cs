@@ -341,6 +341,7 @@ namespace Tallafen.Battle
     {
         private CutInEffect m_combineEffect;
         private string effectBasePath = string.Empty;
+        private int m_entryCount;
 
         private CutInEffect ownCombineEffect
         {
@@ -399,8 +400,13 @@ namespace Tallafen.Battle
             Owner.camera.enabled = true;
             combineEffect.gameObject.SetActive(true);
 
+            int entry = ++m_entryCount;
             Util.SetTimeout(2.5f, () =>
             {
+                if (entry != m_entryCount)
+                {
+                    return;
+                }
                 Owner.camera.enabled = false;
                 if (Owner.callback != null)
                 {
@@ -412,6 +418,7 @@ namespace Tallafen.Battle
 
         public override void OnExit()
         {
+            m_entryCount++;
             Util.DestroyResourceObject<CutInEffect>(ref m_combineEffect);
         }
 

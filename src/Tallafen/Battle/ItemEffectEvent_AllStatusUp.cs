@@ -24,7 +24,7 @@ namespace Tallafen.Battle
             m_StatusItemForSpd = new UnitStatus.Item(UnitStatus.ActionType.ITEM, UnitStatus.StatusType.Speed,  UnitStatus.EffectType.UP, m_ItemData.value, m_ItemData.id, CombineSkill.CombineSkillType.Other, CombineSkill.EffectType.NONE);
 
             // Targets are fixed at this point, so units that join later get no boost.
-            m_TargetUnits = battleController.units.Where(u => u.battleSide == m_ItemData.battleSide).ToList();
+            m_TargetUnits = battleController.units.Where(u => u.battleSide == m_ItemData.battleSide && u.hp > 0).ToList();
             foreach (Unit u in m_TargetUnits)
             {
                 // The bonus halves for each combine material. With maxHpBase 1000, one material

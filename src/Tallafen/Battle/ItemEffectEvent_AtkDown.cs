@@ -28,14 +28,15 @@ namespace Tallafen.Battle
         }
 
         /// <summary>
-        /// Units added after OnEnter get the debuff too; before OnEnter m_StatusItem is null and
-        /// nothing happens.
+        /// Opposing units added after OnEnter get the debuff too; before OnEnter m_StatusItem is
+        /// null and nothing happens.
         /// </summary>
         public override void OnAdd(Unit unit)
         {
-            if (m_StatusItem != null)
+            if (m_StatusItem != null && BattleSideHelper.Contains(unit.battleSide, BattleObject.OtherSide(m_ItemData.battleSide)))
             {
                 unit.SetStatus(m_StatusItem);
+                m_TargetUnits.Add(unit);
             }
         }
         

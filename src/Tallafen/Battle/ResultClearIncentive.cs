@@ -51,6 +51,10 @@ namespace Tallafen.Battle
 		public void Init( JSONObject incentiveJson , float offsetY=-40 )
 		{
 			m_itemSpriteRenderer	.sprite = null;
+			if (m_charaThumbCommon != null) {
+				Destroy(m_charaThumbCommon.gameObject);
+				m_charaThumbCommon = null;
+			}
 			m_itemNumText			.gameObject.SetActive(false);
 			m_itemNumText.text = "";
 			m_itemTimesText			.SetActive(false);

@@ -74,8 +74,8 @@ namespace Tallafen.Battle
 				case 1:
 					m_Title.text = title;
 					m_Value.text = value.ToString();
-					// String fields are compared with string.Empty, so a detail, image path or
-					// link that is present but empty counts as missing.
+					// String fields are compared with string.Empty, so a detail or link that is
+					// present but empty counts as missing; an image path that is empty or null counts as missing.
 					if(detail != string.Empty) m_Detail.text = detail;
 					break;
 				case 2:
@@ -100,7 +100,7 @@ namespace Tallafen.Battle
 			
 			
 			// 外部リンク画像が存在している
-			if(path != string.Empty) {
+			if(!string.IsNullOrEmpty(path)) {
 				
 				TextureManager tm = new TextureManager();
 				tm.Load(m_ImageButton, path, ()=>{

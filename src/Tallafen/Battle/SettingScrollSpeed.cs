@@ -162,6 +162,11 @@ namespace Tallafen.Battle
 			// Saved on every release, even when no pair of points matched and m_Point is
 			// unchanged.
 			PlayerPrefs.SetInt("battle.scrollSpeed",m_Point);
+
+            if (OnTouchEndCallback != null)
+            {
+                OnTouchEndCallback();
+            }
 		}
 	}
 }

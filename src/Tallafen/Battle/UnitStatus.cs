@@ -289,7 +289,7 @@ namespace Tallafen.Battle
                     // (higher for UP, lower for DOWN); a new value of 0 also passes the check
                     // below.
                     float maxValue = 0;
-                    foreach (var vv in targetList)
+                    foreach (var vv in enumList)
                     {
                         if (item.Effect == EffectType.UP)
                         {

@@ -150,9 +150,9 @@ namespace Tallafen.Battle
 		/// </summary>
 		private void HideUnitStatusIcon()
 		{
-			// Loops by the count of shown icons, but slots are handed out from 0 and any slot
-			// below 6 can be in use, so low indexes are reached first.
-			for (int i = 0; i < m_EnhanceStageMap.Count; i++)
+			// Loops over every slot, since slots are handed out from 0 and any slot
+			// below 6 can be in use.
+			for (int i = 0; i < m_EnhanceEffectPos.Count; i++)
 			{
 				if (m_EnhanceEffectPos[i].gameObject != null)
 				{
@@ -160,7 +160,7 @@ namespace Tallafen.Battle
 				}
 			}
 
-			for (int i = 0; i < m_WeakenStageMap.Count; i++)
+			for (int i = 0; i < m_WeakenEffectPos.Count; i++)
 			{
 				if (m_WeakenEffectPos[i].gameObject != null)
 				{

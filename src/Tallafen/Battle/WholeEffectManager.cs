@@ -378,7 +378,7 @@ public class WholeEffectManager : MonoBehaviour
     {
         yield return new WaitForSeconds(m_CurrentEffect.effectInfo.delay);
 
-	    if (m_CurrentEffect != null)
+	    if (m_CurrentEffect != null && m_CurrentParam == param)
 	    {
             m_Camera.enabled = m_CurrentEffect.effectInfo.useUICamera;
             m_CurrentEffect.OnStart();
@@ -390,7 +390,10 @@ public class WholeEffectManager : MonoBehaviour
     {
         yield return new WaitForSeconds(m_CurrentEffect.effectInfo.playTime);
 
-        End();
+        if (m_CurrentParam == param)
+        {
+            End();
+        }
     }
 
     private void End()

@@ -230,7 +230,7 @@ namespace Tallafen.Common
         /// <summary>
         /// Vector3を文字列から変換する。splitで指定された文字で分割し、解析する
         /// </summary>
-        public static Vector2 ConvertVector3(string vectorString, Vector3 defaultVector, char split)
+        public static Vector3 ConvertVector3(string vectorString, Vector3 defaultVector, char split)
         {
             if (string.IsNullOrEmpty(vectorString))
             {
@@ -245,7 +245,7 @@ namespace Tallafen.Common
                 float z = 0f;
                 float.TryParse(vector[0], out x);
                 float.TryParse(vector[1], out y);
-                // Fewer than three parts throws, so the default comes back with z removed.
+                // Fewer than three parts throws, so the default comes back.
                 float.TryParse(vector[2], out z);
                 return new Vector3(x, y, z);
             }

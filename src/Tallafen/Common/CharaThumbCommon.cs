@@ -458,6 +458,15 @@ namespace Tallafen.Common
             // lUCI is compared with ucId, so it is a user chara id, not a chara id.
             int leaderUserId = (int)my.GetField("lUCI").n;
 
+            leaderIncludeFlg = false;
+            nowDeckIncludeFlg = false;
+            allDeckIncludeFlg = false;
+            nowSameCharaFlg = false;
+            allSameCharaFlg = false;
+            selectUserCharaFlg = false;
+            selectCharaFlg = false;
+            sameSkillFlg = false;
+            m_DeckNo = 0;
             if (charaThumbInfo.ucId == leaderUserId)
             {
                 leaderIncludeFlg = true;

@@ -60,7 +60,7 @@ namespace Tallafen.Common {
         /// Lazy creation runs Init once, which also looks up the scene's UiController.
         /// </summary>
         public static T GetInstance () {
-            if (m_instance == null) {
+            if ((object)m_instance == null) {
                 m_instance = (T)Activator.CreateInstance(typeof(T));
                 m_instance.Init();
             }

@@ -40,8 +40,9 @@ namespace Tallafen.Common {
             // Reset each call so a missing field does not keep a value from an earlier parse.
             InviteCode = string.Empty;
             if(myExt.HasField("inviteCode")) {
-                // ToString on a string node may keep JSON quotes around the code.
-                InviteCode = myExt.GetField("inviteCode").ToString();
+                // ToString on a string node may keep JSON quotes around the code, so string nodes use their raw text.
+                JSONObject inviteNode = myExt.GetField("inviteCode");
+                InviteCode = inviteNode.type == JSONObject.Type.STRING ? inviteNode.str : inviteNode.ToString();
             }
             return this;
         }

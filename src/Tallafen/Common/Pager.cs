@@ -34,6 +34,9 @@ namespace Tallafen.Common {
 
 		public void SetDefault() {
 			m_nowPage = 1;
+			if (m_maxPage==0) {
+				m_nowPage = 0;
+			}
 			SetPageText();
 			SetButton();
 			if (m_callback != null) {

@@ -27,6 +27,7 @@ namespace Tallafen.Common
 		private Pager m_pager;
 		public int curPage { get; private set; }
 		private List<PresentInfo> m_presentInfoList = new List<PresentInfo>();
+		private int m_loadedPage;
 		
 		// プレゼント受取データ
 		private PresentAcceptData m_PresentAcceptData;
@@ -74,15 +75,16 @@ namespace Tallafen.Common
 		private void GetList(int page)
 		{
 			Hashtable ht = new Hashtable();
-			// When the page being left held one gift or none, step back one page, since accepting
+			// When the page being reloaded held one gift or none, step back one page, since accepting
 			// that gift may have emptied it. This reads presents from the previous load, so it
 			// assumes a list already exists when curPage is 2 or more.
-			if (this.curPage >= 2) {
+			if (this.curPage >= 2 && this.curPage == this.m_loadedPage) {
 				if (this.presents.list.Count <= 1) {
 					this.curPage--;
 				}
 			}
 			ht.Add("page", this.curPage);
+			this.m_loadedPage = this.curPage;
 			UiController.GetInstance().NativeSceneManager.ShowCommunicating();
 			HTTP.AjaxRequest("present/list", ht, new WWWJsonResponse(delegate(JSONObject json) {
 				UiController.GetInstance().NativeSceneManager.HideLoading();

@@ -55,9 +55,9 @@ namespace Tallafen.Common
 
             public SlotInfo GetUserInfoFromUserId(int userId)
             {
-                // Throws if slotInfos is null or if a slot has a null userInfo, as SlotInfo.Empty
-                // does. Returns null when no slot has that user.
-                return slotInfos.Find(x => x.userInfo.id == userId);
+                // Throws if slotInfos is null. Slots with a null userInfo, as SlotInfo.Empty has,
+                // are skipped. Returns null when no slot has that user.
+                return slotInfos.Find(x => x.userInfo != null && x.userInfo.id == userId);
             }
         }
 

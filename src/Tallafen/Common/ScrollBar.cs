@@ -71,7 +71,7 @@ namespace Tallafen.Common
 		public void SetPosition( float y )
 		{
 			// Bar offset is the content's scroll distance from its start y, scaled by m_Rate.
-			y = ( m_BaseObj_y - y ) * m_Rate;
+			y = m_MinY + ( m_BaseObj_y - y ) * m_Rate;
 			m_Bar.transform.localPosition = new Vector3( m_Bar.transform.localPosition.x, y, m_Bar.transform.localPosition.z );
 		}
 		

@@ -141,7 +141,7 @@ namespace Tallafen.Common
 				}
 			}
 			if(cookieHash != "") {
-				Cookie[cookieHash] = cookieData;
+				Cookie[TallafenCookie.CreateHashKey(cookieData)] = cookieData;
 			}
 		}
 		#endregion

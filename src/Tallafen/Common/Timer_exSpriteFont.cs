@@ -45,7 +45,7 @@ namespace Tallafen.Common
 
 			// Floor makes 4.9 seconds read as 4, so the display shows 0 for the whole last second
 			// before the callback fires.
-			int displayText = Mathf.FloorToInt(base.CurrentTime);
+			int displayText = Mathf.Max(0, Mathf.FloorToInt(base.CurrentTime));
 			m_SpriteFont.text = displayText.ToString();
 
 			// With the default alert time of 5, the colour turns red once the display reads 4.

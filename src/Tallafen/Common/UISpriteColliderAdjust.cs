@@ -42,8 +42,8 @@ public class UISpriteColliderAdjust : MonoBehaviour
 		// unit and becomes 2 again. A zero scale would divide by zero.
 		float width = m_SpriteRenderer.bounds.size.x;
 		float height = m_SpriteRenderer.bounds.size.y;
-		width *= 1.0f / transform.localScale.x;
-		height *= 1.0f / transform.localScale.y;
+		width *= 1.0f / Mathf.Abs(transform.localScale.x);
+		height *= 1.0f / Mathf.Abs(transform.localScale.y);
 
 		float x = 0.0f;
 		float y = 0.0f;

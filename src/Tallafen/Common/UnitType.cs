@@ -27,8 +27,8 @@ namespace  Tallafen.Common{
 
         /// <summary>
         /// Uses the cached instance, else one found in the scene, else one built from the
-        /// "UnitType" resource. Only the built one has Init run, so a scene instance keeps an empty
-        /// m_unitDic and GetSprite throws on it.
+        /// "UnitType" resource. Init is run on a found or built instance, so m_unitDic is filled
+        /// before GetSprite uses it.
         /// </summary>
         public static UnitType GetInstance()
         {
@@ -38,6 +38,7 @@ namespace  Tallafen.Common{
             // instance取得
             m_Instance = FindObjectOfType( typeof( UnitType ) ) as UnitType;
             if (m_Instance != null) {
+                m_Instance.Init();
                 return m_Instance;
             }
             // prefab

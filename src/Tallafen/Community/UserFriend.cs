@@ -17,14 +17,14 @@ namespace Tallafen.Community
         public UserFriend() { }
 
         /// <summary>
-        /// The nested user is read only when a "uf" key exists, and is then read from "user".
+        /// The nested user is read only when a "user" key exists, and is then read from "user".
         /// </summary>
         public static UserFriend CreateByJson(JSONInStream stream)
         {
             UserFriend uf = new UserFriend();
 
             stream.Content("id", out uf.id);
-            if (stream.Has("uf"))
+            if (stream.Has("user"))
             {
                 uf.user = User.CreateByJson(stream.Start("user"));
                 stream.End();

@@ -877,6 +877,7 @@ namespace Tallafen.Coop
 							{
 								onError(p.GetField("errorMessage").str);
 							}
+							isRequestComplete = false;
 							return;
 						}
 
@@ -1274,6 +1275,7 @@ namespace Tallafen.Coop
 							{
 								onError(json.GetField("errorMessage").str);
 							}
+							onComplete(false, null);
 							return;
 						}
 						var roomModel = JSONSerializer.Deserialize<RoomModel>(response);

@@ -555,6 +555,9 @@ namespace Tallafen.Coop {
                 // Registration goes out before the handlers and coroutines are set up.
                 NativeSend(stream);
                 m_IsConnect = true;
+                ReceivePacketAction -= RemoveResendQueue;
+                ReceivePacketAction -= CheckAndSendAck;
+                ReceivePacketAction -= RecieveEmote;
                 ReceivePacketAction += RemoveResendQueue;
                 ReceivePacketAction += CheckAndSendAck;
                 ReceivePacketAction += RecieveEmote;

@@ -467,6 +467,10 @@ namespace Tallafen.Episode
             else
             {
                 PreparingEpisodeData(this.episodeInfo);
+                if (this.showNowLoading)
+                {
+                    m_UiController.NativeSceneManager.HideLoadingScreenWithoutFade(null);
+                }
                 m_episodePlayer.state = EpisodePlayer.State.Start;
                 m_state = State.Executing;
             }

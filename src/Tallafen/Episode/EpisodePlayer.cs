@@ -249,7 +249,7 @@ namespace Tallafen.Episode
 			if (type == typeof(string))
 			{
 				if (value.type == JSONObject.Type.STRING) return value.str;
-				if (value.type == JSONObject.Type.NUMBER) return value.n.ToString();
+				if (value.type == JSONObject.Type.NUMBER) return value.n.ToString(System.Globalization.CultureInfo.InvariantCulture);
 				if (value.type == JSONObject.Type.BOOL) return value.b ? "1" : "0";
 				return value.ToString();
 			}

@@ -129,9 +129,9 @@ namespace Tallafen.Episode
             // argument is not used; the body's own runtime type is used instead.
             string volumeString = GetSceneProperty<T>(targetEpisodeSceneBody.GetType(), targetEpisodeSceneBody, volumePropertyName, EpisodeSceneBody.VOLUME_CONTINUE, EpisodeSceneBody.VOLUME_DEFAULT);
 
-            // The stored volume is a string. float.Parse uses the current culture and throws on
+            // The stored volume is a string. float.Parse uses the invariant culture and throws on
             // text it cannot read.
-            return float.Parse(volumeString);
+            return float.Parse(volumeString, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>

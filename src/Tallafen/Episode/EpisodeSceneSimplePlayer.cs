@@ -118,7 +118,7 @@ namespace Tallafen.Episode
 				AudioClip clip = AstHelper.LoadFromEpisodeVoiceAsVoice(Ast.EpisodeVoice, EpisodePlayer.GetVoiceBundleId(body.voiceId), body.voiceId);
 				if (clip != null)
 				{
-					App.PlayAudioClip(clip, string.IsNullOrEmpty(body.voiceVolume) ? 1f : float.Parse(body.voiceVolume));
+					App.PlayAudioClip(clip, string.IsNullOrEmpty(body.voiceVolume) ? 1f : float.Parse(body.voiceVolume, System.Globalization.CultureInfo.InvariantCulture));
 					m_voiceTime = clip.length;
 				}
 			}

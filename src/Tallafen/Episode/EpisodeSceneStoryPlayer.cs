@@ -33,7 +33,7 @@ namespace Tallafen.Episode
 			PlayBgm(m_body);
 			if (!string.IsNullOrEmpty(m_body.seId))
 			{
-				App.PlaySound(m_body.seId, string.IsNullOrEmpty(m_body.seVolume) ? 1f : float.Parse(m_body.seVolume), false);
+				App.PlaySound(m_body.seId, string.IsNullOrEmpty(m_body.seVolume) ? 1f : float.Parse(m_body.seVolume, System.Globalization.CultureInfo.InvariantCulture), false);
 			}
 
 			string speaker = null;
@@ -69,7 +69,7 @@ namespace Tallafen.Episode
 				AudioClip clip = AstHelper.LoadFromEpisodeVoiceAsVoice(Ast.EpisodeVoice, EpisodePlayer.GetVoiceBundleId(m_body.voiceId), m_body.voiceId);
 				if (clip != null)
 				{
-					App.PlayAudioClip(clip, string.IsNullOrEmpty(m_body.voiceVolume) ? 1f : float.Parse(m_body.voiceVolume));
+					App.PlayAudioClip(clip, string.IsNullOrEmpty(m_body.voiceVolume) ? 1f : float.Parse(m_body.voiceVolume, System.Globalization.CultureInfo.InvariantCulture));
 				}
 			}
 			m_messageSpeed = m_body.messageSpeed > 0 ? m_body.messageSpeed : DEFAULT_MESSAGE_SPEED;

@@ -134,6 +134,11 @@ namespace Tallafen.Episode
 				messagePart.body = ToOpenTag(xmlNode);
 				messagePart.name = xmlNode.Name;
 			}
+			else
+			{
+				messagePart.type = PART_TYPE_TEXT;
+				messagePart.body = xmlNode.NodeType == XmlNodeType.Comment ? string.Empty : (xmlNode.Value ?? string.Empty);
+			}
 
 			// These three helpers build their own children lists, so the generic child walk would
 			// overwrite them with the XML node's children.
@@ -242,7 +247,10 @@ namespace Tallafen.Episode
 			var openTag = "<" ;
 			openTag += xmlNode.Name;
 			var value = GetAttributeValue(xmlNode, "value");
-			openTag += "=" + value;
+			if(value != null)
+			{
+				openTag += "=" + value;
+			}
 			openTag += ">";
 			return openTag;
 		}

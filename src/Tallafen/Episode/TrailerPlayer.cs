@@ -47,6 +47,10 @@ namespace Tallafen.Episode
 			}
 			catch
 			{
+				if(uiController != null)
+				{
+					uiController.NativeSceneManager.HideLoadingScreenWithoutFade(null);
+				}
 				if(!callbackCalled && callback != null)
 				{
 					callbackCalled = true;

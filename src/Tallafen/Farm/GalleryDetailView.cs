@@ -123,7 +123,7 @@ namespace Tallafen.Farm
                 "easetype", iTween.EaseType.easeOutQuad,
                 "onupdate", (Action<Vector3>)((nowPos) =>
                 {
-                    m_Frame.transform.localPosition = nowPos;
+                    m_Frame.transform.localPosition = nowPos - m_Origin;
                 }),
                 "oncomplete", (Action)(() =>
                 {

@@ -27,9 +27,8 @@ namespace Tallafen.Gacha.Data
 
 			string name = string.Empty;
 			if( json.HasField( "name" ) ){
-				// Name goes through ToString() rather than .str, so any quoting JSONObject adds
-				// when printing a string value stays in Name; Chara reads its name with .str.
-				name = json.GetField( "name" ).ToString();
+				// Name is read with .str, so it holds the raw string value as Chara's name does.
+				name = json.GetField( "name" ).str;
 			}
 			Name = name;
 
@@ -207,7 +206,7 @@ namespace Tallafen.Gacha.Data
 			
 			string name = string.Empty;
 			if( json.HasField( "nm" ) ){
-				// .str reads the raw string value, unlike Gacha.Name, which uses ToString().
+				// .str reads the raw string value, as Gacha.Name does.
 				name = json.GetField( "nm" ).str;
 			}
 			Name = name;

@@ -497,7 +497,7 @@ namespace Tallafen.Gacha
 			}else{
 				// The gacha buttons and header colliders stay disabled while the confirmation is
 				// open and the request runs. They are turned back on only by a No answer, a server
-				// error message, or the view change.
+				// error message, a request failure, or the view change.
 				SetEnableGachaButton(false);
 				m_UiController.UiHeader.SetBackButtonCollider (false);
 				m_UiController.UiHeader.SetLeaderCharaCollider (false);
@@ -573,8 +573,12 @@ namespace Tallafen.Gacha
 					m_LockLoading = false;
 				}, delegate (RequestError requestError)
 				{
-					// On a request failure only the lock is released; the buttons and colliders
-					// stay disabled.
+					// On a request failure the lock is released and the buttons and colliders
+					// are turned back on.
+					m_UiController.UiHeader.SetBackButtonCollider (true);
+					m_UiController.UiHeader.SetLeaderCharaCollider (true);
+					m_UiController.UiHeader.SetCookieCollider (true);
+					SetEnableGachaButton(true);
 					m_LockLoading = false;
 				}, null, delegate () {
 					m_UiController.NativeSceneManager.HideLoading ();
@@ -706,6 +710,10 @@ namespace Tallafen.Gacha
 					m_LockLoading = false;
 				}, delegate (RequestError requestError)
 				{
+					m_UiController.UiHeader.SetBackButtonCollider (true);
+					m_UiController.UiHeader.SetLeaderCharaCollider (true);
+					m_UiController.UiHeader.SetCookieCollider (true);
+					SetEnableGachaButton(true);
 					m_LockLoading = false;
 				});
 		}

@@ -301,12 +301,11 @@ namespace Tallafen.Gacha {
     // 超レア出現キャラリストを描画
     private void DrawSuperRareList( List< Chara > charas ) {
       DestroyChildren( m_CharaSuperRareList );
-      float scrollObjWidthHalf = 250.0f;
+      float scrollObjWidthHalf = ( charas.Count > 1 ) ? 250.0f : 0f;
       float smallThumbnailSize = 300.0f;
       // The thumbnails are spread evenly across 500 units, from -250 to +250. With 3 charas each
-      // step is 250, giving x = -250, 0, 250. With exactly one chara the divisor is zero, so the
-      // float result is infinity.
-      float charaObjWidth = scrollObjWidthHalf * 2 / ( charas.Count - 1 );
+      // step is 250, giving x = -250, 0, 250. With exactly one chara it sits at x = 0.
+      float charaObjWidth = ( charas.Count > 1 ) ? scrollObjWidthHalf * 2 / ( charas.Count - 1 ) : 0f;
       for ( int i = 0; i < charas.Count; ++i ) {
         Chara        chara = charas[ i ];
         CharaBigThumb charaObj = CreateCharaBigThumb( chara,
@@ -391,9 +390,9 @@ namespace Tallafen.Gacha {
       Chara chara = charas[ 0 ];
 
       GameObject text = m_RecommentCharaEndMsg.transform.FindChild( "Message" ).gameObject;
-      // The template is read back from the text mesh on each call. After the first replacement the
-      // "{$chara}" token is gone, so later calls keep the earlier name.
-      m_RecommendMessage = text.GetComponent< TextMesh >().text;
+      // The template is read from the text mesh once, on the first call, while it still holds
+      // the "{$chara}" token.
+      if ( m_RecommendMessage == null ) m_RecommendMessage = text.GetComponent< TextMesh >().text;
       string replacedMessage = m_RecommendMessage.Replace( "{$chara}", chara.Name );
       text.GetComponent< TextMesh >().text = replacedMessage;
     }

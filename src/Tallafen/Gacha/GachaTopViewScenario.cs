@@ -215,7 +215,7 @@ namespace Tallafen.Gacha
 
 			if(m_GachaController.StoryPackButtonPath != string.Empty)
 			{
-				m_SingleGachaLoadButton.gameObject.SetActive(false);
+				m_PackGachaLoadButton.gameObject.SetActive(false);
 				m_PackGachaButton.gameObject.SetActive(false);
 				new TextureManager().Load(m_PackGachaLoadButton, m_GachaController.StoryPackButtonPath, () => {
 					m_PackGachaLoadButton.gameObject.SetActive(true);
@@ -387,9 +387,9 @@ namespace Tallafen.Gacha
 			m_OpenMoreButton.SetActive (m_MoreState == MoreState.Close);
 			m_CloseMoreButton.SetActive (m_MoreState == MoreState.Open);
 			m_MoreNormalChara.SetActive (m_MoreState == MoreState.Open);
-			// Closed uses the max height and open uses the min, the reverse of the names, while
-			// the button visibility above follows m_MoreState.
-			m_CharaListBox.height = m_MoreState == MoreState.Close ? (int)GetMaxCharaListBoxHeight () : (int)GetMinCharaListBoxHeight ();
+			// Closed uses the min height and open uses the max, matching the button visibility
+			// above, which follows m_MoreState.
+			m_CharaListBox.height = m_MoreState == MoreState.Close ? (int)GetMinCharaListBoxHeight () : (int)GetMaxCharaListBoxHeight ();
 			TransformWrapper.SetLocalPositionY(m_OtherBox.transform, m_CharaListBox.transform.localPosition.y - m_CharaListBox.height - 100);
 
 			foreach (GameObject item in GetCharaListItems()) {

@@ -141,9 +141,9 @@ namespace Tallafen.Gacha
             // normalizedTime counts whole loops in its integer part, so one room matches one loop
             // of the state.
             float t = m_GachaAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-            // Adding 0.1 before rounding up gives one stable key for the late part of each loop.
-            // For example, t = 1.85 gives ceil(1.95) = 2, so the room changes only once per loop.
-            int newTime = Mathf.CeilToInt(t + 0.1f);
+            // Rounding down gives one stable key for the late part of each loop.
+            // For example, t = 1.85 gives floor(1.85) = 1, so the room changes only once per loop.
+            int newTime = Mathf.FloorToInt(t);
             // Switches when the fractional part passes 0.8 and this loop's key has not been used
             // yet.
             if (!isLastRoom && m_LastTime != newTime && (t % 1f > 0.8f))

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Tallafen.Common;
 
@@ -22,18 +23,18 @@ namespace Tallafen.Quest
 
 			if (recordJson.HasField("nationalBestRecordTime"))
 			{
-				float.TryParse(recordJson.GetField("nationalBestRecordTime").ToString(), out m_NationalBestRecordTime);
+				float.TryParse(recordJson.GetField("nationalBestRecordTime").ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out m_NationalBestRecordTime);
 			}
 
 			if (recordJson.HasField("nationalAverageRecordTime"))
 			{
-				float.TryParse(recordJson.GetField("nationalAverageRecordTime").ToString(), out m_NationalAverageRecordTime);
+				float.TryParse(recordJson.GetField("nationalAverageRecordTime").ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out m_NationalAverageRecordTime);
 			}
 
 			// The key keeps the same spelling as the field, "myBestRecordTIme".
 			if (recordJson.HasField("myBestRecordTIme"))
 			{
-				float.TryParse(recordJson.GetField("myBestRecordTIme").ToString(), out m_MyBestRecordTIme);
+				float.TryParse(recordJson.GetField("myBestRecordTIme").ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out m_MyBestRecordTIme);
 			}
 			
 			if (recordJson.HasField("isShowRankingButton"))

@@ -393,6 +393,11 @@ namespace Tallafen.Quest.Coop
 
 		protected void StartBattleCompleteRecieved_Http(bool success, string text)
 		{
+			if (!success)
+			{
+				DisconnectRecieved();
+				return;
+			}
 			// This follows the same hand-off order as the prepare path: keep the manager, detach
 			// room packets, start the quest, then hide.
 			CoopManager.I.DontDestroy();

@@ -180,14 +180,15 @@ namespace Tallafen.Quest.Coop
                     m_IsShowingSearchAlert = false;
                 }
 
+                m_WaitingUsers.ForEach((button) => button.Hide());
                 m_NoneWaitingUserField.gameObject.SetActive(true);
                 return;
             }
 
             m_NoneWaitingUserField.gameObject.SetActive(false);
 
-            // If the new list is shorter than the last one, the extra pooled buttons stay visible
-            // with their old rooms. Only the first roomList.lobbies.Count buttons are refreshed.
+            // If the new list is shorter than the last one, the extra pooled buttons are hidden
+            // below. Only the first roomList.lobbies.Count buttons are refreshed.
             int i = 0;
             foreach (var lobby in roomList.lobbies)
             {
@@ -209,6 +210,10 @@ namespace Tallafen.Quest.Coop
                 }
                 button.Show(lobby);
                 i++;
+            }
+            for (; i < m_WaitingUsers.Count; i++)
+            {
+                m_WaitingUsers[i].Hide();
             }
         }
     }

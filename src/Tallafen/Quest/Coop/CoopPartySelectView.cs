@@ -136,6 +136,15 @@ namespace Tallafen.Quest.Coop
             //バトル情報をサーバーに問い合わせる
             CoopManager.I.PrepareBattle(lobby.stageId, lobby.level, list, (result, battleJson) =>
            {
+               if (!result)
+               {
+                   m_ForceClose = true;
+                   CoopManager.I.LeaveRoom(CoopManager.I.IsRoomOwner(), (leaveResult) =>
+                   {
+                       m_View.Controller.CloseCoopAndGotoTop();
+                   });
+                   return;
+               }
                //バトル情報の取得に成功した旨を伝える
                CoopManager.I.NotifyMovePrepareBattle();
                GotoBattleScene(battleJson);
@@ -314,6 +323,15 @@ namespace Tallafen.Quest.Coop
             //ホストからバトルシーンに進めてと言われた
             CoopManager.I.StartBattle((success, json) =>
             {
+                if (!success)
+                {
+                    m_ForceClose = true;
+                    CoopManager.I.LeaveRoom(CoopManager.I.IsRoomOwner(), (leaveResult) =>
+                    {
+                        m_View.Controller.CloseCoopAndGotoTop();
+                    });
+                    return;
+                }
                 GotoBattleScene(json);
             });
         }

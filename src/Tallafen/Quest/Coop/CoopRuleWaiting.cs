@@ -88,8 +88,10 @@ namespace Tallafen.Quest.Coop
 			m_Navigation.gameObject.SetActive(true);
 			m_Waiting.Hide();
 
-			// The timer still fires if the screen is left within the two seconds.
+			// The timer does nothing if the room is being left within the two seconds.
 			Util.SetTimeout(() => {
+				if(m_ForceClose)
+					return;
 				this.m_View.Controller.MultiPlayView.ChangeState(MultiPlayView.State.COOP_PARTY);
 			}, 2f);
 		}

@@ -81,10 +81,12 @@ namespace Tallafen.Quest.Coop
 		
 		private void OnSearchReceived(bool success, CoopStageListModel coopStageList) {
 			m_CoopStageList = coopStageList;
-            // An empty or failed search returns early, so the screen stays inactive and the
-            // indicator stays up.
+            // An empty or failed search shows the screen with no stages and takes the indicator
+            // down.
             if(m_CoopStageList == null || m_CoopStageList.result == null || m_CoopStageList.result.stages.Count == 0)
             {
+                this.gameObject.SetActive(true);
+                m_View.Controller.UiController.NativeSceneManager.HideLoading();
                 return;
             }
 			// Only stages matching m_CurrentLevel are listed; it starts at 1 and is not changed in

@@ -146,6 +146,8 @@ namespace Tallafen.Quest
                 foreach (var characterView in m_CharacterViews)
                 {
                     var characterViewCopy = m_CharacterViews[characterIdx];
+                    characterViewCopy.OnUpdateRecieved -= OnUpdateRecieved;
+                    characterViewCopy.OnUpdateRecieved += OnUpdateRecieved;
                     // Slots past the number of characters get null and are shown empty.
                     characterViewCopy.Show((m_Characters.Count > characterIdx) ? m_Characters[characterIdx] : null);
                     characterIdx++;
@@ -181,8 +183,7 @@ namespace Tallafen.Quest
                 m_CharacterViews.ForEach(character =>
                 {
                     character.Hide();
-                    // Unsubscribes even though Show never subscribes again after the first build,
-                    // so after a Hide, swaps are no longer forwarded.
+                    // Unsubscribes while hidden; Show subscribes again.
                     character.OnUpdateRecieved -= OnUpdateRecieved;
                 });
                 m_PreparationSprite.Hide();

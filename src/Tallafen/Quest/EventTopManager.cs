@@ -152,9 +152,20 @@ namespace Tallafen.Quest
             {
                 // The expected total is set before any load starts, so a callback that fires
                 // synchronously is compared against the full count. SetInit runs when the loaded
-                // count reaches the number of keys in imgPath. Only the nine keys checked below
-                // start a load, and each one adds one callback.
-                this.m_MaxLoadImageCount = stageInfo.imgPath.keys.Count;
+                // count reaches the number of the nine keys checked below that are present in
+                // imgPath. Each of those starts a load and adds one callback.
+                this.m_MaxLoadImageCount = 0;
+                foreach (string key in new string[] { "title", "topBottom", "background", "navi", "totalDefeatCount", "maxDefeatCount", "friendRanking", "present", "help" })
+                {
+                    if (stageInfo.imgPath.HasField(key))
+                    {
+                        this.m_MaxLoadImageCount++;
+                    }
+                }
+                if (this.m_MaxLoadImageCount == 0)
+                {
+                    this.SetInit();
+                }
                 if (stageInfo.imgPath.HasField("title"))
                 {
                     this.m_textureManager.LoadSpriteCacheFromMemory(this.m_TitleObj, this.GetEventButtonImagePath(stageInfo.imgPath.GetField("title").str), new System.Func<int>(this.LoadImageCallback));
@@ -265,6 +276,8 @@ namespace Tallafen.Quest
                 this.m_HelpUserListPopup.OnDestory();
                 UnityEngine.Object.DestroyObject(this.m_HelpUserListPopup.gameObject);
                 this.m_HelpUserListPopup = null;
+                this._SetEventTitleHeader();
+                this.SetDescription();
             }, this.m_StageInfo,  2);
             // The description and term are cleared while the popup is open. ClosePopup restores
             // them through SetDescription.

@@ -104,8 +104,8 @@ namespace Tallafen.Quest
         public void Init(int storyID, string title, ViewBase<QuestController> view, bool reload = false)
         {
             // Cleared before DestroyButton, which then appends one false entry per old child. The
-            // true entries for the new buttons follow those, so the list indices do not line up
-            // with child indices when old buttons existed.
+            // old children stay until the frame ends, so the true entries for the new buttons
+            // follow them at the new buttons' child indices.
             this.m_NewList.Clear();
 
             this.m_guerrillaTitle = title;
@@ -286,8 +286,8 @@ namespace Tallafen.Quest
                 }
                 else
                 { 
-                    // Indexed by child position; with stale entries from DestroyButton at the
-                    // front of the list, this reads a false entry for a new button.
+                    // Indexed by child position; the old buttons, destroyed at the end of the frame,
+                    // still hold the first positions and their false entries.
                     if (m_NewList[i] == true)
                     {
                         float delay = 0;
@@ -494,13 +494,16 @@ namespace Tallafen.Quest
             Tallafen.Common.TransformWrapper.SetLocalPositionY(this.m_HelpUserListPopup.transform, -500);
 
             this.m_HelpUserListPopup.Init(this.m_View);
-            // The close callback destroys the popup and clears the field. It does not re-enable
-            // sliding, unlike ClosePopup.
+            // The close callback destroys the popup and clears the field. Like ClosePopup, it
+            // re-enables sliding and puts the level select title back.
             this.m_HelpUserListPopup.Show(new Action(() =>
             {
                 this.m_HelpUserListPopup.OnDestory();
                 DestroyObject(this.m_HelpUserListPopup.gameObject);
                 this.m_HelpUserListPopup = null;
+                this.m_SlideFrame.SetEnable(true);
+                this.m_View.Controller.UiController.AddSlideEventReceiver(this);
+                this.m_View.Controller.UiController.SetTitle(Util.Translate("QUEST_HEADER_GUERRILLA_LEVEL_SELECT", this.m_guerrillaTitle));
             }), stageInfo, 3);
 
             this.m_SlideFrame.SetEnable(false);

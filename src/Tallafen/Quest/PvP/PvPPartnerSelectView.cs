@@ -144,6 +144,11 @@ namespace Tallafen.Quest.PvP
                 return;
             }
 
+            // 前回の検索結果の選択肢は一旦非表示にする
+            m_WaitingUsers.ForEach((CoopPartnerSelectView_SelectButton waitingUser) => {
+                waitingUser.Hide();
+            });
+
             // 受け取ったデータの数だけルーム一覧を表示する
             bool exsistWaitingUser = (roomList.lobbies != null && roomList.lobbies.Count > 0);
             if (!exsistWaitingUser)

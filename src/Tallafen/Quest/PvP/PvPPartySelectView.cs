@@ -37,6 +37,8 @@ namespace Tallafen.Quest.PvP
 		private float m_WaitMatchingTime;
 
 		private string m_preCountText;
+
+		private Coroutine m_WaitMatchingCoroutine;
 		
 		/// <summary>
 		/// Matched by GameObject name, so renaming these cameras changes which dispatchers get
@@ -266,7 +268,6 @@ namespace Tallafen.Quest.PvP
 			
 			SetUIEvent(true);
 			Singleton<CoopManager>.I.DeletePlayer(slotInfo);
-			m_View.Controller.CloseCoopAndGotoTop();
 			
 			if (slotInfo.IsHost)
 			{
@@ -278,6 +279,7 @@ namespace Tallafen.Quest.PvP
 						Singleton<CoopManager>.I.LeaveRoom(Singleton<CoopManager>.I.IsRoomOwner(), (bool result) =>
 						{
 							m_OwnNextOk = false;
+							m_View.Controller.CloseCoopAndGotoTop();
 						});
 					});
 			}
@@ -297,6 +299,7 @@ namespace Tallafen.Quest.PvP
 							Singleton<CoopManager>.I.LeaveRoom(Singleton<CoopManager>.I.IsRoomOwner(), (bool result) =>
 							{
 								m_OwnNextOk = false;
+								m_View.Controller.CloseCoopAndGotoTop();
 							});
 						}
 					});
@@ -383,8 +386,17 @@ namespace Tallafen.Quest.PvP
 			}
 			
 			SetUIEvent(true);
-			// The json is passed on whatever the success flag says.
 			Singleton<CoopManager>.I.RoomStartBattle(m_Party.selectedDeckNum, (bool success, string json) => {
+				if (!success)
+				{
+					m_ForceClose = true;
+					m_View.Controller.UiController.NativeSceneManager.HideLoading();
+					Singleton<CoopManager>.I.LeaveRoom(Singleton<CoopManager>.I.IsRoomOwner(), (bool result) =>
+					{
+						m_View.Controller.CloseCoopAndGotoTop();
+					});
+					return;
+				}
 				GotoBattleScene(json);
 			});
 		}
@@ -414,15 +426,19 @@ namespace Tallafen.Quest.PvP
 				// Each start resets the countdown to the full 30 seconds before a new coroutine
 				// begins.
 				m_WaitMatchingTime = WAIT_MATCHING_TIME;
-				StartCoroutine(_WaitMatchingTime());
+				if(m_WaitMatchingCoroutine != null)
+				{
+					StopCoroutine(m_WaitMatchingCoroutine);
+				}
+				m_WaitMatchingCoroutine = StartCoroutine(_WaitMatchingTime());
 			}
 			else
 			{
-				if(m_isMatched)
+				if(m_WaitMatchingCoroutine != null)
 				{
-					// This passes a new enumerator rather than the running one, and it only runs
-					// once a match has been made.
-					StopCoroutine(_WaitMatchingTime());
+					// Stops the running countdown, if any.
+					StopCoroutine(m_WaitMatchingCoroutine);
+					m_WaitMatchingCoroutine = null;
 				}
 			}
 		}
@@ -451,6 +467,16 @@ namespace Tallafen.Quest.PvP
 				m_Party.selectedDeckNum,
 				(bool success, string j) =>
 				{
+					if (!success)
+					{
+						m_ForceClose = true;
+						m_View.Controller.UiController.NativeSceneManager.HideLoading();
+						Singleton<CoopManager>.I.LeaveRoom(Singleton<CoopManager>.I.IsRoomOwner(), (bool result) =>
+						{
+							m_View.Controller.CloseCoopAndGotoTop();
+						});
+						return;
+					}
 					Singleton<CoopManager>.I.NotifyPrepareBattle();
 					GotoBattleScene(j);
 				});

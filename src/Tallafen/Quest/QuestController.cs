@@ -995,7 +995,7 @@ namespace Tallafen.Quest
 						m_IsUseServerEventImage = infoData.isUseServerImage;
 					}
 					if(infoData.type == "multi" && infoData.count > 0) {
-						m_IsOpenEvent = true;
+						m_IsOpenMulti = true;
 					}
 					if(infoData.type == "guerrilla" && infoData.count > 0) {
 						m_IsOpenGuerrilla = true;

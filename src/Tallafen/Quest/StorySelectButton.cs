@@ -78,9 +78,9 @@ namespace Tallafen.Quest
 			}
 			else
 			{
-				// Both ids must reach the seal, so a later chapter with a low story number stays
-				// open.
-				if (storyInfo.chapterId >= QuestManager.I.GetSealChapterId() && storyInfo.no >= QuestManager.I.GetSealStoryId())
+				// Every story from the seal story onward is sealed, including all stories in later
+				// chapters.
+				if (storyInfo.chapterId > QuestManager.I.GetSealChapterId() || (storyInfo.chapterId == QuestManager.I.GetSealChapterId() && storyInfo.no >= QuestManager.I.GetSealStoryId()))
 				{
 					m_New.gameObject.SetActive(false);
 					// Sealed entries keep the prefab sprite, are greyed out and take no taps.

@@ -170,6 +170,8 @@ namespace Tallafen.Status
 				},
 			    (RequestError requestError)=>
 				{
+					if(m_page>1){ m_page--; }
+					if(m_jsonMessages!=null){ drawList(); }
 					
 				},null,
 			    ()=>
@@ -226,7 +228,7 @@ namespace Tallafen.Status
 				},
 			    (RequestError requestError)=>
 				{
-					
+					if(m_page>1){ m_page--; }
 				},null,
 			    ()=>
 				{

@@ -12,10 +12,12 @@ namespace Tallafen.Status
     public class FriendSearchView : MonoBehaviour
     {
          /// <summary>
-         /// Code typed on the number pad. Cleared after every search result or error popup, so the
-         /// follow request sends whatever was typed after the last search, often empty.
+         /// Code typed on the number pad. Cleared after every search result or error popup.
          /// </summary>
          private string m_inviteCode = string.Empty;
+
+         // Code that found the player shown in the detail box; sent with the follow request.
+         private string m_searchedInviteCode = string.Empty;
 
         public enum SearchState {
             SEARCH = 0,
@@ -311,9 +313,9 @@ namespace Tallafen.Status
                     this.m_cancelOKButton.SetActive(false);
                     this.m_serachLabel.text = "見つかりました！";
                 }
+                m_searchedInviteCode = (string)query["invite"];
                 ShowSearchDetailBox();
-                // Cleared after the detail box opens, so OnTouchApplyButton sends an empty
-                // inviteCode unless a new code is typed.
+                // Cleared after the detail box opens; OnTouchApplyButton sends the searched code.
                 m_friendInviteCode.text = string.Empty;
                 m_inviteCode = string.Empty;
                              },
@@ -334,7 +336,7 @@ namespace Tallafen.Status
         {
             Hashtable query = new Hashtable ();
             query.Add ("id", m_userStatusBox.userInfo.userId);
-            query.Add ("inviteCode", m_inviteCode);
+            query.Add ("inviteCode", m_searchedInviteCode);
             query.Add ("uniqueId", NetworkNative.getUniqueDeviceId ());
 
             UiController.GetInstance ().NativeSceneManager.ShowCommunicating ();

@@ -198,6 +198,8 @@ namespace Tallafen.Status
 
 				//合体スキル表示
 				m_skillGattaiName.text = string.Empty;
+				m_CombineSkillID = 0;
+				m_CombineSkillDesc = string.Empty;
 				float skillWidth = 0;
 				if (charaData.GetField("csk")) {
 					JSONObject cSkill = charaData.GetField("csk");

@@ -156,6 +156,7 @@ namespace Tallafen.Units
 		/// </summary>
 		private void setNextExp ()
 		{
+			if (m_charaExpMap == null) { return; }
 			m_nextExp20			= m_charaExpMap.GetField ("" + m_lv).GetField ("20").i;
 			m_nextExp40			= m_charaExpMap.GetField ("" + m_lv).GetField ("40").i;
 			m_nextExp60			= m_charaExpMap.GetField ("" + m_lv).GetField ("60").i;
@@ -305,7 +306,7 @@ namespace Tallafen.Units
 		/// </summary>
 		public void InjectStart ()
 		{
-			if (touchState == TouchState.NotTouch) {
+			if (touchState == TouchState.NotTouch && m_charaExpMap != null) {
 				m_controller.EnhancementView.UpCircle();
 				touchState						= TouchState.OnTouch;
 				App.PauseBgm ();
@@ -364,6 +365,9 @@ namespace Tallafen.Units
 				m_exp                           = m_nextExp80;
 			}
 
+			var keptExp				= m_injectExp;
+			var restExp				= m_charaExpDefault - keptExp;
+
 			// Animates the ring and labels from the cut-off value down to the milestone.
 			// touchState returns to NotTouch only when this finishes.
 			iTween.ValueTo(
@@ -375,7 +379,7 @@ namespace Tallafen.Units
 					"easetype", 		"easeInExpo",
 					"onupdate",         (System.Action<float>)((float val) => {
 						m_controller.EnhancementView.nextExp.text		= "" + (int)(m_nextExp - val);
-						m_charaExp.text									= "" + (m_charaExpDefault - (int)(val - m_to));
+						m_charaExp.text									= "" + (restExp - (int)(val - m_to));
 						m_debugText.text								= (val / (int)m_charaExpMap.GetField ("" + m_lv).GetField ("100").n * 100).ToString();
 						RefreshMeshCircle (val / (float)m_charaExpMap.GetField ("" + m_lv).GetField ("100").n);
 					}),
@@ -387,7 +391,7 @@ namespace Tallafen.Units
 			);
 
 			// The request is skipped when nothing was kept. m_injectExp is cleared before sending,
-			// so the next press starts from zero.
+			// so the next press starts from zero unless the request fails.
 			var param				= new Hashtable ();
 			param.Add ("ucId", m_controller.selectUserCharaId);
 			param.Add ("iExp", m_injectExp);
@@ -421,6 +425,7 @@ namespace Tallafen.Units
 					m_controller.EnhancementView.OnShow ();
 				},
 				(requestError) => {
+					m_injectExp			+= keptExp;
 				},
 				null,
 				() => {

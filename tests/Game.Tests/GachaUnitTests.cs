@@ -146,8 +146,8 @@ namespace Game.Tests
 		public void DeckSwipeAndMainDeckButtonMakeTheSecondDeckTheOneTheQuestOpensOn()
 		{
 			const string List = "tap View/questListViewPrefab(Clone)/";
-			string output = Unit("tap m_PartyButton", "wait 2",
-				"drag UnitController/m_PartyView/m_infoC/m_deck/Chara4 UnitController/m_PartyView/m_infoC/m_deck/Chara4", "wait 1",
+			const string Flick = "drag UnitController/m_PartyView/m_infoC/m_deck/Chara4 UnitController/m_PartyView/m_infoC/m_deck/Chara4";
+			string output = Unit("tap m_PartyButton", "wait 2", Flick, "wait 1", Flick, "wait 1", Flick, "wait 1", Flick, "wait 1",
 				"tap MainDeckButton", "wait 2", "screen", "tap ButtonOk", "wait 2",
 				"tap QuestButton", "wait 4", "tap View/topViewPrefab(Clone)/m_BtnField/m_ModeButton(Clone)/Child0", "wait 2",
 				List + "m_ChapterListManager(Clone)/m_ButtonFeild/m_ChapterSelectButton(Clone)/Child0", "wait 2",
@@ -157,7 +157,7 @@ namespace Game.Tests
 				List + "m_PartyManager(Clone)/m_SortieButton", "wait 6", "screen");
 			string[] screens = output.Split("> screen");
 
-			// the swipe brings deck 2 to the middle, its button makes it the main deck
+			// a short fast flick to the right goes back a deck: four bring deck 2 (1, 5, 4, 3, 2) to the middle, its button makes it the main deck
 			Assert.Contains("UnitController/m_PartyView/m_infoC/m_partyName  \"デッキ2\"", screens[1]);
 			Assert.Contains("POST /ajax/deck/change-deck 200", screens[0]);
 			Assert.Contains("m_popup/Desc  \"メインパーティを変更しました。\"", screens[1]);

@@ -291,9 +291,9 @@ namespace Tallafen.Units
 			m_infoL.transform.SetLocalPositionX(m_defInfoPosL.x + diff);
 			m_infoR.transform.SetLocalPositionX(m_defInfoPosR.x + diff);
 
-			// This stores the speed with its sign flipped. OnTouchEndPartyInfo compares it against
+			// This stores the speed with the same sign as the drag. OnTouchEndPartyInfo compares it against
 			// ±500 to count a fast flick as a swipe even when the drag was short.
-			swipeSpeed = -e.mousePosition.velocity.x / Time.deltaTime;
+			swipeSpeed = e.mousePosition.velocity.x / Time.deltaTime;
 		}
 
 
@@ -542,12 +542,11 @@ namespace Tallafen.Units
 				new WWWJsonResponse(
 					(data) => {
 						UiController.GetInstance().NativeSceneManager.HideLoading();
-						// Touches stay off on every response. They come back only through the
-						// success dialog, so if the response has no "success" field, touches stay
-						// off.
-						m_charaBodyManager.SetAllColliderEnable(false);
+						// Touches are turned off only while the success dialog is open, and come
+						// back when it closes.
 						if (data.GetField("success") != null)
 						{
+							m_charaBodyManager.SetAllColliderEnable(false);
 							PopupDialog.I.OpenOk("名前を変更しました", 
 							(bType) => {
 					// The name shown and the saved decks both come from the server's reply, not

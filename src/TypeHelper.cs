@@ -20,13 +20,12 @@ public class TypeHelper
         {
             //Namespace.Class,Assembly
             string assemblyName = TypeName.Substring(0, TypeName.IndexOf('.'));
-            // Assembly.Load throws if the assembly cannot be found, so the null check after it
-            // does not catch that case.
-            Assembly assembly = Assembly.Load(assemblyName);
-            if (assembly == null)
-                return null;
-
-             type = assembly.GetType(TypeName);
+            // Assembly.Load throws if the assembly cannot be found, so that case is caught here
+            // and the search continues below.
+            Assembly assembly = null;
+            try { assembly = Assembly.Load(assemblyName); } catch (Exception) { }
+            if (assembly != null)
+                type = assembly.GetType(TypeName);
              if (type != null)
                  return type;
  

@@ -2407,12 +2407,11 @@ public class Unit : BattleObject, IUnit
                         hp = maxHp;
                 }
                 if( IsOriginal || IsPuppet ){
-                        if( recoveryEffect.isPlaying ){
-                                return;
+                        if( !recoveryEffect.isPlaying ){
+                                recoveryEffect.Play();
+                                AudioClip sound = App.GetSoundAudioClip( 30229 );
+                                PlaySE( sound );
                         }
-                        recoveryEffect.Play();
-                        AudioClip sound = App.GetSoundAudioClip( 30229 );
-                        PlaySE( sound );
                 }
                 RelayRecovery( recovery, preHp );
         }

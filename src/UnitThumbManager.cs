@@ -60,6 +60,9 @@ public class UnitThumbManager : MonoBehaviour
 		// Always true; positions are written back every frame.
 		if (Time.frameCount % 1 == 0)
 		{
+			for (int i = 0; i < thumbCollisions.Count; i++)
+				for (int j = i + 1; j < thumbCollisions.Count; j++)
+					CalcCollistionWith(thumbCollisions[i], thumbCollisions[j]);
 			UpdateThumbsPositions();
 		}
 
@@ -134,8 +137,8 @@ public class UnitThumbManager : MonoBehaviour
 			if (existing != null) thumbCollisions.Add(existing);
 
 			float unitRadius = unit.thumbAnimator.m_size;
-			// Reads existing.pos even when existing is null.
-			Vector3 unitVec = existing.pos - unit.thumbAnimator.transform.position;
+			// No drift when the unit has no collider of its own.
+			Vector3 unitVec = existing != null ? existing.pos - unit.thumbAnimator.transform.position : Vector3.zero;
 			ThumbCollision data;
 
 			float unitSize = 1.0f;

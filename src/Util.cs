@@ -57,8 +57,8 @@ class UniqueRandom {
             return rand_min - 1;
         }
 
-        // System.Random.Next excludes its upper bound, so j is never rand_max.
-        int j = rand.Next(rand_min, rand_max);    // 乱数フェッチ
+        // System.Random.Next excludes its upper bound, so rand_max + 1 lets j reach rand_max.
+        int j = rand.Next(rand_min, rand_max + 1);    // 乱数フェッチ
 
         // 乱数の参照位置を進めて、前回の乱数との衝突を防ぐ
         int position = last_num + 1;

@@ -87,7 +87,7 @@ public class UtilHelper : MonoBehaviour
             }
             if(isCache)
             {
-                SetTexture2DCache(url, www.texture, www.bytes);
+                SetTexture2DCache(url, texture, www.bytes);
             }
             callback(texture);
             return;

@@ -3,7 +3,7 @@ using System;
 namespace Tallafen.Farm
 {
     /// <summary>
-    /// NinaTalk.2.cs
+    /// NinaTalk.ReadInfo.cs
     /// ニーナの台詞JSONの読み込み
     /// </summary>
     public partial class NinaTalk

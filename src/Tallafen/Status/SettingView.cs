@@ -1,417 +1,304 @@
-using System.Collections;
 using UnityEngine;
+using System.Collections.Generic;
 using Tallafen.Common;
-using Tallafen.Farm;
 
 namespace Tallafen.Status
 {
-	/// <summary>
-	/// Slide switch for the farm night notification. Dropping it left of x = 0 snaps it to off at
-	/// -50; anywhere else snaps it to on at +50.
-	/// </summary>
-	public class FarmNightNoticeBox : MonoBehaviour {
-		
-		private SettingView m_view;
-		
-		[SerializeField]
-		private GameObject m_button;
-		[SerializeField]
-		private BoxCollider m_collider;
-		
-		private float m_MinPosX = -50;
-		private float m_MaxPosX = 50;
-		private float globalDefaultPositionX;
-		private float localDefaultPositionX;
-		private float localPositionX;
-		
-		public void Init(SettingView view) {
-			m_button.SetActive(false);
-			
-			m_view = view;
-			if (m_view.settingStatus["farmNightNotice"] == "off") {
-				localPositionX = m_MinPosX;
-			} else {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-			m_button.SetActive(true);
-		}
-		
-		void Update()
-		{
-			// While farm notifications are off and this switch's collider is enabled, the night
-			// setting is pushed off again every frame.
-			if (!m_view.IsFarmNoticeON() && m_collider.enabled) {
-				// FarmNotice が OFF になった時に Farm夜の通知設定する
-				m_view.SetFarmNightNotice(false);
-			}
-		}
-		
-		public void OnTouchStart(EventHandler e) {
-			m_view.SlideFrame.SetEnable(false);
-			globalDefaultPositionX = e.mousePosition.current.x;
-			localDefaultPositionX = m_button.transform.localPosition.x;
-		}
-		
-		public void OnTouchMove(EventHandler e) {
-			float globalPositionX = e.mousePosition.current.x;
-			// Dragging follows the finger's x distance from where the touch began, clamped to the
-			// track from -50 to 50.
-			localPositionX = localDefaultPositionX + (globalPositionX - globalDefaultPositionX);
-			if (localPositionX < m_MinPosX) {
-				localPositionX = m_MinPosX;
-			} else if (localPositionX > m_MaxPosX) {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-		}
-		
-		public void OnTouchEnd(EventHandler e) {
-			float globalPositionX = e.mousePosition.current.x;
-			localPositionX = localDefaultPositionX + (globalPositionX - globalDefaultPositionX);
-			if (localPositionX < 0) {
-				localPositionX = m_MinPosX;
-			} else {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-			// Dropping the switch on its current state re-enables scrolling and returns without a
-			// request.
-			if ((localPositionX < 0 && m_view.settingStatus["farmNightNotice"] == "off")
-				|| (localPositionX > 0 && m_view.settingStatus["farmNightNotice"] == "on")) {
-				m_view.SlideFrame.SetEnable(true);
-				return;
-			}
+    /// <summary>
+    /// Settings screen: sound, frame rate, stopper, secondary password and notice toggles in a
+    /// scrolling frame.
+    /// </summary>
+    public class SettingView : ViewBase<StatusController>, ISlideEventReceiver
+    {
+        [SerializeField]
+        private SlideFrame m_SlideFrame;
+        SlideListItemBaseNonCollider m_SlideItem = null;
 
-			if (localPositionX < 0) {
-				// The local status changes before the request is sent; nothing here reverts it if
-				// the request fails.
-				m_view.settingStatus["farmNightNotice"] = "off";
-			} else {
-				m_view.settingStatus["farmNightNotice"] = "on";
-			}
-			
-			UiController.GetInstance().NativeSceneManager.ShowCommunicating();
-			Hashtable sendData = new Hashtable();
-			sendData.Add("farmNightNotice", m_view.settingStatus["farmNightNotice"]);
-			HTTP.AjaxRequest("usersetting/replace", sendData,
-				(JSONObject data) => {
-					UiController.GetInstance().NativeSceneManager.HideLoading();
-					ModelManager<UserSettingModelManager, UserSettingModel>.I.Json = data.GetField("setting");
-					if (UiController.GetInstance().IsFarmNotice()) {
-						PopupDialog.I.OpenOk(Util.Translate("FARM_LOCAL_NOTIFICATION_CONFIRM"), (PopupDialog.ButtonType type) => {});
-					}
-				},
-				null,
-				null,
-				()=>{
-					// サーバー側の処理を終えてからサーバー通信リトライ画面に遷移
-					UiController.GetInstance().NativeSceneManager.HideLoading();
-				}
-			);
-			
-			// Scrolling comes back on right away and does not wait for the server reply.
-			m_view.SlideFrame.SetEnable(true);
-		}
-	}
-	
-	/// <summary>
-	/// Slide switch for farm notifications. It works like the night switch, but its result also
-	/// drives the night setting.
-	/// </summary>
-	public class FarmNoticeBox : MonoBehaviour {
-		
-		private SettingView m_view;
-		
-		[SerializeField]
-		private GameObject m_button;
-		
-		private float m_MinPosX = -50;
-		private float m_MaxPosX = 50;
-		private float globalDefaultPositionX;
-		private float localDefaultPositionX;
-		private float localPositionX;
-		
-		public void Init(SettingView view) {
-			m_button.SetActive(false);
-			
-			m_view = view;
-			if (m_view.settingStatus["farmNotice"] == "off") {
-				localPositionX = m_MinPosX;
-			} else {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-			m_button.SetActive(true);
-		}
-		
-		public void OnTouchStart(EventHandler e) {
-			m_view.SlideFrame.SetEnable(false);
-			globalDefaultPositionX = e.mousePosition.current.x;
-			localDefaultPositionX = m_button.transform.localPosition.x;
-		}
-		
-		public void OnTouchMove(EventHandler e) {
-			float globalPositionX = e.mousePosition.current.x;
-			localPositionX = localDefaultPositionX + (globalPositionX - globalDefaultPositionX);
-			if (localPositionX < m_MinPosX) {
-				localPositionX = m_MinPosX;
-			} else if (localPositionX > m_MaxPosX) {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-		}
-		
-		public void OnTouchEnd(EventHandler e) {
-			// Captured by the reply callback, so the night setting follows the value chosen by
-			// this touch.
-			bool	bNightEnable = false;
+        public SlideFrame SlideFrame { get { return m_SlideFrame; } }
 
-			float globalPositionX = e.mousePosition.current.x;
-			localPositionX = localDefaultPositionX + (globalPositionX - globalDefaultPositionX);
-			if (localPositionX < 0) {
-				localPositionX = m_MinPosX;
-			} else {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-			if ((localPositionX < 0 && m_view.settingStatus["farmNotice"] == "off")
-				|| (localPositionX > 0 && m_view.settingStatus["farmNotice"] == "on")) {
-				m_view.SlideFrame.SetEnable(true);
-				return;
-			}
-			
-			if (localPositionX < 0) {
-				m_view.settingStatus["farmNotice"] = "off";
-				bNightEnable = false;
-			} else {
-				m_view.settingStatus["farmNotice"] = "on";
-				bNightEnable = true;
-			}
+        [SerializeField]
+        private GoldPassEditView m_goldPassEditView;
+        public GoldPassEditView goldPassEditView { get { return m_goldPassEditView; } set { m_goldPassEditView = value; } }
 
-			UiController.GetInstance().NativeSceneManager.ShowCommunicating();
-			Hashtable sendData = new Hashtable();
-			sendData.Add("farmNotice", m_view.settingStatus["farmNotice"]);
-			HTTP.AjaxRequest("usersetting/replace", sendData,
-				(JSONObject data) => {
-					UiController.GetInstance().NativeSceneManager.HideLoading();
-					ModelManager<UserSettingModelManager, UserSettingModel>.I.Json = data.GetField("setting");
+        [SerializeField]
+        private GoldPassChangeView m_goldPassChangeView;
+        public GoldPassChangeView goldPassChangeView { get { return m_goldPassChangeView; } set { m_goldPassChangeView = value; } }
 
-					// MySetting Update後に実行
-					m_view.SetFarmNightNotice(bNightEnable);
+        [SerializeField]
+        private SettingSound m_settingSoundPrefab;
+        private SettingSound m_settingSound;
 
-					if (!UiController.GetInstance().IsFarmNotice()) {
-						// The scheduled farm notification is cancelled only once the saved
-						// settings say farm notifications are off.
-						Native.CancelLocalNotification(FarmController.LOCAL_NOTIFICATION_ID);
-					} else {
-						// FarmNotice が ON になった時、メッセージ表示する
-						PopupDialog.I.OpenOk(Util.Translate("FARM_LOCAL_NOTIFICATION_CONFIRM"), (PopupDialog.ButtonType type) => {});
-					}
-				},
-				null,
-				null,
-				()=>{
-					// サーバー側の処理を終えてからサーバー通信リトライ画面に遷移
-					UiController.GetInstance().NativeSceneManager.HideLoading();
-				}
-			);
-			
-			m_view.SlideFrame.SetEnable(true);
-		}
-	}
-	
-	
-	/// <summary>
-	/// Slide switch for password protection of premium purchases. m_changing blocks new drags while
-	/// a change is in progress.
-	/// </summary>
-	public class GoldPassBox : MonoBehaviour {
-		
-		private SettingView m_view;
-		
-		[SerializeField]
-		private GoldPassConfView m_goldPassConfView;
-		
-		public GoldPassConfView goldPassConfView
-		{
-			set { m_goldPassConfView = value; }
-			get { return m_goldPassConfView; }
-		}
-		
-		[SerializeField]
-		private GameObject m_button;
-		
-		private float m_MinPosX = -50;
-		private float m_MaxPosX = 50;
-		private float globalDefaultPositionX;
-		private float localDefaultPositionX;
-		private float localPositionX;
-		
-		[SerializeField]
-		private GameObject m_resetButton;
-		
-		private bool m_changing;
-		
-		public void Init(SettingView view) {
-			m_button.SetActive(false);
-			
-			m_view = view;
-			
-			SetIconPosition();
-			
-			// Turning the setting off goes through the confirm view, and only its completion sends
-			// the update.
-			m_goldPassConfView.completeCallback = ()=>{
-				UpdateGoldPass();
-			};
-			// If confirmation fails, the switch is put back to on and scrolling is restored.
-			m_goldPassConfView.errorCallback = ()=>{
-				// ここ通るのあり得なす
-				m_view.settingStatus["goldPass"] = "on";
-				SetIconPosition();
-				m_view.SlideFrame.SetEnable(true);
-			};
-		}
-		
-		public void SetIconPosition() {
-			if (m_view.settingStatus["goldPass"] == "off") {
-				localPositionX = m_MinPosX;
-				m_resetButton.SetActive(false);
-			} else {
-				localPositionX = m_MaxPosX;
-				m_resetButton.SetActive(true);
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-			m_button.SetActive(true);
-		}
-		
-		private void UpdateGoldPass() {
-			UiController.GetInstance().NativeSceneManager.ShowCommunicating();
-			Hashtable sendData = new Hashtable();
-			sendData.Add("goldPass", m_view.settingStatus["goldPass"]);
-			HTTP.AjaxRequest("usersetting/replace", sendData,
-				(JSONObject data) => {
-					UiController.GetInstance().NativeSceneManager.HideLoading();
-					ModelManager<UserSettingModelManager, UserSettingModel>.I.Json = data.GetField("setting");
-					SetIconPosition();
-					m_view.SlideFrame.SetEnable(true);
-					// m_changing is cleared only on a successful reply, so a failed request leaves
-					// the switch locked against new drags.
-					m_changing = false;
-				},
-				null,
-				null,
-				()=>{
-					// サーバー側の処理を終えてからサーバー通信リトライ画面に遷移
-					UiController.GetInstance().NativeSceneManager.HideLoading();
-				}
-			);
-			
-		}
-		
-		public void OnTouchChangeGoldPassButton() {
-			m_view.goldPassChangeView.OnTouchSubmitCallback = ()=>{
-				m_view.SlideFrame.SetEnable(true);
-			};
-			m_view.goldPassChangeView.OnTouchCloseCallback = ()=>{
-				m_view.SlideFrame.SetEnable(true);
-			};
-			m_view.SlideFrame.SetEnable(false);
-			m_view.goldPassChangeView.Show();
-		}
-		
-		public void OnTouchStart(EventHandler e) {
-			if (m_changing) {
-				return;
-			}
-			m_view.SlideFrame.SetEnable(false);
-			globalDefaultPositionX = e.mousePosition.current.x;
-			localDefaultPositionX = m_button.transform.localPosition.x;
-			
-		}
-		
-		public void OnTouchMove(EventHandler e) {
-			float globalPositionX = e.mousePosition.current.x;
-			localPositionX = localDefaultPositionX + (globalPositionX - globalDefaultPositionX);
-			if (localPositionX < m_MinPosX) {
-				localPositionX = m_MinPosX;
-			} else if (localPositionX > m_MaxPosX) {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-		}
-		
-		public void OnTouchEnd(EventHandler e) {
-			// m_changing is set before the checks so no other touch can start a change while this
-			// one is in progress.
-			m_changing = true;
-			float globalPositionX = e.mousePosition.current.x;
-			localPositionX = localDefaultPositionX + (globalPositionX - globalDefaultPositionX);
-			if (localPositionX < 0) {
-				localPositionX = m_MinPosX;
-			} else {
-				localPositionX = m_MaxPosX;
-			}
-			TransformWrapper.SetLocalPositionX(m_button.transform, localPositionX);
-			
-			if ((localPositionX < 0 && m_view.settingStatus["goldPass"] == "off")
-				|| (localPositionX > 0 && m_view.settingStatus["goldPass"] == "on")) {
-				m_view.SlideFrame.SetEnable(true);
-				m_changing = false;
-				return;
-			}
-			
-			if (localPositionX < 0) {
-				m_view.settingStatus["goldPass"] = "off";
-			} else {
-				m_view.settingStatus["goldPass"] = "on";
-			}
+        [SerializeField]
+        private SettingFrameRateItem m_settingFrameRatePrefab;
+        private SettingFrameRateItem m_settingFrameRate;
 
-			if (m_view.settingStatus["goldPass"] == "on") {
-				UiController.GetInstance().NativeSceneManager.ShowCommunicating();
-				HTTP.AjaxRequest("usersetting/password", null,
-					(JSONObject data) => {
-						UiController.GetInstance().NativeSceneManager.HideLoading();
-						// With no password stored, the user has to create one first. Closing the
-						// edit view sets the switch back to off.
-						if (data.GetField("password") == null) {
-							m_view.goldPassEditView.OnTouchCloseCallback = ()=>{
-								m_view.settingStatus["goldPass"] = "off";
-								SetIconPosition();
-								m_view.SlideFrame.SetEnable(true);
-								m_changing = false;
-							};
-							m_view.goldPassEditView.OnTouchSubmitCallback = ()=>{
-								UpdateGoldPass();
-							};
-							m_view.goldPassEditView.Show();
-						} else {
-							UpdateGoldPass();
-						}
-					},	
-					null,
-					null,
-					()=>{
-						// サーバー側の処理を終えてからサーバー通信リトライ画面に遷移
-						UiController.GetInstance().NativeSceneManager.HideLoading();
-					}
-				);
-			} else {
-				m_goldPassConfView.Show();	
-				// m_changing is cleared now, although the update is sent later by the confirm
-				// view's completion callback.
-				m_changing = false;
-			}
-			
-		}
-		
-	}
+        ////////////////////////////////
+        //	各ボタン設定
+        ////////////////////////////////
+        [SerializeField]
+        private StopperBox m_stopperBox;
+        [SerializeField]
+        private GoldPassBox m_goldPassBox;
+
+        [SerializeField]
+        private FarmNoticeBox m_farmNoticeBox;
+
+        [SerializeField]
+        private FarmNightNoticeBox m_farmNightNoticeBox;
+
+        // 通信して取得した情報
+        private Dictionary<string, string> m_settingStatus = new Dictionary<string, string>();
+        /// <summary>
+        /// Holds "on"/"off" style strings from the server, keyed by setting name; the boxes read
+        /// and write it.
+        /// </summary>
+        public Dictionary<string, string> settingStatus { get { return m_settingStatus; } set { m_settingStatus = value; } }
+
+        ////////////////////////////////
+
+        /// <summary>
+        /// Inits the view component.
+        /// </summary>
+        protected override void OnInit()
+        {
+            // The arrow offsets and the 750 subtracted below are layout numbers tied to the frame
+            // sprite.
+            m_SlideFrame.Init(0f);
+            m_SlideFrame.setArrowUpPosition(-15f);
+            m_SlideFrame.setArrowDownPosition(-740f);
+            // The scroll range is the frame height beyond the visible 750; a 1200 high frame
+            // scrolls 450.
+            float range = ((exSpriteBorder)m_SlideFrame.OriginTrans.FindChild("Frame").GetComponent<exSpriteBorder>()).height - 750;
+
+            m_SlideFrame.SetSlideRange(range);
+            
+            // Scrolling stays off until the show animation finishes in OnShow.
+            m_SlideFrame.SetEnable(false);
+
+            m_goldPassEditView.Hide();
+            m_goldPassChangeView.gameObject.SetActive(false);
+
+            SettingSound settingSound = Instantiate(m_settingSoundPrefab) as SettingSound;
+            settingSound.transform.parent = m_SlideFrame.transform.FindChild("SlideOrigin");
+            settingSound.transform.localPosition = new Vector3(0, -200, -1);
+            settingSound.CurrentCamera = EventDispatcher.camera;
+            // The slider disables frame scrolling while dragged so one touch does not move both.
+            settingSound.OnTouchStartCallback = () => { m_SlideFrame.SetEnable(false); };
+            settingSound.OnTouchEndCallback = () => { m_SlideFrame.SetEnable(true); };
+            Util.ChangeLayersRecursively(settingSound.transform, "HomeUI");
+            settingSound.Show();
+
+            m_settingFrameRate = Instantiate(m_settingFrameRatePrefab) as SettingFrameRateItem;
+            // Parented to the Frame, not SlideOrigin, at -810, which is below the 750 visible
+            // height, so it is reached by scrolling.
+            m_settingFrameRate.transform.parent = m_SlideFrame.OriginTrans.FindChild("Frame");
+            m_settingFrameRate.transform.localPosition = new Vector3(0, -810, -1);
+            m_settingFrameRate.CurrentCamera = EventDispatcher.camera;
+            m_settingFrameRate.Init();
+            Util.ChangeLayersRecursively(m_settingFrameRate.transform, "HomeUI");
+
+            // The boxes are initialised only once settings arrive, so they never read a missing
+            // key.
+            UserSettingModelManager.I.GetModel((JSONObject settingJson) =>
+            {
+                m_settingStatus["stopper"] = settingJson.GetField("stopper").str;
+                m_settingStatus["goldPass"] = settingJson.GetField("goldPass").str;
+                if (settingJson.HasField("farmNotice"))
+                {
+                    m_settingStatus["farmNotice"] = settingJson.GetField("farmNotice").str;
+                }
+                else
+                {
+                    // Missing farmNotice defaults to on, missing farmNightNotice to off.
+                    m_settingStatus["farmNotice"] = "on";
+                }
+                if (settingJson.HasField("farmNightNotice"))
+                {
+                    m_settingStatus["farmNightNotice"] = settingJson.GetField("farmNightNotice").str;
+                }
+                else
+                {
+                    m_settingStatus["farmNightNotice"] = "off";
+                }
+
+                // The slide receiver is registered only after data loads; OnDestroy removes it.
+                Controller.UiController.AddSlideEventReceiver(this);
+                m_stopperBox.Init(this);
+                m_goldPassBox.Init(this);
+                m_farmNoticeBox.Init(this);
+                m_farmNightNoticeBox.Init(this);
+
+                m_settingFrameRate.Show();
+            });
+
+            m_SlideItem = m_SlideFrame.GetComponent<SlideListItemBaseNonCollider>();
+            // 初期化.
+            if (m_SlideItem)
+            {
+                m_SlideItem.Init(null, m_SlideItem.transform.localPosition, 1, false);
+            }
+        }
+
+        public override void OnShow()
+        {
+            m_SlideFrame.ResetPosition();
+            // Assumes OnInit found the SlideListItemBaseNonCollider; a null here would throw.
+            m_SlideItem.Show(true, () =>
+            {
+                m_SlideFrame.SetEnable(true);
+            });
+        }
+
+        public override void OnHide()
+        {
+            m_goldPassEditView.Hide();
+            m_goldPassChangeView.gameObject.SetActive(false);
+            m_SlideFrame.SetEnable(false);
+        }
+
+        /// <summary>
+        /// Back closes the topmost open password dialog first, one per press, and leaves the screen
+        /// only when none is open.
+        /// </summary>
+        override public void OnTouchBackButton()
+        {
+
+            if (m_goldPassBox.goldPassConfView.IsOpen())
+            {
+                m_goldPassBox.goldPassConfView.OnTouchCloseButton();
+                return;
+            }
+
+            if (m_goldPassEditView.IsOpen())
+            {
+                m_goldPassEditView.OnTouchCloseButton();
+                return;
+            }
+
+            if (m_goldPassChangeView.IsOpen())
+            {
+                m_goldPassChangeView.OnTouchCloseButton();
+                return;
+            }
+
+            m_SlideItem.Hide(false, () =>
+            {
+                Controller.ChangeState(StatusController.StatusState.TOP);
+            });
+
+        }
+
+
+        public void OnTouchAdvancedButton()
+        {
+            m_SlideItem.Hide(false, () =>
+            {
+                Controller.ChangeState(StatusController.StatusState.ADVANCED);
+            });
+        }
+
+
+        public void CacheClearButton()
+        {
+
+            PopupDialog.I.OpenYesNo(Util.Translate("SETTING_CACHE_CLEAR_CONFIRM"), (bType) =>
+            {
+                switch (bType)
+                {
+                    case PopupDialog.ButtonType.Yes:
+                        CacheClear();
+                        break;
+                    case PopupDialog.ButtonType.No: break;
+                }
+            });
+        }
+
+
+        void CacheClear()
+        {
+            // まずはSettingViewを隠す.
+            this.m_SlideFrame.OriginTrans.gameObject.SetActive(false);
+
+            // このタイミングで何もかも開放する.
+            AssetBundleLoader.I.ClearCache();
+            // Every cached model is dropped so the opening scene reloads all player data from the
+            // server.
+            ModelManager<MyModelManager, MyModel>.I.ClearModel();
+            ModelManager<MyExtModelManager, MyExtModel>.I.ClearModel();
+            ModelManager<UserDeckModelManager, UserDeckModel>.I.ClearModel();
+            ModelManager<UserCharaModelManager, UserCharaModel>.I.ClearModel();
+            ModelManager<UserUnitModelManager, UserUnitModel>.I.ClearModel();
+            ModelManager<UserRodModelManager, UserRodModel>.I.ClearModel();
+            ModelManager<UserItemModelManager, UserItemModel>.I.ClearModel();
+            ModelManager<UserGolemModelManager, UserGolemModel>.I.ClearModel();
+            ModelManager<UserSettingModelManager, UserSettingModel>.I.ClearModel();
+            ModelManager<UserChatModelManager, UserChatModel>.I.ClearModel();
+            ModelManager<InfoModelManager, InfoModel>.I.ClearModel();
+
+            Controller.UiController.NativeSceneManager.OpenScene(NativeSceneManager.Scene.TallafenOpening.ToString(), null, true, true, true);
+            Controller.UiController.NativeSceneManager.LoadAssetBundle(() => { });
+        }
+
+
+        public void OnMove(Vector2 move)
+        {
+            this.m_SlideFrame.Move(move.y);
+        }
+
+        public Object GetObject()
+        {
+            return this;
+        }
+
+        void OnDestroy()
+        {
+            if (this.Controller != null &&
+                this.Controller.UiController != null)
+            {
+                this.Controller.UiController.RemoveSlideEventReceiver(this);
+            }
+        }
+
+        public bool IsFarmNoticeON()
+        {
+            bool returnFlag = true;
+
+            // Throws if settings have not loaded yet; any value other than "off" counts as on.
+            if (m_settingStatus["farmNotice"].Equals("off"))
+            {
+                returnFlag = false;
+            }
+
+            return returnFlag;
+        }
+
+        public void SetFarmNightNotice(bool bActive)
+        {
+            // Expects the toggle button as the first child, carrying a SpriteRenderer and a
+            // BoxCollider.
+            Transform button = m_farmNightNoticeBox.transform.GetChild(0);
+
+            if (button != null)
+            {
+                SpriteRenderer sprite = button.GetComponent<SpriteRenderer>();
+                BoxCollider collier = button.GetComponent<BoxCollider>();
+
+                if (bActive)
+                {
+                    sprite.color = new Color(1, 1, 1);
+                    //カバーをたたんでるとき03/05修正-No.(7)
+                    collier.enabled = true;
+                }
+                else
+                {
+                    // When off, the button is greyed to half brightness and its collider disabled
+                    // so it cannot be touched.
+                    float fValue = 0.5f;
+                    sprite.color = new Color(fValue, fValue, fValue);
+                    //カバーをたたんでるとき03/05修正-No.(7)
+                    collier.enabled = false;
+                }
+            }
+        }
+    }
 }

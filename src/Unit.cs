@@ -2361,9 +2361,9 @@ public class Unit : BattleObject, IUnit
                 if( currentHp > 0 ){
                         hp = (XorInt)currentHp;
                 }
-                float num = IsPvp ? damage * 0.5f : damage;
-                int num2 = Mathf.FloorToInt(num);
-                hp = (XorInt)((int)hp - num2);
+                float scaledDamage = IsPvp ? damage * 0.5f : damage;
+                int hpDamage = Mathf.FloorToInt(scaledDamage);
+                hp = (XorInt)((int)hp - hpDamage);
                 if ((int)hp < 0)
                 {
                         hp = (XorInt)0;
@@ -2377,18 +2377,18 @@ public class Unit : BattleObject, IUnit
                 //大きなダメージを受けた時はカメラを揺らす
                 if(battleSide == BattleSide.Own)
                 {
-                        if ((float)num2 / (int)this.maxHp > 0.8)//0.8でためしてみる
+                        if ((float)hpDamage / (int)this.maxHp > 0.8)//0.8でためしてみる
                         {
                                 Singleton<BattleCameraMain>.GetInstance().ShakeByType(BattleSkillCamera.ShakeType.Large);
                         }
-                        if ((float)num2 / (int)this.maxHp > 0.5)//0.5でためしてみる
+                        if ((float)hpDamage / (int)this.maxHp > 0.5)//0.5でためしてみる
                         {
                                 Singleton<BattleCameraMain>.GetInstance().ShakeByType(BattleSkillCamera.ShakeType.Middle);
                         }
                 }
 
                 var battleSideStats = Singleton<BattleController>.I.battleStats.GetBattleSideStats(this.battleSide);
-                battleSideStats.UpdateMaxDamage(num2);
+                battleSideStats.UpdateMaxDamage(hpDamage);
 
                 return !inField;
         }

@@ -91,9 +91,9 @@ namespace Tallafen.Battle
 		{
 			m_CombineGaugeWidth = m_Value.width;
 			m_gauge = 1;
-			int num = Mathf.FloorToInt(m_gauge);
-			float num2 = m_gauge - (float)num;
-			m_CombineGaugeCurrentWidth = num2 * m_CombineGaugeWidth;
+			int level = Mathf.FloorToInt(m_gauge);
+			float fraction = m_gauge - (float)level;
+			m_CombineGaugeCurrentWidth = fraction * m_CombineGaugeWidth;
 			UpdateCombineGaugeValueHeight();
 			m_Points.ForEach(delegate(SpriteRenderer obj)
 			{
@@ -185,11 +185,11 @@ namespace Tallafen.Battle
 
 				m_gauge = beforeGauge + val;
 				lastVal = val;
-				int num4 = Mathf.FloorToInt(m_gauge);
-				float num5 = m_gauge - (float)num4;
+				int level = Mathf.FloorToInt(m_gauge);
+				float fraction = m_gauge - (float)level;
 				// Width shrinks as the fraction grows, so a full segment gives width 0 and an
 				// empty one the full width saved in Init.
-				m_Value.width = m_CombineGaugeWidth * (1f - num5);
+				m_Value.width = m_CombineGaugeWidth * (1f - fraction);
 			}), "oncomplete", new System.Action(delegate {
 				isPause = false;
 				if (beforeGaugeInt != afterGaugeInt){
@@ -237,14 +237,14 @@ namespace Tallafen.Battle
 			var stats = battleController.battleStats.GetBattleSideStats(battleController.battleData.ownSide);
 			stats.combineGauge = m_gauge;
 			m_gaugeFinal = m_gauge;
-			int num2 = Mathf.FloorToInt(m_gauge);
+			int level = Mathf.FloorToInt(m_gauge);
 			for (int i = 0; i < m_Points.Count(); i++)
 			{
-				m_Points[i].gameObject.SetActive(i < num2);
+				m_Points[i].gameObject.SetActive(i < level);
 			}
 			if (OnDownGauge != null)
 			{
-				OnDownGauge(num2);
+				OnDownGauge(level);
 			}
 		}
 
@@ -256,8 +256,8 @@ namespace Tallafen.Battle
 			if (isPause) {
 				return;
 			}
-			int num = Mathf.FloorToInt(m_gauge);
-			if (num >= 5) {
+			int level = Mathf.FloorToInt(m_gauge);
+			if (level >= 5) {
 				return;
 			}
 			
@@ -269,7 +269,7 @@ namespace Tallafen.Battle
 			stats.combineGauge = m_gauge;
 			m_gaugeFinal = m_gauge;
 			int gaugeLevel = Mathf.FloorToInt(m_gauge);
-			if(num != gaugeLevel){
+			if(level != gaugeLevel){
 				m_Points[gaugeLevel - 1].gameObject.SetActive(true);
 
 				if (OnUpGauge != null) {
@@ -278,8 +278,8 @@ namespace Tallafen.Battle
 				}
 			}
 			
-			float num5 = (float)(m_gauge - gaugeLevel);
-			m_CombineGaugeCurrentWidth = num5 * m_CombineGaugeWidth;
+			float fraction = (float)(m_gauge - gaugeLevel);
+			m_CombineGaugeCurrentWidth = fraction * m_CombineGaugeWidth;
 		}
 
 		public void UpdateCombineGaugeValueHeight()
@@ -303,12 +303,12 @@ namespace Tallafen.Battle
 
 		public void SetGaugeUIWithoutAnim(float gauge){
 			Gauge = gauge;
-			int num = Mathf.FloorToInt(m_gauge);
+			int level = Mathf.FloorToInt(m_gauge);
 			for(int i = 0;i < m_Points.Count();i++){
-				bool active = i < num ? true : false;
+				bool active = i < level ? true : false;
 				m_Points[i].gameObject.SetActive(active);
 			}
-			m_Value.width = m_CombineGaugeWidth * (1f - (m_gauge - num));
+			m_Value.width = m_CombineGaugeWidth * (1f - (m_gauge - level));
 		}
 		
 		public void SkipAnimation(){

@@ -26,13 +26,13 @@ namespace Tallafen.Battle
             var second = time % 60;
             string t2digit = string.Format("{0:D2}", second);
 
-            string num1 = t2digit.Substring(0, 1);
-            string num2 = t2digit.Substring(1, 1);
+            string tensDigit = t2digit.Substring(0, 1);
+            string onesDigit = t2digit.Substring(1, 1);
             // The minute is indexed directly, so m_Nums must hold a sprite for every minute value
             // the time box can show.
             m_TimeSprite_Minute.sprite = m_Nums[minute];
-            m_TimeSprite_Second1.sprite = m_Nums[Convert.ToInt16(num1)];
-            m_TimeSprite_Second2.sprite = m_Nums[Convert.ToInt16(num2)];
+            m_TimeSprite_Second1.sprite = m_Nums[Convert.ToInt16(tensDigit)];
+            m_TimeSprite_Second2.sprite = m_Nums[Convert.ToInt16(onesDigit)];
         }
     }
 }

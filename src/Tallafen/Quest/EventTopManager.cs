@@ -430,22 +430,22 @@ namespace Tallafen.Quest
             {
                 return text;
             }
-            int num = (int)Mathf.Ceil((float)text.Length / (float)wantedLength);
-            for (int i = 0; i < num; i++)
+            int chunkCount = (int)Mathf.Ceil((float)text.Length / (float)wantedLength);
+            for (int i = 0; i < chunkCount; i++)
             {
-                int num2 = wantedLength * i;
-                if (num2 >= text.Length)
+                int start = wantedLength * i;
+                if (start >= text.Length)
                 {
                     break;
                 }
                 // The last chunk takes whatever remains, so Substring never runs past the end.
-                if (num2 + wantedLength > text.Length)
+                if (start + wantedLength > text.Length)
                 {
-                    list.Add(text.Substring(num2));
+                    list.Add(text.Substring(start));
                 }
                 else
                 {
-                    list.Add(text.Substring(num2, wantedLength));
+                    list.Add(text.Substring(start, wantedLength));
                 }
             }
             return string.Join("\n", list.ToArray());
@@ -455,14 +455,14 @@ namespace Tallafen.Quest
         {
             System.DateTime dateTime = System.DateTime.Now;
             // dateTime.Minute / 10f is a float division, so Floor is what drops the remainder.
-            double num = System.Math.Floor((double)(dateTime.Minute / 10f)) * 10.0;
-            string text = num.ToString();
-            string text2 = System.DateTime.Now.ToString("yyyyMMddHH");
+            double tenMinutes = System.Math.Floor((double)(dateTime.Minute / 10f)) * 10.0;
+            string minuteText = tenMinutes.ToString();
+            string hourStamp = System.DateTime.Now.ToString("yyyyMMddHH");
             // The cache-busting query is the hour stamp followed by the minute rounded down to a
             // ten. For example, minute 37 gives "30" and minute 5 gives "0", so the URL changes
             // every ten minutes. The stageId argument only matters if the path contains a {0}
             // item.
-            return string.Format("event/page/readyButton/" + stageId.ToString() + ".png?" + text2 + text, stageId);
+            return string.Format("event/page/readyButton/" + stageId.ToString() + ".png?" + hourStamp + minuteText, stageId);
         }
 
         private string GetEventButtonImagePath(string imageBasePath)

@@ -91,9 +91,9 @@ namespace Tallafen.Battle
 		{
 			m_CombineGaugeWidth = m_Value.width;
 			m_gauge = 1;
-			int num = Mathf.FloorToInt(m_gauge);
-			float num2 = m_gauge - (float)num;
-			m_CombineGaugeCurrentWidth = num2 * m_CombineGaugeWidth;
+			int level = Mathf.FloorToInt(m_gauge);
+			float fraction = m_gauge - (float)level;
+			m_CombineGaugeCurrentWidth = fraction * m_CombineGaugeWidth;
 			UpdateCombineGaugeValueHeight();
 			m_Points.ForEach(delegate(SpriteRenderer obj)
 			{
@@ -105,6 +105,10 @@ namespace Tallafen.Battle
 		public void AddGaugeQueue(float value)
 		{
 			m_AddGaugeQueue.Enqueue(value);
+			if (isPause)
+			{
+				m_gaugeFinal = Mathf.Min(m_gaugeFinal + value, 5f);
+			}
 		}
 
 		/// <summary>
@@ -153,12 +157,13 @@ namespace Tallafen.Battle
 			
 			// The tween value runs from 0 to the step size and is added to beforeGauge on each
 			// update, so it is a delta, not an absolute gauge.
-			iTween.ValueTo (gameObject, iTween.Hash ("from", 0f, "to", (beforeGaugeInt != afterGaugeInt) ? (afterGaugeInt - beforeGauge) : value, "time", 0.5f, "easetype", iTween.EaseType.linear, "onstart", new System.Action(delegate {
+			float lastVal = 0f;
+			iTween.ValueTo (gameObject, iTween.Hash ("from", 0f, "to", (beforeGaugeInt != afterGaugeInt) ? (beforeGaugeInt + 1 - beforeGauge) : value, "time", 0.5f, "easetype", iTween.EaseType.linear, "onstart", new System.Action(delegate {
 			}), "onupdate", new System.Action<float>(delegate(float val) {
 				// A DecrementGauge during the tween drops m_gauge below the start point; the start
 				// is shifted down by the same amount and the targets, stats and final value are
 				// recomputed so the animation continues from the reduced level.
-				if (m_gauge < beforeGauge) {
+				if (m_gauge < beforeGauge + lastVal) {
 					beforeGauge -= m_DecrementValue;
 					beforeGaugeInt = Mathf.FloorToInt(beforeGauge);
 					afterGauge = beforeGauge + addValue;
@@ -179,11 +184,12 @@ namespace Tallafen.Battle
 				}
 
 				m_gauge = beforeGauge + val;
-				int num4 = Mathf.FloorToInt(m_gauge);
-				float num5 = m_gauge - (float)num4;
+				lastVal = val;
+				int level = Mathf.FloorToInt(m_gauge);
+				float fraction = m_gauge - (float)level;
 				// Width shrinks as the fraction grows, so a full segment gives width 0 and an
 				// empty one the full width saved in Init.
-				m_Value.width = m_CombineGaugeWidth * (1f - num5);
+				m_Value.width = m_CombineGaugeWidth * (1f - fraction);
 			}), "oncomplete", new System.Action(delegate {
 				isPause = false;
 				if (beforeGaugeInt != afterGaugeInt){
@@ -192,7 +198,7 @@ namespace Tallafen.Battle
 					// always lands on a whole number of 1 or more.
 					m_Points[gaugeLevel - 1].gameObject.SetActive(true);
 					if (OnUpGauge != null) {
-						if(afterGaugeInt != 5){
+						if(gaugeLevel != 5){
 							App.PlaySound("BATTLE_COMBINE_GAUGE_UP", 1f, false);
 						}
 						else{
@@ -231,14 +237,14 @@ namespace Tallafen.Battle
 			var stats = battleController.battleStats.GetBattleSideStats(battleController.battleData.ownSide);
 			stats.combineGauge = m_gauge;
 			m_gaugeFinal = m_gauge;
-			int num2 = Mathf.FloorToInt(m_gauge);
+			int level = Mathf.FloorToInt(m_gauge);
 			for (int i = 0; i < m_Points.Count(); i++)
 			{
-				m_Points[i].gameObject.SetActive(i < num2);
+				m_Points[i].gameObject.SetActive(i < level);
 			}
 			if (OnDownGauge != null)
 			{
-				OnDownGauge(num2);
+				OnDownGauge(level);
 			}
 		}
 
@@ -250,8 +256,8 @@ namespace Tallafen.Battle
 			if (isPause) {
 				return;
 			}
-			int num = Mathf.FloorToInt(m_gauge);
-			if (num >= 5) {
+			int level = Mathf.FloorToInt(m_gauge);
+			if (level >= 5) {
 				return;
 			}
 			
@@ -263,7 +269,7 @@ namespace Tallafen.Battle
 			stats.combineGauge = m_gauge;
 			m_gaugeFinal = m_gauge;
 			int gaugeLevel = Mathf.FloorToInt(m_gauge);
-			if(num != gaugeLevel){
+			if(level != gaugeLevel){
 				m_Points[gaugeLevel - 1].gameObject.SetActive(true);
 
 				if (OnUpGauge != null) {
@@ -272,8 +278,8 @@ namespace Tallafen.Battle
 				}
 			}
 			
-			float num5 = (float)(m_gauge - gaugeLevel);
-			m_CombineGaugeCurrentWidth = num5 * m_CombineGaugeWidth;
+			float fraction = (float)(m_gauge - gaugeLevel);
+			m_CombineGaugeCurrentWidth = fraction * m_CombineGaugeWidth;
 		}
 
 		public void UpdateCombineGaugeValueHeight()
@@ -296,13 +302,13 @@ namespace Tallafen.Battle
 		}
 
 		public void SetGaugeUIWithoutAnim(float gauge){
-			m_gauge = gauge;
-			int num = Mathf.FloorToInt(m_gauge);
+			Gauge = gauge;
+			int level = Mathf.FloorToInt(m_gauge);
 			for(int i = 0;i < m_Points.Count();i++){
-				bool active = i < num ? true : false;
+				bool active = i < level ? true : false;
 				m_Points[i].gameObject.SetActive(active);
 			}
-			m_Value.width = m_CombineGaugeWidth * (1f - (m_gauge - num));
+			m_Value.width = m_CombineGaugeWidth * (1f - (m_gauge - level));
 		}
 		
 		public void SkipAnimation(){

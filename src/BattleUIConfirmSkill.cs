@@ -775,9 +775,9 @@ public class BattleUIConfirmSkill : MonoBehaviour
 
     private void ChangeAllRangeTexture(Unit unit)
     {
-        // Targets on the own side get the m_RangeEnemy texture, and all other targets get
-        // m_RangeMember.
-        m_Range = BattleSideHelper.IsSameSideWith(BattleSkill.GetTargetSide(unit.skill.type, unit), BattleSide.Own) ? m_RangeEnemy : m_RangeMember;
+        // Targets on the own side get the m_RangeMember texture, and all other targets get
+        // m_RangeEnemy, as UpdateMarks marks them.
+        m_Range = BattleSideHelper.IsSameSideWith(BattleSkill.GetTargetSide(unit.skill.type, unit), BattleSide.Own) ? m_RangeMember : m_RangeEnemy;
         m_rangeCircle.gameObject.GetComponent<MeshRenderer>().renderer.material.mainTexture = m_Range;
         m_rangeSector.gameObject.GetComponent<MeshRenderer>().renderer.material.mainTexture = m_Range;
         m_rangeAll.gameObject.GetComponent<MeshRenderer>().renderer.material.mainTexture = m_Range;

@@ -54,7 +54,7 @@ public class Const {
     {"p12",   0.6f},
     {"p13",   0.6f},
     {"p14",   0.6f},
-    {"p15",   BattleCombineGaugePoint_Zako},
+    {"p15",   0.3f},
   };
 
   // ユニットの当たり判定の高さ

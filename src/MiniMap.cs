@@ -439,8 +439,6 @@ public partial class MiniMap : MonoBehaviour
             if (unit.inField && p.obj != null && p.charaThumb != null)
             {
                 p.charaThumb.SetIdle();
-                // Only the first matching portrait is set idle, because of this break.
-                break;
             }
         }
     }

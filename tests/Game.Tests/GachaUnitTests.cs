@@ -111,10 +111,13 @@ namespace Game.Tests
 		[Fact]
 		public void DeckTakesAUnitAndANameThatComeBackOnTheNextVisit()
 		{
-			string output = Unit("tap m_PartyButton", "wait 2", "tap Body2", "wait 2", "tap th001", "wait 2", "screen",
+			string output = Unit("tap m_PartyButton", "wait 2", "screen", "tap Body2", "wait 2", "tap th001", "wait 2", "screen",
 				"tap m_DecideButton", "wait 2", "type ミントの班", "tap UnitController/m_PartyView/m_infoC/m_partyName", "wait 2",
 				"tap ButtonOk", "wait 1", "tap BackButton", "wait 2", "tap FarmButton", "wait 8", "tap UnitButton", "wait 5", "screen");
 
+			// slot 1's status: クレア's hp 120 and atk 40 with her golem's 10% added
+			Assert.Contains("m_charaStatusManager/m_hpText  \"132\"", output);
+			Assert.Contains("m_charaStatusManager/m_atkText  \"44\"", output);
 			// the empty slot 2 lists the box; the unit chosen is shown, then put in
 			Assert.Contains("UnitController/m_DetailView/m_Name  \"ミント\"", output);
 			Assert.Contains("POST /ajax/deck/edit-unit 200", output);

@@ -1666,9 +1666,10 @@ namespace Tallafen.Battle{
             }
             else
             {
-                // Non-random conditions are taken as 1-based indexes into the enemy crystals still
-                // present, so the first crystal is value 1.
-                result = waveAppearPointCrystals.ElementAt((int)appearPointCond - 1).pos;
+                // Non-random conditions are taken as 1-based indexes into the crystals that started
+                // on the enemy side, so a conquered crystal shifts none of them.
+                var startCrystal = battleController.battleData.crystalDatas.Where(c => (BattleSide)c.side == BattleSide.Enemy).ElementAt((int)appearPointCond - 1);
+                result = battleController.crystals.First(c => c.id == startCrystal.id).pos;
             }
             return result;
         }

@@ -323,7 +323,8 @@ namespace Tallafen.Battle
     /// <param name="inStream">インスタンス</param>
     public void SetJsonData(JSONInStream inStream)
     {
-      // Units and sticks are never read here, so those lists stay as they were.
+      // Units are not in the field's layout (the level editor writes none), so that list stays as
+      // it was; sticks come from the "rods" that it writes.
       inStream
         .Content("x", out fieldX)
         .Content("y", out fieldY)
@@ -332,6 +333,9 @@ namespace Tallafen.Battle
         })
         .List("crystals", (i, s) => {
           crystals.Add(new CrystalPoint(s));
+        })
+        .List("rods", (i, s) => {
+          sticks.Add(new StickPoint(s));
         })
         .List("coll", (i, s) => {
           string colliderType;

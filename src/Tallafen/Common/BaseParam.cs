@@ -21,13 +21,13 @@ namespace Tallafen.Common
         }
 
         /// <summary>
-        /// The rate is current divided by the span, clamped to 0..1; min is not subtracted from
-        /// current. For example current 5, min 2, max 10 gives 5/8 = 0.625. When min equals max,
-        /// the float division gives infinity or NaN, not an exception.
+        /// The rate is current's distance from min over the span, clamped to 0..1. For example
+        /// current 5, min 2, max 10 gives 3/8 = 0.375. When min equals max, the float division
+        /// gives infinity or NaN, not an exception.
         /// </summary>
         public static float CalcRate(float current, float min, float max)
         {
-            float rate = current / (max - min);
+            float rate = (current - min) / (max - min);
             if (rate > 1f) rate = 1f;
             else if (rate < 0f) rate = 0f;
             return rate;

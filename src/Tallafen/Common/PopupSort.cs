@@ -79,14 +79,15 @@ namespace Tallafen.Common
 		 */
 		public void OnClose()
 		{
-			// Every button handler follows the same order: close, report through the callback,
-			// clear the flag, destroy the passed-in object, then restore the description position
-			// moved by DescPosY. m_callback must be set, since it is called without a null check.
+			// Every button handler follows the same order: close, clear the flag, destroy the
+			// passed-in object, restore the description position moved by DescPosY, then report
+			// through the callback, which may open this popup again. m_callback must be set, since
+			// it is called without a null check.
 			ClosePopup();
-			m_callback( ButtonType.Close );
 			IsOpen = false;
 			OnDestroyInnerObject();
 			this.m_desc.transform.localPosition = m_defaultDescPos;
+			m_callback( ButtonType.Close );
 		}
 
 		/**
@@ -95,10 +96,10 @@ namespace Tallafen.Common
 		public void OnYes()
 		{
 			ClosePopup();
-			m_callback( ButtonType.Yes );
 			IsOpen = false;
 			OnDestroyInnerObject();
 			this.m_desc.transform.localPosition = m_defaultDescPos;
+			m_callback( ButtonType.Yes );
 		}
 
 		/**
@@ -107,10 +108,10 @@ namespace Tallafen.Common
 		public void OnNo()
 		{
 			ClosePopup();
-			m_callback( ButtonType.No );
 			IsOpen = false;
 			OnDestroyInnerObject();
 			this.m_desc.transform.localPosition = m_defaultDescPos;
+			m_callback( ButtonType.No );
 		}
 
 		/**
@@ -119,10 +120,10 @@ namespace Tallafen.Common
 		public void OnOk()
 		{
 			ClosePopup();
-			m_callback( ButtonType.Ok );
 			IsOpen = false;
 			OnDestroyInnerObject();
 			this.m_desc.transform.localPosition = m_defaultDescPos;
+			m_callback( ButtonType.Ok );
 		}
 		
 		/** 

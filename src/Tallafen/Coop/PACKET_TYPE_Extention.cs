@@ -96,6 +96,9 @@ namespace Tallafen.Coop
                 case PACKET_TYPE.UNIT_COMBAINE:
                     return typeof(Coop_Model_Unit_Combine);
 
+                case PACKET_TYPE.UNIT_COMBAINE_BASE:
+                    return typeof(Coop_Model_Unit_CombineBase);
+
                 case PACKET_TYPE.CRYSTAL_DAMAGE:
                     return typeof(Coop_Model_Crystal_Damage);
 

@@ -62,11 +62,11 @@ namespace Tallafen.Episode
 			//yの移動距離を計測する
 			if (Math.Abs(move.y) > this.m_moveY) {
 				this.m_moveY = Math.Abs(move.y);
-				// While the balloon height is still 0, GetScrollRatio would divide by zero, so the
-				// bar is drawn only after SetBalloonAreaHeight has been called.
-				if(this.m_balloonAreaHeight != 0){
-					DrawScroll();
-				}
+			}
+			// While the balloon height is still 0, GetScrollRatio would divide by zero, so the
+			// bar is drawn only after SetBalloonAreaHeight has been called.
+			if(this.m_balloonAreaHeight != 0){
+				DrawScroll();
 			}
         }
 

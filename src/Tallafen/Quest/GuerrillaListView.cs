@@ -303,6 +303,7 @@ namespace Tallafen.Quest
       Controller.UiController.NativeSceneManager.ShowCommunicating();
       HTTP.AjaxRequest("guerrilla/guerrillas-list", null,
         new WWWJsonResponse((data) => {
+          Controller.UiController.NativeSceneManager.CloseCommunicating();
           // On an error the Ok button leaves the event screen through GuerrillaBack and the
           // back-button path.
           if (data.GetField("error") != null && data.GetField("message") != null)
@@ -339,7 +340,6 @@ namespace Tallafen.Quest
             MaintenancePopup.instance.Init(bType => Controller.UiController.ResetApp());
             return;
           }
-          Controller.UiController.NativeSceneManager.CloseCommunicating();
 
           List<JSONObject> list;
 

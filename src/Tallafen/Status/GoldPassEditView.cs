@@ -176,13 +176,21 @@ namespace Tallafen.Status
 			parameters.Add("password", InputPasswordText);
 			parameters.Add("confirmPassword", InputPasswordConfText);
 
-			// The success handler checks no error field: any reply reaching it is reported as a
-			// registration.
 			HTTP.AjaxRequestSSL ("usersetting/createpassword", parameters,
 			                     (data) => {
 				
 				
 				UiController.GetInstance().NativeSceneManager.HideLoading();
+
+				if(data.GetField("error")) {
+					PopupDialog.I.OpenOk(data.GetField("error").str, (bType) => {
+						switch (bType)
+						{
+							case PopupDialog.ButtonType.Ok: break;
+						}
+					});
+					return;
+				}
 
 				PopupDialog.I.OpenOk("パスワードを登録しました", (bType) => {
 					switch (bType)

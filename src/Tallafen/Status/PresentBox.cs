@@ -32,9 +32,7 @@ namespace Tallafen.Status
 			m_presentView = presentView;
 
 			m_presentInfo.id = (int)present.GetField("id").n;
-			// Reads the "id" field's string value, so the text is empty when id arrives as a
-			// number.
-			m_desc.text = present.GetField("id").str;
+			m_desc.text = present.GetField("text").str;
 		}
 
 		public void OnTouchAcceptButton()

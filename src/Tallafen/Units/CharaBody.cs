@@ -111,11 +111,13 @@ namespace Tallafen.Units
                                     where ((JSONObject)j).GetField("type").n == this.m_partyThumbInfo.type
                                     select j;
             var mathchedUserUt = matchedUserUtTemp.ElementAt(0);
+            JSONObject ut = ((JSONObject)mathchedUserUt).GetField("ut");
 
-            // atk and hp are set to the base values; the matched unit entry is looked up but not
-            // added in.
-            this.m_partyThumbInfo.atk = this.m_partyThumbInfo.baseAtk;
-            this.m_partyThumbInfo.hp = this.m_partyThumbInfo.baseHp;
+            // The matched unit's atk and hp are percentages of the base, added in as PartyThumb does.
+            this.m_partyThumbInfo.golemAtk = (int)(this.m_partyThumbInfo.baseAtk * (ut.GetField("atk").n / 100d));
+            this.m_partyThumbInfo.golemHp = (int)(this.m_partyThumbInfo.baseHp * (ut.GetField("hp").n / 100d));
+            this.m_partyThumbInfo.atk = this.m_partyThumbInfo.baseAtk + this.m_partyThumbInfo.golemAtk;
+            this.m_partyThumbInfo.hp = this.m_partyThumbInfo.baseHp + this.m_partyThumbInfo.golemHp;
 
 			Sprite charaBody = Common.CharaManager.I.GetCharaBodySprite (m_partyThumbInfo.cIId);
             m_bodyImage.sprite = charaBody;

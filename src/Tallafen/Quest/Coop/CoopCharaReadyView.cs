@@ -198,6 +198,9 @@ namespace Tallafen.Quest.Coop
                 
                 uChar.Add(uc);
             }
+            model.deck.userId = m_MyDeck.UserId;
+            model.deck.deckNo = m_MyDeck.DeckNo;
+            model.deck.userCharas = uChar.Select(uc => new CoopUserChara { num = uc.posNo, ucId = uc.ucId, chara = new CoopChara { id = uc.id, cIId = uc.cIId, type = uc.type, r = uc.r } }).ToList();
             
 			// A -1 result is handled the same way as in the confirm flow.
 			if (CoopManager.I.SendRoomPacketBroadcast(model) == -1)
@@ -313,6 +316,9 @@ namespace Tallafen.Quest.Coop
 				}
 				deckList.decks.Add(partnerDeck);
 			}
+
+			var q = QuestManager.I.GetContext();
+			CoopManager.I.PrepareBattle(q.CoopStage.id, q.CoopStage.level, deckList, PrepareBattleCompleteRecieved_Http);
 		}
         
         protected void DisconnectRecieved()
@@ -411,8 +417,8 @@ namespace Tallafen.Quest.Coop
 		{
 			var join = model as Coop_Model_Room_Join;
 			
-			// A join fills an empty slot, which is one whose UserId is 0. With no empty slot the
-			// packet is ignored; otherwise confirming is enabled.
+			// A join fills an empty slot, which is one whose UserId is 0, with the user and its deck
+			// number. With no empty slot the packet is ignored; otherwise confirming is enabled.
 			var partners = m_PartnerDecks.Where(p => (false || p.UserId == 0));
 			if (partners.Count() == 0) return;
 			
@@ -420,6 +426,7 @@ namespace Tallafen.Quest.Coop
 			m_ButtonYes.collider.enabled = true;
 			
 			var partner = partners.First();
+			partner.Show(info.userInfo.id, join.deckNum, new List<Coop_Model_Chara>());
 		}
 
 		protected void UpdateCharacterRecieved_Socket(RoomModel.SlotInfo info, Coop_Model_Base model)
@@ -430,6 +437,7 @@ namespace Tallafen.Quest.Coop
 			if (partners.Count() == 0) return;
 			
 			var partner = partners.First();
+			partner.UpdateCharacter(room.deck.userCharas.Select(u => Coop_Model_Chara.Convert(u, u.num)).ToList());
 		}
 
 		protected void DisconnectRecieved_Socket(RoomModel.SlotInfo info, Coop_Model_Base model)

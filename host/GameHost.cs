@@ -171,16 +171,19 @@ namespace Host
 			Engine.LoadScene("Entrance");
 		}
 
-		// Frames keep to real time, so that the server's replies arrive as they would on a device.
-		public void Wait(float seconds)
+		// Frames keep to real time, so that the server's replies arrive as they would on a device; with until, they stop
+		// early once it holds, and the answer is whether it held.
+		public bool Wait(float seconds, Func<bool> until = null)
 		{
 			var clock = System.Diagnostics.Stopwatch.StartNew();
 			for (int frame = 1; frame * Frame <= seconds + 1e-4f; frame++)
 			{
+				if (until != null && until()) return true;
 				Engine.Step(Frame);
 				int ahead = (int)(frame * Frame * 1000 - clock.ElapsedMilliseconds);
 				if (ahead > 0) Thread.Sleep(ahead);
 			}
+			return until == null || until();
 		}
 
 		public bool Tap(string path)
@@ -282,6 +285,10 @@ namespace Host
 				case "wait":
 					Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
 					break;
+				case "waitfor":
+					int last = arg.LastIndexOf(' ');
+					if (last < 0 || !Wait(float.Parse(arg.Substring(last + 1), System.Globalization.CultureInfo.InvariantCulture), () => Find(arg.Substring(0, last)) != null)) Out.WriteLine("no active object " + arg);
+					break;
 				case "screen":
 					foreach (string s in Screen()) Out.WriteLine(s);
 					break;
@@ -293,7 +300,7 @@ namespace Host
 				case "quit":
 					return false;
 				default:
-					Out.WriteLine("commands: tap PATH, drag FROM TO, hold PATH SECONDS, type TEXT, wait SECONDS, screen, scene, quit");
+					Out.WriteLine("commands: tap PATH, drag FROM TO, hold PATH SECONDS, type TEXT, wait SECONDS, waitfor PATH SECONDS, screen, scene, quit");
 					break;
 			}
 			return true;

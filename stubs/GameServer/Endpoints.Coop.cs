@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the co-op/PvP lobby endpoints (pvp/status, pvp/create, pvp/apply,
-// pvp/search-or-create, pvp/server, pvp/cancel) in the RoomModel shape that CoopManager reads, and the room's battle
+// pvp/search-or-create, pvp/server, pvp/cancel, pvp/retire) in the RoomModel shape that CoopManager reads, and the room's battle
 // (pvp/prepare, pvp/start: data/pvp-battle.json in BattleData's shape; pvp/use-golem; pvp/finish: the result and each player's PvP record). A lobby's id is its room
 // code (five digits, in order from 10001); its members meet on the WebSocket relay (Relay.cs) at wsHost.
 using System.Text.Json.Nodes;
@@ -31,7 +31,8 @@ namespace GameServer
 				return Lobby(lobby);
 			});
 			Handle("pvp/server", r => Known(r) ? Lobby(m_Lobbies.Values.FirstOrDefault(l => (int)l["hostUserId"] == r.GetInt("hostUserId"))) : Unknown());
-			Handle("pvp/cancel", r => {
+			// leaving the lobby, or the battle's ready screen (CoopManager.LeaveReady): the player's seat is freed
+			Endpoint leave = r => {
 				if (!Known(r)) return Unknown();
 				if (m_Lobbies.TryGetValue(r.Get("lobbyId", ""), out var lobby))
 				{
@@ -43,7 +44,9 @@ namespace GameServer
 					if ((int)lobby["hostUserId"] == Player.Id) m_Lobbies.Remove(r.Get("lobbyId"));
 				}
 				return new JsonObject { ["result"] = new JsonObject() };
-			});
+			};
+			Handle("pvp/cancel", leave);
+			Handle("pvp/retire", leave);
 			// the battle of the room: the host (pvp/prepare) plays side 1, the guest (pvp/start) side 2
 			Handle("pvp/prepare", r => PvPBattle(r, 1));
 			Handle("pvp/start", r => PvPBattle(r, 2));

@@ -21,6 +21,10 @@ namespace Game.Tests
 
 		// The PvP ready screen's start (PvPUiReady's m_BattleStartButton), before its 30-second countdown ends.
 		private const string ReadyStart = "tap BattleController/m_view2D/PvPUIReady(Clone)/m_BattleStartButton";
+		// Until the ready screen shows: it follows the other player's join and the battle's load, which a busy machine slows.
+		private const string ReadyShown = "waitfor BattleController/m_view2D/PvPUIReady(Clone)/m_BattleStartButton 30";
+		// Until the PvP result shows, after the waits that the battle's clock needs.
+		private const string ResultShown = "waitfor BattleController/m_view2D/UIResultPvp(Clone)/ResultDetailButton 30";
 
 		public CoopTests()
 		{
@@ -66,8 +70,8 @@ namespace Game.Tests
 		{
 			string next = "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton";
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(MakeRoom).Concat(new[] { "tap " + View + "PvPMatchingRoom(Clone)/m_OkButton", "wait 1", next, "wait 10", "scene" }),
-				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 2", next, "wait 10", "scene" }));
+				LogInToFarm.Concat(ToPvPTop).Concat(MakeRoom).Concat(new[] { "tap " + View + "PvPMatchingRoom(Clone)/m_OkButton", "wait 1", next, "wait 10", ReadyShown, "scene" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(JoinRoom).Concat(new[] { "wait 2", next, "wait 10", ReadyShown, "scene" }));
 			string log = ServerLog();
 
 			// Both sockets meet on the relay in room 10001.
@@ -106,8 +110,8 @@ namespace Game.Tests
 		{
 			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 12", "scene" }),
-				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 10", "scene" }));
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 12", ReadyShown, "scene" }),
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 10", ReadyShown, "scene" }));
 			string log = ServerLog();
 
 			// The first player makes the random lobby, the second is seated in it; both meet on the relay.
@@ -138,11 +142,11 @@ namespace Game.Tests
 			const string Unit = "BattleController/View3D/Unit:";
 			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 5", ReadyStart, "wait 10", "tap " + Unit + "1-0:クレア", "wait 0.5",
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { ReadyShown, ReadyStart, "wait 10", "tap " + Unit + "1-0:クレア", "wait 0.5",
 					"tap BattleController/m_view2D/UI(Clone)/m_SkillButton", "wait 0.5", "tap BattleController/m_uiConfirmSkill/Window/SkillWindow/SkillList0/BtnOk", "wait 1",
-					"drag " + Unit + "1-1:ミル BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30", "screen",
+					"drag " + Unit + "1-1:ミル BattleController/View3D/Crystal2", "wait 0.5", "screen", "wait 30", ResultShown, "screen",
 					"tap BattleController/m_view2D/UIResultPvp(Clone)/ResultDetailButton", "wait 1" }),
-				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { "wait 5", ReadyStart, "wait 42", "screen" }));
+				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle).Concat(new[] { ReadyShown, ReadyStart, "wait 42", ResultShown, "screen" }));
 			string log = ServerLog();
 
 			// Both start from the ready screen (pvp/use-golem, then the sortie); the 30 s clock runs out with one crystal each:
@@ -168,9 +172,10 @@ namespace Game.Tests
 		{
 			string[] goBattle = { "tap " + View + "PvPTopView(Clone)/GoBattleButton", "wait 1", "tap " + View + "PvPPartySelectView(Clone)/m_PrepareButton" };
 			string[] outputs = RunHosts(
-				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { "wait 5", ReadyStart, "wait 10" }),
+				LogInToFarm.Concat(ToPvPTop).Concat(goBattle).Concat(new[] { ReadyShown, ReadyStart, "wait 10" }),
 				RivalLogInToFarm.Concat(ToPvPTop).Concat(new[] { "wait 3" }).Concat(goBattle)
-					.Concat(new[] { "wait 5", ReadyStart, "wait 12", "screen", "tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonOk", "wait 34", "screen" }));
+					.Concat(new[] { ReadyShown, ReadyStart, "wait 12", "waitfor UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonOk 20", "screen",
+						"tap UiController/PopupView/PopupDialog(Clone)/m_popup/ButtonOk", "wait 34", ResultShown, "screen" }));
 			string[] screens = outputs[1].Replace("\r", "").Split("> screen\n");
 
 			// The host's socket closes mid-battle: the relay's DISCONNECT pauses the guest's battle with the game's message;
